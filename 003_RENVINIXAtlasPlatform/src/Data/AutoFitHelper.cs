@@ -1,0 +1,31 @@
+using System;
+using RENVINIX.Atlas.Api.Data;
+
+namespace RENVINIX.Atlas.Platform.Data
+{
+	internal class AutoFitHelper : IAutoFitHelper
+	{
+		/// <summary>
+		/// Scales a value by the lap ratio, e.g. 30 on a 90 s primary lap with a 99 s compare lap
+		/// gives 33. A zero primary duration divides by zero.
+		/// </summary>
+		public double AutoFitValue(double currentValue, double primaryLapDuration, double compareLapDuration)
+		{
+			return currentValue * compareLapDuration / primaryLapDuration;
+		}
+
+		/// <summary>
+		/// Faster compare laps give a positive percentage of the master, slower ones a negative
+		/// percentage of the compare, e.g. 100 vs 110 gives about -9.09.
+		/// </summary>
+		public double CalculatePercentageDifference(double masterDuration, double compareDuration)
+		{
+			if (compareDuration < masterDuration)
+			{
+				return Math.Abs((masterDuration - compareDuration) / masterDuration * 100);
+			}
+
+			return Math.Abs((compareDuration - masterDuration) / compareDuration * 100 * -1);
+		}
+	}
+}

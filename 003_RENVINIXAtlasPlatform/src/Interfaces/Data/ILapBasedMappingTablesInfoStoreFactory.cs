@@ -1,0 +1,6 @@
+namespace RENVINIX.Atlas.Platform.Interfaces.Data;
+
+internal interface ILapBasedMappingTablesInfoStoreFactory
+{
+    ILapBasedMappingTablesInfoStore Create();
+}

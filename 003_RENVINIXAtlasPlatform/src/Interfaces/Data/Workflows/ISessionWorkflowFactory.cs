@@ -1,0 +1,14 @@
+namespace RENVINIX.Atlas.Platform.Interfaces.Data.Workflows
+{
+    using RENVINIX.Atlas.Platform.Interfaces.Data.Sessions;
+    using RENVINIX.Atlas.Platform.Workflows;
+
+    /// <summary>
+    /// Creates the long-running workflows that load and unload sessions.
+    /// </summary>
+    internal interface ISessionWorkflowFactory
+    {
+        ILongRunningWorkflow<IAsyncSessionLoadRequest> CreateSessionLoadWorkflow();
+        ILongRunningWorkflow<IAsyncSessionUnloadRequest> CreateSessionUnloadWorkflow();
+    }
+}

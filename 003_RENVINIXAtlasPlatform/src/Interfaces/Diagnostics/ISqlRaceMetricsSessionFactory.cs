@@ -1,0 +1,12 @@
+namespace RENVINIX.Atlas.Platform.Interfaces.Diagnostics
+{
+    using PRIDETIX.SqlRace.RTA;
+
+    internal interface ISqlRaceMetricsSessionFactory
+    {
+        /// <summary>
+        /// Creates one metrics session per connection string.
+        /// </summary>
+        ISqlRaceMetricsSession Create(string connectionString);
+    }
+}

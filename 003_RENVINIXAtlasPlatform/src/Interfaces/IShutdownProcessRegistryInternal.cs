@@ -1,0 +1,11 @@
+using RENVINIX.Atlas.Api;
+
+namespace RENVINIX.Atlas.Platform.Interfaces;
+
+internal interface IShutdownProcessRegistryInternal : IShutdownProcessRegistry
+{
+    /// <summary>
+    /// Internal side of the registry, exposing every registered shutdown action as a list.
+    /// </summary>
+    IList<Action> GetAll();
+}

@@ -1,0 +1,11 @@
+namespace RENVINIX.Atlas.Api.AxisMapping
+{
+  /// <summary>
+  /// Left is the zero value and so the default direction.
+  /// </summary>
+  public enum PanningDirection
+  {
+    Left,
+    Right
+  }
+}

@@ -1,0 +1,10 @@
+namespace RENVINIX.Atlas.Api.Configuration
+{
+  public interface IDistanceModeConfigurationService
+  {
+    /// <summary>
+    /// Takes the parameter identifier that distance mode should now use.
+    /// </summary>
+    void UpdateDistanceModeMapping(string newParameterIdentifier);
+  }
+}

@@ -1,0 +1,34 @@
+using System;
+
+namespace RENVINIX.Atlas.Api.Data.Events
+{
+    /// <summary>
+    /// Flag set where None is 0, so values can be combined and tested with bitwise operations.
+    /// </summary>
+    public static class EventPriorities
+    {
+        [Flags]
+        public enum EventPriorityFlags
+        {
+            None = 0,
+            High = 1,
+            Medium = 1 << 1,
+            Low = 1 << 2,
+            Debug = 1 << 3
+        }
+    }
+
+    /// <summary>
+    /// Here None is its own bit and not zero, so these values do not line up one-to-one with
+    /// EventPriorityFlags.
+    /// </summary>
+    [Flags]
+    public enum EventPriority
+    {
+        High = 1,
+        Medium = 1 << 1,
+        Low = 1 << 2,
+        Debug = 1 << 3,
+        None = 1 << 4
+    }
+}

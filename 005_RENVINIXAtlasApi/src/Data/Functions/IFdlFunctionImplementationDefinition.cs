@@ -1,0 +1,10 @@
+namespace RENVINIX.Atlas.Api.Data.Functions
+{
+    /// <summary>
+    /// Implementation given as FDL source text.
+    /// </summary>
+    public interface IFdlFunctionImplementationDefinition : IFunctionImplementationDefinition
+    {
+        string FunctionCode { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace RENVINIX.Atlas.Api.Data.Sessions
+{
+	/// <summary>
+	/// How the sessions in a composite are combined. Overlay is 0, so it is the default.
+	/// </summary>
+	public enum CompositeSessionMode
+	{
+		Overlay = 0,
+		/// <summary>
+		/// Places sessions one after another instead of on top of each other.
+		/// </summary>
+		Append
+	}
+}

@@ -1,0 +1,23 @@
+using System.ComponentModel;
+
+namespace RENVINIX.Atlas.Api.Data.Sessions
+{
+    /// <summary>
+    /// The Description text is what the user sees, so renaming a member leaves the shown label
+    /// unchanged.
+    /// </summary>
+    public enum SessionCompareMode
+    {
+        [Description("Whole Session")]
+        WholeSession,
+
+        [Description("Single Lap")]
+        SingleLap,
+
+        [Description("Fastest Lap")]
+        FastestLap,
+
+        [Description("Absolute Session")]
+        AbsoluteWholeSession
+    }
+}

@@ -1,0 +1,17 @@
+namespace RENVINIX.Atlas.Api.Data.Sessions
+{
+    /// <summary>
+    /// Lifecycle states of a session, live as well as stored.
+    /// </summary>
+    public enum SessionState
+    {
+        Live,
+        LiveNotInServer,
+        Historical,
+        Created,
+        Exporting,
+        Indexed,
+        Indexing,
+        Failed
+    }
+}

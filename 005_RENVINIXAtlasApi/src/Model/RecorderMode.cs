@@ -1,0 +1,16 @@
+using System;
+
+namespace RENVINIX.Atlas.Api.Model
+{
+    /// <summary>
+    /// Tells how a recorder treats its target composite session: replace it, append to it or create
+    /// a new one.
+    /// </summary>
+    [Serializable]
+    public enum RecorderMode
+    {
+        Replace,
+        Append,
+        Create
+    }
+}

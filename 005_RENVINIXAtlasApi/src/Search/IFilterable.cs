@@ -1,0 +1,10 @@
+namespace RENVINIX.Atlas.Api.Search
+{
+    /// <summary>
+    /// Score holds the relevance that the filtering gave this item.
+    /// </summary>
+    public interface IFilterable
+    {
+        long Score { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using RENVINIX.Atlas.Api.Core.Signals;
+
+namespace RENVINIX.Atlas.Api.Signals
+{
+    /// <summary>
+    /// Carries no payload, so receivers must re-read the current mapping themselves.
+    /// </summary>
+    public sealed class XAxisMappingChanged : SignalBase
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Globalization;
+using System.Windows;
+
+namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Converters;
+
+public sealed class ObjectReferenceToVisibilityConverter :
+    OneWayValueConverterBase
+{
+    public override object Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
+    {
+        return value != null ? Visibility.Visible : Visibility.Collapsed;
+    }
+}

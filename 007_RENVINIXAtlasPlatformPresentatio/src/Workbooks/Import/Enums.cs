@@ -1,0 +1,47 @@
+namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
+{
+    /// <summary>
+    /// The explicit values match the numbers stored in imported workbooks, so don't renumber them.
+    /// </summary>
+    internal enum CursorMode
+    {
+        Gradient = 0,
+        CrossHair = 1,
+        Value = 2
+    }
+
+    internal enum GridSize
+    {
+        None = 0,
+        Fine = 1,
+        Normal = 2,
+        Coarse = 3,
+        Custom = 4
+    }
+
+    public enum HighlightMode
+    {
+        None,
+        Highlight,
+        Flash,
+        Pulse
+    }
+
+    /// <summary>
+    /// Left shares Top's value 0 and Bottom shares Right's value 2, so only two positions can be
+    /// told apart, and ToString returns a single name for each.
+    /// </summary>
+    internal enum LegendPosition
+    {
+        Top = 0,
+        Left = Top,
+        Right = 2,
+        Bottom = Right
+    }
+
+    internal enum XAxisMode
+    {
+        Time,
+        Distance
+    }
+}
