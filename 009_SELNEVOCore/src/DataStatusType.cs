@@ -16,6 +16,16 @@ namespace SELNEVO.Core
         Incomplete = 0x10,
         Interpolated = 0x20,
         Pending = 0x40,
-        Gap = 0x80
+        Gap = 0x80,
+        NoFurtherData = 0x100,
+        CanNotFillRequest = 0x200,
+        // Names other versions give the same states.
+        OCS_DATA_VALID = Sample,
+        Valid = Sample,
+        ValueExists = Sample,
+        Good = Sample,
+        Pass = Sample,
+        BeforeSessionStart = BeforeStart,
+        AfterSessionEnd = AfterEnd
     }
 }

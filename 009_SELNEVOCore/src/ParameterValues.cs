@@ -5,6 +5,7 @@ namespace SELNEVO.Core
     public class ParameterValues : ParameterValuesBase
     {
         private readonly System.Action<ParameterValues> releaseAction;
+        private double[] dataFirst;
         private double[] dataMax;
         private double[] dataMin;
         private int refCount;
@@ -12,6 +13,19 @@ namespace SELNEVO.Core
         public ParameterValues(System.Action<ParameterValues> release)
         {
             this.releaseAction = release;     
+        }
+
+        public ParameterValues() : this(null)
+        {
+        }
+
+        /// <summary>
+        /// The first value of each point, beside the min/max pair.
+        /// </summary>
+        public double[] DataFirst
+        {
+            get { return dataFirst; }
+            private set { dataFirst = value; }
         }
 
         public double[] DataMin
@@ -46,6 +60,17 @@ namespace SELNEVO.Core
             MaxLength = maxLength;
             DataResultMode = DataResultMode.MinMax;
         }
+        public void AllocDataFirst(int maxLength)
+        {
+            DataFirst = new double[maxLength];
+        }
+
+        public void AssignDataFirst(int maxLength, double[] dataFirst)
+        {
+            DataFirst = dataFirst;
+            MaxLength = maxLength;
+        }
+
         private  void Release()
         {
             releaseAction?.Invoke(this);
@@ -80,6 +105,7 @@ namespace SELNEVO.Core
             Data = null;
             DataMax = null;
             DataMin = null;
+            DataFirst = null;
             Timestamp = null;
             TimestampValues = null;
             DataStatus = null;
@@ -99,6 +125,8 @@ namespace SELNEVO.Core
             System.Array.Resize(ref dataStatus , newLength);
             if(timestampValues !=null)
                 System.Array.Resize(ref timestampValues , newLength);
+            if (dataFirst != null)
+                System.Array.Resize(ref dataFirst, newLength);
             // With the mode Unset or Mean no value arrays are resized.
             if (DataResultMode == DataResultMode.Value)
                 System.Array.Resize(ref data, newLength);

@@ -5,7 +5,10 @@ namespace SELNEVO.Core
         Unset,
         MinMax,
         Value,
-        Mean
+        Mean,
+        // Names other versions give: one sample per point, or a min and a max per point.
+        SingleSample = Value,
+        MultipleSamples = MinMax
     }
 
     public abstract class ParameterValuesBase : TimestampValuesBase
