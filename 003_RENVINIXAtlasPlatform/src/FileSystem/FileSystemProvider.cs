@@ -46,30 +46,30 @@ namespace RENVINIX.Atlas.Platform.FileSystem
             }
         }
 
-        public int CanAccessFileInReadOnlyMode(string filePath)
+        public ReadOnlyFileAccessVerificationResult CanAccessFileInReadOnlyMode(string filePath)
         {
             try
             {
                 if (!fileService.Exists(filePath))
                 {
-                    return -1;
+                    return ReadOnlyFileAccessVerificationResult.Failed;
                 }
 
                 using (FileStream stream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     stream.Close();
                 }
-                return 0;
+                return ReadOnlyFileAccessVerificationResult.AccessGranted;
             }
             catch (Exception ex)
             {
                 try
                 {
-                    return Marshal.GetHRForException(ex) & 0xFFFF;
+                    return (ReadOnlyFileAccessVerificationResult)(Marshal.GetHRForException(ex) & 0xFFFF);
                 }
                 catch (Exception)
                 {
-                    return -1;
+                    return ReadOnlyFileAccessVerificationResult.Failed;
                 }
             }
         }
@@ -160,7 +160,7 @@ namespace RENVINIX.Atlas.Platform.FileSystem
 
         public void CreateTextFileWithContent(string filename, string text)
         {
-            var stream = CreateFile(filename);
+            using var stream = CreateFile(filename);
             var data = Encoding.ASCII.GetBytes(text);
             stream.Write(data, 0, data.Length);
         }

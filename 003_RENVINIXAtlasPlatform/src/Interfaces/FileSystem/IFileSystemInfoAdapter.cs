@@ -1,0 +1,17 @@
+using System;
+
+namespace RENVINIX.Atlas.Api
+{
+    public interface IFileSystemInfoAdapter
+    {
+        DateTime CreationTime { get; }
+
+        DateTime LastAccessTime { get; }
+
+        DateTime LastWriteTime { get; }
+
+        string Name { get; }
+
+        string Path { get; }
+    }
+}
