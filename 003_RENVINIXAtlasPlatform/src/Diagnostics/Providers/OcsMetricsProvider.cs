@@ -6,7 +6,7 @@ using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Configuration;
 using RENVINIX.Atlas.Api.Diagnostics;
 using RENVINIX.Atlas.Platform.Properties;
-using MESL.OCS.Metrics;
+using PRIDETIX.OCS.Metrics;
 
 namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
 {

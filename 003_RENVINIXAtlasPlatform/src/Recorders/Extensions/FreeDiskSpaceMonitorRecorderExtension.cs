@@ -8,7 +8,7 @@ using RENVINIX.Atlas.Api.Properties;
 using RENVINIX.Atlas.Api.Recorders;
 using RENVINIX.Atlas.Platform.Penetration;
 
-using RTA.Model;
+using SELNEVO.RTA.Model;
 
 
 namespace RENVINIX.Atlas.Platform.Recorders.Extensions
