@@ -303,6 +303,15 @@ namespace RENVINIX.Atlas.Platform.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Display Update Rate Level.
+        /// </summary>
+        public static string ConfigurationDisplayUpdateRateLevel {
+            get {
+                return ResourceManager.GetString("ConfigurationDisplayUpdateRateLevel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Functions Folder Path.
         /// </summary>
         public static string ConfigurationFunctionsFolderPath {
@@ -879,7 +888,9 @@ namespace RENVINIX.Atlas.Platform.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}.sqlrace file contents for an unknown recorder..
+        ///   Looks up a localized string similar to &lt;?xml version=&quot;1.0&quot; encoding=&quot;UTF-8&quot;?&gt;
+        ///&lt;SqlRaceConnections /&gt;
+        ///.
         /// </summary>
         public static string DatabaseConnectionsBlankFileContents {
             get {
@@ -2187,7 +2198,10 @@ namespace RENVINIX.Atlas.Platform.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}.config file contents for an unknown recorder..
+        ///   Looks up a localized string similar to &lt;?xml version=&quot;1.0&quot; encoding=&quot;utf-8&quot;?&gt;
+        ///&lt;configuration&gt;
+        ///  &lt;configSections&gt;
+        ///    &lt;section name=&quot;applicationConfiguration&quot; [rest of string was truncated]&quot;;.
         /// </summary>
         public static string UserConfigurationBlankFileContents {
             get {
