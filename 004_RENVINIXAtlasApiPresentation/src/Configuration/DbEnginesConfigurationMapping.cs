@@ -14,7 +14,7 @@ namespace RENVINIX.Atlas.Api.Presentation.Configuration
         /// throws ArgumentException, so a new engine type needs its own entry here. A null engine
         /// throws NullReferenceException instead.
         /// </summary>
-        public string GetConfigurationViewName(Recorders.IDbEngine dbEngine)
+        public string GetConfigurationViewName(Api.Recorders.IDbEngine dbEngine)
         {
             if (dbEngine.Identifier == Api.Properties.Resources.SQLiteDbEngineIdentifier)
             {

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using RENVINIX.Atlas.Api.Recorders;
-using SELNEVO.Core.CommonDataCollection;
 
 namespace RENVINIX.Atlas.Api.Presentation.ViewModels
 {

@@ -2,7 +2,7 @@ using RENVINIX.Atlas.Api.Core;
 using RENVINIX.Atlas.Api.Core.Signals;
 using System;
 using System.Runtime.CompilerServices;
-using RENVINIX.Atlas.Api.Presentation.CommonDisplayProperties.DisplayPropertyOptions;
+using static RENVINIX.Atlas.Api.Presentation.CommonDisplayProperties.DisplayPropertyOptions;
 using RENVINIX.Atlas.Api.Presentation.Extensions;
 
 namespace RENVINIX.Atlas.Api.Presentation.ViewModels

@@ -20,22 +20,22 @@ namespace System.Windows.Media
             return new AtlasColor(color.A, color.R, color.G, color.B);
         }
 
-        public static AtlasColor ToAtlasColor(this Drawing.Color color)
+        public static AtlasColor ToAtlasColor(this global::System.Drawing.Color color)
         {
             return new AtlasColor(color.A, color.R, color.G, color.B);
         }
 
-        public static Drawing.Color ToDrawingColor(this Color color)
+        public static global::System.Drawing.Color ToDrawingColor(this Color color)
         {
-            return Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
+            return global::System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
         }
 
-        public static Drawing.Color ToDrawingColor(this AtlasColor color)
+        public static global::System.Drawing.Color ToDrawingColor(this AtlasColor color)
         {
-            return Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
+            return global::System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
         }
 
-        public static Color ToMediaColor(this Drawing.Color color)
+        public static Color ToMediaColor(this global::System.Drawing.Color color)
         {
             return Color.FromArgb(color.A, color.R, color.G, color.B);
         }

@@ -1,0 +1,9 @@
+namespace RENVINIX.Atlas.Api.Presentation.FilterProviders
+{
+    /// <summary>
+    /// The filter provider for session events.
+    /// </summary>
+    public interface IEventFilterProvider : IFilterProvider
+    {
+    }
+}
