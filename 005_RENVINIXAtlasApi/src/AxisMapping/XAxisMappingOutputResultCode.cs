@@ -11,6 +11,13 @@ namespace RENVINIX.Atlas.Api.AxisMapping
     /// </summary>
     OK,
     FailedToGetPda,
-    FailedToFindSamples
+    FailedToFindSamples,
+    // Names other versions use.
+    Success = OK,
+    Succeeded = OK,
+    NoSamplesFound = FailedToFindSamples,
+    ParameterIdentifierForParameterInputWasNotFound,
+    InvalidParameters,
+    CouldNotMapXToV_Range
   }
 }

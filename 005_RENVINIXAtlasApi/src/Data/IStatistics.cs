@@ -185,5 +185,6 @@ namespace RENVINIX.Atlas.Api.Data
         Start = 3,
         End = 4,
         Unknown = 5,
+        DisplayRange = 6,
     }
 }

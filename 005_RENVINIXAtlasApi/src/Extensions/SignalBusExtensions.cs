@@ -36,14 +36,14 @@ namespace RENVINIX.Atlas.Api.Extensions
                 // Timeout applies between successive signals, not to the whole wait, so a slow
                 // trickle of signals can still succeed.
                 await
-                    (async () =>
+                    ((Func<Task<TSignal>>)(async () =>
                         await
                             signalBus.Signals.OfType<TSignal>()
                                      .Where(filter)
                                      .ObserveOn(DispatcherScheduler.Current)
                                      .Timeout(TimeSpan.FromSeconds(SignalTimeoutInSeconds))
                                      .Take(expectedNumberOfSignals)
-                                     .LastAsync())
+                                     .LastAsync()))
                         ();
             }
             catch (TimeoutException)

@@ -223,7 +223,7 @@ namespace RENVINIX.Atlas.Api.Model
         /// <param name="key">The key.</param>
         /// <param name="defaultValue">The default value.</param>
         /// <returns></returns>
-        public T GetValue<T>(string key, T defaultValue) => TryGetValue(key, out var item) ? item : defaultValue;
+        public T GetValue<T>(string key, T defaultValue) => TryGetValue<T>(key, out var item) ? item : defaultValue;
 
         /// <summary>
         ///     Initializes the specified parent identity.

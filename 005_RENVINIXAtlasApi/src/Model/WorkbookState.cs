@@ -3,8 +3,8 @@ using System;
 namespace RENVINIX.Atlas.Api.Model
 {
     /// <summary>
-    /// Temp (0x40) breaks the 0x00N style of the other values and 0x400 is unused; every member is
-    /// still a single bit.
+    /// Temp (0x40) breaks the 0x00N style of the other values; every member is a single bit, and
+    /// Modified and IsLoading are other names for Dirty and SessionLoading.
     /// </summary>
     [Flags]
     public enum WorkbookState
@@ -19,6 +19,19 @@ namespace RENVINIX.Atlas.Api.Model
         Closing = 0x80,
         Preview = 0x100,
         SessionLoading = 0x200,
-        Saving = 0x800
+        Saving = 0x800,
+        // Members other versions use.
+        EditMode = 0x400,
+        Editing = 0x1000,
+        PeakPrt = 0x2000,
+        PeakStl = 0x4000,
+        Printing = 0x8000,
+        Standalone = 0x10000,
+        Streaming = 0x20000,
+        Unsaved = 0x40000,
+        LoadInProgress = 0x80000,
+        Busy = 0x100000,
+        Modified = Dirty,
+        IsLoading = SessionLoading
     }
 }

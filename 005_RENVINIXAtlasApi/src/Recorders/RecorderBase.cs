@@ -491,14 +491,15 @@ namespace RENVINIX.Atlas.Api.Recorders
 
                 try
                 {
-                    // Existing exports are overwritten. The completion message is sent only when
-                    // progress reports exactly 100.
+                    // Only SQLite recorders auto-export, so the data source file is exported as an
+                    // SQLite source. The completion message is sent only when progress reports
+                    // exactly 100.
                     this.sessionExportService.Export(
                         sessionKey: sessionKey,
-                        sourceFolder: this.SessionIdentifierText,
-                        allowOverwrite: true,
-                        dataSourcePath: this.DataSource,
-                        destinationFolder: exportDirectory,
+                        identifier: this.SessionIdentifierText,
+                        isSqlite: true,
+                        connectionString: this.DataSource,
+                        targetDir: exportDirectory,
                         progressCallback: i =>
                         {
                             if (i == 100)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using RENVINIX.Atlas.Api.Common;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using SELNEVO.Core;
 

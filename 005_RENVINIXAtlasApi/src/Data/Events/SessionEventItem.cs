@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RENVINIX.Atlas.Api.Rendering;
 using RENVINIX.Atlas.Api.Utilities;
 
 namespace RENVINIX.Atlas.Api.Data.Events

@@ -1,4 +1,3 @@
-using RENVINIX.Atlas.Api.Rendering;
 using System.Collections.Generic;
 
 namespace RENVINIX.Atlas.Api.Data.Events

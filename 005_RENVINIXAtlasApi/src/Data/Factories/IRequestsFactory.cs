@@ -1,6 +1,5 @@
 using RENVINIX.Atlas.Api.Data.Parameters;
 using RENVINIX.Atlas.Api.Data.Request;
-using RENVINIX.Atlas.Api.Messages;
 using SELNEVO.Core;
 
 using System;

@@ -4,47 +4,6 @@ using System.Collections.Generic;
 namespace RENVINIX.Atlas.Api.Data.Functions
 {
     /// <summary>
-    /// Carries the constant that was added, removed or replaced.
-    /// </summary>
-    public class ConstantEventArgs : EventArgs
-    {
-        public ConstantEventArgs(IConstantDefinition constantDefinition)
-        {
-            ConstantDefinition = constantDefinition;
-        }
-
-        public IConstantDefinition ConstantDefinition { get; private set; }
-    }
-
-    /// <summary>
-    /// Carries the function that the event is about.
-    /// </summary>
-    public class FunctionEventArgs : EventArgs
-    {
-        public FunctionEventArgs(IFunctionDefinition functionDefinition)
-        {
-            FunctionDefinition = functionDefinition;
-        }
-
-        public IFunctionDefinition FunctionDefinition { get; private set; }
-    }
-
-    /// <summary>
-    /// Keeps the relative path the function had before saving, so a move or rename can be followed.
-    /// </summary>
-    public class FunctionSavedEventArgs : EventArgs
-    {
-        public FunctionSavedEventArgs(IFunctionDefinition functionDefinition, string oldRelativePath)
-        {
-            FunctionDefinition = functionDefinition;
-            OldRelativePath = oldRelativePath;
-        }
-
-        public IFunctionDefinition FunctionDefinition { get; private set; }
-        public string OldRelativePath { get; private set; }
-    }
-
-    /// <summary>
     /// Owns functions and constants, raises an event for each change, and must be disposed.
     /// </summary>
     public interface IFunctionService : IDisposable

@@ -5,7 +5,6 @@ using RENVINIX.Atlas.Api.Core.System;
 using RENVINIX.Atlas.Api.Data.Request;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Model;
-using RENVINIX.Atlas.Api.Utility;
 using SELNEVO.Core;
 using System;
 using System.Collections.Generic;

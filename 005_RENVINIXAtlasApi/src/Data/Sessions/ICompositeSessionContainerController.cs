@@ -1,6 +1,5 @@
 using RENVINIX.Atlas.Api.AxisMapping;
 using RENVINIX.Atlas.Api.Core;
-using RENVINIX.Atlas.Api.Core.Event;
 using RENVINIX.Atlas.Api.Core.Sessions;
 using RENVINIX.Atlas.Api.Core.System;
 using RENVINIX.Atlas.Api.Data.Parameters;

@@ -18,6 +18,9 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         FastestLap,
 
         [Description("Absolute Session")]
-        AbsoluteWholeSession
+        AbsoluteWholeSession,
+
+        // Names other versions use.
+        SingleSession = WholeSession
     }
 }

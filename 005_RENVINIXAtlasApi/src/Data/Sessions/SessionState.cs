@@ -12,6 +12,9 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         Exporting,
         Indexed,
         Indexing,
-        Failed
+        Failed,
+        // Names other versions use.
+        Connecting = LiveNotInServer,
+        Connected = Live
     }
 }

@@ -1,6 +1,6 @@
-namespace RENVINIX.Atlas.Platform.Utilities
+namespace RENVINIX.Atlas.Api.Utilities
 {
-    internal static class TypeUtilities
+    public static class TypeUtilities
     {
         /// <summary>
         /// Passes null through, since string.Intern rejects it.

@@ -1,0 +1,9 @@
+namespace RENVINIX.Atlas.Api.Plugins
+{
+    /// <summary>
+    /// A plugin that brings recorders.
+    /// </summary>
+    public interface IAtlasRecorderPlugin : IAtlasPlugin
+    {
+    }
+}
