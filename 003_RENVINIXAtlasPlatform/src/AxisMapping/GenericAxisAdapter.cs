@@ -5,7 +5,6 @@ using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.AxisMapping;
 using RENVINIX.Atlas.Api.Data;
 using RENVINIX.Atlas.Api.Data.Sessions;
-using RENVINIX.Atlas.Platform.ExtensionMethods;
 using SELNEVO.RTA.Model;
 
 namespace RENVINIX.Atlas.Platform.AxisMapping

@@ -15,7 +15,7 @@ namespace RENVINIX.Atlas.Platform.Extensions
     internal static class SessionAdapterCollectionExtensions
     {
         private static readonly IReadOnlyList<ILapAdapter> EmptyLapsList = new List<ILapAdapter>();
-        private static readonly IReadOnlyList<(IMarker, OCS.Core.SessionKey)> EmptyMarkersList = new List<(IMarker, OCS.Core.SessionKey)>();
+        private static readonly IReadOnlyList<(IMarker, SELNEVO.Core.SessionKey)> EmptyMarkersList = new List<(IMarker, SELNEVO.Core.SessionKey)>();
         private static readonly LapStartTimeInAscendingOrder LapStartTimeComparer = new LapStartTimeInAscendingOrder();
 
         public static IReadOnlyList<ILapAdapter> AppendLaps(this IList<ISessionAdapter> sessions)
@@ -100,14 +100,14 @@ namespace RENVINIX.Atlas.Platform.Extensions
             fastestLapIndex = currentIndex;
         }
 
-        public static IReadOnlyList<(IMarker, OCS.Core.SessionKey)> AppendMarkers(this IList<ISessionAdapter> sessions)
+        public static IReadOnlyList<(IMarker, SELNEVO.Core.SessionKey)> AppendMarkers(this IList<ISessionAdapter> sessions)
         {
             if (sessions.Count == 0)
             {
                 return EmptyMarkersList;
             }
 
-            var markers = new List<(IMarker, OCS.Core.SessionKey)>();
+            var markers = new List<(IMarker, SELNEVO.Core.SessionKey)>();
             //Code for multiple session stuff:
             var prevSessionStartTime = long.MaxValue;
             var curSessionEndTime = long.MinValue;

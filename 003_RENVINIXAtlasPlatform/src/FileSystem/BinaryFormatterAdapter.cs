@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
+using RENVINIX.Atlas.Api.Core.Diagnostics;
 using RENVINIX.Atlas.Api.Diagnostics;
 using RENVINIX.Atlas.Api.Exceptions;
 using RENVINIX.Atlas.Api.Model;

@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace RENVINIX.Atlas.Platform.Interfaces;
 
 public interface IFormatAdapter

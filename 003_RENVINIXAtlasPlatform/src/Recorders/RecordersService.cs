@@ -7,7 +7,6 @@ using RENVINIX.Atlas.Api.Extensions;
 using RENVINIX.Atlas.Api.Model;
 using RENVINIX.Atlas.Api.Recorders;
 using RENVINIX.Atlas.Api.Signals;
-using RENVINIX.Atlas.Api.Workbooks;
 using RENVINIX.Atlas.Platform.Extensions;
 using RENVINIX.Atlas.Platform.Properties;
 using RENVINIX.Atlas.Platform.Services;

@@ -5,7 +5,6 @@ using RENVINIX.Atlas.Api.Model;
 using RENVINIX.Atlas.Api.Recorders;
 using System.Linq;
 using RENVINIX.Atlas.Api.Core;
-using RENVINIX.Atlas.Api.Data.UserInterface.Sessions;
 
 namespace RENVINIX.Atlas.Platform.Recorders
 {

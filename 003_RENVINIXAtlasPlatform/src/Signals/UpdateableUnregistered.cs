@@ -1,5 +1,6 @@
 using System;
 using RENVINIX.Atlas.Api;
+using RENVINIX.Atlas.Api.Core.Signals;
 using RENVINIX.Atlas.Api.Signals;
 
 namespace RENVINIX.Atlas.Platform.Signals

@@ -1,4 +1,5 @@
 using RENVINIX.Atlas.Api.Timers;
+using ITimer = RENVINIX.Atlas.Api.Timers.ITimer;
 using RENVINIX.Atlas.Api.Core.Diagnostics;
 using RENVINIX.Atlas.Api.Core.System;
 using RENVINIX.Atlas.Api.Extensions;

@@ -1,12 +1,8 @@
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Configuration;
 using RENVINIX.Atlas.Api.Data.DataSource;
-using RENVINIX.Atlas.Api.Messages;
-using RENVINIX.Atlas.Api.Penetration;
-using RENVINIX.Atlas.Api.Penetration.Data;
 using RENVINIX.Atlas.Api.Properties;
 using RENVINIX.Atlas.Api.Recorders;
-using RENVINIX.Atlas.Platform.Penetration;
 
 using SELNEVO.RTA.Model;
 

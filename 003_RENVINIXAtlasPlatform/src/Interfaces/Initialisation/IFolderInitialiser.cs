@@ -1,0 +1,8 @@
+using RENVINIX.Atlas.Api.Initialisation;
+
+namespace RENVINIX.Atlas.Platform.Interfaces.Initialisation
+{
+    internal interface IFolderInitialiser : IInitialise
+    {
+    }
+}
