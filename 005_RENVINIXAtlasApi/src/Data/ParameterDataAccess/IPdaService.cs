@@ -22,5 +22,20 @@ namespace RENVINIX.Atlas.Api.Data.ParameterDataAccess
         /// Returns timestamps between start and end at the given frequency.
         /// </summary>
         long[] TimestampsFor(long start, long end, double frequency);
+
+        /// <summary>
+        /// Drops the cached data access of a composite session or a container, so the next request
+        /// rebuilds it.
+        /// </summary>
+        void RemoveFromCache(CompositeSessionKey compositeSessionKey);
+
+        void RemoveFromCache(CompositeSessionContainerKey compositeSessionContainerKey);
+
+        /// <summary>
+        /// Drops only the data access entries that are in error.
+        /// </summary>
+        void RemoveInErrorPda(CompositeSessionKey compositeSessionKey);
+
+        void RemoveInErrorPda(CompositeSessionContainerKey compositeSessionContainerKey);
     }
 }

@@ -23,6 +23,15 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         }
 
         /// <summary>
+        /// Initializes the event args when the sender is not a controller; CompositeSessionController
+        /// is then null.
+        /// </summary>
+        /// <param name="sessionKey">The new primary session key.</param>
+        public PrimarySessionChangedEventArgs(SessionKey sessionKey) : this(null, sessionKey)
+        {
+        }
+
+        /// <summary>
         /// The composite session controller that had the primary session changed.
         /// </summary>
         public ICompositeSessionController CompositeSessionController { get; private set; }
