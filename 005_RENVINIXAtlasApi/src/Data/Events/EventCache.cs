@@ -193,11 +193,11 @@ namespace RENVINIX.Atlas.Api.Data.Events
                     first = ~first;
                 }
 
-                // An end that was not found resolves to the next larger index, so the item just
-                // after endTime is included; e.g. {10, 20, 30} with end 25 gives last = 2.
+                // An end that was not found resolves to the last timestamp below it, keeping the
+                // range inclusive; e.g. {10, 20, 30} with end 25 gives last = 1.
                 if (last < 0)
                 {
-                    last = ~last;
+                    last = ~last - 1;
                 }
 
                 var len = (last - first) + 1;
