@@ -125,9 +125,9 @@ public class TypeAwareComparer : IComparer<FilterItem>
     {
         public int Compare(FilterItem? x, FilterItem? y)
         {
-            if (int.TryParse(x?.ToString(), out int xInt))
+            if (int.TryParse(x?.Name, out int xInt))
             {
-                if (int.TryParse(y?.ToString(), out int yInt))
+                if (int.TryParse(y?.Name, out int yInt))
                 {
                     return Comparer<int>.Default.Compare(xInt, yInt);
                 }
