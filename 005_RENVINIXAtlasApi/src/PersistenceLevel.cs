@@ -16,6 +16,8 @@ namespace RENVINIX.Atlas.Api
     /// <summary>
     /// The settings are workbook specific.
     /// </summary>
-    Workbook = 1 << 1
+    Workbook = 1 << 1,
+    // Names other versions use.
+    Installation = 1 << 2
   } // end of enum PersistenceLevel
 }

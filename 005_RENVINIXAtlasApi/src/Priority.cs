@@ -8,6 +8,12 @@ namespace RENVINIX.Atlas.Api
     Critical = 4,
     High = 2,
     Medium = 1,
-    Low = 0
+    Low = 0,
+    // Names other versions use.
+    // Initialisers run in descending order, so First runs before Critical and Lowest after Low.
+    First = 6,
+    Highest = 5,
+    Lowest = -1,
+    Normal = Medium
   }
 }

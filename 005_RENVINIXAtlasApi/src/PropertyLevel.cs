@@ -27,6 +27,15 @@ namespace RENVINIX.Atlas.Api
     /// <summary>
     /// The property is defined in the both the global and local objects.
     /// </summary>
-    Multi = Local | Global
+    Multi = Local | Global,
+    // Names other versions use.
+    Application = 1 << 2,
+    Display = 1 << 3,
+    Header = 1 << 4,
+    None = 1 << 5,
+    Normal = 1 << 6,
+    Preference = 1 << 7,
+    Primary = 1 << 8,
+    Varies = 1 << 9
   }
 }

@@ -6,6 +6,11 @@ namespace RENVINIX.Atlas.Api
   public enum SampleDirection
   {
     Next,
-    Previous
+    Previous,
+    // Names other versions use.
+    After = 2,
+    Backward = 3,
+    Center = 4,
+    Forward = 5
   }
 }

@@ -20,5 +20,15 @@ namespace RENVINIX.Atlas.Api
     MinimumToMaximum,
     [Description("Maximum To Minimum")]
     MaximumToMinimum,
+    // Names other versions use.
+    All = 6,
+    MaximumInterpolated = 7,
+    MaximumValue = 8,
+    MinMaxAggregate = 9,
+    MinMaxEnvelope = 10,
+    MinimumInterpolated = 11,
+    MinimumValue = 12,
+    RelativeFast = 13,
+    RelativeSlow = 14
   }
 }

@@ -27,5 +27,11 @@ namespace RENVINIX.Atlas.Api
 
     [Display(Order = 1)]
     All = 1 << 4,
+    // Names other versions use.
+    Cell = 1 << 5,
+    Chunk = 1 << 6,
+    CrossSession = 1 << 7,
+    MultiSessionCompare = 1 << 8,
+    Reference = 1 << 9
   }
 }

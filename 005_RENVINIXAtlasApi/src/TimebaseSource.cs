@@ -10,6 +10,14 @@ namespace RENVINIX.Atlas.Api
     ShortestInterval,
     MostRecentInterval,
     TimedIntervals,
-    WholeSession
+    WholeSession,
+    // Names other versions use.
+    Across = 6,
+    Entire = 7,
+    Fastest = 8,
+    Initial = 9,
+    Last = 10,
+    MouseAction = 11,
+    Short = 12
   }
 }

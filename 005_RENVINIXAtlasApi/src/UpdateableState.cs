@@ -8,6 +8,9 @@ namespace RENVINIX.Atlas.Api
     Running,
     Paused,
     RunOnce,
-    Faulted
+    Faulted,
+    // Names other versions use.
+    Normal = 4,
+    Stepped = 5
   }
 }

@@ -6,6 +6,8 @@ namespace RENVINIX.Atlas.Api.AxisMapping
   public enum PanningDirection
   {
     Left,
-    Right
+    Right,
+    // Names other versions use.
+    Forward = 2
   }
 }

@@ -19,5 +19,10 @@ public enum RendererType
   [Description("Windows Forms Direct3D")]
   WindowsFormsDirect3D,
   [Description("WPF Drawing Context Rendering")]
-  WpfDrawingContext
+  WpfDrawingContext,
+  // Names other versions use.
+  CPU = 6,
+  HardwareAccelerationBitmap = 7,
+  HardwareAccelerationDirectX = 8,
+  Software = 9
 }

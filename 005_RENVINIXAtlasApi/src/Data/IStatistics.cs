@@ -148,6 +148,20 @@ namespace RENVINIX.Atlas.Api.Data
         SlopeRSquared = 8192,
         [Display(Order = 4)]
         Delta = 16384,
+        // Names other versions use.
+        Average = Mean,
+        Chg = Change,
+        Maximum = Max,
+        Minimum = Min,
+        StdDev = StandardDeviation,
+        Eos = 1 << 15,
+        IgnoreDuplicates = 1 << 16,
+        IncludeInterpolatedEndPoint = 1 << 17,
+        LapEnd = 1 << 18,
+        LapStart = 1 << 19,
+        Statistic = 1 << 20,
+        StatsForChannelList = 1 << 21,
+        TreatDuplicatesAsOneValue = 1 << 22
     }
 
     /// <summary>

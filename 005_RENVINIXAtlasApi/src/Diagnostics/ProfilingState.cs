@@ -12,5 +12,10 @@ namespace RENVINIX.Atlas.Api.Diagnostics
         PerformanceProfiling = 1,
         MemoryProfiling = 2,
         SelfProfiling = 4,
+        // Names other versions use.
+        JetBrainsProfilerAttached = 1 << 3,
+        MemoryProfilerAttached = 1 << 4,
+        Off = 1 << 5,
+        PerformanceProfilerAttached = 1 << 6
     }
 }

@@ -7,5 +7,8 @@ namespace RENVINIX.Atlas.Api.Model
     {
         Continuous,
         Discrete,
+        // Names other versions use.
+        AbsolutePos = 2,
+        Marker = 3
     }
 }

@@ -11,6 +11,10 @@ namespace RENVINIX.Atlas.Api.Model
     {
         Replace,
         Append,
-        Create
+        Create,
+        // Names other versions use.
+        ADD = 3,
+        APPEND = 4,
+        REPLACE = 5
     }
 }

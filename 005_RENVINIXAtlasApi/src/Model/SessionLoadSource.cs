@@ -7,5 +7,7 @@ namespace RENVINIX.Atlas.Api.Model
     {
         User,
         Recorder,
+        // Names other versions use.
+        Client = 2
     }
 }

@@ -7,6 +7,10 @@ namespace RENVINIX.Atlas.Api.Recorders
     {
         None = 0,
         SQLServer = 1,
-        SqLite = 2
+        SqLite = 2,
+        // Names other versions use.
+        MsSqlServer = 3,
+        Sqlite = 4,
+        Unknown = 5
     }
 }

@@ -17,6 +17,9 @@ namespace RENVINIX.Atlas.Api.Recorders
 
         [Description("Recording...")] ManualRecording,
 
-        [Description("Recording... (Auto)")] AutoRecording
+        [Description("Recording... (Auto)")] AutoRecording,
+        // Names other versions use.
+        Recorded = 5,
+        Recording = 6
     }
 }

@@ -6,6 +6,11 @@ namespace RENVINIX.Atlas.Api.Signals
     public enum AllParametersBatchOperationType
     {
         ResetParameterPropertiesToDefault,
-        SyncParameterPropertiesToPrimary
+        SyncParameterPropertiesToPrimary,
+        // Names other versions use.
+        ResetToDefault = 2,
+        SyncToPrimary = 3,
+        ToggleCompareToPrimary = 4,
+        ToggleDefault = 5
     }
 }

@@ -8,6 +8,10 @@ namespace RENVINIX.Atlas.Api.Work
     {
         Allowed,
         BlockedAndDiscarded,
-        BlockedAndDelayed
+        BlockedAndDelayed,
+        // Names other versions use.
+        Concurrent = 3,
+        MultipleWorksPerProcessor = 4,
+        Requeue = 5
     }
 }

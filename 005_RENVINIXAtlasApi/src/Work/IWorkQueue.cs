@@ -11,6 +11,11 @@ namespace RENVINIX.Atlas.Api.Work
         All = 0,
         FirstOnly,
         LastOnly,
+        // Names other versions use.
+        First = 3,
+        Gentle = 4,
+        Last = 5,
+        Multiple = 6
     }
 
     /// <summary>
@@ -22,6 +27,10 @@ namespace RENVINIX.Atlas.Api.Work
         Continue = 0,
         Delay,
         Discard,
+        // Names other versions use.
+        FilterOut = 3,
+        Process = 4,
+        Skip = 5
     }
 
     /// <summary>
@@ -35,6 +44,13 @@ namespace RENVINIX.Atlas.Api.Work
         LongRunningOnDispatcher,
         LongRunningOnTaskPool,
         LongRunningWithManualCompletion,
+        // Names other versions use.
+        Async = 4,
+        Dispatcher = 5,
+        LongRunning = 6,
+        LongRunningPooled = 7,
+        Self = 8,
+        TaskPool = 9
     }
 
     /// <summary>

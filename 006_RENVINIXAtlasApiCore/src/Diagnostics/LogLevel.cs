@@ -11,6 +11,9 @@ namespace RENVINIX.Atlas.Api.Core.Diagnostics
         Info,
         Warn,
         Error,
-        Fatal
+        Fatal,
+        // Names other versions use.
+        Information = Info,
+        Warning = Warn
     }
 }

@@ -12,6 +12,25 @@ namespace RENVINIX.Atlas.Api.Data.DataSource
         AccessDeniedForbidden,
         ConnectedReadWrite,
         ConnectedReadOnly,
-        NotAvailable
+        NotAvailable,
+        // Names other versions use.
+        Accessible = 7,
+        Active = 8,
+        Connected = 9,
+        ConnectedReadWriteForbidden = 10,
+        ConnectedReadWriteUnauthorized = 11,
+        Error = 12,
+        Inaccessible = 13,
+        InaccessibleForWriting = 14,
+        Inactive = 15,
+        Invalid = 16,
+        NotAuthenticated = 17,
+        NotAuthorized = 18,
+        NotWritable = 19,
+        Offline = 20,
+        Restricted = 21,
+        Unauthorized = 22,
+        Unavailable = 23,
+        Valid = 24
     }
 }

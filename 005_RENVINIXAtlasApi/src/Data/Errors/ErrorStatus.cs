@@ -7,6 +7,8 @@ namespace RENVINIX.Atlas.Api.Data.Errors
     {
         Unknown = 0,
         Logged = 1,
-        Current = 2
+        Current = 2,
+        // Names other versions use.
+        Cleared = 3
     }
 }

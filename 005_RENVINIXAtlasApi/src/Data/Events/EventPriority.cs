@@ -29,6 +29,12 @@ namespace RENVINIX.Atlas.Api.Data.Events
         Medium = 1 << 1,
         Low = 1 << 2,
         Debug = 1 << 3,
-        None = 1 << 4
+        None = 1 << 4,
+        // Names other versions use.
+        Auxiliary = 1 << 5,
+        Critical = 1 << 6,
+        Normal = 1 << 7,
+        Unknown = 1 << 8,
+        VeryHigh = 1 << 9
     }
 }

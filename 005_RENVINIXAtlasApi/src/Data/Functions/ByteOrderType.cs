@@ -11,6 +11,8 @@ namespace RENVINIX.Atlas.Api.Data.Functions
         /// <summary>
         /// The 'little end' of the byte order, i.e. the least significant byte.
         /// </summary>
-        LittleEndian = 1
+        LittleEndian = 1,
+        // Names other versions use.
+        Unknown = 2
     }
 }

@@ -14,6 +14,10 @@ namespace RENVINIX.Atlas.Api.Data.Functions
         FixedFrequency = 1,
 
         [Description("Highest rate")]
-        HighestRate = 2
+        HighestRate = 2,
+        // Names other versions use.
+        Standard = 3,
+        SummaryCountMatching = 4,
+        SummaryCountNotMatching = 5
     }
 }

@@ -6,7 +6,10 @@ namespace RENVINIX.Atlas.Api.Data.Functions
     public enum ConstantType
     {
         Global,
-        Session
+        Session,
+        // Names other versions use.
+        Calculated = 2,
+        UserDefined = 3
     }
 
     /// <summary>
@@ -15,6 +18,9 @@ namespace RENVINIX.Atlas.Api.Data.Functions
     public enum ConstantValueType
     {
         Number,
-        String
+        String,
+        // Names other versions use.
+        Complex = 2,
+        Scalar = 3
     }
 }

@@ -14,6 +14,10 @@ namespace RENVINIX.Atlas.Api.Data.Functions
         CoverageCursor = 1,
 
         [Description("Leading edge")]
-        LeadingEdge = 2
+        LeadingEdge = 2,
+        // Names other versions use.
+        CSharp = 3,
+        DotNet = 4,
+        Fdl = 5
     }
 }

@@ -9,6 +9,13 @@ namespace RENVINIX.Atlas.Api.Data.Panning
         Paused,
         Seeking,
         Panning,
-        AutoPan
+        AutoPan,
+        // Names other versions use.
+        Left = 5,
+        Live = 6,
+        Playing = 7,
+        Reset = 8,
+        Right = 9,
+        Seek = 10
     }
 }

@@ -16,6 +16,8 @@ namespace RENVINIX.Atlas.Api.Data.Parameters
 		/// <summary>
 		/// The parameters are being toggled; selected parameters unselected; unselected parameters selected.
 		/// </summary>
-		Toggle
+		Toggle,
+		// Names other versions use.
+		Deselect = 3
 	}
 }

@@ -18,6 +18,8 @@ namespace RENVINIX.Atlas.Api.Data.Parameters
 		/// <summary>
 		/// Full Synchronization sucks data for the entire synchronization range.
 		/// </summary>
-		Full
+		Full,
+		// Names other versions use.
+		Synchronized = 3
 	}
 }

@@ -31,6 +31,12 @@ namespace RENVINIX.Atlas.Api.Data.Request
 		/// <summary>
 		/// Denotes union from left to right.
 		/// </summary>
-		LeftToRight = 16
+		LeftToRight = 16,
+		// Names other versions use.
+		AllowFallOnLapForSingleTimeQuery = 1 << 5,
+		GetAllDataBeforeStartTimeStamp = 1 << 6,
+		IncludeFirstSegment = 1 << 7,
+		LoadUnmannedSegments = 1 << 8,
+		SparseDataRequest = 1 << 9
 	}
 }

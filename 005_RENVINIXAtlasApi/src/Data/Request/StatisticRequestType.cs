@@ -20,5 +20,11 @@ namespace RENVINIX.Atlas.Api.Data.Request
 		/// Used to perform EOS statistics calculations over the points of a specific lap
 		/// </summary>
 		EosSpecificLap,
+		// Names other versions use.
+		Data = 3,
+		Eos = 4,
+		FeedRateByLap = 5,
+		OnlyGeneratedSessionStatstics = 6,
+		Standard = 7
 	}
 }

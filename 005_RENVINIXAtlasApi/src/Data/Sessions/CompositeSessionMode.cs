@@ -9,6 +9,15 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
 		/// <summary>
 		/// Places sessions one after another instead of on top of each other.
 		/// </summary>
-		Append
+		Append,
+		// Names other versions use.
+		AppendedLaps = 2,
+		LinkedLaps = 3,
+		Primary = 4,
+		Single = 5,
+		LinkedSessions = 6,
+		MultiLap = 7,
+		MultiSession = 8,
+		ConcatenatedSectors = 9
 	}
 }

@@ -11,6 +11,12 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         LapCompleted,
         LapStarted,
         StartTimeChanged,
-        TelemetryStarted
+        TelemetryStarted,
+        // Names other versions use.
+        ConfigurationUpdated = 6,
+        Initialised = 7,
+        SessionEnded = 8,
+        SessionOpened = 9,
+        TelemetryUpdated = 10
     }
 }

@@ -9,6 +9,9 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         Adding,
         Added,
         Removing,
-        Removed
+        Removed,
+        // Names other versions use.
+        SessionAdded = 4,
+        SessionRemoved = 5
     }
 }

@@ -21,6 +21,14 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         AbsoluteWholeSession,
 
         // Names other versions use.
-        SingleSession = WholeSession
+        SingleSession = WholeSession,
+        Fastest = FastestLap,
+        Specific = SingleLap,
+        None = 4,
+        Average = 5,
+        Automatic = 6,
+        Delta = 7,
+        Overlay = 8,
+        StartGridLaps = 9
     }
 }

@@ -20,6 +20,21 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         ReplaceCompositeSession = 1 << 7,
         SetAsPrimary = 1 << 8,
         NewSet = 1 << 9,
-        CompleteBatchLoad = 1 << 10
+        CompleteBatchLoad = 1 << 10,
+        // Names other versions use.
+        AllChildSessions = 1 << 11,
+        Append = 1 << 12,
+        Archive = 1 << 13,
+        Background = 1 << 14,
+        EntireSession = 1 << 15,
+        Explicit = 1 << 16,
+        MarkAsPrimary = 1 << 17,
+        PromoteToPrimary = 1 << 18,
+        Replace = 1 << 19,
+        SessionReference = 1 << 20,
+        Specific = 1 << 21,
+        UnloadExistingParent = 1 << 22,
+        UseBatchCompareOverwrite = 1 << 23,
+        UseBatchComparePromote = 1 << 24
     }
 }

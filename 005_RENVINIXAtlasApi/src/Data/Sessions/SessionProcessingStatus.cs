@@ -11,5 +11,8 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         CachingNewSessions,
         RemovingStaleCacheEntries,
         ProcessingAssociations,
+        // Names other versions use.
+        CachingNewSessionData = 6,
+        CalculatingSessionKeysToProcess = 7
     }
 }

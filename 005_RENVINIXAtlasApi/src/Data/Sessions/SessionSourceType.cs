@@ -10,6 +10,11 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         SsnDb,
         Ssn2,
         SQLRace,
-        Rta
+        Rta,
+        // Names other versions use.
+        Database = 6,
+        DatabaseFile = 7,
+        File = 8,
+        LiveAssociate = 9
     }
 }

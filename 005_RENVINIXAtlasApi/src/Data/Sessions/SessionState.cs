@@ -15,6 +15,18 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         Failed,
         // Names other versions use.
         Connecting = LiveNotInServer,
-        Connected = Live
+        Connected = Live,
+        Running = Live,
+        Active = Live,
+        InProgress = Live,
+        Recording = Live,
+        Completed = Historical,
+        Ended = Historical,
+        Closed = Historical,
+        None = 8,
+        Loading = 9,
+        Orphaned = 10,
+        Unavailable = 11,
+        Unknown = 12
     }
 }

@@ -8,6 +8,13 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         FileSession,
         SQLite,
         SQLRace,
-        Service
+        Service,
+        // Names other versions use.
+        Database = 4,
+        DatabaseSession = 5,
+        File = 6,
+        LiveServer = 7,
+        OpenSessionFile = 8,
+        WindowCapture = 9
     }
 }
