@@ -1,3 +1,5 @@
+using RENVINIX.Atlas.Platform.Interfaces;
+
 namespace RENVINIX.Atlas.Platform.Data;
 
 /// <summary>

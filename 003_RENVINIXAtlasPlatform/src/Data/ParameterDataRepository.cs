@@ -1,5 +1,4 @@
 using RENVINIX.Atlas.Api.Data.Request;
-using RENVINIX.Atlas.Api.Data.SessionAccess;
 using RENVINIX.Atlas.Platform.Data.Request;
 using RENVINIX.Atlas.Platform.Interfaces.Data;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Request;

@@ -5,7 +5,7 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
     using System.Linq;
     using System.Threading;
 
-    using OCS.Core;
+    using SELNEVO.Core;
 
     using Api;
     using Api.AxisMapping;
@@ -16,6 +16,7 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
     using Api.Data.Sessions;
     using Api.Extensions;
     using Api.Timers;
+    using ITimer = Api.Timers.ITimer;
 
     using Interfaces.Data;
     using OutputOverRange;

@@ -23,6 +23,6 @@ internal interface IRequestsPipelineFactory
     ITargetBlock<ValueTuple<Guid, IDataStatisticsRequest>> CreateDataStatisticsPipeline(
         Action<ValueTuple<Guid, IDataStatisticsResult>> outputAction);
 
-    ITargetBlock<ValueTuple<Guid, ISampleDataRequest>> CreateSampleRequestPipeline(
-        Action<ValueTuple<Guid, ISampleDataResult>> outputAction);
+    ITargetBlock<(Guid requestId, ISampleDataRequest request)> CreateSampleRequestPipeline(
+        Action<(Guid requestId, ISampleDataResult response)> outputAction);
 }

@@ -4,7 +4,6 @@ using RENVINIX.Atlas.Api.Data;
 using RENVINIX.Atlas.Api.Data.Factories;
 using RENVINIX.Atlas.Api.Data.Parameters;
 using RENVINIX.Atlas.Api.Data.Request;
-using RENVINIX.Atlas.Api.Data.RequestQueue;
 using RENVINIX.Atlas.Platform.Data.Request;
 using SELNEVO.Core;
 using System;

@@ -1,7 +1,6 @@
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Configuration;
 using RENVINIX.Atlas.Api.Core.Diagnostics;
-using RENVINIX.Atlas.Api.Core.Dispatch;
 using RENVINIX.Atlas.Api.Core.Signals;
 using RENVINIX.Atlas.Api.Data.DataSource;
 using RENVINIX.Atlas.Api.Data.Sessions;

@@ -10,6 +10,7 @@ namespace RENVINIX.Atlas.Platform.Data.DataSource
     using RENVINIX.Atlas.Api.Data.DataSource;
     using RENVINIX.Atlas.Api.Data.Sessions;
     using RENVINIX.Atlas.Api.Diagnostics;
+    using RENVINIX.Atlas.Api.Core.Diagnostics;
     using RENVINIX.Atlas.Platform.Properties;
 
     internal class FolderDataSource : DataSourceBase, IFolderDataSource

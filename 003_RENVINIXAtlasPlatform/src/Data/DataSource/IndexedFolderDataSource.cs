@@ -1,6 +1,5 @@
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core.Diagnostics;
-using RENVINIX.Atlas.Api.Core.Dispatch;
 using RENVINIX.Atlas.Api.Core.Signals;
 using RENVINIX.Atlas.Api.Data.DataSource;
 using RENVINIX.Atlas.Api.Data.Sessions;

@@ -28,7 +28,7 @@ namespace RENVINIX.Atlas.Platform.Data.DataSource
 
         public string FilenameExtension => "svc.json";
 
-        public Task<(string Name, ServiceConfig Config)> ReadDataSourceConfigAsync(string file, CancellationToken cancellationToken = default)
+        public Task<(string friendlyName, ServiceConfig config)> ReadDataSourceConfigAsync(string file, CancellationToken cancellationToken = default)
         {
             if (file == null) throw new ArgumentNullException(nameof(file));
 

@@ -7,7 +7,8 @@ namespace RENVINIX.Atlas.Platform.Data.DataSource
     using Api;
     using Api.Data.Sessions;
     using Api.Diagnostics;
-    using OCS.Core;
+    using Api.Core.Diagnostics;
+    using SELNEVO.Core;
 
     internal class Ssn2FileProcessor : ISsn2FileProcessor
     {

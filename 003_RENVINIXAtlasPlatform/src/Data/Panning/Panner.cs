@@ -6,6 +6,7 @@ using RENVINIX.Atlas.Api.Data.Panning;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Extensions;
 using RENVINIX.Atlas.Api.Timers;
+using ITimer = RENVINIX.Atlas.Api.Timers.ITimer;
 using System;
 using System.Collections.Generic;
 using System.Threading;

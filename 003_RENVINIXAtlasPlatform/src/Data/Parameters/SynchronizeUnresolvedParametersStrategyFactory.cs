@@ -3,6 +3,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
     using System.Diagnostics.CodeAnalysis;
     using Api.Diagnostics;
 
+    using Api.Core.Diagnostics;
     [ExcludeFromCodeCoverage]
     internal sealed class SynchronizeUnresolvedParametersStrategyFactory : ISynchronizeUnresolvedParametersStrategyFactory
     {

@@ -6,6 +6,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
     using Api.Data.Sessions;
     using Api.Diagnostics;
 
+    using Api.Core.Diagnostics;
     /// <summary>
     /// Matches each unsynchronized parameter by its name without the application id and uses the
     /// first parameter found under that name.

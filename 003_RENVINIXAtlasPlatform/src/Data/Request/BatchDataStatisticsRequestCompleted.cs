@@ -3,6 +3,7 @@ namespace RENVINIX.Atlas.Platform.Data.Request
     using System;
     using Api.Signals;
 
+    using Api.Core.Signals;
     /// <summary>
     /// A signal containing the id of the batch request that was completed
     /// </summary>

@@ -4,7 +4,6 @@ using RENVINIX.Atlas.Api.Data.Request;
 using RENVINIX.Atlas.Api.Diagnostics;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Request;
 using SELNEVO.Core;
-using SELNEVO.Core.Validation;
 
 namespace RENVINIX.Atlas.Platform.Data.Request
 {

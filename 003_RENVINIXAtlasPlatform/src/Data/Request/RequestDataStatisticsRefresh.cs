@@ -5,6 +5,7 @@ namespace RENVINIX.Atlas.Platform.Data.Request
     using Api.Data.Request;
     using Api.Signals;
 
+    using Api.Core.Signals;
     /// <summary>
     /// Signal containing a collection of <see cref="IDataStatisticsRequest"/> that need to be fetched from test data
     /// </summary>

@@ -5,7 +5,6 @@ using RENVINIX.Atlas.Api.Data.Parameters;
 using RENVINIX.Atlas.Api.Data.Request;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Request;
 using SELNEVO.Core;
-using SELNEVO.Core.Validation;
 
 namespace RENVINIX.Atlas.Platform.Data.Request
 {

@@ -2,8 +2,8 @@ namespace RENVINIX.Atlas.Platform.Data.SQLite
 {
     using System;
     using Api.Data.SQLite;
-    using Api.Diagnostics;
-    using Api.Signals;
+    using Api.Core.Diagnostics;
+    using Api.Core.Signals;
 
     /// <summary>
     /// Relays SQLite configuration changes from the reader/writer onto the signal bus.
