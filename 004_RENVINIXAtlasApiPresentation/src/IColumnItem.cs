@@ -13,6 +13,8 @@ namespace RENVINIX.Atlas.Api.Presentation
     {
         Binding Binding { get; }
 
+        IValueConverter Converter { get; }
+
         Type DataType { get; }
 
         /// <summary>
@@ -20,7 +22,13 @@ namespace RENVINIX.Atlas.Api.Presentation
         /// </summary>
         int DisplayIndex { get; set; }
 
+        string Format { get; }
+
         string Header { get; set; }
+
+        bool IsActiveColumn { get; set; }
+
+        bool IsAliasColumn { get; set; }
 
         bool IsChecked { get; set; }
 
@@ -31,6 +39,8 @@ namespace RENVINIX.Atlas.Api.Presentation
         bool IsFilterable { get; set; }
 
         bool IsFixedSessionSetColumn { get; set; }
+
+        bool IsIdentifierColumn { get; set; }
 
         bool IsLocked { get; set; }
 

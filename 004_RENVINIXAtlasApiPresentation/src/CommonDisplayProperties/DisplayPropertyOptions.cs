@@ -34,6 +34,18 @@ namespace RENVINIX.Atlas.Api.Presentation.CommonDisplayProperties
 
             [Description("30 Hz")]
             Thirty,
+
+            [Description("4 Hz")]
+            Rate4,
+
+            [Description("1 Hz")]
+            Rate1 = One,
+
+            [Description("2 Hz")]
+            Rate2 = Two,
+
+            [Description("10 Hz")]
+            Rate10 = Ten,
         };
     }
 }

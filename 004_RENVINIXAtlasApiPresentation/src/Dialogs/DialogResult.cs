@@ -22,5 +22,7 @@ namespace RENVINIX.Atlas.Api.Presentation.Dialogs
 
         // The dialog box return value is No (usually sent from a button labeled No).
         No = 7,
+
+        Ok = OK,
     }
 }

@@ -27,7 +27,8 @@ namespace RENVINIX.Atlas.Api.Presentation.Extensions
                     { DisplayPropertyOptions.AutoDataRefreshRatesHz.Five, TimeSpan.FromSeconds(0.2) },
                     { DisplayPropertyOptions.AutoDataRefreshRatesHz.Ten, TimeSpan.FromSeconds(0.1) },
                     { DisplayPropertyOptions.AutoDataRefreshRatesHz.Twenty, TimeSpan.FromSeconds(0.05) },
-                    { DisplayPropertyOptions.AutoDataRefreshRatesHz.Thirty, TimeSpan.FromSeconds(0.034) }
+                    { DisplayPropertyOptions.AutoDataRefreshRatesHz.Thirty, TimeSpan.FromSeconds(0.034) },
+                    { DisplayPropertyOptions.AutoDataRefreshRatesHz.Rate4, TimeSpan.FromSeconds(0.25) }
                 };
 
         /// <summary>

@@ -12,6 +12,7 @@ namespace RENVINIX.Atlas.Api.Presentation.Input
         Fallback,
         Low,
         Normal,
+        Medium = Normal,
         High,
         Highest
     }

@@ -18,6 +18,12 @@ namespace RENVINIX.Atlas.Api.Presentation.Signals
         /// <summary>
         /// Hides all windows.
         /// </summary>
-        HideAll
+        HideAll,
+
+        Toggle = ToggleCurrent,
+
+        Show = ShowAll,
+
+        Hide = HideAll
     }
 }
