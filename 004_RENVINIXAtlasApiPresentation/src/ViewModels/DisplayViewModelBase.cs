@@ -341,7 +341,14 @@ namespace RENVINIX.Atlas.Api.Presentation.ViewModels
             base.OnInitialised();
 
             this.ParameterSetProviderCacheService.AddParameterSetProviderToCache(this.ParameterSetProvider, this.ScopeIdentity);
-            ChangeCompositeSessionContainer(this.SessionService.GetCompositeSessionContainerControllerForDisplay(this.ScopeIdentity));
+
+            var controller = FindInitialCompositeSessionContainer();
+            if (controller != null)
+            {
+                this.SessionService.UpdateCompositeSessionContainerControllerForDisplay(this.ScopeIdentity, controller);
+            }
+
+            ChangeCompositeSessionContainer(controller);
         }
 
         protected override void OnContainerChangedCommand(CompositeSessionContainerIdentifier containerIdentifier)
@@ -414,6 +421,31 @@ namespace RENVINIX.Atlas.Api.Presentation.ViewModels
             NotifyPropertyChanged(nameof(this.CompositeSessionContainerController));
             this.CompositeSessionContainerChanged?.Invoke(this, EventArgs.Empty);
             OnCompositeSessionContainerChanged();
+        }
+
+        /// <summary>
+        /// The set already recorded for this display, else the one its model names: none, the set
+        /// with the saved set number, or by default the active set (the lowest-numbered when none
+        /// is active).
+        /// </summary>
+        private ICompositeSessionContainerController FindInitialCompositeSessionContainer()
+        {
+            var controller = this.SessionService.GetCompositeSessionContainerControllerForDisplay(this.ScopeIdentity);
+            if (controller != null || this.Display == null)
+            {
+                return controller;
+            }
+
+            var setNumber = this.Display.CompositeSessionContainerSetNumber;
+            if (setNumber == ContainerAssociationNone)
+            {
+                return null;
+            }
+
+            var controllers = this.SessionService.CompositeSessionContainerControllers;
+            return setNumber == ContainerAssociationDefault
+                ? controllers.FirstOrDefault(c => c.IsActive) ?? controllers.OrderBy(c => c.SetNumber).FirstOrDefault()
+                : controllers.FirstOrDefault(c => c.SetNumber == setNumber);
         }
 
         private void UnsubscribeFromCompositeSessionContainerEvents()
