@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Platform.Data.Adapters;
-using PRIDETIX.SqlRace.Domain;
+using MESL.SqlRace.Domain;
 
 namespace RENVINIX.Atlas.Platform
 {
@@ -11,18 +11,18 @@ namespace RENVINIX.Atlas.Platform
     /// </summary>
     public class LicenceService : ILicenceService
     {
-        public string LicenceOwnerName => PRIDETIX.SqlRace.Domain.Core.LicenceOwnerName;
-        public string LicenceProgramName => PRIDETIX.SqlRace.Domain.Core.LicenceProgramName;
+        public string LicenceOwnerName => MESL.SqlRace.Domain.Core.LicenceOwnerName;
+        public string LicenceProgramName => MESL.SqlRace.Domain.Core.LicenceProgramName;
 
         public bool ValidateLicenceOption(string licenceOptionName)
         {
-            return PRIDETIX.SqlRace.Domain.Core.ValidateLicenceOption(licenceOptionName);
+            return MESL.SqlRace.Domain.Core.ValidateLicenceOption(licenceOptionName);
         }
 
         public IList<IConsortium> GetLicenceConsortiums()
         {
             // Builds a new list on every call, so callers may change it freely.
-            return PRIDETIX.SqlRace.Domain.Core.GetLicenceConsortiiums().Select(consortium => new ConsortiumAdapter(consortium)).Cast<IConsortium>().ToList();
+            return MESL.SqlRace.Domain.Core.GetLicenceConsortiiums().Select(consortium => new ConsortiumAdapter(consortium)).Cast<IConsortium>().ToList();
         }
     }
 }

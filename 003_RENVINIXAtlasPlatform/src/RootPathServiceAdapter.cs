@@ -1,5 +1,5 @@
 using System;
-using PRIDETIX.SqlRace.Domain.Services;
+using MESL.SqlRace.Domain.Services;
 
 namespace RENVINIX.Atlas.Platform
 {

@@ -1,7 +1,7 @@
 using System;
 using RENVINIX.Atlas.Api.Configuration;
-using PRIDETIX.SqlRace.Common.ConfigurationStore;
-using PRIDETIX.SqlRace.Domain;
+using MESL.SqlRace.Common.ConfigurationStore;
+using MESL.SqlRace.Domain;
 
 
 namespace RENVINIX.Atlas.Platform.Configuration

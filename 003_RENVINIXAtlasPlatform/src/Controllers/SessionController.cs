@@ -850,7 +850,7 @@ namespace RENVINIX.Atlas.Platform.Controllers
             if (currentParameter != null)
             {
                 sessionAdapter.SessionDetailConversions.Remove(e.Name);
-                var currentConversion = new ConversionAdapter(new PRIDETIX.SqlRace.Domain.TextConversion(e.Name, "", "%s", new double[1], new string[] { e.Value }, e.Value));
+                var currentConversion = new ConversionAdapter(new MESL.SqlRace.Domain.TextConversion(e.Name, "", "%s", new double[1], new string[] { e.Value }, e.Value));
                 sessionAdapter.SessionDetailConversions[e.Name] = currentConversion;
 
                 parametersByIdentifier.TryGetValue(e.Name, out var currentParameterAdapter);

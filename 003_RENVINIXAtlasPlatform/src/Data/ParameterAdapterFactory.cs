@@ -1,6 +1,6 @@
 using RENVINIX.Atlas.Platform.Data.Adapters;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Adapters;
-using PRIDETIX.SqlRace.Domain;
+using MESL.SqlRace.Domain;
 
 namespace RENVINIX.Atlas.Platform.Data
 {

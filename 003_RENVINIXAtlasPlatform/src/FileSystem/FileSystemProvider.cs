@@ -8,7 +8,7 @@ using System.Text;
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core.Diagnostics;
 using RENVINIX.Atlas.Platform.FileSystem.Network;
-using PRIDETIX.SqlRace.Common;
+using MESL.SqlRace.Common;
 
 namespace RENVINIX.Atlas.Platform.FileSystem
 {

@@ -1,5 +1,5 @@
 using RENVINIX.Atlas.Api.Core.System;
-using PRIDETIX.SqlRace.Domain;
+using MESL.SqlRace.Domain;
 using PRIDETIX.SqlRace.RTA;
 using System;
 using System.Collections.Concurrent;

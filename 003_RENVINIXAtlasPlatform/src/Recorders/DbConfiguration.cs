@@ -7,7 +7,7 @@ namespace RENVINIX.Atlas.Platform.Recorders
     /// </summary>
     internal sealed class DbConfiguration : IDbConfiguration
     {
-        public DbConfiguration(PRIDETIX.SqlRace.Domain.DbConfiguration dbConfiguration)
+        public DbConfiguration(MESL.SqlRace.Domain.DbConfiguration dbConfiguration)
         {
             ConnectionIdentifier = dbConfiguration.ConnectionIdentifier;
             ConnectionString = dbConfiguration.ConnectionString;
@@ -26,12 +26,12 @@ namespace RENVINIX.Atlas.Platform.Recorders
 
         public bool DeleteSessionOnClose { get; }
 
-        private static DbEngine ConvertEngine(PRIDETIX.SqlRace.Domain.DbEngine dbEngine)
+        private static DbEngine ConvertEngine(MESL.SqlRace.Domain.DbEngine dbEngine)
         {
             switch (dbEngine)
             {
-                case PRIDETIX.SqlRace.Domain.DbEngine.MsSqlServer: return DbEngine.MsSqlServer;
-                case PRIDETIX.SqlRace.Domain.DbEngine.Sqlite: return DbEngine.Sqlite;
+                case MESL.SqlRace.Domain.DbEngine.MsSqlServer: return DbEngine.MsSqlServer;
+                case MESL.SqlRace.Domain.DbEngine.Sqlite: return DbEngine.Sqlite;
                 // Any engine not listed here maps to Unknown instead of throwing.
                 default: return DbEngine.Unknown;
             }

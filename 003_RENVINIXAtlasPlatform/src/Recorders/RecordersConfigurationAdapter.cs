@@ -1,6 +1,6 @@
 using RENVINIX.Atlas.Api.Core.System;
 using RENVINIX.Atlas.Api.Recorders;
-using PRIDETIX.SqlRace.Domain;
+using MESL.SqlRace.Domain;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,7 +81,7 @@ namespace RENVINIX.Atlas.Platform.Recorders
         #endregion
 
         #region Private Methods
-        private void OnNewDatabaseAdded(object sender, PRIDETIX.SqlRace.Domain.DbConfiguration e)
+        private void OnNewDatabaseAdded(object sender, MESL.SqlRace.Domain.DbConfiguration e)
         {
             // Wraps the SQL Race configuration in the Atlas type before raising; nothing is raised
             // when there are no subscribers.

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using RENVINIX.Atlas.Platform.Interfaces.Configuration;
-using PRIDETIX.SqlRace.Domain.Services;
+using MESL.SqlRace.Domain.Services;
 
 namespace RENVINIX.Atlas.Platform.Configuration.Adapters
 {

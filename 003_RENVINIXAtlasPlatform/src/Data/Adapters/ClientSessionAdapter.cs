@@ -1,5 +1,5 @@
 using RENVINIX.Atlas.Platform.Interfaces.Data.Adapters;
-using PRIDETIX.SqlRace.Domain;
+using MESL.SqlRace.Domain;
 using System;
 
 namespace RENVINIX.Atlas.Platform.Data.Adapters

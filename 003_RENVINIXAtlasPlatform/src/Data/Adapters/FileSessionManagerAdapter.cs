@@ -14,6 +14,8 @@ using SELNEVO.Core;
 using MESL.SqlRace.Domain;
 using MESL.SqlRace.Domain.Query;
 using ISessionSummary = RENVINIX.Atlas.Api.Data.Sessions.ISessionSummary;
+using FileSessionManager = MESL.SqlRace.Domain.FileSessionManager;
+using SessionSummary = RENVINIX.Atlas.Platform.Data.Sessions.SessionSummary;
 
 // ReSharper disable InconsistentNaming - having UDP names here is more readable
 namespace RENVINIX.Atlas.Platform.Data.Adapters

@@ -7,6 +7,7 @@ using MESL.SqlRace.Domain;
 
 namespace RENVINIX.Atlas.Platform.Data.Adapters
 {
+    using Lap = MESL.SqlRace.Domain.Lap;
     /// <summary>
     /// Adapter for a UDP lap within MESL.SqlRace.Domain.
     /// </summary>

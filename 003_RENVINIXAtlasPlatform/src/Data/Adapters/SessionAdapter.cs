@@ -38,6 +38,9 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
     using MESL.SqlRace.Domain.Infrastructure.Enumerators;
     using MESL.SqlRace.Domain.Repositories.CAN;
     using MESL.SqlRace.Enumerators;
+    using Marker = RENVINIX.Atlas.Platform.Data.Marker;
+    using Parameter = MESL.SqlRace.Domain.Parameter;
+    using TextConversion = MESL.SqlRace.Domain.TextConversion;
     using RENVINIX.Atlas.Api;
 
     /// <summary>

@@ -1,7 +1,7 @@
 namespace RENVINIX.Atlas.Platform.Data.Adapters
 {
     using Api.Data.Sessions;
-    using PRIDETIX.SqlRace.Domain;
+    using MESL.SqlRace.Domain;
 
     /// <summary>
     /// Copies the name and value when it is built, so later changes to the source item are not

@@ -4,7 +4,7 @@ using RENVINIX.Atlas.Api.Data.Events;
 using RENVINIX.Atlas.Api.Data.Events.Interfaces;
 using RENVINIX.Atlas.Platform.Extensions;
 using SELNEVO.Core;
-using PRIDETIX.SqlRace.Domain.Events;
+using MESL.SqlRace.Domain.Events;
 
 namespace RENVINIX.Atlas.Platform.Data.Adapters;
 

@@ -23,12 +23,16 @@ using RENVINIX.Atlas.Api.Data;
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core.System;
 using RENVINIX.Atlas.Platform.Interfaces.Data;
-using PRIDETIX.SqlRace.Domain;
-using PRIDETIX.SqlRace.Domain.Collections;
-using PRIDETIX.SqlRace.Domain.Exceptions;
-using PRIDETIX.SqlRace.Domain.Infrastructure.DataProviders;
+using MESL.SqlRace.Domain;
+using MESL.SqlRace.Domain.Collections;
+using MESL.SqlRace.Domain.Exceptions;
+using MESL.SqlRace.Domain.Infrastructure.DataProviders;
 using PRIDETIX.SqlRace.RTA;
 using SELNEVO.Core;
+using SessionManager = MESL.SqlRace.Domain.SessionManager;
+using SessionState = MESL.SqlRace.Domain.SessionState;
+using SessionCompareMode = RENVINIX.Atlas.Api.Data.Sessions.SessionCompareMode;
+using ISessionSummary = RENVINIX.Atlas.Api.Data.Sessions.ISessionSummary;
 
 namespace RENVINIX.Atlas.Platform.Data.Adapters
 {

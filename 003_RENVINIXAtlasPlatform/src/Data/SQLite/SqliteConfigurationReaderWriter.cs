@@ -3,7 +3,7 @@ namespace RENVINIX.Atlas.Platform.Data.SQLite
     using System;
     using Api.Data.SQLite;
     using Interfaces.Initialisation;
-    using MESDatabase = PRIDETIX.SqlRace.Domain.Database;
+    using MESDatabase = MESL.SqlRace.Domain.Database;
 
     /// <summary>
     /// Wraps the database library's configuration reader/writer, which only becomes available once

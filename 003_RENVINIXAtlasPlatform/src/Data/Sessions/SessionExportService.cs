@@ -200,7 +200,7 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
         /// </summary>
         private void ExportAssociateSessionsFromSQLRaceToSsn2(ExportSettings exportSettingsDto,
                                                               Action<int> progressCallback,
-                                                              PRIDETIX.SqlRace.Domain.IClientSession masterSession)
+                                                              MESL.SqlRace.Domain.IClientSession masterSession)
         {
             foreach (var associateSession in this.sessionManagerAdapter.GetActiveAssociateSessions(masterSession.Session))
             {

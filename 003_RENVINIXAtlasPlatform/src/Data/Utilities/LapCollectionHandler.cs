@@ -10,6 +10,8 @@ using SELNEVO.Core;
 
 namespace RENVINIX.Atlas.Platform.Data.Utilities
 {
+    using Lap = MESL.SqlRace.Domain.Lap;
+    using ILap = MESL.SqlRace.Domain.Collections.ILap;
     /// <summary>
     /// We need to emulate the behaviour of mirroring the new lap changes up the chain should and can someone decide to edit, delete or add a lap in CWS.
     /// </summary>

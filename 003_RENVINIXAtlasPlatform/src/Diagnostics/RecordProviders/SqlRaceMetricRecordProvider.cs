@@ -18,7 +18,7 @@ using RENVINIX.Atlas.Platform.Interfaces.Diagnostics;
 using RENVINIX.Atlas.Platform.Interfaces.Initialisation;
 using RENVINIX.Atlas.Platform.ObjectPool;
 using RENVINIX.Atlas.Platform.Properties;
-using PRIDETIX.SqlRace.Domain;
+using MESL.SqlRace.Domain;
 #pragma warning disable S3881
 
 namespace RENVINIX.Atlas.Platform.Diagnostics.RecordProviders

@@ -1,7 +1,7 @@
 namespace RENVINIX.Atlas.Platform.Interfaces.Diagnostics
 {
     using System;
-    using PRIDETIX.SqlRace.Domain;
+    using MESL.SqlRace.Domain;
     using PRIDETIX.SqlRace.RTA;
 
     /// <summary>

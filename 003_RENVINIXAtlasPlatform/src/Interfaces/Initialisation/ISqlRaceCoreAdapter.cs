@@ -3,7 +3,7 @@ namespace RENVINIX.Atlas.Platform.Interfaces.Initialisation
     using System;
     using System.Net;
     using Platform.Data.Adapters;
-    using PRIDETIX.SqlRace.Domain;
+    using MESL.SqlRace.Domain;
 
     /// <summary>
     /// Wraps SQL Race core start-up and configuration.

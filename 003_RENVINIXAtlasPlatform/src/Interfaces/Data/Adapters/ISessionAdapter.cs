@@ -13,6 +13,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using ErrorData = RENVINIX.Atlas.Api.Data.Errors.ErrorData;
+using ErrorDefinition = RENVINIX.Atlas.Platform.Data.Errors.ErrorDefinition;
+using SessionDetailChangedEventArgs = RENVINIX.Atlas.Api.Data.Sessions.SessionDetailChangedEventArgs;
 
 namespace RENVINIX.Atlas.Platform.Interfaces.Data.Adapters
 {

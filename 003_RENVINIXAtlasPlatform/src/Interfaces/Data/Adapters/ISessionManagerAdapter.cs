@@ -6,6 +6,7 @@ using MESL.SqlRace.Domain;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using SessionCompareMode = RENVINIX.Atlas.Api.Data.Sessions.SessionCompareMode;
 
 namespace RENVINIX.Atlas.Platform.Interfaces.Data.Adapters
 {
