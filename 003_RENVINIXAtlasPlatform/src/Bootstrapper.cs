@@ -636,8 +636,8 @@ public class Bootstrapper
 		containerBuilder.RegisterSingleInstance<RTASessionQueryService, IServiceSessionQueryService>();
 		containerBuilder.RegisterSingleInstance<SessionQueryService, ISessionQueryService>();
 		containerBuilder.RegisterSingleInstance<SessionManagerAdapter, ISessionManagerAdapter>();
-		containerBuilder.RegisterType<IFragmentedMemoryStreamAdapter, IFragmentedMemoryStreamAdapter>();
-		containerBuilder.RegisterType<IClientSessionAdapter, IClientSessionAdapter>();
+		containerBuilder.RegisterType<FragmentedMemoryStreamAdapter, IFragmentedMemoryStreamAdapter>();
+		containerBuilder.RegisterType<ClientSessionAdapter, IClientSessionAdapter>();
 		containerBuilder.RegisterSingleInstance<FileSessionManagerAdapter, IFileSessionManagerAdapter>();
 		containerBuilder.RegisterSingleInstance<FileSessionManager, IFileSessionManager>();
 		containerBuilder.RegisterSingleInstance<FileSessionWatcherAdapter, IFileSessionWatcherAdapter>();

@@ -42,7 +42,8 @@ namespace RENVINIX.Atlas.Platform.Controllers
 {
   internal class CompositeSessionController :
     DisposableBase,
-    ICompositeSessionControllerInternal
+    ICompositeSessionControllerInternal,
+    IAppendLoadTarget
   {
     private const long MinTimebaseRangeHistoricNs = 100000L;
     private const long MinTimebaseRangeLiveNs = 10000000L;

@@ -5,9 +5,10 @@ namespace RENVINIX.Atlas.Platform.Recorders
     internal interface IFreeDiskSpaceMonitor
     {
         /// <summary>
-        /// Calls lowDiskSpaceAction when free space under pathToWatch drops below thresholdInMb.
+        /// Offers lowDiskSpaceAction when free space on the drive of pathToWatch drops below the
+        /// configured threshold; the threshold and polling interval come from the settings.
         /// </summary>
-        void StartMonitoring(Action lowDiskSpaceAction, string pathToWatch, int thresholdInMb, int pollingFrequency);
-        void StopMonitoring();
+        void StartMonitoring(Action lowDiskSpaceAction, string pathToWatch, string name, Guid instanceIdentifier);
+        void StopMonitoring(Guid instanceIdentifier);
     }
 }
