@@ -116,7 +116,9 @@ namespace ActiproSoftware.Windows.Controls.Grids
 
             var models = (this.DataFactory ?? DefaultDataFactory).GetDataModels(new DataFactoryRequest(objects));
             var root = new CategoryModel(null, this.Arrange(models));
+            var old = this.RootItem as IDataModel;
             this.RootItem = root;
+            DisposeModels(old);
         }
 
         protected override TreeListBoxItem CreateContainer()
@@ -182,6 +184,21 @@ namespace ActiproSoftware.Windows.Controls.Grids
             ((PropertyGrid)d).Items.Refresh();
         }
 
+        private static void DisposeModels(IDataModel model)
+        {
+            if (model == null)
+            {
+                return;
+            }
+
+            foreach (var child in model.Children)
+            {
+                DisposeModels(child);
+            }
+
+            (model as System.IDisposable)?.Dispose();
+        }
+
         private List<IDataModel> Arrange(IEnumerable<IDataModel> models)
         {
             var filter = this.DataFilter;
@@ -193,6 +210,7 @@ namespace ActiproSoftware.Windows.Controls.Grids
                 var verdict = filter?.Filter(model, this) ?? DataFilterResult.AllowAll;
                 if (verdict == DataFilterResult.DenyAll)
                 {
+                    DisposeModels(model);
                     continue;
                 }
 
@@ -228,6 +246,7 @@ namespace ActiproSoftware.Windows.Controls.Grids
                 // A denied category still shows the children that passed.
                 if (verdict == DataFilterResult.Deny && !(model is ICategoryModel && model.Children.Count > 0))
                 {
+                    DisposeModels(model);
                     continue;
                 }
 

@@ -13,7 +13,7 @@ namespace ActiproSoftware.Windows.Controls.Grids.PropertyData
     /// A property of one target, read and written through its property descriptor. Value
     /// changes of the target are passed on as changes of Value.
     /// </summary>
-    public class PropertyDescriptorPropertyModel : PropertyModelBase
+    public class PropertyDescriptorPropertyModel : PropertyModelBase, IDisposable
     {
         private readonly object target;
 
@@ -68,6 +68,17 @@ namespace ActiproSoftware.Windows.Controls.Grids.PropertyData
             }
         }
 
+        /// <summary>
+        /// Stops following the target's value changes.
+        /// </summary>
+        public void Dispose()
+        {
+            if (this.target != null)
+            {
+                this.PropertyDescriptor.RemoveValueChanged(this.target, this.OnTargetValueChanged);
+            }
+        }
+
         private void OnTargetValueChanged(object sender, EventArgs e)
         {
             this.NotifyPropertyChanged(nameof(this.Value));
@@ -79,7 +90,7 @@ namespace ActiproSoftware.Windows.Controls.Grids.PropertyData
     /// One property of several targets shown as one: the value shows when all agree, and a new
     /// value is written to all.
     /// </summary>
-    public class MergedPropertyModel : PropertyModelBase
+    public class MergedPropertyModel : PropertyModelBase, IDisposable
     {
         public MergedPropertyModel(IList<IPropertyModel> propertyModels)
         {
@@ -150,6 +161,18 @@ namespace ActiproSoftware.Windows.Controls.Grids.PropertyData
             foreach (var model in this.PropertyModels.Where(model => model.CanResetValue))
             {
                 model.ResetValue();
+            }
+        }
+
+        /// <summary>
+        /// Stops following the merged properties, and disposes them.
+        /// </summary>
+        public void Dispose()
+        {
+            foreach (var model in this.PropertyModels)
+            {
+                model.PropertyChanged -= this.OnModelPropertyChanged;
+                (model as IDisposable)?.Dispose();
             }
         }
 
