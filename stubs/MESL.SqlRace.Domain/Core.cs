@@ -2,7 +2,6 @@
 namespace MESL.SqlRace.Domain
 {
     using System;
-    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Linq;
     using System.Net;
@@ -41,8 +40,6 @@ namespace MESL.SqlRace.Domain
     /// </summary>
     public static class Core
     {
-        private static readonly ConcurrentDictionary<string, (object Value, SettingsType Type)> ApiSettings = new();
-        private static readonly ConcurrentDictionary<string, (object Value, SettingsType Type)> RdaSettings = new();
 
         public static event EventHandler<CoreInitialisedEventArgs> CoreInitialized;
 
@@ -109,28 +106,38 @@ namespace MESL.SqlRace.Domain
             Log.Level = level;
         }
 
-        public static void CreateOrUpdateAPISetting(string name, object value, SettingsType settingsType)
+        /// <summary>Stores an application setting in the library settings file.</summary>
+        public static void CreateOrUpdateAPISetting(string name, object value, SettingsType settingsType) => Store("api", name, value, settingsType);
+
+        /// <summary>Stores a data access setting in the library settings file.</summary>
+        public static void CreateOrUpdateRDASetting(string name, object value, SettingsType settingsType) => Store("rda", name, value, settingsType);
+
+        public static bool TryGetAPISetting<T>(string name, out T value) => TryGet("api", name, out value);
+
+        public static bool TryGetRDASetting<T>(string name, out T value) => TryGet("rda", name, out value);
+
+        private static void Store(string section, string name, object value, SettingsType settingsType)
         {
-            ApiSettings[name] = (value, settingsType);
+            if (string.IsNullOrEmpty(name))
+            {
+                throw new ArgumentException("A setting needs a name.", nameof(name));
+            }
+
+            var (type, text) = SessionStore.EncodeValue(value);
+            LibrarySettings.Set(section, name, settingsType + "|" + type + "|" + text);
         }
 
-        public static void CreateOrUpdateRDASetting(string name, object value, SettingsType settingsType)
-        {
-            RdaSettings[name] = (value, settingsType);
-        }
-
-        public static bool TryGetAPISetting<T>(string name, out T value) => TryGet(ApiSettings, name, out value);
-
-        public static bool TryGetRDASetting<T>(string name, out T value) => TryGet(RdaSettings, name, out value);
-
-        private static bool TryGet<T>(ConcurrentDictionary<string, (object Value, SettingsType Type)> settings, string name, out T value)
+        private static bool TryGet<T>(string section, string name, out T value)
         {
             value = default;
-            if (name == null || !settings.TryGetValue(name, out var setting))
+            var stored = name == null ? null : LibrarySettings.Get(section, name);
+            if (stored == null)
             {
                 return false;
             }
 
+            var parts = stored.Split(new[] { '|' }, 3);
+            var setting = (Value: SessionStore.DecodeValue(parts[1], parts.Length > 2 ? parts[2] : null), Type: parts[0]);
             if (setting.Value is T typed)
             {
                 value = typed;

@@ -135,7 +135,11 @@ namespace MESL.SqlRace.Domain
         MsSqlServer,
         Sqlite
     }
+}
 
+namespace MESL.SqlRace.Domain.Infrastructure.Enumerators
+{
+    /// <summary>The direction to step through samples from a time.</summary>
     public enum StepDirection
     {
         Forward,

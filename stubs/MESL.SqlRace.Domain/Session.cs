@@ -5,81 +5,12 @@ namespace MESL.SqlRace.Domain
     using System.Collections.Generic;
     using System.Linq;
     using MESL.SqlRace.Domain.Collections;
+    using MESL.SqlRace.Domain.Constants;
+    using MESL.SqlRace.Domain.Infrastructure.DataProviders;
+    using MESL.SqlRace.Domain.Infrastructure.Enumerators;
+    using MESL.SqlRace.Domain.Repositories;
     using MESL.SqlRace.Domain.Repositories.CAN;
     using SELNEVO.Core;
-
-    /// <summary>Timestamped samples of one channel, kept in time order.</summary>
-    public sealed class ChannelData
-    {
-        private readonly List<long> timestamps = new List<long>();
-        private readonly List<double> values = new List<double>();
-
-        public int Count
-        {
-            get
-            {
-                lock (this.timestamps)
-                {
-                    return this.timestamps.Count;
-                }
-            }
-        }
-
-        public void Add(long timestamp, double value)
-        {
-            lock (this.timestamps)
-            {
-                var count = this.timestamps.Count;
-                if (count == 0 || this.timestamps[count - 1] <= timestamp)
-                {
-                    this.timestamps.Add(timestamp);
-                    this.values.Add(value);
-                    return;
-                }
-
-                var index = this.UpperBound(timestamp);
-                this.timestamps.Insert(index, timestamp);
-                this.values.Insert(index, value);
-            }
-        }
-
-        public void Clear()
-        {
-            lock (this.timestamps)
-            {
-                this.timestamps.Clear();
-                this.values.Clear();
-            }
-        }
-
-        /// <summary>A copy of the samples, for readers that work without holding the lock.</summary>
-        public (long[] Timestamps, double[] Values) Snapshot()
-        {
-            lock (this.timestamps)
-            {
-                return (this.timestamps.ToArray(), this.values.ToArray());
-            }
-        }
-
-        private int UpperBound(long timestamp)
-        {
-            int low = 0, high = this.timestamps.Count;
-            while (low < high)
-            {
-                var mid = (low + high) / 2;
-                if (this.timestamps[mid] <= timestamp)
-                {
-                    low = mid + 1;
-                }
-                else
-                {
-                    high = mid;
-                }
-            }
-
-            return low;
-        }
-    }
 
     public interface IClientSession : IDisposable
     {
@@ -242,17 +173,6 @@ namespace MESL.SqlRace.Domain
             this.Where(e => e.FirstOccurrenceTimestamp >= startTime && e.FirstOccurrenceTimestamp <= endTime);
     }
 
-    public class CanDataCollection : ItemCollection<CanInstance>
-    {
-        public IEnumerable<CanInstance> GetCanData(ushort busId, long startTime, long endTime) =>
-            this.Where(c => c.BusId == busId && c.Timestamp >= startTime && c.Timestamp <= endTime).OrderBy(c => c.Timestamp);
-
-        public IEnumerable<CanInstance> GetCanDataSamples(ushort busId, long startTime, int count, StepDirection direction) =>
-            direction == StepDirection.Forward
-                ? this.Where(c => c.BusId == busId && c.Timestamp >= startTime).OrderBy(c => c.Timestamp).Take(count)
-                : this.Where(c => c.BusId == busId && c.Timestamp <= startTime).OrderByDescending(c => c.Timestamp).Take(count);
-    }
-
     /// <summary>
     /// A session: configuration (groups, conversions, parameters, channels, event and error
     /// definitions), row data per channel, laps, events, errors, markers and items. Stored through
@@ -334,11 +254,11 @@ namespace MESL.SqlRace.Domain
 
         public ItemCollection<Marker> Markers { get; } = new ItemCollection<Marker>();
 
-        public CanDataCollection CanData { get; } = new CanDataCollection();
+        public CanDataRepository CanData { get; } = new CanDataRepository();
 
         /// <summary>The markers followed by one "lapTrigger" marker per lap.</summary>
         public IEnumerable<Marker> MarkersAndLaps =>
-            this.Markers.Concat(this.LapCollection.Select(lap => new Marker(lap.StartTime, lap.EndTime, lap.Name, "lapTrigger", lap.Name, new List<MarkerProperty>
+            this.Markers.Concat(this.LapCollection.Select(lap => new Marker(lap.StartTime, lap.EndTime, lap.Name, MarkerTypes.LapTrigger, lap.Name, new List<MarkerProperty>
             {
                 new MarkerProperty { Name = "lapNumber", Value = lap.Number.ToString() },
                 new MarkerProperty { Name = "triggerSource", Value = lap.TriggerSource.ToString() },
@@ -401,6 +321,7 @@ namespace MESL.SqlRace.Domain
 
             this.Store?.LoadContent(this);
             this.IsConfigurationLoaded = true;
+            Functions.FunctionManagerFactory.Current.PublishAll(this);
         }
 
         /// <summary>Adds one row: for each channel, its sample is read from <paramref name="data"/> in order.</summary>
@@ -759,5 +680,104 @@ namespace MESL.SqlRace.Domain
                 this.session.Store?.SaveConfiguration(this.session);
             }
         }
+    }
+}
+
+namespace MESL.SqlRace.Domain.Infrastructure.DataProviders
+{
+    using System.Collections.Generic;
+
+    /// <summary>Timestamped samples of one channel, kept in time order.</summary>
+    public sealed class ChannelData
+    {
+        private readonly List<long> timestamps = new List<long>();
+        private readonly List<double> values = new List<double>();
+
+        public int Count
+        {
+            get
+            {
+                lock (this.timestamps)
+                {
+                    return this.timestamps.Count;
+                }
+            }
+        }
+
+        public void Add(long timestamp, double value)
+        {
+            lock (this.timestamps)
+            {
+                var count = this.timestamps.Count;
+                if (count == 0 || this.timestamps[count - 1] <= timestamp)
+                {
+                    this.timestamps.Add(timestamp);
+                    this.values.Add(value);
+                    return;
+                }
+
+                var index = this.UpperBound(timestamp);
+                this.timestamps.Insert(index, timestamp);
+                this.values.Insert(index, value);
+            }
+        }
+
+        public void Clear()
+        {
+            lock (this.timestamps)
+            {
+                this.timestamps.Clear();
+                this.values.Clear();
+            }
+        }
+
+        /// <summary>A copy of the samples, for readers that work without holding the lock.</summary>
+        public (long[] Timestamps, double[] Values) Snapshot()
+        {
+            lock (this.timestamps)
+            {
+                return (this.timestamps.ToArray(), this.values.ToArray());
+            }
+        }
+
+        private int UpperBound(long timestamp)
+        {
+            int low = 0, high = this.timestamps.Count;
+            while (low < high)
+            {
+                var mid = (low + high) / 2;
+                if (this.timestamps[mid] <= timestamp)
+                {
+                    low = mid + 1;
+                }
+                else
+                {
+                    high = mid;
+                }
+            }
+
+            return low;
+        }
+    }
+}
+
+namespace MESL.SqlRace.Domain.Repositories
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using MESL.SqlRace.Domain.Collections;
+    using MESL.SqlRace.Domain.Infrastructure.Enumerators;
+    using MESL.SqlRace.Domain.Repositories.CAN;
+
+    /// <summary>The CAN bus messages of a session.</summary>
+    public class CanDataRepository : ItemCollection<CanInstance>
+    {
+        public IEnumerable<CanInstance> GetCanData(ushort busId, long startTime, long endTime) =>
+            this.Where(c => c.BusId == busId && c.Timestamp >= startTime && c.Timestamp <= endTime).OrderBy(c => c.Timestamp);
+
+        public IEnumerable<CanInstance> GetCanDataSamples(ushort busId, long startTime, int count, StepDirection direction) =>
+            direction == StepDirection.Forward
+                ? this.Where(c => c.BusId == busId && c.Timestamp >= startTime).OrderBy(c => c.Timestamp).Take(count)
+                : this.Where(c => c.BusId == busId && c.Timestamp <= startTime).OrderByDescending(c => c.Timestamp).Take(count);
     }
 }

@@ -9,6 +9,7 @@ namespace MESL.SqlRace.Domain
     using System.Threading.Tasks;
     using MESL.SqlRace.Common;
     using MESL.SqlRace.Domain.Collections;
+    using MESL.SqlRace.Domain.Constants;
     using SELNEVO.Core;
 
     public enum SortOrder
@@ -153,17 +154,17 @@ namespace MESL.SqlRace.Domain
         {
             switch (name)
             {
-                case "Identifier": return this.Identifier;
-                case "SessionGUID": return this.Key.ToString();
-                case "SessionKey": return this.Key.ToString();
-                case "LapCount": return this.Laps.Count;
-                case "SessionStartDateTime":
-                case "TimeOfRecording": return this.TimeOfRecording;
-                case "SessionType": return this.SessionType;
-                case "State": return this.State.ToString();
-                case "StartTime": return this.StartTime;
-                case "EndTime": return this.EndTime;
-                case "FileSessionPath": return this.FileSessionPath;
+                case QueryFields.Identifier: return this.Identifier;
+                case QueryFields.SessionGuid:
+                case QueryFields.SessionKey: return this.Key.ToString();
+                case QueryFields.LapCount: return this.Laps.Count;
+                case QueryFields.SessionStartDateTime:
+                case QueryFields.TimeOfRecording: return this.TimeOfRecording;
+                case QueryFields.SessionType: return this.SessionType;
+                case QueryFields.State: return this.State.ToString();
+                case QueryFields.StartTime: return this.StartTime;
+                case QueryFields.EndTime: return this.EndTime;
+                case QueryFields.FileSessionPath: return this.FileSessionPath;
             }
 
             return this.Items.FirstOrDefault(i => string.Equals(i.Name, name, StringComparison.OrdinalIgnoreCase))?.Value;
@@ -238,6 +239,14 @@ namespace MESL.SqlRace.Domain
         public static string GetDatabaseVersion(string connectionString) => SessionStore.For(connectionString)?.GetVersion();
 
         internal static void Raise(object sender, SessionEventArgs args) => SessionEvents?.Invoke(sender, args);
+
+        internal static IEnumerable<Session> AllOpenSessions()
+        {
+            lock (OpenSessions)
+            {
+                return OpenSessions.Values.Select(v => v.Session).ToList();
+            }
+        }
 
         internal static IEnumerable<Session> OpenSessionsFor(string connectionString)
         {
@@ -393,7 +402,7 @@ namespace MESL.SqlRace.Domain
             Raise(this, new SessionEventArgs(SessionEventType.SessionClosed, session.Key, null, new Dictionary<string, object> { { "Session", session } }));
         }
 
-        public IEnumerable<SessionSummary> FindBySessionItems(IList<SessionDataItem> items, string connectionString)
+        public IList<SessionSummary> FindBySessionItems(IList<SessionDataItem> items, string connectionString)
         {
             return this.Summaries(connectionString)
                        .Where(s => items == null || items.All(i => s.Items.Any(x => x.Name == i.Name && Equals(x.Value, i.Value))))

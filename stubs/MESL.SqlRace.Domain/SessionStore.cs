@@ -143,6 +143,21 @@ INSERT OR IGNORE INTO store_info (name, value) VALUES ('version', $version);",
                 ("$version", SchemaVersion));
         }
 
+        public void SetInfo(string name, string value)
+        {
+            lock (this.writeLock)
+            {
+                using var connection = this.Open();
+                Execute(connection, null, "INSERT OR REPLACE INTO store_info (name, value) VALUES ($name, $value)", ("$name", name), ("$value", value));
+            }
+        }
+
+        public string GetInfo(string name)
+        {
+            using var connection = this.Open(false);
+            return Scalar(connection, "SELECT value FROM store_info WHERE name = $name", ("$name", name)) as string;
+        }
+
         public string GetVersion()
         {
             using var connection = this.Open(false);

@@ -5,6 +5,7 @@ using RENVINIX.Atlas.Api.Data.Events.Interfaces;
 using RENVINIX.Atlas.Platform.Extensions;
 using SELNEVO.Core;
 using MESL.SqlRace.Domain.Events;
+using ISessionEventService = MESL.SqlRace.Domain.Events.ISessionEventService;
 
 namespace RENVINIX.Atlas.Platform.Data.Adapters;
 

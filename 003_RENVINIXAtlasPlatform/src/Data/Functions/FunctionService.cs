@@ -19,6 +19,8 @@ namespace RENVINIX.Atlas.Platform.Data.Functions
     using RENVINIX.Atlas.Platform.Interfaces.Data.Adapters;
 
     using MESL.SqlRace.Domain.Functions;
+    using IConstantDefinition = RENVINIX.Atlas.Api.Data.Functions.IConstantDefinition;
+    using IFunctionDefinition = RENVINIX.Atlas.Api.Data.Functions.IFunctionDefinition;
 
     /// <summary>
     /// Service that fronts the function manager: wraps its definitions for the public API, turns
