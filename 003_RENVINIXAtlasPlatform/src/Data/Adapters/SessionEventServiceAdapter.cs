@@ -4,7 +4,8 @@ using RENVINIX.Atlas.Api.Data.Events;
 using RENVINIX.Atlas.Api.Data.Events.Interfaces;
 using RENVINIX.Atlas.Platform.Extensions;
 using SELNEVO.Core;
-using PRIDETIX.SqlRace.Domain.Events;
+using MESL.SqlRace.Domain.Events;
+using ISessionEventService = MESL.SqlRace.Domain.Events.ISessionEventService;
 
 namespace RENVINIX.Atlas.Platform.Data.Adapters;
 
