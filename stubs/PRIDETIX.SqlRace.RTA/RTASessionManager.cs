@@ -88,6 +88,17 @@ namespace PRIDETIX.SqlRace.RTA
             this.disposed = true;
             this.client.Dispose();
             this.storeLock.Dispose();
+            try
+            {
+                // The fetched copies are this manager's own; a file still in use stays.
+                File.Delete(this.transientConnection.FilePath);
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
         }
 
         /// <summary>A key that is the same for the same identity: the first 16 bytes of its SHA-1 hash.</summary>
