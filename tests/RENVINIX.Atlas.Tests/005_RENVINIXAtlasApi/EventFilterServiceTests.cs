@@ -54,4 +54,24 @@ public class EventFilterServiceTests
         session.Controller.Raise("EventDataAdded", session.Controller.Object, new SessionEventDataEventArgs(null, new TestEvent(30, "E3:Shown")));
         Assert.Single(this.notified);
     }
+
+    [Fact]
+    public void EventTrackingFindsTheNextAndPreviousEventOfAnIdAwayFromTheCursor()
+    {
+        var session = new LoadedSession(
+            this.sessionService,
+            new TestEvent(10, "E1:a"),
+            new TestEvent(20, "E2:b"),
+            new TestEvent(30, "E1:c"),
+            new TestEvent(40, "E1:d"));
+
+        // As the container's event tracking asks: cursor to end going forward, start to cursor going back.
+        var forward = this.filterService.GetFilteredEventsForCompositeSession(session.Key, 25, 100);
+        var back = this.filterService.GetFilteredEventsForCompositeSession(session.Key, 0, 30);
+
+        Assert.Equal(30, forward.GetNextTimestampForEvent(25, "E1"));
+        Assert.Equal(40, this.filterService.GetFilteredEventsForCompositeSession(session.Key, 30, 100).GetNextTimestampForEvent(30, "E1"));
+        Assert.Equal(long.MaxValue, forward.GetNextTimestampForEvent(25, "E2"));
+        Assert.Equal(10, back.GetPreviousTimestampForEvent(30, "E1"));
+    }
 }

@@ -11,7 +11,7 @@ namespace RENVINIX.Atlas.Api.Data.Events
         public static long GetNextTimestampForEvent(this IReadOnlyList<SessionEventItem> sessionEventData,
                                                     long currentPoint, string eventToSearchFor)
         {
-            for (var i = 1; i < sessionEventData.Count; i++)
+            for (var i = 0; i < sessionEventData.Count; i++)
             {
                 // A null entry ends the forward scan at once, and long.MaxValue is returned even
                 // if matches lie beyond it.
