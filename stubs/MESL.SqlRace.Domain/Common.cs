@@ -1,4 +1,4 @@
-// Working replacement for the session-data library: common helpers (logging, files, memory streams).
+// Working replacement for the session-data library: common helpers (logging, memory streams).
 namespace MESL.SqlRace.Common
 {
     using System;
@@ -13,12 +13,6 @@ namespace MESL.SqlRace.Common
         Warn,
         Error,
         Off
-    }
-
-    public enum DuplicateFileAction
-    {
-        Skip,
-        Overwrite
     }
 
     /// <summary>The library's log: writes to the trace listeners at or above the configured level.</summary>
@@ -43,24 +37,6 @@ namespace MESL.SqlRace.Common
         public static void Error(Exception exception, string message) => Write(LogLevel.Error, exception, message);
 
         public static void Info(string message) => Write(LogLevel.Info, null, message);
-    }
-
-    public interface IFileService
-    {
-        bool Exists(string path);
-
-        Stream OpenWrite(string path);
-
-        void Delete(string path);
-    }
-
-    public class FileService : IFileService
-    {
-        public bool Exists(string path) => File.Exists(path);
-
-        public Stream OpenWrite(string path) => File.OpenWrite(path);
-
-        public void Delete(string path) => File.Delete(path);
     }
 
     /// <summary>A memory stream holding an exported session.</summary>

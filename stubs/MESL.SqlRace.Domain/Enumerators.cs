@@ -82,18 +82,16 @@ namespace MESL.SqlRace.Domain
         Intermediate
     }
 
+    /// <summary>Where a session is in its life; the values match the client's session states.</summary>
     public enum SessionState
     {
-        Unknown,
-        NotStarted,
-        Live,
-        Open,
-        Recording,
-        RecordingComplete,
-        RecordingInterrupted,
-        Historical,
-        Closed,
-        Failed
+        Live = 0,
+        Historical = 2,
+        Failed = 7,
+        Unknown = 12,
+        Open = Live,
+        Recording = Live,
+        Closed = Historical
     }
 
     public enum CompositeSessionMode

@@ -25,6 +25,7 @@ using RENVINIX.Atlas.Platform.Interfaces.Data.Adapters;
 using SELNEVO.Core;
 using MESL.SqlRace.Domain;
 using CompositeSessionMode = RENVINIX.Atlas.Api.Data.Sessions.CompositeSessionMode;
+using ISessionSummary = RENVINIX.Atlas.Api.Data.Sessions.ISessionSummary;
 using SessionCompareMode = RENVINIX.Atlas.Api.Data.Sessions.SessionCompareMode;
 using SessionDetailChangedEventArgs = RENVINIX.Atlas.Api.Data.Sessions.SessionDetailChangedEventArgs;
 using SessionNotAvailableEventArgs = RENVINIX.Atlas.Api.Data.Sessions.SessionNotAvailableEventArgs;

@@ -39,6 +39,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
     using MESL.SqlRace.Domain.Repositories.CAN;
     using MESL.SqlRace.Enumerators;
     using Marker = RENVINIX.Atlas.Platform.Data.Marker;
+    using Lap = RENVINIX.Atlas.Platform.Data.Lap;
     using MarkerProperty = RENVINIX.Atlas.Platform.Data.MarkerProperty;
     using Parameter = MESL.SqlRace.Domain.Parameter;
     using TextConversion = MESL.SqlRace.Domain.TextConversion;

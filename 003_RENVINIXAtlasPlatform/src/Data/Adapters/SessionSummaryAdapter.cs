@@ -4,6 +4,7 @@ using RENVINIX.Atlas.Api.Extensions;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Sessions;
 using SELNEVO.Core;
 using MESL.SqlRace.Domain;
+using ISessionSummary = MESL.SqlRace.Domain.ISessionSummary;
 using System;
 using System.Collections.Generic;
 using System.Linq;

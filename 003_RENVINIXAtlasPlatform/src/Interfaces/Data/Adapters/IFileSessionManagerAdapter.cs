@@ -6,6 +6,7 @@ using MESL.SqlRace.Domain;
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using ISessionSummary = RENVINIX.Atlas.Api.Data.Sessions.ISessionSummary;
 
 namespace RENVINIX.Atlas.Platform.Interfaces.Data.Adapters
 {
