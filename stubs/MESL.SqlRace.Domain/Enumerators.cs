@@ -120,6 +120,7 @@ namespace MESL.SqlRace.Domain
         SessionCreated,
         SessionClosed,
         ConfigurationProcessed,
+        NewDataArrived,
         IndexFileSessionIndexed,
         IndexFileSessionCompleted,
         IndexFileSessionDeletedInIndex,

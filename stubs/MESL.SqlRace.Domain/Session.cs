@@ -350,8 +350,12 @@ namespace MESL.SqlRace.Domain
                 this.RaiseTelemetryStarted();
             }
 
-            this.NewDataArrived?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null,
-                channelIds.ToDictionary(id => id.ToString(), id => (object)timestamp)));
+            var parameters = channelIds.SelectMany(this.ParametersOnChannel).Select(p => p.Identifier).Distinct().ToList();
+            if (parameters.Count > 0)
+            {
+                this.NewDataArrived?.Invoke(this, new SessionEventArgs(SessionEventType.NewDataArrived, this.Key, null,
+                    parameters.ToDictionary(id => id, id => (object)timestamp)));
+            }
         }
 
         public void ResetRowData(uint channelId)
@@ -556,6 +560,7 @@ namespace MESL.SqlRace.Domain
             }
 
             this.RaiseConfigurationProcessed();
+            SessionManager.Raise(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key));
         }
 
         internal void RemoveFunctionParameters(IEnumerable<string> identifiers)

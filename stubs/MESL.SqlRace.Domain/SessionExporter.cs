@@ -8,7 +8,7 @@ namespace MESL.SqlRace.Domain
 
     internal static class SessionExporter
     {
-        /// <summary>Writes the chosen part of <paramref name="source"/> as a new session file at <paramref name="path"/>.</summary>
+        /// <summary>Writes the chosen part of <paramref name="source"/>, under its key, as a new session file at <paramref name="path"/>.</summary>
         public static void Export(
             Session source,
             string path,
@@ -39,7 +39,7 @@ namespace MESL.SqlRace.Domain
 
             var connectionString = SessionStore.CreateConnectionString(path);
             var store = SessionStore.For(connectionString);
-            var target = new Session(SessionKey.NewKey(), sessionIdentifier ?? source.Identifier, connectionString, source.SessionType, source.TimeOfRecording)
+            var target = new Session(source.Key, sessionIdentifier ?? source.Identifier, connectionString, source.SessionType, source.TimeOfRecording)
             {
                 Store = store,
                 TeamId = consortiumId

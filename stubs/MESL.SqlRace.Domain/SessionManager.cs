@@ -289,6 +289,7 @@ namespace MESL.SqlRace.Domain
             };
             session.SetState(SessionState.Live);
             session.Store?.SaveHeader(session);
+            Functions.FunctionManagerFactory.Current.PublishAll(session);
             lock (OpenSessions)
             {
                 OpenSessions[key] = (session, 1);
