@@ -180,20 +180,10 @@ namespace MESL.SqlRace.Domain
             }
 
             var store = SessionStore.For(this.connectionString);
-            if (store == null || !store.Exists)
+            if (store != null && store.Exists)
             {
-                return;
+                store.SaveItems(this.Key, this.ItemList.ToList());
             }
-
-            var loaded = store.ReadSession(this.Key, this.connectionString);
-            if (loaded == null)
-            {
-                return;
-            }
-
-            loaded.LoadConfiguration();
-            loaded.Items.Load(this.ItemList.ToList());
-            store.SaveContent(loaded);
         }
     }
 
@@ -268,7 +258,12 @@ namespace MESL.SqlRace.Domain
 
             try
             {
-                using (store.Open())
+                if (!store.Exists)
+                {
+                    return Directory.Exists(Path.GetDirectoryName(store.FilePath));
+                }
+
+                using (store.Open(false))
                 {
                     return true;
                 }
@@ -393,6 +388,7 @@ namespace MESL.SqlRace.Domain
             if (session.State == SessionState.Live)
             {
                 session.EndData();
+                DeleteIfCached(session);
             }
             else if (session.IsConfigurationLoaded)
             {
@@ -401,6 +397,22 @@ namespace MESL.SqlRace.Domain
 
             session.SetState(SessionState.Closed);
             Raise(this, new SessionEventArgs(SessionEventType.SessionClosed, session.Key, null, new Dictionary<string, object> { { "Session", session } }));
+        }
+
+        /// <summary>A live session cached under the live session cache path is deleted when closed, if the settings ask so.</summary>
+        private static void DeleteIfCached(Session session)
+        {
+            var settings = Database.SqliteConfigurationReaderWriter.GetSqliteConfigurationReaderWriter();
+            if (session.Store == null || !settings.GetDeleteSessionOnClose())
+            {
+                return;
+            }
+
+            var cache = Path.GetFullPath(settings.GetLiveSessionCachePath());
+            if (session.Store.FilePath.StartsWith(cache.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+            {
+                session.Store.DeleteSession(session.Key);
+            }
         }
 
         public IList<SessionSummary> FindBySessionItems(IList<SessionDataItem> items, string connectionString)

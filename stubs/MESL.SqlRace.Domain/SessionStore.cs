@@ -349,6 +349,25 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
             }
         }
 
+        /// <summary>Replaces the stored items of a session.</summary>
+        public void SaveItems(SessionKey key, IEnumerable<SessionDataItem> items)
+        {
+            lock (this.writeLock)
+            {
+                using var connection = this.Open(false);
+                using var transaction = connection.BeginTransaction();
+                Execute(connection, transaction, "DELETE FROM session_items WHERE session_key = $key", ("$key", key.ToString()));
+                foreach (var item in items)
+                {
+                    var (type, text) = EncodeValue(item.Value);
+                    Execute(connection, transaction, "INSERT INTO session_items (session_key, name, value_type, value) VALUES ($key, $name, $type, $value)",
+                        ("$key", key.ToString()), ("$name", item.Name), ("$type", type), ("$value", text));
+                }
+
+                transaction.Commit();
+            }
+        }
+
         private static void WriteLaps(SqliteConnection connection, SqliteTransaction transaction, Session session)
         {
             var key = session.Key.ToString();
