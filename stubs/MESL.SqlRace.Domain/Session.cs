@@ -538,15 +538,18 @@ namespace MESL.SqlRace.Domain
                 this.ApplicationGroupsAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key));
             }
 
-            if (set.Parameters.Count > 0)
+            var functionParameters = set.Parameters.Where(p => p.ParameterType == ParameterType.Function).ToList();
+            if (functionParameters.Count > 0)
             {
-                var details = set.Parameters.ToDictionary(p => p.Identifier, p => (object)p);
-                if (set.Parameters.Any(p => p.ParameterType == ParameterType.Function))
-                {
-                    this.FunctionParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null, details));
-                }
+                this.FunctionParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null,
+                    functionParameters.GroupBy(p => p.Identifier).ToDictionary(g => g.Key, g => (object)g.Last())));
+            }
 
-                this.ParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null, details));
+            var otherParameters = set.Parameters.Except(functionParameters).ToList();
+            if (otherParameters.Count > 0)
+            {
+                this.ParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null,
+                    otherParameters.GroupBy(p => p.Identifier).ToDictionary(g => g.Key, g => (object)g.Last())));
             }
 
             if (set.EventDefinitions.Count > 0)
