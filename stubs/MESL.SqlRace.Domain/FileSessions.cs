@@ -463,12 +463,13 @@ namespace MESL.SqlRace.Domain
 
 namespace MESL.SqlRace.Domain.SessionProcessing
 {
+    /// <summary>Steps of reading a folder of session files; the values match the client's processing statuses.</summary>
     public enum SessionProcessingStatus
     {
-        CalculatingSessionKeysToProcess,
-        LoadingUnprocessedSessions,
-        CachingNewSessionData,
-        RemovingStaleCacheEntries
+        LoadingUnprocessedSessions = 2,
+        RemovingStaleCacheEntries = 4,
+        CachingNewSessionData = 6,
+        CalculatingSessionKeysToProcess = 7
     }
 
     public class SessionProcessingStatusUpdate
