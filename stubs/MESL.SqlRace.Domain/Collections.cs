@@ -216,6 +216,11 @@ namespace MESL.SqlRace.Domain.Collections
 
             lock (this.SyncRoot)
             {
+                if (this.Any(l => l.LapId == item.LapId && !ReferenceEquals(l, item)))
+                {
+                    item.LapId = this.Max(l => l.LapId) + 1;
+                }
+
                 var index = 0;
                 while (index < base.Count && base[index].StartTime <= item.StartTime)
                 {

@@ -409,7 +409,17 @@ namespace MESL.SqlRace.Domain
                 this.watchers[root] = watcher;
             }
 
-            System.Threading.Tasks.Task.Run(() => this.index.IndexFolder(root, processSubFolders, CancellationToken.None));
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                try
+                {
+                    this.index.IndexFolder(root, processSubFolders, CancellationToken.None);
+                }
+                catch (Exception exception)
+                {
+                    Log.Warn(exception, "Indexing failed for folder " + root);
+                }
+            });
         }
 
         public void RemovePath(string folder)

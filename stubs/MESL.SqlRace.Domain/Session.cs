@@ -31,8 +31,16 @@ namespace MESL.SqlRace.Domain
 
         public Session Session { get; }
 
+        private bool closed;
+
         public void Close()
         {
+            if (this.closed)
+            {
+                return;
+            }
+
+            this.closed = true;
             this.owner.Close(this);
         }
 
