@@ -4,9 +4,7 @@ namespace MESL.SqlRace.Enumerators
     public enum EventPriorityType
     {
         Unknown,
-        Low,
         Normal,
-        Medium,
         High,
         Critical
     }
@@ -21,8 +19,7 @@ namespace MESL.SqlRace.Enumerators
     public enum ByteOrderType
     {
         Unknown,
-        BigEndian,
-        LittleEndian
+        BigEndian
     }
 
     public enum SampleModeType
@@ -35,15 +32,6 @@ namespace MESL.SqlRace.Enumerators
 
     public enum DataType
     {
-        Unknown,
-        Signed8Bit,
-        Unsigned8Bit,
-        Signed16Bit,
-        Unsigned16Bit,
-        Signed32Bit,
-        Unsigned32Bit,
-        Signed64Bit,
-        Unsigned64Bit,
         FloatingPoint32Bit,
         Float64,
         FloatingPoint64Bit = Float64
@@ -69,7 +57,6 @@ namespace MESL.SqlRace.Domain
     public enum ChannelDataSourceType
     {
         RowData,
-        Periodic,
         InMemory,
         InMemorySubSampled,
         Synchro,
@@ -96,7 +83,6 @@ namespace MESL.SqlRace.Domain
 
     public enum CompositeSessionMode
     {
-        Single,
         MultiSession,
         MultiLap,
         LinkedSessions,

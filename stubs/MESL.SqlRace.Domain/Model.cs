@@ -246,37 +246,18 @@ namespace MESL.SqlRace.Domain
         public bool IsBigEndian { get; }
 
         /// <summary>Bytes one sample takes in row data.</summary>
-        public int SampleSize => this.DataType switch
-        {
-            DataType.Signed8Bit or DataType.Unsigned8Bit => 1,
-            DataType.Signed16Bit or DataType.Unsigned16Bit => 2,
-            DataType.Signed32Bit or DataType.Unsigned32Bit or DataType.FloatingPoint32Bit => 4,
-            _ => 8
-        };
+        public int SampleSize => this.DataType == DataType.FloatingPoint32Bit ? 4 : 8;
 
         public double Decode(byte[] data, int offset)
         {
-            var size = this.SampleSize;
-            var bytes = new byte[size];
-            Array.Copy(data, offset, bytes, 0, size);
+            var bytes = new byte[this.SampleSize];
+            Array.Copy(data, offset, bytes, 0, bytes.Length);
             if (this.IsBigEndian == BitConverter.IsLittleEndian)
             {
                 Array.Reverse(bytes);
             }
 
-            return this.DataType switch
-            {
-                DataType.Signed8Bit => (sbyte)bytes[0],
-                DataType.Unsigned8Bit => bytes[0],
-                DataType.Signed16Bit => BitConverter.ToInt16(bytes, 0),
-                DataType.Unsigned16Bit => BitConverter.ToUInt16(bytes, 0),
-                DataType.Signed32Bit => BitConverter.ToInt32(bytes, 0),
-                DataType.Unsigned32Bit => BitConverter.ToUInt32(bytes, 0),
-                DataType.Signed64Bit => BitConverter.ToInt64(bytes, 0),
-                DataType.Unsigned64Bit => BitConverter.ToUInt64(bytes, 0),
-                DataType.FloatingPoint32Bit => BitConverter.ToSingle(bytes, 0),
-                _ => BitConverter.ToDouble(bytes, 0)
-            };
+            return this.DataType == DataType.FloatingPoint32Bit ? BitConverter.ToSingle(bytes, 0) : BitConverter.ToDouble(bytes, 0);
         }
     }
 

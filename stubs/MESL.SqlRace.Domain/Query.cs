@@ -15,9 +15,7 @@ namespace MESL.SqlRace.Domain.Query
         LiteralMatch,
         EqualTo,
         NotEqual,
-        PartialWord,
-        LessThan,
-        GreaterThan
+        PartialWord
     }
 
     public enum CombineType
@@ -71,24 +69,9 @@ namespace MESL.SqlRace.Domain.Query
                     return !string.Equals(actualText, expectedText, comparison);
                 case MatchingRule.PartialWord:
                     return actualText.IndexOf(expectedText, comparison) >= 0;
-                case MatchingRule.LessThan:
-                    return Compare(actual, this.Value, comparison) < 0;
-                case MatchingRule.GreaterThan:
-                    return Compare(actual, this.Value, comparison) > 0;
                 default:
                     return actual != null && string.Equals(actualText, expectedText, comparison);
             }
-        }
-
-        private static int Compare(object actual, object expected, StringComparison comparison)
-        {
-            if (double.TryParse(Convert.ToString(actual, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out var a) &&
-                double.TryParse(Convert.ToString(expected, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out var b))
-            {
-                return a.CompareTo(b);
-            }
-
-            return string.Compare(Convert.ToString(actual, CultureInfo.InvariantCulture), Convert.ToString(expected, CultureInfo.InvariantCulture), comparison);
         }
     }
 
