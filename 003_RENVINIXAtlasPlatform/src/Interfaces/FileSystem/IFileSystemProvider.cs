@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using MESL.SqlRace.Common;
 
 namespace RENVINIX.Atlas.Api
 {

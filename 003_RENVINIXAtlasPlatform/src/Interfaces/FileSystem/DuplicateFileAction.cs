@@ -1,0 +1,11 @@
+namespace RENVINIX.Atlas.Api
+{
+    /// <summary>
+    /// What a folder copy does with a file that already exists at the destination.
+    /// </summary>
+    public enum DuplicateFileAction
+    {
+        Skip,
+        Overwrite
+    }
+}
