@@ -98,7 +98,7 @@ namespace RENVINIX.Atlas.Platform.AxisMapping
 
         public string FormatAxisValue(double value)
         {
-            return ((long)value).ToTimeString(this.ValueFormat.MillisecondsFraction);
+            return ((long)value).ToTimeString((short)this.ValueFormat.MillisecondsFraction);
         }
 
         public string FormatGridValue(double value)

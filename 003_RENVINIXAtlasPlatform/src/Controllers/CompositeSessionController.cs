@@ -778,7 +778,7 @@ namespace RENVINIX.Atlas.Platform.Controllers
       //Old sessions with no data are all empty laps which causes timebase to not work properly
       if (start > end)
       {
-        start.Swap(ref end);
+        (start, end) = (end, start);
       }
 
       // SessionState.None takes the live path. It keeps the requested length and anchors it to the

@@ -610,7 +610,7 @@ namespace RENVINIX.Atlas.Platform.Controllers
             lock (errorsLock)
             {
                 ErrorsSynchronizing = true;
-                var errors = ImmutableList<ErrorData>.Empty;
+                IImmutableList<ErrorData> errors = ImmutableList<ErrorData>.Empty;
 
                 try
                 {
@@ -714,7 +714,7 @@ namespace RENVINIX.Atlas.Platform.Controllers
                 // at run time; all others use the session conversion table.
                 var newParameter = CreateParameterFromParameterAdapter(parameterAdapter,
                     parameterAdapter.ApplicationName == "Session Details"
-                        ? sessionAdapter.SessionDetailConversions
+                        ? new System.Collections.ObjectModel.ReadOnlyDictionary<string, IConversionAdapter>(sessionAdapter.SessionDetailConversions)
                         : sessionAdapter.Conversions);
 
                 // The replaced parameter is disposed only after its replacement is built, and

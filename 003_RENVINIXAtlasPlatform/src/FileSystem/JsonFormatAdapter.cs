@@ -11,7 +11,7 @@ namespace RENVINIX.Atlas.Platform.FileSystem
 
         public T DeserializeObject<T>(Stream stream)
         {
-            var serializer = JsonSerializer.Create(new JsonSerializerSettings
+            var serializer = Newtonsoft.Json.JsonSerializer.Create(new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.All,
                 SerializationBinder = typeNameChangeSerializationBinder
@@ -27,7 +27,7 @@ namespace RENVINIX.Atlas.Platform.FileSystem
 
         public void SerializeObject<T>(Stream stream, T obj)
         {
-            var serializer = JsonSerializer.Create(new JsonSerializerSettings
+            var serializer = Newtonsoft.Json.JsonSerializer.Create(new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.Auto,
                 Formatting = Formatting.None,

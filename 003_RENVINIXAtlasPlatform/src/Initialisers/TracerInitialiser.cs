@@ -1,3 +1,4 @@
+using System.IO;
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Configuration;
 using RENVINIX.Atlas.Api.Initialisation;

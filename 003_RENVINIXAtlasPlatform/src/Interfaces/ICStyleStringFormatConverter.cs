@@ -1,11 +1,8 @@
-using RENVINIX.Atlas.Platform.Data;
-
 namespace RENVINIX.Atlas.Platform.Interfaces;
 
 /// <summary>
-/// Converts C-style (printf) format strings.
+/// The format string converter for C-style (printf) format strings.
 /// </summary>
-public interface ICStyleStringFormatConverter
+public interface ICStyleStringFormatConverter : IFormatStringConverter
 {
-    bool TryConvert(string format, out IDataValueConversion dataValueConversion);
 }

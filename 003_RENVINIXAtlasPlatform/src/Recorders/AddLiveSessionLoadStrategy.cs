@@ -58,7 +58,7 @@ namespace RENVINIX.Atlas.Platform.Recorders
                 // container and keeps its recorder colour.
                 UpdateExistingRecordedSessionColors(recorderMappingItem.CompositeSessionContainerId);                
             }
-            sessionService.QueueSessionLoadRequest(sessionLoadRequest);
+            sessionService.QueueSessionLoadRequest(sessionLoadRequest, null);
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace RENVINIX.Atlas.Platform.Recorders
             sessionLoadRequest.CompositeSessionModel.Color = recorderMappingItem.RecorderColor.ToString();
             sessionLoadRequest.CompositeSessionModel.IsRecorderColorSet = recorderMappingItem.RecorderColor != AtlasColor.Default;
 
-            sessionService.QueueSessionLoadRequest(sessionLoadRequest);
+            sessionService.QueueSessionLoadRequest(sessionLoadRequest, null);
         }
     }
 }

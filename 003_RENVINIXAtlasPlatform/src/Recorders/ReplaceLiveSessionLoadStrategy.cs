@@ -66,7 +66,7 @@ namespace RENVINIX.Atlas.Platform.Recorders
             // The colour counts as set only when it differs from AtlasColor.Default.
             sessionLoadRequest.CompositeSessionModel.IsRecorderColorSet = recorderMappingItem.RecorderColor != AtlasColor.Default ? true : false;
 
-            sessionService.QueueSessionLoadRequest(sessionLoadRequest);
+            sessionService.QueueSessionLoadRequest(sessionLoadRequest, null);
         }
     }
 }
