@@ -158,7 +158,7 @@ namespace RENVINIX.Atlas.Api
 
             // Removing from the highest index down keeps the remaining indexes valid. For [1,3],
             // index 3 goes first, so 1 still points at the same item.
-            var distinctIndexList = indexList.OrderByDescending(i => i).ToList();
+            var distinctIndexList = indexList.Distinct().OrderByDescending(i => i).ToList();
 
             foreach (var i in distinctIndexList)
             {
