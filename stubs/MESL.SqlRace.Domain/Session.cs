@@ -31,8 +31,16 @@ namespace MESL.SqlRace.Domain
 
         public Session Session { get; }
 
+        private bool closed;
+
         public void Close()
         {
+            if (this.closed)
+            {
+                return;
+            }
+
+            this.closed = true;
             this.owner.Close(this);
         }
 
@@ -350,8 +358,12 @@ namespace MESL.SqlRace.Domain
                 this.RaiseTelemetryStarted();
             }
 
-            this.NewDataArrived?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null,
-                channelIds.ToDictionary(id => id.ToString(), id => (object)timestamp)));
+            var parameters = channelIds.SelectMany(this.ParametersOnChannel).Select(p => p.Identifier).Distinct().ToList();
+            if (parameters.Count > 0)
+            {
+                this.NewDataArrived?.Invoke(this, new SessionEventArgs(SessionEventType.NewDataArrived, this.Key, null,
+                    parameters.ToDictionary(id => id, id => (object)timestamp)));
+            }
         }
 
         public void ResetRowData(uint channelId)
@@ -534,15 +546,18 @@ namespace MESL.SqlRace.Domain
                 this.ApplicationGroupsAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key));
             }
 
-            if (set.Parameters.Count > 0)
+            var functionParameters = set.Parameters.Where(p => p.ParameterType == ParameterType.Function).ToList();
+            if (functionParameters.Count > 0)
             {
-                var details = set.Parameters.ToDictionary(p => p.Identifier, p => (object)p);
-                if (set.Parameters.Any(p => p.ParameterType == ParameterType.Function))
-                {
-                    this.FunctionParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null, details));
-                }
+                this.FunctionParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null,
+                    functionParameters.GroupBy(p => p.Identifier).ToDictionary(g => g.Key, g => (object)g.Last())));
+            }
 
-                this.ParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null, details));
+            var otherParameters = set.Parameters.Except(functionParameters).ToList();
+            if (otherParameters.Count > 0)
+            {
+                this.ParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null,
+                    otherParameters.GroupBy(p => p.Identifier).ToDictionary(g => g.Key, g => (object)g.Last())));
             }
 
             if (set.EventDefinitions.Count > 0)
@@ -556,6 +571,7 @@ namespace MESL.SqlRace.Domain
             }
 
             this.RaiseConfigurationProcessed();
+            SessionManager.Raise(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key));
         }
 
         internal void RemoveFunctionParameters(IEnumerable<string> identifiers)

@@ -11,7 +11,6 @@ using RENVINIX.Atlas.Api.Core.Diagnostics;
 using RENVINIX.Atlas.Api.Core.Sessions;
 using RENVINIX.Atlas.Api.Core.Signals;
 using RENVINIX.Atlas.Api.Core.System;
-using RENVINIX.Atlas.Api.Core.Utilities;
 using RENVINIX.Atlas.Api.Data;
 using RENVINIX.Atlas.Api.Data.Errors;
 using RENVINIX.Atlas.Api.Data.Errors.Interfaces;
@@ -21,6 +20,7 @@ using RENVINIX.Atlas.Api.Data.Panning;
 using RENVINIX.Atlas.Api.Data.Parameters;
 using RENVINIX.Atlas.Api.Data.ParameterDataAccess;
 using RENVINIX.Atlas.Api.Data.Sessions;
+using PrimarySessionChangedEventArgs = RENVINIX.Atlas.Api.Data.Sessions.PrimarySessionChangedEventArgs;
 using RENVINIX.Atlas.Api.Data.Zoom;
 using RENVINIX.Atlas.Api.Diagnostics;
 using RENVINIX.Atlas.Api.Model;
@@ -42,7 +42,8 @@ namespace RENVINIX.Atlas.Platform.Controllers
 {
   internal class CompositeSessionController :
     DisposableBase,
-    ICompositeSessionControllerInternal
+    ICompositeSessionControllerInternal,
+    IAppendLoadTarget
   {
     private const long MinTimebaseRangeHistoricNs = 100000L;
     private const long MinTimebaseRangeLiveNs = 10000000L;
