@@ -1,5 +1,16 @@
 using RENVINIX.Atlas.Api.Core.Diagnostics;
 using RENVINIX.Atlas.Platform.Extensions;
+using RENVINIX.Atlas.Api;
+using RENVINIX.Atlas.Api.Data;
+using RENVINIX.Atlas.Api.Data.ParameterDataAccess;
+using RENVINIX.Atlas.Api.Data.Parameters;
+using RENVINIX.Atlas.Api.Data.Request;
+using RENVINIX.Atlas.Api.Data.Sessions;
+using RENVINIX.Atlas.Platform.Data.Request;
+using RENVINIX.Atlas.Platform.Interfaces.Data;
+using RENVINIX.Atlas.Platform.Interfaces.Data.Request;
+using RENVINIX.Atlas.Platform.Interfaces.Data.Request.Pipeline;
+using SELNEVO.Core;
 
 namespace RENVINIX.Atlas.Platform.Data;
 

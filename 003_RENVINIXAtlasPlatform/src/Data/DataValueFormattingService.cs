@@ -1,6 +1,7 @@
 using System.Globalization;
 using RENVINIX.Atlas.Api.Data.Parameters;
 using RENVINIX.Atlas.Platform.ObjectPool;
+using RENVINIX.Atlas.Platform.Interfaces.Data;
 
 namespace RENVINIX.Atlas.Platform.Data;
 

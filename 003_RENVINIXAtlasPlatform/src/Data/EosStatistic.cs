@@ -1,3 +1,5 @@
+using RENVINIX.Atlas.Api.Data;
+
 namespace RENVINIX.Atlas.Platform.Data;
 
 /// <summary>

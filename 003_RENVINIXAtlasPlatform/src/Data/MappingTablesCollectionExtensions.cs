@@ -3,7 +3,6 @@ using RENVINIX.Atlas.Api.Data;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Platform.Data.AxisMapping;
 using RENVINIX.Atlas.Platform.Interfaces.Data;
-using SELNEVO.Core.Utilities.Base;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -70,7 +70,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
 					double regressionIntercept = compositeStatistic.Value.RegressionInterceptValue;
 					double regressionSlope = compositeStatistic.Value.RegressionSlopeValue;
 					double regressionRSquared = compositeStatistic.Value.RegressionRSquaredValue;
-					return new Api.Data.Statistics(delta, maximum, minimum, mean, standardDeviation, maximumTime, minimumTime, maximumStatus, minimumStatus, sumOfSampleValues, sumOfSquaredSampleValues, numberOfSamples, statisticLap, absoluteMean, sumOfAbsoluteSampleValues, startValue, endValue, geometricMean, regressionIntercept, regressionSlope, regressionRSquared);
+					return (IStatistics)new Api.Data.Statistics(delta, maximum, minimum, mean, standardDeviation, maximumTime, minimumTime, maximumStatus, minimumStatus, sumOfSampleValues, sumOfSquaredSampleValues, numberOfSamples, statisticLap, absoluteMean, sumOfAbsoluteSampleValues, startValue, endValue, geometricMean, regressionIntercept, regressionSlope, regressionRSquared);
 				});
 		}
 

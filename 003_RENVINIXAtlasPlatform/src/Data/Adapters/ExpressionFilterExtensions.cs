@@ -37,7 +37,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
                 throw new InvalidOperationException("SortField is not defined");
             }
 
-            var sortOrder = expression.SortDirection == SortDirection.Ascending
+            var sortOrder = expression.SortDirection == System.ComponentModel.ListSortDirection.Ascending
                 ? MESL.SqlRace.Domain.SortOrder.Ascending
                 : MESL.SqlRace.Domain.SortOrder.Descending;
 

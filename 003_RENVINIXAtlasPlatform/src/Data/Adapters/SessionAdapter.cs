@@ -10,7 +10,6 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
     using RENVINIX.Atlas.Api.Core.System;
     using RENVINIX.Atlas.Api.Core.Sessions;
     using RENVINIX.Atlas.Api.Data;
-    using RENVINIX.Atlas.Api.Data.Endpoints;
     using RENVINIX.Atlas.Api.Data.Errors;
     using RENVINIX.Atlas.Api.Data.Events.Interfaces;
     using RENVINIX.Atlas.Api.Data.Parameters;
@@ -18,15 +17,11 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
     using RENVINIX.Atlas.Api.Data.Constants;
     using RENVINIX.Atlas.Api.Diagnostics;
     using RENVINIX.Atlas.Api.Core.Diagnostics;
-    using RENVINIX.Atlas.Platform.Data.Containers;
-    using RENVINIX.Atlas.Platform.Data.EndPoints;
     using RENVINIX.Atlas.Platform.Data.Errors;
-    using RENVINIX.Atlas.Platform.Data.Markers;
     using RENVINIX.Atlas.Platform.Data.Parameters;
     using RENVINIX.Atlas.Platform.Data.Utilities;
     using RENVINIX.Atlas.Platform.Diagnostics;
     using RENVINIX.Atlas.Platform.Extensions;
-    using RENVINIX.Atlas.Platform.Identifiers;
     using RENVINIX.Atlas.Platform.Interfaces.Data.Adapters;
     using RENVINIX.Atlas.Platform.Interfaces.Data.Errors;
     using SELNEVO.Core;

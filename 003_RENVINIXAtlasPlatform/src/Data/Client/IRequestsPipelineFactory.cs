@@ -11,17 +11,17 @@ namespace RENVINIX.Atlas.Platform.Data.Client;
 /// </summary>
 internal interface IRequestsPipelineFactory
 {
-    ITargetBlock<ValueTuple<Guid, ICompositeDataRequest>> CreateCompositeDataRequestPipeline(
-        Action<ValueTuple<Guid, ICompositeDataResult>> outputAction);
+    ITargetBlock<(Guid requestId, ICompositeDataRequest request)> CreateCompositeDataRequestPipeline(
+        Action<(Guid requestId, ICompositeDataResult response)> outputAction);
 
-    ITargetBlock<ValueTuple<Guid, ICompositeSampleDataRequest>> CreateCompositeSamplePipeline(
-        Action<ValueTuple<Guid, ICompositeSampleDataResult>> outputAction);
+    ITargetBlock<(Guid requestId, ICompositeSampleDataRequest request)> CreateCompositeSamplePipeline(
+        Action<(Guid requestId, ICompositeSampleDataResult response)> outputAction);
 
-    ITargetBlock<ValueTuple<Guid, IDataRequest>> CreateDataRequestPipeline(
-        Action<ValueTuple<Guid, IDataResult>> outputAction);
+    ITargetBlock<(Guid requestId, IDataRequest request)> CreateDataRequestPipeline(
+        Action<(Guid requestId, IDataResult result)> outputAction);
 
-    ITargetBlock<ValueTuple<Guid, IDataStatisticsRequest>> CreateDataStatisticsPipeline(
-        Action<ValueTuple<Guid, IDataStatisticsResult>> outputAction);
+    ITargetBlock<(Guid requestId, IDataStatisticsRequest request)> CreateDataStatisticsPipeline(
+        Action<(Guid requestId, IDataStatisticsResult result)> outputAction);
 
     ITargetBlock<(Guid requestId, ISampleDataRequest request)> CreateSampleRequestPipeline(
         Action<(Guid requestId, ISampleDataResult response)> outputAction);

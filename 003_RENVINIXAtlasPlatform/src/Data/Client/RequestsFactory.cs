@@ -20,7 +20,7 @@ namespace RENVINIX.Atlas.Platform.Data.Client
         {
             // The desired interval is taken from the data range, so the caller controls the
             // sampling resolution through the range.
-            return new CompositeDataRequest(requestId, compositeSessionContainerKey, async: false, (Action<Exception, object>)null, requestId)
+            return new CompositeDataRequest(requestId, compositeSessionContainerKey, isLive: false, (Action<Exception, object>)null, requestId)
             {
                 Flags = DataRequestFlags.None,
                 DesiredInterval = dataRange.SampleInterval,
@@ -63,7 +63,7 @@ namespace RENVINIX.Atlas.Platform.Data.Client
 
         public IRequest CreateDataRequest(Guid requestId, IParameterController parameterController, IDataRange dataRange, SampleMode sampleMode)
         {
-            return new DataRequest(requestId, parameterController.CompositeSessionKey, async: false)
+            return new DataRequest(requestId, parameterController.CompositeSessionKey, isLive: false)
             {
                 AxisMappingInstance = parameterController.AxisMappingInstance,
                 DataRange = dataRange,

@@ -4,10 +4,8 @@ using RENVINIX.Atlas.Api.Core.Diagnostics;
 using RENVINIX.Atlas.Api.Data.Request;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Platform.Data.Request;
-using RENVINIX.Atlas.Platform.Data.Response;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Request;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Workflows;
-using RENVINIX.Atlas.Platform.ProcessMonitoring.Statistics;
 using PRIDETIX.SqlRace.RTA.Data;
 using PRIDETIX.SqlRace.RTA.Data.Io;
 

@@ -69,7 +69,7 @@ namespace RENVINIX.Atlas.Platform.Data.DataSource
                 using (var streamWriter = new StreamWriter(fileStream, Encoding))
                 using (var jsonWriter = new JsonTextWriter(streamWriter))
                 {
-                    JsonSerializer.Create(JsonSettings).Serialize(jsonWriter, wrapper);
+                    Newtonsoft.Json.JsonSerializer.Create(JsonSettings).Serialize(jsonWriter, wrapper);
                 }
             }, cancellationToken);
         }
@@ -97,7 +97,7 @@ namespace RENVINIX.Atlas.Platform.Data.DataSource
                     // Deserialization goes through the Wrapper constructor, so a missing name or
                     // service throws ArgumentNullException. That exception is reported below as a
                     // missing property.
-                    var wrapper = JsonSerializer.Create(JsonSettings).Deserialize<Wrapper>(jsonTextReader);
+                    var wrapper = Newtonsoft.Json.JsonSerializer.Create(JsonSettings).Deserialize<Wrapper>(jsonTextReader);
                     // A file containing only the JSON literal null deserializes to null rather
                     // than throwing.
                     if (wrapper == null) throw new FileFormatException("Service Connection is not correctly formatted");
@@ -138,12 +138,12 @@ namespace RENVINIX.Atlas.Platform.Data.DataSource
 
         private sealed class UriConverter : JsonConverter<Uri?>
         {
-            public override void WriteJson(JsonWriter writer, Uri? value, JsonSerializer serializer)
+            public override void WriteJson(JsonWriter writer, Uri? value, Newtonsoft.Json.JsonSerializer serializer)
             {
                 writer.WriteValue(value.ToString());
             }
 
-            public override Uri? ReadJson(JsonReader reader, Type objectType, Uri? existingValue, bool hasExistingValue, JsonSerializer serializer)
+            public override Uri? ReadJson(JsonReader reader, Type objectType, Uri? existingValue, bool hasExistingValue, Newtonsoft.Json.JsonSerializer serializer)
             {
                 // A JSON null gives a null Uri. A non-string token fails this cast with an
                 // InvalidCastException, which none of the catches above translate.

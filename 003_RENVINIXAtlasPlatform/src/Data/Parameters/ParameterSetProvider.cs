@@ -274,9 +274,9 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 				ScopeIdentity,
 				parameterColorProvider,
 				isBackgroundParameter ? AtlasColor.Default : parameterColorProvider.TakeNextColor(),
-				modelObject: null,
+				parameterSetModel: null,
 				showInBrowser: parameter.ShowInBrowser,
-				selectionEnabled: !isBackgroundParameter);
+				requiresColor: !isBackgroundParameter);
 
 			var firstParamModel = new ParameterModel(
 				parameter.Identifier,
@@ -850,7 +850,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 					compositeSessionContainerKey,
 					isLive,
 					DoNothingOnIndividualCompositeDataRequestCompleted,
-					primarySessionState: null)
+					taskId: null)
 				{
 					ParameterSet = primaryParameterSetController,
 					ParameterInstance = primaryParameterSetController.Primary,
@@ -882,7 +882,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 							compositeSessionContainerKey,
 							isLive,
 							DoNothingOnIndividualCompositeDataRequestCompleted,
-							primarySessionState: null)
+							taskId: null)
 						{
 							ParameterSet = linkedParameterSetController,
 							ParameterInstance = linkedParameterSetController.Primary,
@@ -1479,7 +1479,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 				savedColor,
 				parameterSetModel,
 				showInBrowser: true,
-				selectionEnabled: !isBackgroundParameter);
+				requiresColor: !isBackgroundParameter);
 
 			parameterSetController.IsBackgroundParameter = isBackgroundParameter;
 

@@ -183,8 +183,8 @@ internal class ParameterSetProviderCacheService
   private void SubscribeToSignals()
   {
     // Both subscriptions go into one composite so disposing it ends every signal handler together.
-    _ = signalSubscriptions.Add(SubscribeToSignal<SessionUnloaded>(HandleSessionUnloaded));
-    _ = signalSubscriptions.Add(signalBus.Subscribe<FunctionRemoved>(HandleFunctionRemoved));
+    signalSubscriptions.Add(SubscribeToSignal<SessionUnloaded>(HandleSessionUnloaded));
+    signalSubscriptions.Add(signalBus.Subscribe<FunctionRemoved>(HandleFunctionRemoved));
   }
 
   private void UnsubscribeFromSessionManagerEvents()

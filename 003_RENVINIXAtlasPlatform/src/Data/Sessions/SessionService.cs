@@ -559,7 +559,7 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
 
         public void SetLoadedSessionCompositeSessionColor(ICompositeSessionController compositeSessionController)
         {
-            CompositeSessionControllerEventArgs args = new CompositeSessionControllerEventArgs(compositeSessionController);
+            CompositeSessionControllerEventArgs args = new CompositeSessionControllerEventArgs(compositeSessionController, this.GetCompositeSessionContainerController(compositeSessionController.Key));
             this.CompositeSessionColorChanged?.Invoke(this, args);
         }
 

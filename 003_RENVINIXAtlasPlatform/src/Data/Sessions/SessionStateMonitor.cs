@@ -2,6 +2,7 @@ using RENVINIX.Atlas.Api.Core.System;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Extensions;
 using RENVINIX.Atlas.Api.Timers;
+using ITimer = RENVINIX.Atlas.Api.Timers.ITimer;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Sessions;
 using SELNEVO.Core;
 using System;

@@ -65,7 +65,7 @@ namespace RENVINIX.Atlas.Platform.Data.Workflows
                 return;
             }
 
-            _ = metrics.StopMetric(MetricDefinitions.GetBatchDataStatisticsRoundTripTime, result.Request.RequestId);
+            metrics.StopMetric(MetricDefinitions.GetBatchDataStatisticsRoundTripTime, result.Request.RequestId);
         }
 
         public IBatchDataStatisticsResult UpdateParameter(IBatchDataStatisticsResult results)

@@ -6,6 +6,7 @@ using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Diagnostics;
 using RENVINIX.Atlas.Platform.Data.Request;
 using RENVINIX.Atlas.Platform.Diagnostics;
+using MetricCounterDefinitions = RENVINIX.Atlas.Platform.Diagnostics.MetricCounterDefinitions;
 using RENVINIX.Atlas.Platform.Interfaces.Data;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Request;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Workflows;

@@ -1,6 +1,7 @@
 using RENVINIX.Atlas.Api.Data.Request;
 using RENVINIX.Atlas.Api.Diagnostics;
 using RENVINIX.Atlas.Platform.Diagnostics;
+using MetricCounterDefinitions = RENVINIX.Atlas.Platform.Diagnostics.MetricCounterDefinitions;
 using RENVINIX.Atlas.Platform.Interfaces.Data;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Request;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Workflows;

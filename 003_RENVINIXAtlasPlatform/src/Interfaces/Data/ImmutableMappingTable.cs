@@ -60,7 +60,7 @@ namespace RENVINIX.Atlas.Platform.Interfaces.Data
                 // Interpolates across the gap from the previous table. Example: previous last
                 // sample is t=100 at 1000, first sample is t=200 at 1100, lap starts at t=150. The
                 // ratio is 0.5, giving 1050.
-                if (!firstAbsoluteValue.Is(previousTableLastAbsoluteValue))
+                if (!ExtendedMath.Is(firstAbsoluteValue, previousTableLastAbsoluteValue))
                 {
                     lapStartAbsoluteValue = ExtendedMath.Lerp(
                         previousTableLastAbsoluteValue,

@@ -91,7 +91,7 @@ namespace RENVINIX.Atlas.Platform.Interfaces.Data
             #endregion
 
             // Optimization to just return first timestamp when the search value is same as the first value
-            if (requiredValue.Is(values[0]))
+            if (ExtendedMath.Is(requiredValue, values[0]))
             {
                 return timestamps[0];
             }

@@ -333,7 +333,7 @@ namespace RENVINIX.Atlas.Platform.Data.Request.Pipelines
         // the generic offset is unchanged and, outside whole session mode, the compare lap number
         // is the same; any other change rebuilds the buffer for this comparison session.
         if (existingBuffer && primaryTimestamps.SequenceEqual(currentDistanceTimestampBufferInfo.PrimaryTimestamps) &&
-            genericOffset.Is(currentDistanceTimestampBufferInfo.Offset) &&
+            ExtendedMath.Is(genericOffset, currentDistanceTimestampBufferInfo.Offset) &&
             (!compareMode.IsWholeSessionMode() ? currentDistanceTimestampBufferInfo.CompareLap?.Number == compareLap?.Number : true))
         {
           bufferIsValid = true;

@@ -89,7 +89,7 @@ namespace RENVINIX.Atlas.Platform.Interfaces.Data.Adapters
         /// <summary>
         /// List of markers (Tuples of marker and owning session Key) across all the sessions assigned to this composite session.
         /// </summary>
-        IImmutableList<(IMarker marker, SessionKey sessionKey)> Markers { get; } // all markers
+        IImmutableList<(IMarker Marker, SessionKey SessionKey)> Markers { get; } // all markers
         /// <summary>
         /// The mode for viewing laps across sessions (including only displaying laps when the master session is active).
         /// </summary>

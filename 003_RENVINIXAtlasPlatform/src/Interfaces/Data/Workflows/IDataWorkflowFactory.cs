@@ -2,7 +2,6 @@ namespace RENVINIX.Atlas.Platform.Interfaces.Data.Workflows
 {
     using RENVINIX.Atlas.Platform.Data.Request;
     using RENVINIX.Atlas.Platform.Interfaces.Data.Request;
-    using RENVINIX.Atlas.Platform.Workflows;
     using RENVINIX.Atlas.Api.Data.Request;
 
     /// <summary>

@@ -1,7 +1,6 @@
 namespace RENVINIX.Atlas.Platform.Interfaces.Data.Workflows
 {
     using RENVINIX.Atlas.Platform.Interfaces.Data.Sessions;
-    using RENVINIX.Atlas.Platform.Workflows;
 
     /// <summary>
     /// Creates the long-running workflows that load and unload sessions.
