@@ -65,7 +65,7 @@ namespace MESL.SqlRace.Domain.Collections
         }
 
         /// <summary>Replaces the items matching <paramref name="match"/> by <paramref name="item"/>, or adds it when none match.</summary>
-        public void Overwrite(T item, Func<T, bool> match)
+        public virtual void Overwrite(T item, Func<T, bool> match)
         {
             List<T> removed;
             lock (this.SyncRoot)
@@ -204,6 +204,18 @@ namespace MESL.SqlRace.Domain.Collections
                            .OrderBy(l => l.LapTime)
                            .FirstOrDefault();
             }
+        }
+
+        /// <summary>Replaces the matching lap; the new lap keeps the id of the lap it replaces.</summary>
+        public override void Overwrite(Lap item, Func<Lap, bool> match)
+        {
+            var replaced = this.FirstOrDefault(match);
+            if (replaced != null)
+            {
+                item.LapId = replaced.LapId;
+            }
+
+            base.Overwrite(item, match);
         }
 
         public override void Add(Lap item)

@@ -264,14 +264,18 @@ namespace MESL.SqlRace.Domain
 
         public CanDataRepository CanData { get; } = new CanDataRepository();
 
-        /// <summary>The markers followed by one "lapTrigger" marker per lap.</summary>
+        /// <summary>The markers followed by one "lapTrigger" marker per lap, whose guid stays the same for the lap.</summary>
         public IEnumerable<Marker> MarkersAndLaps =>
             this.Markers.Concat(this.LapCollection.Select(lap => new Marker(lap.StartTime, lap.EndTime, lap.Name, MarkerTypes.LapTrigger, lap.Name, new List<MarkerProperty>
             {
+                new MarkerProperty { Name = "lapId", Value = lap.LapId.ToString() },
                 new MarkerProperty { Name = "lapNumber", Value = lap.Number.ToString() },
                 new MarkerProperty { Name = "triggerSource", Value = lap.TriggerSource.ToString() },
                 new MarkerProperty { Name = "countForFastest", Value = lap.CountForFastestLap.ToString() }
-            })));
+            })
+            {
+                MarkerGuid = new Guid(lap.LapId, 0, 0, this.Key.ToByteArray().Take(8).ToArray())
+            }));
 
         public IList<ParameterBase> Parameters => this.Locked(() => this.parameters.ToList());
 
