@@ -69,15 +69,17 @@ namespace MESL.SqlRace.Domain
         Intermediate
     }
 
-    /// <summary>Where a session is in its life; the values match the client's session states.</summary>
+    /// <summary>Where a session is in its life; the states the library sets have the values of the client's session states.</summary>
     public enum SessionState
     {
         Live = 0,
         Historical = 2,
         Failed = 7,
+        NotStarted = 8,
         Unknown = 12,
-        Open = Live,
-        Recording = Live,
+        Open = 13,
+        Recording = 14,
+        RecordingInterrupted = 15,
         Closed = Historical
     }
 
