@@ -42,13 +42,13 @@ namespace MESL.SqlRace.Domain.Infrastructure.DataPipeline
 {
     using System;
 
+    /// <summary>How statistics treat repeated values and the end of the range; the values match the client's option flags, which it casts to these.</summary>
     [Flags]
     public enum StatisticOption
     {
-        None = 0,
-        IgnoreDuplicates = 1,
-        TreatDuplicatesAsOneValue = 2,
-        IncludeInterpolatedEndPoint = 4
+        IgnoreDuplicates = 1 << 16,
+        IncludeInterpolatedEndPoint = 1 << 17,
+        TreatDuplicatesAsOneValue = 1 << 22
     }
 }
 
