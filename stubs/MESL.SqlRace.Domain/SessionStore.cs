@@ -57,9 +57,19 @@ namespace MESL.SqlRace.Domain
             }
         }
 
+        /// <summary>The SQLite file a connection string names; null for one that names no file or another database engine.</summary>
         public static string GetDataSource(string connectionString)
         {
             if (string.IsNullOrWhiteSpace(connectionString))
+            {
+                return null;
+            }
+
+            var parts = connectionString.Split(';').Select(p => p.Split(new[] { '=' }, 2)).Where(p => p.Length == 2)
+                                        .Select(p => (Name: p[0].Trim().Replace(" ", string.Empty), Value: p[1].Trim())).ToList();
+            var engine = parts.FirstOrDefault(p => p.Name.Equals("DbEngine", StringComparison.OrdinalIgnoreCase)).Value;
+            if ((engine != null && !engine.Equals("SQLite", StringComparison.OrdinalIgnoreCase)) ||
+                parts.Any(p => p.Name.Equals("InitialCatalog", StringComparison.OrdinalIgnoreCase) || p.Name.Equals("Database", StringComparison.OrdinalIgnoreCase)))
             {
                 return null;
             }
