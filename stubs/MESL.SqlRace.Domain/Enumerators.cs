@@ -42,13 +42,13 @@ namespace MESL.SqlRace.Domain.Infrastructure.DataPipeline
 {
     using System;
 
+    /// <summary>How statistics treat repeated values and the end of the range; the values match the client's option flags, which it casts to these.</summary>
     [Flags]
     public enum StatisticOption
     {
-        None = 0,
-        IgnoreDuplicates = 1,
-        TreatDuplicatesAsOneValue = 2,
-        IncludeInterpolatedEndPoint = 4
+        IgnoreDuplicates = 1 << 16,
+        IncludeInterpolatedEndPoint = 1 << 17,
+        TreatDuplicatesAsOneValue = 1 << 22
     }
 }
 
@@ -69,15 +69,17 @@ namespace MESL.SqlRace.Domain
         Intermediate
     }
 
-    /// <summary>Where a session is in its life; the values match the client's session states.</summary>
+    /// <summary>Where a session is in its life; the states the library sets have the values of the client's session states.</summary>
     public enum SessionState
     {
         Live = 0,
         Historical = 2,
         Failed = 7,
+        NotStarted = 8,
         Unknown = 12,
-        Open = Live,
-        Recording = Live,
+        Open = 13,
+        Recording = 14,
+        RecordingInterrupted = 15,
         Closed = Historical
     }
 
