@@ -78,7 +78,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
             fileSerializer.Register(typeof(Display).AssemblyQualifiedName, () => componentContext.Resolve<DefaultWorkBookElementFormatAdapter>());
 
             fileSerializer.Register(PlatformResources.PageExtension, () => componentContext.Resolve<DefaultWorkBookElementFormatAdapter>());
-            fileSerializer.Register(typeof(Page).AssemblyQualifiedName, () => componentContext.Resolve<DefaultWorkBookElementFormatAdapter>());
+            fileSerializer.Register(typeof(Api.Model.Page).AssemblyQualifiedName, () => componentContext.Resolve<DefaultWorkBookElementFormatAdapter>());
 
             // Used when no registration matches the extension or type name.
             fileSerializer.RegisterDefaultFormatAdapter(() => componentContext.Resolve<IJsonFormatAdapter>());

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Threading;
 using JetBrains.Annotations;
 using RENVINIX.Atlas.Api.Presentation;
-using RENVINIX.Atlas.Platform.Schedulers;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf
 {

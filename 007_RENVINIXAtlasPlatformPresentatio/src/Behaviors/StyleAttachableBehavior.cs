@@ -33,7 +33,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Behaviors
         {
             if (d is UIElement element)
             {
-                var behaviours = Interaction.GetBehaviors(element);
+                var behaviours = Microsoft.Xaml.Behaviors.Interaction.GetBehaviors(element);
                 // The match is on the exact type, so a subclass of TBehavior does not count as
                 // already attached.
                 var existingBehavior = behaviours.FirstOrDefault(b => b.GetType() == typeof(TBehavior)) as TBehavior;

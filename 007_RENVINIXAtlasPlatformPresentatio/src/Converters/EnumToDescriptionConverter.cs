@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.Windows;
+using System.Windows.Data;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Converters;
 

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
-using AtlasColor = RENVINIX.Atlas.Api.AtlasColors;
+using AtlasColor = RENVINIX.Atlas.Api.Core.AtlasColors;
 using MediaColor = System.Windows.Media.Color;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Converters

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows;
+using System.Windows.Data;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Converters
 {

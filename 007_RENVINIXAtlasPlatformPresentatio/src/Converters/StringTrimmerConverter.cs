@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Windows.Data;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Converters
 {

@@ -17,7 +17,6 @@ using RENVINIX.Atlas.Api.Presentation.Windows;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Dialogs;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Properties;
-using RENVINIX.Atlas.Platform.Presentation.Wpf.ViewModels;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
 {

@@ -5,13 +5,13 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.EventArguments
     /// </summary>
     public class PageEventArgs : EventArgs
     {
-        public PageEventArgs(Page page, PageEventAction pageEventAction)
+        public PageEventArgs(Api.Model.Page page, PageEventAction pageEventAction)
         {
             Page = page;
             PageEventAction = pageEventAction;
         }
 
-        public Page Page { get; private set; }
+        public Api.Model.Page Page { get; private set; }
 
         public PageEventAction PageEventAction { get; private set; }
     }

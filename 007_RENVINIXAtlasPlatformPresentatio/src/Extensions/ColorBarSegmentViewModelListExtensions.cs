@@ -1,4 +1,6 @@
 using System.Windows;
+using RENVINIX.Atlas.Api.Core;
+using RENVINIX.Atlas.Api.Presentation.ViewModels;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Extensions
 {

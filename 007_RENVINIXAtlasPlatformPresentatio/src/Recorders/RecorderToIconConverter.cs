@@ -3,6 +3,7 @@ using System.Globalization;
 using RENVINIX.Atlas.Api.Presentation;
 using RENVINIX.Atlas.Api.Presentation.Recorders;
 using RENVINIX.Atlas.Api.Recorders;
+using System.Windows.Data;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Recorders
 {

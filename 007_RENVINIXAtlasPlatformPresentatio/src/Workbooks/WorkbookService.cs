@@ -258,7 +258,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             return null;
         }
 
-        public Page ImportA9Page(string a9PageFileName)
+        public Api.Model.Page ImportA9Page(string a9PageFileName)
         {
             try
             {
@@ -297,11 +297,11 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             return null;
         }
 
-        public Page ImportPage(string pageFileName)
+        public Api.Model.Page ImportPage(string pageFileName)
         {
             try
             {
-                var page = this.fileSerializer.Deserialize<Page>(pageFileName);
+                var page = this.fileSerializer.Deserialize<Api.Model.Page>(pageFileName);
 
                 // Initialize the page as when it is added to a workbook
                 page.Initialize(page.ParentIdentity);
@@ -842,7 +842,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             }
         }
 
-        private Page DeserializePage(string pageFilePath)
+        private Api.Model.Page DeserializePage(string pageFilePath)
         {
             try
             {
@@ -855,7 +855,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
                 {
                     this.logger.Trace("Deserializing page: {0}.", pageFilePath);
 
-                    Page page = null;
+                    Api.Model.Page page = null;
 
                     using (TextReader reader = new StreamReader(pageFilePath, System.Text.Encoding.Default, true))
                     {

@@ -65,15 +65,15 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
 			}
 		}
 
-		public Page DeserialisePage(string pageXml)
+		public Api.Model.Page DeserialisePage(string pageXml)
 		{
-			this.InitialiseSerialiser(typeof(Page));
+			this.InitialiseSerialiser(typeof(Api.Model.Page));
 
 			try
 			{
 				using (var reader = new MemoryStream(Encoding.UTF8.GetBytes(pageXml)))
 				{
-					return this.Deserialize<Page>(reader);
+					return this.Deserialize<Api.Model.Page>(reader);
 				}
 			}
 			catch (Exception exception)

@@ -51,7 +51,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking.ContextMenus
             var eventTrigger = new EventTrigger { EventName = nameof(TextBox.LostFocus) };
             eventTrigger.Actions.Add(action);
 
-            Interaction.GetTriggers(textBox).Add(eventTrigger);
+            Microsoft.Xaml.Behaviors.Interaction.GetTriggers(textBox).Add(eventTrigger);
 
             var container = new DockPanel
             {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using RENVINIX.Atlas.Api.Presentation.ViewModels;
-using RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Plugins;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Configuration
 {

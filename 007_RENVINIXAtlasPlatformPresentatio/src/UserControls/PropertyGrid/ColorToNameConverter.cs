@@ -1,6 +1,7 @@
 using ActiproSoftware.Properties.Shared;
 using System;
 using System.Windows.Media;
+using System.Windows.Data;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.PropertyGrid
 {

@@ -1,0 +1,8 @@
+using RENVINIX.Atlas.Api.Presentation.Views;
+
+namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Configuration
+{
+    public interface IGeneralPreviewFeaturesView : IView
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using RENVINIX.Atlas.Api.Presentation.Windows;
+
+namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Dialogs
+{
+    internal interface IFolderIndexingProperties : IWindow
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using RENVINIX.Atlas.Api.Presentation.ViewModels;
+
+namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Recorders
+{
+    public interface ISqliteConfigurationViewModel : ISqlConfigurationViewModel
+    {
+    }
+}
