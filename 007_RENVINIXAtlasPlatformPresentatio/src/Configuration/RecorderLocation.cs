@@ -14,4 +14,9 @@ public enum RecorderLocation
     LocalConfiguration,
     [Description("Workbook")]
     Workbook,
+    /// <summary>
+    /// The name the workbook settings use for the local configuration.
+    /// </summary>
+    [Description("LocalConfiguration")]
+    Local = LocalConfiguration,
 }
