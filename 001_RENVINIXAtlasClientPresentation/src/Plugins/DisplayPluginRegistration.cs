@@ -33,9 +33,9 @@ namespace RENVINIX.Atlas.Client.Presentation.Plugins
 
         public void Register(IAtlasPlugin atlasPlugin)
         {
-            // The cast assumes every plugin passed here derives from AtlasDisplayPluginBase; any
-            // other type throws InvalidCastException.
-            var displayPlugin = this.displayPlugins.FirstOrDefault(dp => dp.DisplayPluginType == ((AtlasDisplayPluginBase)atlasPlugin).DisplayPluginType);
+            // A plugin that describes its own display (DisplayPlugin) is used as it is; an
+            // AtlasDisplayPluginBase names the registered IDisplayPlugin that describes it.
+            var displayPlugin = atlasPlugin as IDisplayPlugin ?? this.displayPlugins.FirstOrDefault(dp => dp.DisplayPluginType == (atlasPlugin as AtlasDisplayPluginBase)?.DisplayPluginType);
 
             if (displayPlugin == null)
             {

@@ -4,7 +4,6 @@ using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Client.Platform.Factories;
 using RENVINIX.Atlas.Client.Platform.Parameters;
 using RENVINIX.Atlas.Api.Data.Parameters;
-using RENVINIX.Atlas.Client.Platform.Services;
 
 namespace RENVINIX.Atlas.Client.Presentation.Services
 {

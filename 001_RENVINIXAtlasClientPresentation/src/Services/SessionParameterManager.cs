@@ -5,7 +5,6 @@ using RENVINIX.Atlas.Api.Core.Sessions;
 using RENVINIX.Atlas.Api.Core.System;
 using RENVINIX.Atlas.Api.Data.Parameters;
 using RENVINIX.Atlas.Api.Data.Sessions;
-using RENVINIX.Atlas.Client.Platform.Services;
 
 namespace RENVINIX.Atlas.Client.Presentation.Services
 {

@@ -138,12 +138,13 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 		}
 
 		/// <summary>
-		/// Only logs. No RequestFailedSignal is sent from here, so the requester gets no result and
-		/// no failure signal.
+		/// Logs the failure and sends a RequestFailedSignal to the requester, which gets no result
+		/// for this request.
 		/// </summary>
 		private void LogFailedRequest(Guid ownerId, Guid requestId, string message)
 		{
 			logger.Error($"Unable to execute data request '{requestId}' for owner '{ownerId}'. {message}.");
+			signalBus.Send(new RequestFailedSignal(ownerId, requestId, message));
 		}
 
 		private void PostCompositeDataRequest((Guid, CompositeDataRequest) request)
@@ -157,9 +158,9 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 
 			try
 			{
-				// Post returns false when the block declines the message, and that return value is
-				// ignored. Only thrown exceptions reach the log.
-				targetDataCompositePipeline.Post(request);
+				// Post returns false when the block declines the message; that fails the request as
+				// a thrown exception does.
+				if (!targetDataCompositePipeline.Post(request)) throw new InvalidOperationException("The request pipeline declined the request");
 			}
 			catch (Exception ex)
 			{
@@ -177,7 +178,7 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 
 			try
 			{
-				targetCompositeSamplePipeline.Post(request);
+				if (!targetCompositeSamplePipeline.Post(request)) throw new InvalidOperationException("The request pipeline declined the request");
 			}
 			catch (Exception ex)
 			{
@@ -194,7 +195,7 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 
 			try
 			{
-				targetDataPipeline.Post(request);
+				if (!targetDataPipeline.Post(request)) throw new InvalidOperationException("The request pipeline declined the request");
 			}
 			catch (Exception ex)
 			{
@@ -211,7 +212,7 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 
 			try
 			{
-				targetIDataStatisticsPipeline.Post(request);
+				if (!targetIDataStatisticsPipeline.Post(request)) throw new InvalidOperationException("The request pipeline declined the request");
 			}
 			catch (Exception ex)
 			{
@@ -232,7 +233,7 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 
 			try
 			{
-				targetSamplePipeline.Post(request);
+				if (!targetSamplePipeline.Post(request)) throw new InvalidOperationException("The request pipeline declined the request");
 			}
 			catch (Exception ex)
 			{

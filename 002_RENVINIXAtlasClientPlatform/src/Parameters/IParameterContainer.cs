@@ -1,4 +1,5 @@
 using RENVINIX.Atlas.Api;
+using RENVINIX.Atlas.Api.Core;
 using System;
 using System.Collections.Generic;
 

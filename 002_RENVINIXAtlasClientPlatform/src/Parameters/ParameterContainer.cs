@@ -1,4 +1,5 @@
 using RENVINIX.Atlas.Api;
+using RENVINIX.Atlas.Api.Core;
 using RENVINIX.Atlas.Api.Data.Parameters;
 using RENVINIX.Atlas.Client.Platform.Factories;
 using System;

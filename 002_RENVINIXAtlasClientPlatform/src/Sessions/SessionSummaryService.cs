@@ -21,7 +21,7 @@ namespace RENVINIX.Atlas.Client.Platform.Sessions
         /// Builds the source list again on every call, so changes to checked or enabled state take
         /// effect on the next lookup.
         /// </summary>
-        public ISessionSummary GetSessionSummary(OCS.Core.SessionKey sessionKey)
+        public ISessionSummary GetSessionSummary(SELNEVO.Core.SessionKey sessionKey)
         {
             return GetSessionSummary(GetDataSourceAggregate(), sessionKey);
         }
@@ -42,7 +42,7 @@ namespace RENVINIX.Atlas.Client.Platform.Sessions
         /// The first source that returns a non-null summary wins, and later sources are not
         /// queried. Returns null when no source has the key, including when no source is enabled.
         /// </summary>
-        private static ISessionSummary GetSessionSummary(IEnumerable<IDataSource> dataSources, OCS.Core.SessionKey sessionKey)
+        private static ISessionSummary GetSessionSummary(IEnumerable<IDataSource> dataSources, SELNEVO.Core.SessionKey sessionKey)
         {
             foreach (var dataSource in dataSources)
             {
