@@ -197,19 +197,11 @@ namespace MESL.SqlRace.Domain
         public string DefaultValue { get; }
 
         public override double Convert(double rawValue) => rawValue;
-
-        public string ConvertToText(double rawValue)
-        {
-            var index = Array.IndexOf(this.Values, rawValue);
-            return index >= 0 && index < this.StringValues.Length ? this.StringValues[index] : this.DefaultValue;
-        }
     }
 
     public interface IChannel
     {
         uint Id { get; }
-
-        string Name { get; }
 
         long Interval { get; }
 
