@@ -122,9 +122,14 @@ namespace MESL.SqlRace.Domain
             progress?.Invoke(100);
         }
 
-        /// <summary>Writes the whole of <paramref name="source"/> into <paramref name="store"/> under <paramref name="key"/>.</summary>
+        /// <summary>Writes the whole of <paramref name="source"/> into <paramref name="store"/> under <paramref name="key"/>, replacing a session stored there under that key.</summary>
         public static void CopyInto(Session source, SessionStore store, SessionKey key, string connectionString)
         {
+            if (store.Exists)
+            {
+                store.DeleteSession(key);
+            }
+
             var target = new Session(key, source.Identifier, connectionString, source.SessionType, source.TimeOfRecording) { Store = store, TeamId = source.TeamId };
             var set = target.CreateConfiguration();
             set.ParameterGroups.AddRange(source.ParameterGroups);
