@@ -21,11 +21,17 @@ namespace MESL.SqlRace.Domain
                 ? path
                 : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SessionData", "settings.db");
 
+        /// <summary>The stored value, or null when there is none or the settings file cannot be read.</summary>
         public static string Get(string section, string name)
         {
             lock (Sync)
             {
-                using var connection = Open();
+                using var connection = TryOpen();
+                if (connection == null)
+                {
+                    return null;
+                }
+
                 using var command = connection.CreateCommand();
                 command.CommandText = "SELECT value FROM settings WHERE section = $section AND name = $name";
                 command.Parameters.AddWithValue("$section", section);
@@ -38,7 +44,12 @@ namespace MESL.SqlRace.Domain
         {
             lock (Sync)
             {
-                using var connection = Open();
+                using var connection = TryOpen();
+                if (connection == null)
+                {
+                    return new Dictionary<string, string>();
+                }
+
                 using var command = connection.CreateCommand();
                 command.CommandText = "SELECT name, value FROM settings WHERE section = $section";
                 command.Parameters.AddWithValue("$section", section);
@@ -77,6 +88,19 @@ namespace MESL.SqlRace.Domain
                 command.Parameters.AddWithValue("$section", section);
                 command.Parameters.AddWithValue("$name", name);
                 return command.ExecuteNonQuery() > 0;
+            }
+        }
+
+        private static SqliteConnection TryOpen()
+        {
+            try
+            {
+                return Open();
+            }
+            catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException || exception is SqliteException)
+            {
+                MESL.SqlRace.Common.Log.Warn(exception, "The library settings file cannot be opened: " + FilePath);
+                return null;
             }
         }
 
