@@ -4,9 +4,7 @@ namespace MESL.SqlRace.Enumerators
     public enum EventPriorityType
     {
         Unknown,
-        Low,
         Normal,
-        Medium,
         High,
         Critical
     }
@@ -21,8 +19,7 @@ namespace MESL.SqlRace.Enumerators
     public enum ByteOrderType
     {
         Unknown,
-        BigEndian,
-        LittleEndian
+        BigEndian
     }
 
     public enum SampleModeType
@@ -35,15 +32,6 @@ namespace MESL.SqlRace.Enumerators
 
     public enum DataType
     {
-        Unknown,
-        Signed8Bit,
-        Unsigned8Bit,
-        Signed16Bit,
-        Unsigned16Bit,
-        Signed32Bit,
-        Unsigned32Bit,
-        Signed64Bit,
-        Unsigned64Bit,
         FloatingPoint32Bit,
         Float64,
         FloatingPoint64Bit = Float64
@@ -69,7 +57,6 @@ namespace MESL.SqlRace.Domain
     public enum ChannelDataSourceType
     {
         RowData,
-        Periodic,
         InMemory,
         InMemorySubSampled,
         Synchro,
@@ -82,23 +69,20 @@ namespace MESL.SqlRace.Domain
         Intermediate
     }
 
+    /// <summary>Where a session is in its life; the values match the client's session states.</summary>
     public enum SessionState
     {
-        Unknown,
-        NotStarted,
-        Live,
-        Open,
-        Recording,
-        RecordingComplete,
-        RecordingInterrupted,
-        Historical,
-        Closed,
-        Failed
+        Live = 0,
+        Historical = 2,
+        Failed = 7,
+        Unknown = 12,
+        Open = Live,
+        Recording = Live,
+        Closed = Historical
     }
 
     public enum CompositeSessionMode
     {
-        Single,
         MultiSession,
         MultiLap,
         LinkedSessions,
@@ -122,6 +106,7 @@ namespace MESL.SqlRace.Domain
         SessionCreated,
         SessionClosed,
         ConfigurationProcessed,
+        NewDataArrived,
         IndexFileSessionIndexed,
         IndexFileSessionCompleted,
         IndexFileSessionDeletedInIndex,
@@ -135,7 +120,11 @@ namespace MESL.SqlRace.Domain
         MsSqlServer,
         Sqlite
     }
+}
 
+namespace MESL.SqlRace.Domain.Infrastructure.Enumerators
+{
+    /// <summary>The direction to step through samples from a time.</summary>
     public enum StepDirection
     {
         Forward,

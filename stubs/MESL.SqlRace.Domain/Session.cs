@@ -5,81 +5,12 @@ namespace MESL.SqlRace.Domain
     using System.Collections.Generic;
     using System.Linq;
     using MESL.SqlRace.Domain.Collections;
+    using MESL.SqlRace.Domain.Constants;
+    using MESL.SqlRace.Domain.Infrastructure.DataProviders;
+    using MESL.SqlRace.Domain.Infrastructure.Enumerators;
+    using MESL.SqlRace.Domain.Repositories;
     using MESL.SqlRace.Domain.Repositories.CAN;
     using SELNEVO.Core;
-
-    /// <summary>Timestamped samples of one channel, kept in time order.</summary>
-    public sealed class ChannelData
-    {
-        private readonly List<long> timestamps = new List<long>();
-        private readonly List<double> values = new List<double>();
-
-        public int Count
-        {
-            get
-            {
-                lock (this.timestamps)
-                {
-                    return this.timestamps.Count;
-                }
-            }
-        }
-
-        public void Add(long timestamp, double value)
-        {
-            lock (this.timestamps)
-            {
-                var count = this.timestamps.Count;
-                if (count == 0 || this.timestamps[count - 1] <= timestamp)
-                {
-                    this.timestamps.Add(timestamp);
-                    this.values.Add(value);
-                    return;
-                }
-
-                var index = this.UpperBound(timestamp);
-                this.timestamps.Insert(index, timestamp);
-                this.values.Insert(index, value);
-            }
-        }
-
-        public void Clear()
-        {
-            lock (this.timestamps)
-            {
-                this.timestamps.Clear();
-                this.values.Clear();
-            }
-        }
-
-        /// <summary>A copy of the samples, for readers that work without holding the lock.</summary>
-        public (long[] Timestamps, double[] Values) Snapshot()
-        {
-            lock (this.timestamps)
-            {
-                return (this.timestamps.ToArray(), this.values.ToArray());
-            }
-        }
-
-        private int UpperBound(long timestamp)
-        {
-            int low = 0, high = this.timestamps.Count;
-            while (low < high)
-            {
-                var mid = (low + high) / 2;
-                if (this.timestamps[mid] <= timestamp)
-                {
-                    low = mid + 1;
-                }
-                else
-                {
-                    high = mid;
-                }
-            }
-
-            return low;
-        }
-    }
 
     public interface IClientSession : IDisposable
     {
@@ -100,8 +31,16 @@ namespace MESL.SqlRace.Domain
 
         public Session Session { get; }
 
+        private bool closed;
+
         public void Close()
         {
+            if (this.closed)
+            {
+                return;
+            }
+
+            this.closed = true;
             this.owner.Close(this);
         }
 
@@ -242,17 +181,6 @@ namespace MESL.SqlRace.Domain
             this.Where(e => e.FirstOccurrenceTimestamp >= startTime && e.FirstOccurrenceTimestamp <= endTime);
     }
 
-    public class CanDataCollection : ItemCollection<CanInstance>
-    {
-        public IEnumerable<CanInstance> GetCanData(ushort busId, long startTime, long endTime) =>
-            this.Where(c => c.BusId == busId && c.Timestamp >= startTime && c.Timestamp <= endTime).OrderBy(c => c.Timestamp);
-
-        public IEnumerable<CanInstance> GetCanDataSamples(ushort busId, long startTime, int count, StepDirection direction) =>
-            direction == StepDirection.Forward
-                ? this.Where(c => c.BusId == busId && c.Timestamp >= startTime).OrderBy(c => c.Timestamp).Take(count)
-                : this.Where(c => c.BusId == busId && c.Timestamp <= startTime).OrderByDescending(c => c.Timestamp).Take(count);
-    }
-
     /// <summary>
     /// A session: configuration (groups, conversions, parameters, channels, event and error
     /// definitions), row data per channel, laps, events, errors, markers and items. Stored through
@@ -334,11 +262,11 @@ namespace MESL.SqlRace.Domain
 
         public ItemCollection<Marker> Markers { get; } = new ItemCollection<Marker>();
 
-        public CanDataCollection CanData { get; } = new CanDataCollection();
+        public CanDataRepository CanData { get; } = new CanDataRepository();
 
         /// <summary>The markers followed by one "lapTrigger" marker per lap.</summary>
         public IEnumerable<Marker> MarkersAndLaps =>
-            this.Markers.Concat(this.LapCollection.Select(lap => new Marker(lap.StartTime, lap.EndTime, lap.Name, "lapTrigger", lap.Name, new List<MarkerProperty>
+            this.Markers.Concat(this.LapCollection.Select(lap => new Marker(lap.StartTime, lap.EndTime, lap.Name, MarkerTypes.LapTrigger, lap.Name, new List<MarkerProperty>
             {
                 new MarkerProperty { Name = "lapNumber", Value = lap.Number.ToString() },
                 new MarkerProperty { Name = "triggerSource", Value = lap.TriggerSource.ToString() },
@@ -401,6 +329,7 @@ namespace MESL.SqlRace.Domain
 
             this.Store?.LoadContent(this);
             this.IsConfigurationLoaded = true;
+            Functions.FunctionManagerFactory.Current.PublishAll(this);
         }
 
         /// <summary>Adds one row: for each channel, its sample is read from <paramref name="data"/> in order.</summary>
@@ -429,8 +358,12 @@ namespace MESL.SqlRace.Domain
                 this.RaiseTelemetryStarted();
             }
 
-            this.NewDataArrived?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null,
-                channelIds.ToDictionary(id => id.ToString(), id => (object)timestamp)));
+            var parameters = channelIds.SelectMany(this.ParametersOnChannel).Select(p => p.Identifier).Distinct().ToList();
+            if (parameters.Count > 0)
+            {
+                this.NewDataArrived?.Invoke(this, new SessionEventArgs(SessionEventType.NewDataArrived, this.Key, null,
+                    parameters.ToDictionary(id => id, id => (object)timestamp)));
+            }
         }
 
         public void ResetRowData(uint channelId)
@@ -613,15 +546,18 @@ namespace MESL.SqlRace.Domain
                 this.ApplicationGroupsAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key));
             }
 
-            if (set.Parameters.Count > 0)
+            var functionParameters = set.Parameters.Where(p => p.ParameterType == ParameterType.Function).ToList();
+            if (functionParameters.Count > 0)
             {
-                var details = set.Parameters.ToDictionary(p => p.Identifier, p => (object)p);
-                if (set.Parameters.Any(p => p.ParameterType == ParameterType.Function))
-                {
-                    this.FunctionParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null, details));
-                }
+                this.FunctionParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null,
+                    functionParameters.GroupBy(p => p.Identifier).ToDictionary(g => g.Key, g => (object)g.Last())));
+            }
 
-                this.ParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null, details));
+            var otherParameters = set.Parameters.Except(functionParameters).ToList();
+            if (otherParameters.Count > 0)
+            {
+                this.ParametersAdded?.Invoke(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key, null,
+                    otherParameters.GroupBy(p => p.Identifier).ToDictionary(g => g.Key, g => (object)g.Last())));
             }
 
             if (set.EventDefinitions.Count > 0)
@@ -635,6 +571,7 @@ namespace MESL.SqlRace.Domain
             }
 
             this.RaiseConfigurationProcessed();
+            SessionManager.Raise(this, new SessionEventArgs(SessionEventType.ConfigurationProcessed, this.Key));
         }
 
         internal void RemoveFunctionParameters(IEnumerable<string> identifiers)
@@ -759,5 +696,104 @@ namespace MESL.SqlRace.Domain
                 this.session.Store?.SaveConfiguration(this.session);
             }
         }
+    }
+}
+
+namespace MESL.SqlRace.Domain.Infrastructure.DataProviders
+{
+    using System.Collections.Generic;
+
+    /// <summary>Timestamped samples of one channel, kept in time order.</summary>
+    public sealed class ChannelData
+    {
+        private readonly List<long> timestamps = new List<long>();
+        private readonly List<double> values = new List<double>();
+
+        public int Count
+        {
+            get
+            {
+                lock (this.timestamps)
+                {
+                    return this.timestamps.Count;
+                }
+            }
+        }
+
+        public void Add(long timestamp, double value)
+        {
+            lock (this.timestamps)
+            {
+                var count = this.timestamps.Count;
+                if (count == 0 || this.timestamps[count - 1] <= timestamp)
+                {
+                    this.timestamps.Add(timestamp);
+                    this.values.Add(value);
+                    return;
+                }
+
+                var index = this.UpperBound(timestamp);
+                this.timestamps.Insert(index, timestamp);
+                this.values.Insert(index, value);
+            }
+        }
+
+        public void Clear()
+        {
+            lock (this.timestamps)
+            {
+                this.timestamps.Clear();
+                this.values.Clear();
+            }
+        }
+
+        /// <summary>A copy of the samples, for readers that work without holding the lock.</summary>
+        public (long[] Timestamps, double[] Values) Snapshot()
+        {
+            lock (this.timestamps)
+            {
+                return (this.timestamps.ToArray(), this.values.ToArray());
+            }
+        }
+
+        private int UpperBound(long timestamp)
+        {
+            int low = 0, high = this.timestamps.Count;
+            while (low < high)
+            {
+                var mid = (low + high) / 2;
+                if (this.timestamps[mid] <= timestamp)
+                {
+                    low = mid + 1;
+                }
+                else
+                {
+                    high = mid;
+                }
+            }
+
+            return low;
+        }
+    }
+}
+
+namespace MESL.SqlRace.Domain.Repositories
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using MESL.SqlRace.Domain.Collections;
+    using MESL.SqlRace.Domain.Infrastructure.Enumerators;
+    using MESL.SqlRace.Domain.Repositories.CAN;
+
+    /// <summary>The CAN bus messages of a session.</summary>
+    public class CanDataRepository : ItemCollection<CanInstance>
+    {
+        public IEnumerable<CanInstance> GetCanData(ushort busId, long startTime, long endTime) =>
+            this.Where(c => c.BusId == busId && c.Timestamp >= startTime && c.Timestamp <= endTime).OrderBy(c => c.Timestamp);
+
+        public IEnumerable<CanInstance> GetCanDataSamples(ushort busId, long startTime, int count, StepDirection direction) =>
+            direction == StepDirection.Forward
+                ? this.Where(c => c.BusId == busId && c.Timestamp >= startTime).OrderBy(c => c.Timestamp).Take(count)
+                : this.Where(c => c.BusId == busId && c.Timestamp <= startTime).OrderByDescending(c => c.Timestamp).Take(count);
     }
 }

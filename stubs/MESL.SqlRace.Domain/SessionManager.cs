@@ -9,6 +9,7 @@ namespace MESL.SqlRace.Domain
     using System.Threading.Tasks;
     using MESL.SqlRace.Common;
     using MESL.SqlRace.Domain.Collections;
+    using MESL.SqlRace.Domain.Constants;
     using SELNEVO.Core;
 
     public enum SortOrder
@@ -153,17 +154,17 @@ namespace MESL.SqlRace.Domain
         {
             switch (name)
             {
-                case "Identifier": return this.Identifier;
-                case "SessionGUID": return this.Key.ToString();
-                case "SessionKey": return this.Key.ToString();
-                case "LapCount": return this.Laps.Count;
-                case "SessionStartDateTime":
-                case "TimeOfRecording": return this.TimeOfRecording;
-                case "SessionType": return this.SessionType;
-                case "State": return this.State.ToString();
-                case "StartTime": return this.StartTime;
-                case "EndTime": return this.EndTime;
-                case "FileSessionPath": return this.FileSessionPath;
+                case QueryFields.Identifier: return this.Identifier;
+                case QueryFields.SessionGuid:
+                case QueryFields.SessionKey: return this.Key.ToString();
+                case QueryFields.LapCount: return this.Laps.Count;
+                case QueryFields.SessionStartDateTime:
+                case QueryFields.TimeOfRecording: return this.TimeOfRecording;
+                case QueryFields.SessionType: return this.SessionType;
+                case QueryFields.State: return this.State.ToString();
+                case QueryFields.StartTime: return this.StartTime;
+                case QueryFields.EndTime: return this.EndTime;
+                case QueryFields.FileSessionPath: return this.FileSessionPath;
             }
 
             return this.Items.FirstOrDefault(i => string.Equals(i.Name, name, StringComparison.OrdinalIgnoreCase))?.Value;
@@ -179,20 +180,10 @@ namespace MESL.SqlRace.Domain
             }
 
             var store = SessionStore.For(this.connectionString);
-            if (store == null || !store.Exists)
+            if (store != null && store.Exists)
             {
-                return;
+                store.SaveItems(this.Key, this.ItemList.ToList());
             }
-
-            var loaded = store.ReadSession(this.Key, this.connectionString);
-            if (loaded == null)
-            {
-                return;
-            }
-
-            loaded.LoadConfiguration();
-            loaded.Items.Load(this.ItemList.ToList());
-            store.SaveContent(loaded);
         }
     }
 
@@ -239,6 +230,14 @@ namespace MESL.SqlRace.Domain
 
         internal static void Raise(object sender, SessionEventArgs args) => SessionEvents?.Invoke(sender, args);
 
+        internal static IEnumerable<Session> AllOpenSessions()
+        {
+            lock (OpenSessions)
+            {
+                return OpenSessions.Values.Select(v => v.Session).ToList();
+            }
+        }
+
         internal static IEnumerable<Session> OpenSessionsFor(string connectionString)
         {
             lock (OpenSessions)
@@ -259,7 +258,12 @@ namespace MESL.SqlRace.Domain
 
             try
             {
-                using (store.Open())
+                if (!store.Exists)
+                {
+                    return Directory.Exists(Path.GetDirectoryName(store.FilePath));
+                }
+
+                using (store.Open(false))
                 {
                     return true;
                 }
@@ -280,6 +284,7 @@ namespace MESL.SqlRace.Domain
             };
             session.SetState(SessionState.Live);
             session.Store?.SaveHeader(session);
+            Functions.FunctionManagerFactory.Current.PublishAll(session);
             lock (OpenSessions)
             {
                 OpenSessions[key] = (session, 1);
@@ -383,6 +388,7 @@ namespace MESL.SqlRace.Domain
             if (session.State == SessionState.Live)
             {
                 session.EndData();
+                DeleteIfCached(session);
             }
             else if (session.IsConfigurationLoaded)
             {
@@ -393,7 +399,23 @@ namespace MESL.SqlRace.Domain
             Raise(this, new SessionEventArgs(SessionEventType.SessionClosed, session.Key, null, new Dictionary<string, object> { { "Session", session } }));
         }
 
-        public IEnumerable<SessionSummary> FindBySessionItems(IList<SessionDataItem> items, string connectionString)
+        /// <summary>A live session cached under the live session cache path is deleted when closed, if the settings ask so.</summary>
+        private static void DeleteIfCached(Session session)
+        {
+            var settings = Database.SqliteConfigurationReaderWriter.GetSqliteConfigurationReaderWriter();
+            if (session.Store == null || !settings.GetDeleteSessionOnClose())
+            {
+                return;
+            }
+
+            var cache = Path.GetFullPath(settings.GetLiveSessionCachePath());
+            if (session.Store.FilePath.StartsWith(cache.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+            {
+                session.Store.DeleteSession(session.Key);
+            }
+        }
+
+        public IList<SessionSummary> FindBySessionItems(IList<SessionDataItem> items, string connectionString)
         {
             return this.Summaries(connectionString)
                        .Where(s => items == null || items.All(i => s.Items.Any(x => x.Name == i.Name && Equals(x.Value, i.Value))))

@@ -143,6 +143,21 @@ INSERT OR IGNORE INTO store_info (name, value) VALUES ('version', $version);",
                 ("$version", SchemaVersion));
         }
 
+        public void SetInfo(string name, string value)
+        {
+            lock (this.writeLock)
+            {
+                using var connection = this.Open();
+                Execute(connection, null, "INSERT OR REPLACE INTO store_info (name, value) VALUES ($name, $value)", ("$name", name), ("$value", value));
+            }
+        }
+
+        public string GetInfo(string name)
+        {
+            using var connection = this.Open(false);
+            return Scalar(connection, "SELECT value FROM store_info WHERE name = $name", ("$name", name)) as string;
+        }
+
         public string GetVersion()
         {
             using var connection = this.Open(false);
@@ -328,6 +343,25 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
                 {
                     Execute(connection, transaction, "INSERT INTO can_data (session_key, bus_id, can_id, timestamp, message, is_received) VALUES ($key, $bus, $can, $time, $message, $received)",
                         ("$key", key), ("$bus", (long)can.BusId), ("$can", (long)can.CanId), ("$time", can.Timestamp), ("$message", can.Message), ("$received", (long)can.IsReceived));
+                }
+
+                transaction.Commit();
+            }
+        }
+
+        /// <summary>Replaces the stored items of a session.</summary>
+        public void SaveItems(SessionKey key, IEnumerable<SessionDataItem> items)
+        {
+            lock (this.writeLock)
+            {
+                using var connection = this.Open(false);
+                using var transaction = connection.BeginTransaction();
+                Execute(connection, transaction, "DELETE FROM session_items WHERE session_key = $key", ("$key", key.ToString()));
+                foreach (var item in items)
+                {
+                    var (type, text) = EncodeValue(item.Value);
+                    Execute(connection, transaction, "INSERT INTO session_items (session_key, name, value_type, value) VALUES ($key, $name, $type, $value)",
+                        ("$key", key.ToString()), ("$name", item.Name), ("$type", type), ("$value", text));
                 }
 
                 transaction.Commit();
