@@ -1560,7 +1560,7 @@ namespace RENVINIX.Atlas.Platform.Controllers
         resultCount = (CompositeSessionMode == CompositeSessionMode.Single) ?
           GetEventsForSingleSession(session, result, start, end) :
           GetEventsForMultipleSessions(result, start, end);
-        result.Length = resultCount;
+        ((EventDataResult)result).Length = resultCount;
       }
 
       return result;

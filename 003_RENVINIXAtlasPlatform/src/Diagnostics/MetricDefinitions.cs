@@ -136,10 +136,10 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
         {
             get
             {
-                // Built without the trailing true argument, unlike most definitions in this class,
+                // Built with events off (false), unlike most definitions in this class,
                 // as are the other data access round trip timings.
                 var definition = new MetricDefinition("ATLAS_DataAccess", "BackfillQueueOptimization",
-                    "The time taken optimize the backfill queue");
+                    "The time taken optimize the backfill queue", false);
 
                 return definition;
             }
@@ -264,10 +264,10 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
         {
             get
             {
-                // Built without the trailing true argument, as are the other "display the ...
+                // Built with events off (false), as are the other "display the ...
                 // browser/editor/filter" timings.
                 var definition = new MetricDefinition("ATLAS_ErrorFilter", "ErrorFilterDisplay",
-                    "Time taken to display the error filter");
+                    "Time taken to display the error filter", false);
 
                 return definition;
             }
@@ -281,7 +281,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_EventFilter", "EventFilterDisplay",
-                    "Time taken to display the event filter");
+                    "Time taken to display the event filter", false);
 
                 return definition;
             }
@@ -309,7 +309,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_Functions", "FunctionEditorDisplay",
-                    "Time taken to display the function editor");
+                    "Time taken to display the function editor", false);
 
                 return definition;
             }
@@ -400,7 +400,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
                 // of them share the "ATLAS_DataAccess" category and omit the trailing true
                 // argument.
                 var definition = new MetricDefinition("ATLAS_DataAccess", "GetBatchDataRoundTripTime",
-                    "The time taken to get batched data from the Point of a Query.");
+                    "The time taken to get batched data from the Point of a Query.", false);
 
                 return definition;
             }
@@ -414,7 +414,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_DataAccess", "GetBatchDataStatisticsRoundTripTime",
-                    "The time taken to Get Batch Data Statistics from the Point of a Query.");
+                    "The time taken to Get Batch Data Statistics from the Point of a Query.", false);
 
                 return definition;
             }
@@ -429,7 +429,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_DataAccess", "GetCompositeDataRoundTripTime",
-                    "The time taken to Get Composite Data from the Point of a Query.");
+                    "The time taken to Get Composite Data from the Point of a Query.", false);
 
                 return definition;
             }
@@ -443,7 +443,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_DataAccess", "GetDataRoundTripTime",
-                    "The time taken to Get Data from the Point of a Query.");
+                    "The time taken to Get Data from the Point of a Query.", false);
 
                 return definition;
             }
@@ -457,7 +457,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_DataAccess", "GetDataSamplesRoundTripTime",
-                    "The time taken to Get Data Samples from the Point of a Query.");
+                    "The time taken to Get Data Samples from the Point of a Query.", false);
 
                 return definition;
             }
@@ -471,7 +471,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_DataAccess", "GetDataStatisticsRoundTripTime",
-                    "The time taken to Get Data Statistics from the Point of a Query.");
+                    "The time taken to Get Data Statistics from the Point of a Query.", false);
 
                 return definition;
             }
@@ -485,7 +485,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_DataAccess", "GetEndOfStraightStatisticsRoundTripTime",
-                    "The time taken to Get End Of Straight Statistics from the Point of a Query.");
+                    "The time taken to Get End Of Straight Statistics from the Point of a Query.", false);
 
                 return definition;
             }
@@ -499,7 +499,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_DataAccess", "GetEventDataRoundTripTime",
-                    "The time taken to Get Event Data from the Point of a Query.");
+                    "The time taken to Get Event Data from the Point of a Query.", false);
 
                 return definition;
             }
@@ -515,7 +515,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
                 // The category contains a space. Consumers that split or match on category names
                 // must accept it, as with "ATLAS_SQL Race Adapter".
                 var definition = new MetricDefinition("ATLAS_DataAccess_SQL Race", "GetNextDataSqlRace",
-                    "The time taken to call SQL Race API GetNextData.");
+                    "The time taken to call SQL Race API GetNextData.", false);
 
                 return definition;
             }
@@ -529,7 +529,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_DataAccess_SQL Race", "GetNextSamplesSqlRace",
-                    "The time taken to call SQL Race API GetNextSamples.");
+                    "The time taken to call SQL Race API GetNextSamples.", false);
 
                 return definition;
             }
@@ -557,7 +557,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_DataAccess_SQL Race", "GetPreviousSamplesSqlRace",
-                    "The time taken to call SQL Race API GetPreviousSamples.");
+                    "The time taken to call SQL Race API GetPreviousSamples.", false);
 
                 return definition;
             }
@@ -742,7 +742,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_ParameterBrowser", "ParameterBrowserDisplay",
-                    "Time taken to display the parameter browser");
+                    "Time taken to display the parameter browser", false);
 
                 return definition;
             }
@@ -994,7 +994,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_SessionBrowser", "SessionBrowserDisplay",
-                    "Time taken to display the session browser");
+                    "Time taken to display the session browser", false);
 
                 return definition;
             }
@@ -1021,10 +1021,10 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
         {
             get
             {
-                // Built without the trailing true argument, as are the other SQL Race adapter load
+                // Built with events off (false), as are the other SQL Race adapter load
                 // and unload timings, while the adapter sync timings pass true.
                 var definition = new MetricDefinition("ATLAS_SQL Race Adapter", "SessionConfigurationLoadTime",
-                    "The time taken to load a session configuration.");
+                    "The time taken to load a session configuration.", false);
 
                 return definition;
             }
@@ -1066,7 +1066,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_SQL Race Adapter", "SessionLoadTime",
-                    "The time taken to load a session.");
+                    "The time taken to load a session.", false);
 
                 return definition;
             }
@@ -1080,7 +1080,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_SQL Race Adapter", "SessionLoadWorkflowTime",
-                    "The time taken to execute session load workflow.");
+                    "The time taken to execute session load workflow.", false);
 
                 return definition;
             }
@@ -1109,7 +1109,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_SQL Race Adapter", "SessionUnloadTime",
-                    "The time taken to unload a session.");
+                    "The time taken to unload a session.", false);
 
                 return definition;
             }
@@ -1124,7 +1124,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             {
                 // Times the data request raised when the range navigator changes.
                 var definition = new MetricDefinition("ATLAS_DataAccess", "TimelineSetTimebaseRoundTrip",
-                    "The time taken to request data from changing range navigator");
+                    "The time taken to request data from changing range navigator", false);
 
                 return definition;
             }
@@ -1154,7 +1154,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             get
             {
                 var definition = new MetricDefinition("ATLAS_Display", "WaveformEventMarkerRefresh",
-                    "Time taken to refresh waveform event markers");
+                    "Time taken to refresh waveform event markers", false);
 
                 return definition;
             }

@@ -44,8 +44,8 @@ internal class WorkbookCleanupService : IWorkbookCleanupService
         FixPropertyGuids(workbook);
         ClearUpColorBars(workbook);
         ClearUpDisplaysWithIdenticalScopeIdentifier(workbook);
-        ClearUpFilterProviders(workbook, nameof(Workbook.EventFilters), validEventDisplayTypes);
-        ClearUpFilterProviders(workbook, nameof(Workbook.ErrorFilters), validErrorDisplayTypes);
+        ClearUpFilterProviders(workbook, "EventFilters", validEventDisplayTypes);
+        ClearUpFilterProviders(workbook, "ErrorFilters", validErrorDisplayTypes);
         workbook.CompositeSessionContainerModels.RemoveNullEntries();
         RemoveNullParameterModels(workbook);
         RemoveRedundantRecorders(workbook);
