@@ -555,6 +555,8 @@ namespace MESL.SqlRace.Domain
         public string GroupName { get; }
 
         public long FirstOccurrenceTimestamp { get; }
+
+        public IDictionary<long, ErrorStatusType> TimestampAndStatusSeries { get; set; }
     }
 
     public class Constant

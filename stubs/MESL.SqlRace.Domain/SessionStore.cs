@@ -142,7 +142,7 @@ CREATE TABLE IF NOT EXISTS event_definitions (session_key TEXT, id INTEGER, desc
 CREATE TABLE IF NOT EXISTS error_definitions (session_key TEXT, name TEXT, group_name TEXT, text TEXT, current_identifier TEXT, logged_identifier TEXT, bit INTEGER);
 CREATE TABLE IF NOT EXISTS laps (session_key TEXT, lap_id INTEGER, start_time INTEGER, end_time INTEGER, number INTEGER, name TEXT, trigger_source INTEGER, count_for_fastest INTEGER);
 CREATE TABLE IF NOT EXISTS events (session_key TEXT, definition_id INTEGER, group_name TEXT, timestamp INTEGER, raw_data TEXT, is_editable INTEGER, status_text TEXT);
-CREATE TABLE IF NOT EXISTS errors (session_key TEXT, name TEXT, description TEXT, group_name TEXT, first_timestamp INTEGER);
+CREATE TABLE IF NOT EXISTS errors (session_key TEXT, name TEXT, description TEXT, group_name TEXT, first_timestamp INTEGER, status_series TEXT);
 CREATE TABLE IF NOT EXISTS markers (session_key TEXT, guid TEXT, start_time INTEGER, end_time INTEGER, label TEXT, marker_type TEXT, description TEXT, properties TEXT);
 CREATE TABLE IF NOT EXISTS constants (session_key TEXT, name TEXT, value TEXT);
 CREATE TABLE IF NOT EXISTS associates (session_key TEXT, associate_key TEXT, associate_group TEXT, version INTEGER, name TEXT);
@@ -324,8 +324,9 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
 
                 foreach (var error in session.Errors)
                 {
-                    Execute(connection, transaction, "INSERT INTO errors (session_key, name, description, group_name, first_timestamp) VALUES ($key, $name, $description, $group, $time)",
-                        ("$key", key), ("$name", error.Name), ("$description", error.Description), ("$group", error.GroupName), ("$time", error.FirstOccurrenceTimestamp));
+                    Execute(connection, transaction, "INSERT INTO errors (session_key, name, description, group_name, first_timestamp, status_series) VALUES ($key, $name, $description, $group, $time, $series)",
+                        ("$key", key), ("$name", error.Name), ("$description", error.Description), ("$group", error.GroupName), ("$time", error.FirstOccurrenceTimestamp),
+                        ("$series", error.TimestampAndStatusSeries == null ? null : JsonSerializer.Serialize(error.TimestampAndStatusSeries)));
                 }
 
                 foreach (var marker in session.Markers.Where(m => !m.IsTransient))
@@ -655,8 +656,11 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
                     return new Event(Convert.ToInt32(row[0]), row[1] as string, Convert.ToInt64(row[2]), raw, raw, Convert.ToInt64(row[4]) != 0, row[5] as string);
                 }).ToList());
 
-            session.Errors.Load(Rows(connection, "SELECT name, description, group_name, first_timestamp FROM errors WHERE session_key = $key", key)
-                .Select(row => new ErrorData(row[0] as string, row[1] as string, row[2] as string, Convert.ToInt64(row[3]))).ToList());
+            session.Errors.Load(Rows(connection, "SELECT name, description, group_name, first_timestamp, status_series FROM errors WHERE session_key = $key", key)
+                .Select(row => new ErrorData(row[0] as string, row[1] as string, row[2] as string, Convert.ToInt64(row[3]))
+                {
+                    TimestampAndStatusSeries = row[4] is string series ? JsonSerializer.Deserialize<Dictionary<long, ErrorStatusType>>(series) : null
+                }).ToList());
 
             session.Markers.Load(Rows(connection, "SELECT guid, start_time, end_time, label, marker_type, description, properties FROM markers WHERE session_key = $key", key)
                 .Select(row => new Marker(row[1] == null ? null : Convert.ToInt64(row[1]), row[2] == null ? null : Convert.ToInt64(row[2]), row[3] as string, row[4] as string,
