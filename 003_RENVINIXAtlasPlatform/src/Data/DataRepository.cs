@@ -6,6 +6,7 @@ using RENVINIX.Atlas.Api.Data.ParameterDataAccess;
 using RENVINIX.Atlas.Api.Data.Parameters;
 using RENVINIX.Atlas.Api.Data.Request;
 using RENVINIX.Atlas.Api.Data.Sessions;
+using RENVINIX.Atlas.Api.Extensions;
 using RENVINIX.Atlas.Platform.Data.Request;
 using RENVINIX.Atlas.Platform.Interfaces.Data;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Request;

@@ -26,6 +26,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
     using RENVINIX.Atlas.Platform.Interfaces.Data.Errors;
     using SELNEVO.Core;
     using SELNEVO.RTA.Model;
+    using Session = MESL.SqlRace.Domain.Session;
     using MESL.SqlRace.Domain;
     using MESL.SqlRace.Domain.Collections;
     using MESL.SqlRace.Domain.Constants;

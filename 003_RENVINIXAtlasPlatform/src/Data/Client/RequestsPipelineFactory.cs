@@ -6,8 +6,6 @@ using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Platform.Data.Request;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Request;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Workflows;
-using PRIDETIX.SqlRace.RTA.Data;
-using PRIDETIX.SqlRace.RTA.Data.Io;
 
 namespace RENVINIX.Atlas.Platform.Data.Client
 {

@@ -167,9 +167,9 @@ namespace RENVINIX.Atlas.Platform.Data.DataSource
             // A null property value becomes a null item text.
             IEnumerable<FilterGroup> result = from s in sessionSummaries.SelectMany((ISessionSummary s) => s.Properties)
                 group s by s.Key into s
-                select new FilterGroup(item: (from t in from t in s
+                select new FilterGroup(items: (from t in from t in s
                     select t.Value?.ToString()
-                    select new FilterItem(t, s.Key)).ToList(), label: s.Key);
+                    select new FilterItem(t, s.Key)).ToList(), name: s.Key);
             groups.AddRange(result);
             groups.Add(CreateFilterGroupFromSessionSummaries(sessionSummaries, (ISessionSummary s) => s.Identifier.ToString(), "Identifier"));
             groups.Add(CreateFilterGroupFromSessionSummaries(sessionSummaries, (ISessionSummary s) => s.StartTime.ToString(), "StartTime"));

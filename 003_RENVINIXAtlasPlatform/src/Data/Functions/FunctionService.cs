@@ -7,7 +7,6 @@ namespace RENVINIX.Atlas.Platform.Data.Functions
     using System.Reactive.Disposables;
     using System.Text;
 
-    using RENVINIX.Atlas.Api.Core.Delegates;
     using RENVINIX.Atlas.Api.Core.Diagnostics;
     using RENVINIX.Atlas.Api.Core.Signals;
     using RENVINIX.Atlas.Api.Core.System;
