@@ -338,14 +338,14 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
         /// <inheritdoc />
         public IReadOnlyList<ICanInstance> GetCanData(ushort busId, long startTime, long endTime)
         {
-            return this.session?.CanData.GetCanData(busId, startTime, endTime).Select(item => new CanInstance(item)).ToList().AsReadOnly();
+            return this.session?.CanData.GetCanData(busId, startTime, endTime).Select(item => new Platform.Data.CanInstance(item)).ToList().AsReadOnly();
         }
 
         /// <inheritdoc />
         public IReadOnlyList<ICanInstance> GetCanDataSamples(ushort busId, long startTime, SampleDirection direction)
         {
             // Exactly one sample is requested in the given direction from startTime.
-            return this.session?.CanData.GetCanDataSamples(busId, startTime, 1, direction == SampleDirection.Forward ? StepDirection.Forward : StepDirection.Reverse).Select(item => new CanInstance(item)).ToList().AsReadOnly();
+            return this.session?.CanData.GetCanDataSamples(busId, startTime, 1, direction == SampleDirection.Forward ? StepDirection.Forward : StepDirection.Reverse).Select(item => new Platform.Data.CanInstance(item)).ToList().AsReadOnly();
         }
 
         /// <inheritdoc />
@@ -687,7 +687,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
 
         private void HandleSessionDetailChangedEventOccurred(object sender, MESL.SqlRace.Domain.SessionDetailChangedEventArgs e)
         {
-            var sessionChangedEventArgs = new Api.Data.Sessions.SessionDetailChangedEventArgs(e.SessionKey, e.SessionDetailItem.Key, e.SessionDetailItem.Value);
+            var sessionChangedEventArgs = new Api.Data.Sessions.SessionDetailChangedEventArgs(e.SessionKey, e.SessionDetailItem.Key, e.SessionDetailItem.Value?.ToString());
             this.SessionDetailChanged?.Invoke(this, sessionChangedEventArgs);
         }
 
