@@ -8,6 +8,7 @@ using RENVINIX.Atlas.Api.Core.Diagnostics;
 using RENVINIX.Atlas.Api.Core.Sessions;
 using RENVINIX.Atlas.Api.Configuration;
 using RENVINIX.Atlas.Api.Search;
+using Expression = RENVINIX.Atlas.Api.Search.Expression;
 using RENVINIX.Atlas.Api.Presentation;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Data.Workflows;

@@ -159,7 +159,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
 				workbookName);
 
 			return this.fileSystemProvider.FolderExists(workbookBackupDirectoryLocation)
-			 && this.fileSystemProvider.GetDirectories(workbookBackupDirectoryLocation, recursive: false, includeSystemFolders: false).Any();
+			 && this.fileSystemProvider.GetDirectories(workbookBackupDirectoryLocation, false, false).Any();
 		}
 
 		private void CreateFolderWithWarningReadmeFile(string directoryPath)
@@ -179,7 +179,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
 		{
 			int numberOfBackupsPerWorkbook = this.GetNumberOfBackupsPerWorkbook();
 
-			var backupDirectories = this.fileSystemProvider.GetDirectories(workbookBackupDirectoryLocation, recursive: false, includeSystemFolders: false)
+			var backupDirectories = this.fileSystemProvider.GetDirectories(workbookBackupDirectoryLocation, false, false)
 									    .ToList();
 
 			bool deletionRequired = backupDirectories.Count > numberOfBackupsPerWorkbook;
@@ -251,7 +251,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
 		{
 			string backupLocation = backup.Path;
 
-			var backupContent = this.fileSystemProvider.GetFiles(backupLocation, null, recursive: false, includeSystemFolders: false, SearchOption.TopDirectoryOnly)
+			var backupContent = this.fileSystemProvider.GetFiles(backupLocation, null, false, false, SearchOption.TopDirectoryOnly)
 									 .ToList();
 
 			bool isUnexpectedFolderContent = backupContent.Count > 2

@@ -4,6 +4,7 @@ using System.Reactive.Concurrency;
 using System.Windows;
 using System.Windows.Threading;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using RENVINIX.Atlas.Api.Presentation;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf

@@ -41,7 +41,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.CommandSignalHandlers
                 // display.
                 var preparedDisplay = display.Clone(Owner.ScopeIdentity.Identity);
                 // The view model is disposed after the dialog, including when it cannot print.
-                using (var vm = displayFactory.CreateViewModel(preparedDisplay.DisplayType))
+                using (var vm = displayFactory.CreateViewModel(preparedDisplay.DisplayType) as IDisposable)
                 {
                     if (!(vm is IPrintableDisplayViewModel printableVM))
                     {

@@ -5,7 +5,6 @@ using RENVINIX.Atlas.Api.Presentation.ViewModels;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Configuration;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Properties;
 using RENVINIX.Atlas.Platform.Properties;
-using SELNEVO.Core.Runtime;
 
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Configuration

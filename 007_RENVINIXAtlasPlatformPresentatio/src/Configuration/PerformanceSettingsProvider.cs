@@ -185,12 +185,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Configuration
             // Every interval is re-read after any configuration save, and the event fires even
             // when nothing performance-related changed.
             var intervals = new MaximumUpdateIntervals(
-                waveformDataRequests: GetWaveformDataRequestsMaximumUpdateInterval(),
-                backfillDataRequests: GetBackfillDataRequestsUpdateInterval(),
-                statisticsDataRequests: GetStatisticsDataRequestsMaximumUpdateInterval(),
-                waveformDisplayRefresh: GetWaveformDisplayRefreshMaximumUpdateInterval(),
-                scatterplotDataRequests: GetScatterplotDataRequestsMaximumUpdateInterval(),
-                scatterplotDisplayRefresh: GetScatterplotDisplayRefreshMaximumUpdateInterval()
+                GetWaveformDataRequestsMaximumUpdateInterval(),
+                GetBackfillDataRequestsUpdateInterval(),
+                GetStatisticsDataRequestsMaximumUpdateInterval(),
+                GetWaveformDisplayRefreshMaximumUpdateInterval(),
+                GetScatterplotDataRequestsMaximumUpdateInterval(),
+                GetScatterplotDisplayRefreshMaximumUpdateInterval()
             );
 
             MaximumUpdateIntervalsChanged?.Invoke(this, new MaximumUpdateIntervalsChangedEventArgs(intervals));

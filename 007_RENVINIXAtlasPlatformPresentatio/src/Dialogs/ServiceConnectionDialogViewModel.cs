@@ -281,7 +281,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
         var cancellationToken = loginCancellationTokenSource.Token;
 
         var tokenInfo = await serviceAuthorization.ServiceLoginAsync(config, cancellationToken);
-        var token = tokenInfo.AccessToken;
+        var token = tokenInfo.token;
 
         // Storing the token goes through the controller, which raises its change event and
         // rebuilds the list.

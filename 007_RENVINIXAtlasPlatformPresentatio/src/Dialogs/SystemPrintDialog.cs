@@ -12,7 +12,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
     /// </summary>
     internal sealed class SystemPrintDialog : ISystemPrintSettings
     {
-        private PrintDialog printDialog;
+        private System.Windows.Controls.PrintDialog printDialog;
 
         /// <summary>
         /// Report 0 until RequestPrintSettings has created the dialog.
@@ -51,9 +51,9 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
             return printDialog.ShowDialog().Value;
         }
 
-        private static PrintDialog CreatePrintDialog()
+        private static System.Windows.Controls.PrintDialog CreatePrintDialog()
         {
-            var printDialog = new PrintDialog();
+            var printDialog = new System.Windows.Controls.PrintDialog();
             // Starts from the queue's default ticket before forcing landscape, so other defaults
             // are preserved.
             printDialog.PrintTicket = printDialog.PrintQueue.DefaultPrintTicket;

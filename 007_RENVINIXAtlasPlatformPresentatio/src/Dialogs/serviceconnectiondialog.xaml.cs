@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using RENVINIX.Atlas.Api.Data.DataSource;
-using RENVINIX.Atlas.Api.ReportPresentation.Input;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Dialogs;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs

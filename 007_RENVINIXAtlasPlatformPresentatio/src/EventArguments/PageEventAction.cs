@@ -1,5 +1,3 @@
-using RENVINIX.Atlas.Api.Model.Misc;
-
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.EventArguments;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using RENVINIX.Atlas.Api.Data.Parameters;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Extensions
 {

@@ -1,4 +1,11 @@
 using System.Reactive.Disposables;
+using RENVINIX.Atlas.Api.Core.Signals;
+using RENVINIX.Atlas.Api.Data;
+using RENVINIX.Atlas.Api.Data.Filter;
+using RENVINIX.Atlas.Api.Presentation.FilterProviders;
+using RENVINIX.Atlas.Api.Presentation.Workbooks;
+using RENVINIX.Atlas.Api.Signals;
+using RENVINIX.Atlas.Platform.Data.Filter;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.FilterProviders
 {

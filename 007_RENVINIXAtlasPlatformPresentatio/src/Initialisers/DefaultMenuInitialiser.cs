@@ -265,7 +265,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Initialisers
         {
             // Sends an empty OpenWorkbookDetails, leaving the choice of workbook to whatever
             // handles the signal.
-            signalBus.Send( new OpenWorkbook( details : new OpenWorkbookDetails() ) );
+            signalBus.Send( new OpenWorkbook( details : new OpenWorkbookDetails( filename : null ) ) );
         }
 
         private void SaveAsWorkbook()

@@ -5,7 +5,9 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using RENVINIX.Atlas.Api;
-using RENVINIX.Atlas.Api.Data.DataExchange.Transfer.ParameterTransfer;
+using RENVINIX.Atlas.Api.Core.Diagnostics;
+using RENVINIX.Atlas.Api.Core.Signals;
+using RENVINIX.Atlas.Api.Core.System;
 using RENVINIX.Atlas.Api.Data.Parameters;
 using RENVINIX.Atlas.Api.Diagnostics;
 using RENVINIX.Atlas.Api.Extensions;
@@ -49,8 +51,6 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.ParameterProperties
         private readonly CompositeDisposable disposables = new CompositeDisposable();
         private IView activeView;
         private string activeViewName;
-
-        private bool disposed;
 
         public ParameterPropertiesViewController(ILogger logger, ISignalBus signalBus, IViewFactory viewFactory, IDispatcherSchedulerProvider schedulerProvider, IActiveDisplayManager activeDisplayManager)
         {
@@ -114,20 +114,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.ParameterProperties
         /// The visible flag is cleared before unsubscribing, so an event that is still in flight
         /// returns early instead of showing the window.
         /// </summary>
-        protected override void Dispose(Boolean disposing)
+        protected override void OnDisposeManagedResources()
         {
-            if (!this.disposed)
-            {
-                if (disposing)
-                {
-                    // Dispose of managed resources.
-                    this.IsParameterPropertiesWindowVisible = false;
-                    this.UnsubscribeFromEvents();
-                    this.disposables.Dispose();
-                }
-
-                this.disposed = true;
-            }
+            // Dispose of managed resources.
+            this.IsParameterPropertiesWindowVisible = false;
+            this.UnsubscribeFromEvents();
+            this.disposables.Dispose();
         }
 
         /// <summary>

@@ -18,7 +18,6 @@ using RENVINIX.Atlas.Api.Presentation;
 using RENVINIX.Atlas.Api.Presentation.ParameterProperties;
 using RENVINIX.Atlas.Api.Presentation.ViewModels;
 using RENVINIX.Atlas.Api.Signals;
-using RENVINIX.Atlas.Api.Utility;
 using RENVINIX.Atlas.Platform.Data.Parameters;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Properties;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.PropertyGrid;

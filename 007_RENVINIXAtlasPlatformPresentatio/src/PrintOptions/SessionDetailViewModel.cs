@@ -1,6 +1,5 @@
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core.Presentation;
-using RENVINIX.Atlas.Api.DataProviders.AttributeProvider;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.PrintOptions;
 

@@ -28,6 +28,7 @@ using RENVINIX.Atlas.Api.Recorders;
 using RENVINIX.Atlas.Api.Signals;
 using RENVINIX.Atlas.Api.Status;
 using RENVINIX.Atlas.Api.Timers;
+using ITimer = RENVINIX.Atlas.Api.Timers.ITimer;
 using RENVINIX.Atlas.Platform.Diagnostics;
 using RENVINIX.Atlas.Platform.Interfaces;
 using RENVINIX.Atlas.Platform.Interfaces.Import;

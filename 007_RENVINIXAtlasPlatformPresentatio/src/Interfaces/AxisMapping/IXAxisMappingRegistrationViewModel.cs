@@ -1,15 +1,13 @@
-using System;
+using RENVINIX.Atlas.Api.AxisMapping;
 using RENVINIX.Atlas.Api.Presentation.ViewModels;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.AxisMapping
 {
     /// <summary>
-    /// One x-axis mapping plugin offered for selection.
+    /// One x-axis mapping plugin offered for selection; the selection window hands it back as
+    /// the chosen registration.
     /// </summary>
-    public interface IXAxisMappingRegistrationViewModel : IViewModel
+    public interface IXAxisMappingRegistrationViewModel : IViewModel, IXAxisMappingRegistration
     {
-        string Name { get; }
-        Guid UniqueId { get; }
-        Type XAxisMappingType { get; }
     }
 }

@@ -73,13 +73,13 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Configuration
         {
             // Defaults are stored as enum names, matching the getter fallbacks Top and Menu, so
             // Enum.TryParse reads them back.
-            configurationService.RegisterDefaultValue(configCategory: PlatformResources.ConfigurationGeneral,
-                configSubCategory: PlatformResources.ConfigurationSubCategoryTextSessionFormat,
-                configID: PlatformResources.ConfigurationTabStripSide, defaultValue: Side.Top.ToString(), storeAsSubKey: false);
+            configurationService.RegisterDefaultValue(PlatformResources.ConfigurationGeneral,
+                PlatformResources.ConfigurationSubCategoryTextSessionFormat,
+                PlatformResources.ConfigurationTabStripSide, Side.Top.ToString(), false);
 
             configurationService.RegisterDefaultValue(PlatformResources.ConfigurationGeneral,
                 PlatformResources.ConfigurationSubCategoryTextSessionFormat,
-                PlatformResources.ConfigurationTabOverflow, TabOverflowBehavior.Menu.ToString(), storeAsSubKey: false);
+                PlatformResources.ConfigurationTabOverflow, TabOverflowBehavior.Menu.ToString(), false);
         }
 
         public void WriteTabOverflowSetting(TabOverflowBehavior newTabOverflow)
@@ -90,7 +90,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Configuration
 
             configurationService.WriteValue(PlatformResources.ConfigurationGeneral,
                 PlatformResources.ConfigurationSubCategoryTextSessionFormat,
-                PlatformResources.ConfigurationTabOverflow, newTabOverflow.ToString(), storeAsSubKey: false);
+                PlatformResources.ConfigurationTabOverflow, newTabOverflow.ToString(), false);
 
             // Raised only after the write has been issued.
             TabOverflowChanged?.Invoke(this, new TabOverflowEventArgs(newTabOverflow));
@@ -104,7 +104,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Configuration
 
             configurationService.WriteValue(PlatformResources.ConfigurationGeneral,
                 PlatformResources.ConfigurationSubCategoryTextSessionFormat,
-                PlatformResources.ConfigurationTabStripSide, newTabStrip.ToString(), storeAsSubKey: false);
+                PlatformResources.ConfigurationTabStripSide, newTabStrip.ToString(), false);
 
             // Raised only after the write has been issued.
             TabStripSideChanged?.Invoke(this, new TabStripSideEventArgs(newTabStrip));

@@ -1,7 +1,6 @@
 using RENVINIX.Atlas.Api.Configuration;
 using RENVINIX.Atlas.Api.Data.DataSource;
 using RENVINIX.Atlas.Api.Presentation.Configuration;
-using RENVINIX.Atlas.Api.Presentation.DataSource;
 using RENVINIX.Atlas.Api.Presentation.ViewModels;
 using RENVINIX.Atlas.Api.Presentation.Windows;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using RENVINIX.Atlas.Api.Message;
 using RENVINIX.Atlas.Api.Presentation.Dialogs;
 using RENVINIX.Atlas.Api.Presentation.Windows;
 using Point = System.Windows.Point;

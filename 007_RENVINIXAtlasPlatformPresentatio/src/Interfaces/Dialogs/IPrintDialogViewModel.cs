@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using RENVINIX.Atlas.Api.Presentation;
-using RENVINIX.Atlas.Api.Presentation.Printing;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Dialogs
 {

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Presentation.Commands;
 using RENVINIX.Atlas.Api.Presentation.Windows;
-using RENVINIX.Atlas.Api.Presentation.WorkbookContext;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Dialogs
 {

@@ -1,9 +1,6 @@
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Data.DataSource;
-using RENVINIX.Atlas.Api.Message;
 using RENVINIX.Atlas.Api.Presentation.Dialogs;
-using RENVINIX.Atlas.Api.Presentation.Generic;
-using RENVINIX.Atlas.Api.Presentation.Generic.Validation;
 using RENVINIX.Atlas.Api.Presentation.Views;
 using RENVINIX.Atlas.Api.Presentation.Windows;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs;

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using RENVINIX.Atlas.Api.Message;
 using RENVINIX.Atlas.Api.Presentation.Dialogs;
 using RENVINIX.Atlas.Api.Presentation.Windows;
 

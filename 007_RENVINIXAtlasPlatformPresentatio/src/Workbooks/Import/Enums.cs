@@ -10,6 +10,14 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
         Value = 2
     }
 
+    /// <summary>
+    /// Whether a display's values restart on each lap; imported displays start with it off.
+    /// </summary>
+    internal enum DisplayResetPerLap
+    {
+        Off = 0
+    }
+
     internal enum GridSize
     {
         None = 0,
