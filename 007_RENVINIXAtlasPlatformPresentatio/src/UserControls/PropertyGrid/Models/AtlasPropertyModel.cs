@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using ActiproSoftware.Windows.Controls.Grids;
 using ActiproSoftware.Windows.Controls.Grids.PropertyData;
+using ActiproSoftware.Windows.Controls.Grids.PropertyEditors;
 using RENVINIX.Atlas.Api;
 
 using RENVINIX.Atlas.Api.Presentation;
