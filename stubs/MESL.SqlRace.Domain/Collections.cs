@@ -65,7 +65,7 @@ namespace MESL.SqlRace.Domain.Collections
         }
 
         /// <summary>Replaces the items matching <paramref name="match"/> by <paramref name="item"/>, or adds it when none match.</summary>
-        public void Overwrite(T item, Func<T, bool> match)
+        public virtual void Overwrite(T item, Func<T, bool> match)
         {
             List<T> removed;
             lock (this.SyncRoot)
@@ -206,6 +206,18 @@ namespace MESL.SqlRace.Domain.Collections
             }
         }
 
+        /// <summary>Replaces the matching lap; the new lap keeps the id of the lap it replaces.</summary>
+        public override void Overwrite(Lap item, Func<Lap, bool> match)
+        {
+            var replaced = this.FirstOrDefault(match);
+            if (replaced != null)
+            {
+                item.LapId = replaced.LapId;
+            }
+
+            base.Overwrite(item, match);
+        }
+
         public override void Add(Lap item)
         {
             Lap previous = this.Where(l => l.StartTime < item.StartTime).OrderBy(l => l.StartTime).LastOrDefault();
@@ -216,6 +228,11 @@ namespace MESL.SqlRace.Domain.Collections
 
             lock (this.SyncRoot)
             {
+                if (this.Any(l => l.LapId == item.LapId && !ReferenceEquals(l, item)))
+                {
+                    item.LapId = this.Max(l => l.LapId) + 1;
+                }
+
                 var index = 0;
                 while (index < base.Count && base[index].StartTime <= item.StartTime)
                 {

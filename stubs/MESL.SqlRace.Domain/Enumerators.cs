@@ -4,9 +4,7 @@ namespace MESL.SqlRace.Enumerators
     public enum EventPriorityType
     {
         Unknown,
-        Low,
         Normal,
-        Medium,
         High,
         Critical
     }
@@ -21,8 +19,7 @@ namespace MESL.SqlRace.Enumerators
     public enum ByteOrderType
     {
         Unknown,
-        BigEndian,
-        LittleEndian
+        BigEndian
     }
 
     public enum SampleModeType
@@ -35,15 +32,6 @@ namespace MESL.SqlRace.Enumerators
 
     public enum DataType
     {
-        Unknown,
-        Signed8Bit,
-        Unsigned8Bit,
-        Signed16Bit,
-        Unsigned16Bit,
-        Signed32Bit,
-        Unsigned32Bit,
-        Signed64Bit,
-        Unsigned64Bit,
         FloatingPoint32Bit,
         Float64,
         FloatingPoint64Bit = Float64
@@ -54,13 +42,13 @@ namespace MESL.SqlRace.Domain.Infrastructure.DataPipeline
 {
     using System;
 
+    /// <summary>How statistics treat repeated values and the end of the range; the values match the client's option flags, which it casts to these.</summary>
     [Flags]
     public enum StatisticOption
     {
-        None = 0,
-        IgnoreDuplicates = 1,
-        TreatDuplicatesAsOneValue = 2,
-        IncludeInterpolatedEndPoint = 4
+        IgnoreDuplicates = 1 << 16,
+        IncludeInterpolatedEndPoint = 1 << 17,
+        TreatDuplicatesAsOneValue = 1 << 22
     }
 }
 
@@ -69,7 +57,6 @@ namespace MESL.SqlRace.Domain
     public enum ChannelDataSourceType
     {
         RowData,
-        Periodic,
         InMemory,
         InMemorySubSampled,
         Synchro,
@@ -82,23 +69,22 @@ namespace MESL.SqlRace.Domain
         Intermediate
     }
 
+    /// <summary>Where a session is in its life; the states the library sets have the values of the client's session states.</summary>
     public enum SessionState
     {
-        Unknown,
-        NotStarted,
-        Live,
-        Open,
-        Recording,
-        RecordingComplete,
-        RecordingInterrupted,
-        Historical,
-        Closed,
-        Failed
+        Live = 0,
+        Historical = 2,
+        Failed = 7,
+        NotStarted = 8,
+        Unknown = 12,
+        Open = 13,
+        Recording = 14,
+        RecordingInterrupted = 15,
+        Closed = Historical
     }
 
     public enum CompositeSessionMode
     {
-        Single,
         MultiSession,
         MultiLap,
         LinkedSessions,
@@ -122,6 +108,7 @@ namespace MESL.SqlRace.Domain
         SessionCreated,
         SessionClosed,
         ConfigurationProcessed,
+        NewDataArrived,
         IndexFileSessionIndexed,
         IndexFileSessionCompleted,
         IndexFileSessionDeletedInIndex,

@@ -409,7 +409,17 @@ namespace MESL.SqlRace.Domain
                 this.watchers[root] = watcher;
             }
 
-            System.Threading.Tasks.Task.Run(() => this.index.IndexFolder(root, processSubFolders, CancellationToken.None));
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                try
+                {
+                    this.index.IndexFolder(root, processSubFolders, CancellationToken.None);
+                }
+                catch (Exception exception)
+                {
+                    Log.Warn(exception, "Indexing failed for folder " + root);
+                }
+            });
         }
 
         public void RemovePath(string folder)
@@ -463,12 +473,13 @@ namespace MESL.SqlRace.Domain
 
 namespace MESL.SqlRace.Domain.SessionProcessing
 {
+    /// <summary>Steps of reading a folder of session files; the values match the client's processing statuses.</summary>
     public enum SessionProcessingStatus
     {
-        CalculatingSessionKeysToProcess,
-        LoadingUnprocessedSessions,
-        CachingNewSessionData,
-        RemovingStaleCacheEntries
+        LoadingUnprocessedSessions = 2,
+        RemovingStaleCacheEntries = 4,
+        CachingNewSessionData = 6,
+        CalculatingSessionKeysToProcess = 7
     }
 
     public class SessionProcessingStatusUpdate

@@ -57,9 +57,19 @@ namespace MESL.SqlRace.Domain
             }
         }
 
+        /// <summary>The SQLite file a connection string names; null for one that names no file or another database engine.</summary>
         public static string GetDataSource(string connectionString)
         {
             if (string.IsNullOrWhiteSpace(connectionString))
+            {
+                return null;
+            }
+
+            var parts = connectionString.Split(';').Select(p => p.Split(new[] { '=' }, 2)).Where(p => p.Length == 2)
+                                        .Select(p => (Name: p[0].Trim().Replace(" ", string.Empty), Value: p[1].Trim())).ToList();
+            var engine = parts.FirstOrDefault(p => p.Name.Equals("DbEngine", StringComparison.OrdinalIgnoreCase)).Value;
+            if ((engine != null && !engine.Equals("SQLite", StringComparison.OrdinalIgnoreCase)) ||
+                parts.Any(p => p.Name.Equals("InitialCatalog", StringComparison.OrdinalIgnoreCase) || p.Name.Equals("Database", StringComparison.OrdinalIgnoreCase)))
             {
                 return null;
             }
@@ -343,6 +353,25 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
                 {
                     Execute(connection, transaction, "INSERT INTO can_data (session_key, bus_id, can_id, timestamp, message, is_received) VALUES ($key, $bus, $can, $time, $message, $received)",
                         ("$key", key), ("$bus", (long)can.BusId), ("$can", (long)can.CanId), ("$time", can.Timestamp), ("$message", can.Message), ("$received", (long)can.IsReceived));
+                }
+
+                transaction.Commit();
+            }
+        }
+
+        /// <summary>Replaces the stored items of a session.</summary>
+        public void SaveItems(SessionKey key, IEnumerable<SessionDataItem> items)
+        {
+            lock (this.writeLock)
+            {
+                using var connection = this.Open(false);
+                using var transaction = connection.BeginTransaction();
+                Execute(connection, transaction, "DELETE FROM session_items WHERE session_key = $key", ("$key", key.ToString()));
+                foreach (var item in items)
+                {
+                    var (type, text) = EncodeValue(item.Value);
+                    Execute(connection, transaction, "INSERT INTO session_items (session_key, name, value_type, value) VALUES ($key, $name, $type, $value)",
+                        ("$key", key.ToString()), ("$name", item.Name), ("$type", type), ("$value", text));
                 }
 
                 transaction.Commit();
