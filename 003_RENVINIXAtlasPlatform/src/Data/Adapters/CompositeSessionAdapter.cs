@@ -176,7 +176,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
 
         public uint TeamId => compositeSession.PrimarySession.TeamId;
 
-        public SessionState State => compositeSession.State;
+        public Api.Data.Sessions.SessionState State => compositeSession.State.ToAtlasSessionState();
 
         public void AddOrUpdateMarker(IMarker marker, SessionKey sessionKey)
         {

@@ -243,7 +243,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
 
                 var state = this.session.State;
 
-                return state;
+                return state.ToAtlasSessionState();
             }
         }
 
@@ -725,7 +725,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
 
         private void HandleSessionStatusChangedEventOccurred(object sender, SessionStatusChangedEventArgs eventArgs)
         {
-            var sessionChangedEventArgs = new SessionStateChangedEventArgs(eventArgs.SessionState, eventArgs.SessionKey);
+            var sessionChangedEventArgs = new SessionStateChangedEventArgs(eventArgs.SessionState.ToAtlasSessionState(), eventArgs.SessionKey);
             this.SessionStateChanged?.Invoke(this, sessionChangedEventArgs);
 
             // The 'Sync' event the client sends out when in play mode will have data containing some additional updates, mostly Markers,

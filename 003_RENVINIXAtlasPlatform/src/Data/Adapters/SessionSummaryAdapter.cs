@@ -34,7 +34,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
             this.StartTime = sessionSummary.StartTime;
             this.EndTime = sessionSummary.EndTime;
             this.SessionType = sessionSummary.SessionType;
-            this.State = sessionSummary.State;
+            this.State = sessionSummary.State.ToAtlasSessionState();
             this.StateText = sessionSummary.State.ToString();
             this.TimeOfRecording = sessionSummary.TimeOfRecording;
             this.VersionUsedToRecord = sessionSummary.VersionUsedToRecord;
@@ -83,7 +83,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
 
         public long StartTime { get; }
 
-        public SessionState State { get; }
+        public Api.Data.Sessions.SessionState State { get; }
 
         public string StateText { get; }
 
@@ -95,7 +95,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
         {
             // While a session is recording, its connection string is read live from the concrete
             // summary and not from the copy taken at construction.
-            if (this.State == SessionState.Recording && this.SessionSummary is SessionSummary recordingSummary)
+            if (this.SessionSummary.State == MESL.SqlRace.Domain.SessionState.Recording && this.SessionSummary is SessionSummary recordingSummary)
             {
                 return recordingSummary.GetConnectionString();
             }

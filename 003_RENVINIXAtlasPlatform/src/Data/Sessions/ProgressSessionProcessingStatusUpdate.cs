@@ -3,6 +3,7 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
     using RENVINIX.Atlas.Api.Data.Sessions;
     using MESL.SqlRace.Domain.SessionProcessing;
     using System;
+    using SessionProcessingStatus = RENVINIX.Atlas.Api.Data.Sessions.SessionProcessingStatus;
 
     internal sealed class ProgressSessionProcessingStatusUpdate : IProgressSessionProcessingStatusUpdate, ISqlRaceWrapper<System.IProgress<SessionProcessingStatusUpdate>>
     {
@@ -28,7 +29,8 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
 
         private void HandleSessionProcessingStatusUpdate(SessionProcessingStatusUpdate update)
         {
-            SessionProcessingStatus status = update.Status;
+            // The library numbers its statuses like the client does.
+            var status = (SessionProcessingStatus)update.Status;
 
             // Each status with file counts is cast to its own update type to read those counts. A
             // mismatched type throws InvalidCastException.
