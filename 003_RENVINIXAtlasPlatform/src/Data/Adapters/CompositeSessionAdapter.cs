@@ -438,7 +438,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
 
         private void HandleSessionDetailChanged(object sender, MESL.SqlRace.Domain.SessionDetailChangedEventArgs e)
         {
-            SessionDetailChanged?.Invoke(this, new Api.Data.Sessions.SessionDetailChangedEventArgs(e.SessionKey, e.SessionDetailItem.Key, e.SessionDetailItem.Value));
+            SessionDetailChanged?.Invoke(this, new Api.Data.Sessions.SessionDetailChangedEventArgs(e.SessionKey, e.SessionDetailItem.Key, e.SessionDetailItem.Value?.ToString()));
         }
 
         private void HandleSessionNotAvailableOccurred(object sender, MESL.SqlRace.Domain.SessionNotAvailableEventArgs e)

@@ -203,7 +203,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
                 {
                     // Formats as minutes, seconds and milliseconds followed by a literal "f", for
                     // example "01:23.456f".
-                    this.Properties["Fastest Lap"] = $"{fastestLap.LapTime.GetValueOrDefault().ToDateTime():mm:ss.fff}f";
+                    this.Properties["Fastest Lap"] = $"{fastestLap.LapTime.GetValueOrDefault().ToDateTime(DateTime.MinValue):mm:ss.fff}f";
                 }
             }
 
