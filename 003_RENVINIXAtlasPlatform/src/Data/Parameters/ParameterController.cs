@@ -77,7 +77,6 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
         private IDataRange statisticsRequestLapRange;
         private IDataRange statisticsRequestSessionRange;
         private ConcurrentDictionary<StatisticLevel, IStatistics> statistics = new ConcurrentDictionary<StatisticLevel, IStatistics>();
-        private ColorMode colorMode;
 
         public ParameterController(
             ILogger logger,
@@ -257,7 +256,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
         /// parameter keep separate data.
         /// </summary>
         public string FilteredIdentifier =>
-            EqualityComparer<FilterType>.Default.Equals(FilterType, default)
+            FilterType == FilterType.None
                 ? Identifier
                 : string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}", Identifier, FilterType, FilterFrequency);
 
@@ -914,10 +913,9 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 
         public void SetColorMode(ColorMode colorMode, AtlasColor color = default)
         {
-            this.colorMode = colorMode;
-            // An explicit colour is taken as given; without one the controller goes back to the
-            // colour it was created with.
-            Color = color == default(AtlasColor) ? defaultColor : color;
+            // A custom colour is taken as given; the default mode goes back to the colour the
+            // controller was created with.
+            Color = colorMode == ColorMode.Custom && color != default(AtlasColor) ? color : defaultColor;
         }
 
         public void SetDataResult(IDataResult result)

@@ -321,7 +321,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
             var synchronised = controllers.Count(p => p.IsUnderlyingParameterAvailable);
             if (controllers.Count > 0 && synchronised == controllers.Count)
             {
-                return ParameterSynchronizationType.Full;
+                return ParameterSynchronizationType.Synchronized;
             }
 
             return synchronised > 0 ? ParameterSynchronizationType.Partial : ParameterSynchronizationType.None;
