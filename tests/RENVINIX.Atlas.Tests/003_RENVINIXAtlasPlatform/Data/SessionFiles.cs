@@ -26,7 +26,7 @@ internal static class SessionFiles
     /// </summary>
     public static (string File, SessionKey Key) Write(string folder, string identifier = "Run 1", string file = null)
     {
-        file ??= Path.Combine(folder, identifier.Replace(' ', '_') + ".ssndb");
+        file ??= Path.Combine(folder, identifier.Replace(' ', '_') + ".ssn2");
         var key = SessionKey.NewKey();
         var manager = SessionManager.CreateSessionManager();
         var client = manager.CreateSession(ConnectionString(file), key, identifier, new DateTime(2026, 12, 13), "Session");
