@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using RENVINIX.Atlas.Api.Core;
 using RENVINIX.Atlas.Api.Model;
@@ -8,7 +9,7 @@ namespace RENVINIX.Atlas.Api.Presentation.ViewModels
   /// <summary>
   /// One coloured band of a colour bar, keyed by Identifier.
   /// </summary>
-  public interface IColorBarSegmentViewModel
+  public interface IColorBarSegmentViewModel : INotifyPropertyChanged
   {
     AtlasColor Color { get; set; }
     int DecimalPlaces { get; }

@@ -22,6 +22,15 @@ public static class NanosecondExtensions
         return epochDate.AddMilliseconds(nanoseconds / NanosecondsPerMillisecond);
     }
 
+    /// <summary>
+    /// Counts from DateTime.MinValue, so a duration such as a lap time formats as its own minutes
+    /// and seconds.
+    /// </summary>
+    public static DateTime ToDateTime(this long nanoseconds)
+    {
+        return ToDateTime(nanoseconds, DateTime.MinValue);
+    }
+
     public static long ToNanoseconds(this DateTime time)
     {
         // DateTime ticks count from year 1, so the result is nanoseconds since then, at 100 ns per

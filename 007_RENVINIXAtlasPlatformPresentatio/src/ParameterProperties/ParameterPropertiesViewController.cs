@@ -216,7 +216,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.ParameterProperties
 
             // Give the tool window a new unique id on every call.
             var viewId = Guid.NewGuid();
-            var toolWindowDetails = new ShowToolWindowDetails(viewId,
+            var toolWindowDetails = new ToolWindowDetails(viewId,
                                                               view,
                                                               this.parameterPropertiesViewTypeName,
                                                               Properties.PresentationResources.ParameterPropertiesTitle);
