@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using RENVINIX.Atlas.Api.Extensions;
 using RENVINIX.Atlas.Api.Presentation.Commands;
-using RENVINIX.Atlas.Api.Reports.Parameter;
-using RENVINIX.Atlas.Api.TypeExtensions;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Dialogs;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Properties;
 
