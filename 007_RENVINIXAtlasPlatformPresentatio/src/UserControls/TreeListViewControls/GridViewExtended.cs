@@ -17,6 +17,8 @@ using RENVINIX.Atlas.Platform.Presentation.Wpf.Converters;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.Loading;
 using Color = System.Windows.Media.Color;
 using Image = System.Windows.Controls.Image;
+using static System.Windows.FrameworkElement;
+using static System.Windows.UIElement;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.TreeListViewControls
 {
@@ -311,7 +313,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.TreeListViewCont
                 {
                     // The pin icon applies only to the summary grid. Otherwise a pinned column
                     // falls through to the later branches.
-                    newColumn.CellTemplate = CreateImageCellTemplate("pack://application:,,,/RENVINIX.Atlas.Plugins.SessionBrowser;component/Resources/Images/MetroDark/Pin16x16.png", nameof(ClosedSessionInformation.IsPinned));
+                    newColumn.CellTemplate = CreateImageCellTemplate("pack://application:,,,/RENVINIX.Atlas.Plugins.SessionBrowser;component/Resources/Images/MetroDark/Pin16x16.png", "IsPinned");
                 }
                 else if (column.IsActiveColumn && !IsSummaryGrid)
                 {
@@ -366,7 +368,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.TreeListViewCont
                         loaderLineElement.SetBinding(LoaderLine.IndicatorColorProperty, indicatorColorBinding);
 
                         // the IsLoaing property of the grid should bind its children showing/loading status.IsLoading property.
-                        const string IsLoadingPropertyName = nameof(Session.IsLoading);
+                        const string IsLoadingPropertyName = "IsLoading";
                         var isLoaderLineVisibleBinding = new Binding("[" + IsLoadingPropertyName + "]")
                         {
                             Converter = new BooleanToVisibilityConverter()
@@ -440,7 +442,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.TreeListViewCont
                     cellTemplateProgressBarFactory.SetValue(ProgressBar.MaximumProperty, 100.0);
                     var fillBrush = new SolidColorBrush(Colors.Gray);
                     cellTemplateProgressBarFactory.SetValue(Control.ForegroundProperty, fillBrush);
-                    const string IsExportingPropertyName = nameof(ClosedSessionInformation.IsExporting);
+                    const string IsExportingPropertyName = "IsExporting";
                     var isExportingBinding = new Binding("[" + IsExportingPropertyName + "]")
                     {
                         Converter = new BooleanToVisibilityConverter()
@@ -448,7 +450,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.TreeListViewCont
 
                     cellTemplateProgressBarFactory.SetBinding(VisibilityProperty, isExportingBinding);
 
-                    var progressBarBinding = new Binding("[" + nameof(ClosedSessionInformation.ExportProgress) + "]")
+                    var progressBarBinding = new Binding("[" + "ExportProgress" + "]")
                     {
                         Mode = BindingMode.OneWay
                     };
