@@ -402,6 +402,14 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
                     return SessionCompareMode.Average;
                 case MESL.SqlRace.Domain.SessionCompareMode.Automatic:
                     return SessionCompareMode.Automatic;
+                case MESL.SqlRace.Domain.SessionCompareMode.None:
+                    return SessionCompareMode.None;
+                case MESL.SqlRace.Domain.SessionCompareMode.Overlay:
+                    return SessionCompareMode.Overlay;
+                case MESL.SqlRace.Domain.SessionCompareMode.Delta:
+                    return SessionCompareMode.Delta;
+                case MESL.SqlRace.Domain.SessionCompareMode.SummaryAlignedLap:
+                    return SessionCompareMode.StartGridLaps;
             }
 
             // Any compare mode not mapped above throws.
