@@ -52,6 +52,7 @@ namespace RENVINIX.Atlas.Platform.Controllers
 
 			switch (timebaseSource)
 			{
+				case TimebaseSource.Initial:
 				case TimebaseSource.Fastest:
 				{
 					// Only the first lap flagged fastest is used; with none, the shortest lap is
