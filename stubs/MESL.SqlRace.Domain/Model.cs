@@ -293,7 +293,7 @@ namespace MESL.SqlRace.Domain
 
         public string ApplicationName { get; set; }
 
-        public int BitShift { get; set; }
+        public short BitShift { get; set; }
 
         public ByteOrderType ByteOrder { get; set; } = ByteOrderType.Unknown;
 
@@ -301,13 +301,13 @@ namespace MESL.SqlRace.Domain
 
         public string ConversionFunctionName { get; set; }
 
-        public ulong DataBitMask { get; set; } = ulong.MaxValue;
+        public uint DataBitMask { get; set; } = uint.MaxValue;
 
-        public ulong ErrorBitmask { get; set; }
+        public uint ErrorBitmask { get; set; }
 
         public string FormatOverride { get; set; }
 
-        public IList<string> GroupIdentifiers { get; set; } = new List<string>();
+        public IReadOnlyList<string> GroupIdentifiers { get; set; } = new List<string>();
 
         public double MaximumValue { get; set; }
 
@@ -380,7 +380,7 @@ namespace MESL.SqlRace.Domain
             var (timestamps, raw) = session.GetChannelData(this.ChannelIds[0]).Snapshot();
             var conversion = string.IsNullOrEmpty(this.ConversionFunctionName) ? null : session.GetConversion(this.ConversionFunctionName);
             var values = new double[raw.Length];
-            var masked = this.DataBitMask != ulong.MaxValue || this.BitShift != 0;
+            var masked = this.DataBitMask != uint.MaxValue || this.BitShift != 0;
             for (var i = 0; i < raw.Length; i++)
             {
                 var value = raw[i];
@@ -422,7 +422,7 @@ namespace MESL.SqlRace.Domain
             this.WarningMaximumValue = warningMax;
             this.WarningMinimumValue = warningMin;
             this.ConversionFunctionName = conversionIdentifier;
-            this.GroupIdentifiers = preferredParameterGroups ?? new List<string>();
+            this.GroupIdentifiers = preferredParameterGroups?.ToList() ?? new List<string>();
             this.ApplicationName = applicationGroupIdentifier;
         }
 
@@ -449,7 +449,7 @@ namespace MESL.SqlRace.Domain
             this.WarningMaximumValue = warningMax;
             this.WarningMinimumValue = warningMin;
             this.ConversionFunctionName = conversionIdentifier;
-            this.GroupIdentifiers = preferredParameterGroups ?? new List<string>();
+            this.GroupIdentifiers = preferredParameterGroups?.ToList() ?? new List<string>();
             this.ApplicationName = applicationGroupIdentifier;
             this.FormatOverride = formatOverride;
         }

@@ -789,15 +789,15 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
 
             public string ApplicationName { get; set; }
 
-            public int BitShift { get; set; }
+            public short BitShift { get; set; }
 
             public ByteOrderType ByteOrder { get; set; }
 
             public string ConversionFunctionName { get; set; }
 
-            public ulong DataBitMask { get; set; }
+            public uint DataBitMask { get; set; }
 
-            public ulong ErrorBitmask { get; set; }
+            public uint ErrorBitmask { get; set; }
 
             public string FormatOverride { get; set; }
 

@@ -755,6 +755,13 @@ namespace RENVINIX.Atlas.Platform.Controllers
 
       return parameter;
     }
+    public string GetParameterWithoutConsiderAppId(string name)
+    {
+      // The application part after ':' is ignored on both sides; the first identifier whose name
+      // part matches is returned, or null.
+      var baseName = name?.Split(':')[0];
+      return this.parametersByIdentifier.Keys.FirstOrDefault(identifier => string.Equals(identifier.Split(':')[0], baseName, StringComparison.Ordinal));
+    }
     public IEnumerable<string> GetParameterIdentifiers()
     {
       return this.parametersByIdentifier.Keys;

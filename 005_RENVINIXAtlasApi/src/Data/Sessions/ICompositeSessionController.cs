@@ -157,6 +157,8 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
 		ILap GetLapUnderCurrentPoint();
 		ILap GetLapUnderPoint(long timestamp);
 		IParameter GetParameterByIdentifier(string identifier);
+
+		string GetParameterWithoutConsiderAppId(string name);
 		IEnumerable<string> GetParameterIdentifiers();
 		IList<IParameter> GetParametersForGroup(string groupIdentifier);
 		IDataRange GetReferenceDataRange();
