@@ -1,0 +1,47 @@
+namespace RENVINIX.Atlas.Tests.Platform.Data;
+
+using Autofac;
+using RENVINIX.Atlas.Api.AxisMapping;
+using RENVINIX.Atlas.Api.Presentation.Configuration;
+using RENVINIX.Atlas.Api.Presentation.Displays;
+using RENVINIX.Atlas.Api.Presentation.Workbooks;
+using RENVINIX.Atlas.Platform;
+using RENVINIX.Atlas.Platform.Interfaces.Data.Adapters;
+using RENVINIX.Atlas.Tests.Api;
+
+/// <summary>
+/// The program's container (Bootstrapper.Run(false), once per test run: it may be built only once a
+/// process) with what SqlRaceInitialiser sets up once the licensed core has started: the session
+/// manager, the file session manager and the watcher.
+/// </summary>
+internal static class ProgramServices
+{
+    private static readonly Lazy<IContainer> Services = new(Build);
+
+    public static T Resolve<T>() => Services.Value.Resolve<T>();
+
+    private static IContainer Build()
+    {
+        var bootstrapper = new TestBootstrapper();
+        // The presentation part (WPF, not loadable here) adds the workbook, display, performance
+        // and x-axis mapping services the data layer takes.
+        bootstrapper.ContainerConfigured += (_, builder) =>
+        {
+            builder.RegisterInstance(Fake<IWorkbookService>.Create().Object);
+            builder.RegisterInstance(Fake<IActiveDisplayManager>.Create().Object);
+            builder.RegisterInstance(Fake<IXAxisMappingsController>.Create().Object);
+            builder.RegisterInstance(Fake<IPerformanceSettingsProvider>.Create().Object);
+        };
+        bootstrapper.Run(false);
+        var services = bootstrapper.Services;
+        services.Resolve<ISessionManagerAdapter>().InitialiseSessionManager();
+        services.Resolve<IFileSessionManagerAdapter>().InitialiseFileSessionManager();
+        services.Resolve<IFileSessionWatcherAdapter>().InitialiseFileSessionWatcher();
+        return services;
+    }
+
+    private sealed class TestBootstrapper : Bootstrapper
+    {
+        public IContainer Services => this.Container;
+    }
+}
