@@ -2,11 +2,14 @@ namespace RENVINIX.Atlas.Tests.Platform.Data;
 
 using Autofac;
 using RENVINIX.Atlas.Api.AxisMapping;
+using RENVINIX.Atlas.Api.Core.Sessions;
+using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Presentation.Configuration;
 using RENVINIX.Atlas.Api.Presentation.Displays;
 using RENVINIX.Atlas.Api.Presentation.Workbooks;
 using RENVINIX.Atlas.Platform;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Adapters;
+using RENVINIX.Atlas.Platform.Interfaces.Data.Sessions;
 using RENVINIX.Atlas.Tests.Api;
 
 /// <summary>
@@ -19,6 +22,33 @@ internal static class ProgramServices
     private static readonly Lazy<IContainer> Services = new(Build);
 
     public static T Resolve<T>() => Services.Value.Resolve<T>();
+
+    /// <summary>Loads a session file into a new compare set through the session service.</summary>
+    public static async Task<ICompositeSessionController> LoadFileAsync(string file)
+    {
+        var sessions = Resolve<ISessionService>();
+        var summary = Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
+        var set = sessions.AddCompositeSessionContainer();
+        var loaded = new TaskCompletionSource<ICompositeSessionController>();
+        EventHandler<CompositeSessionControllerEventArgs> handler = (_, e) =>
+        {
+            if (e.CompositeSessionContainerController == set)
+            {
+                loaded.TrySetResult(e.CompositeSessionController);
+            }
+        };
+        sessions.CompositeSessionLoaded += handler;
+        try
+        {
+            var request = Resolve<ISessionLoadRequestFactory>().Create(set.InstanceIdentifier, CompositeSessionIdentifier.Empty, summary, new FileSessionLoadRequestContext(file));
+            Assert.True(sessions.QueueSessionLoadRequest(request, new List<string>()));
+            return await loaded.Task.WaitAsync(TimeSpan.FromSeconds(20));
+        }
+        finally
+        {
+            sessions.CompositeSessionLoaded -= handler;
+        }
+    }
 
     private static IContainer Build()
     {

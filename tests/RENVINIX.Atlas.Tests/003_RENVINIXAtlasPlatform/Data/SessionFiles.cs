@@ -40,7 +40,7 @@ internal static class SessionFiles
         config.AddChannel(new Channel(2, "nEngine", 500_000_000, DataType.Float64, ChannelDataSourceType.RowData));
         config.AddParameter(new Parameter("vCar:Chassis", "vCar", "Car speed", 400, 0, 350, 0, 0, 0xFFFFFFFF, 0, "CONV_kph", new List<string> { "Speeds" }, 1, "Chassis"));
         config.AddParameter(new Parameter("nEngine:Chassis", "nEngine", "Engine speed", 20000, 0, 18000, 0, 0, 0xFFFFFFFF, 0, "CONV_kph", new List<string> { "Speeds" }, 2, "Chassis"));
-        config.AddEventDefinitions(new[] { new EventDefinition(7, "Pit limiter", EventPriorityType.High, new List<string>(), "Chassis") });
+        config.AddEventDefinitions(new[] { new EventDefinition(7, "Pit limiter", EventPriorityType.High, new List<string> { "CONV_kph" }, "Chassis") });
         config.Commit();
 
         session.LapCollection.Add(new Lap(Start, 1, 0, "Out lap", false));
