@@ -16,7 +16,7 @@ public class FunctionServiceTests
         function.Name = name;
         function.FunctionFolder = SessionFiles.NewFolder();
         function.AddInputParameterIdentifiers("vCar:Chassis");
-        function.AddOutputParameterDefinition(new FunctionOutputParameterDefinition { Name = name });
+        function.AddOutputParameterDefinition(new FunctionOutputParameterDefinition { Name = name, Description = name, ApplicationName = new FunctionConstants().FunctionsApplication });
         ((IFdlFunctionImplementationDefinition)function.ImplementationDefinition).FunctionCode = code;
         return function;
     }

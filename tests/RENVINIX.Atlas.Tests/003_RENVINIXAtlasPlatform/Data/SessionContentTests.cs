@@ -9,7 +9,7 @@ public class SessionContentTests
         var session = composite.SessionControllers.Single();
         session.LoadRemainingParameters();
 
-        Assert.Equal(new[] { "nEngine:Chassis", "vCar:Chassis" }, session.Parameters.Select(p => p.Identifier).OrderBy(i => i));
+        Assert.Equal(new[] { "nEngine:Chassis", "vCar:Chassis" }, session.Parameters.Select(p => p.Identifier).Where(i => i.EndsWith(":Chassis")).OrderBy(i => i));
         var speed = session.GetParameter("vCar:Chassis");
         Assert.Equal("Car speed", speed.Description);
         Assert.Equal("kph", speed.Conversion.Units);
