@@ -10,6 +10,12 @@ using RENVINIX.Atlas.Platform.Diagnostics;
 using RENVINIX.Atlas.Platform.FileSystem;
 using RENVINIX.Atlas.Platform.Services;
 using RENVINIX.Atlas.Api.Core.Autofac;
+using RENVINIX.Atlas.Api.Search;
+using RENVINIX.Atlas.Platform.Aliasing;
+using RENVINIX.Atlas.Platform.Interfaces;
+using RENVINIX.Atlas.Platform.Modules;
+using RENVINIX.Atlas.Platform.Search;
+using RENVINIX.Atlas.Platform.Interfaces.FileSystem;
 
 namespace RENVINIX.Atlas.Tests.Platform
 {
@@ -21,14 +27,14 @@ namespace RENVINIX.Atlas.Tests.Platform
     {
         private readonly bool ownsRoot;
 
-        public PlatformContainer()
-            : this(Path.Combine(Path.GetTempPath(), "atlas-tests-" + Guid.NewGuid().ToString("N")))
+        public PlatformContainer(Action<ContainerBuilder> register = null)
+            : this(Path.Combine(Path.GetTempPath(), "atlas-tests-" + Guid.NewGuid().ToString("N")), register)
         {
             ownsRoot = true;
         }
 
         /// <summary>A second program run over the same user folders.</summary>
-        public PlatformContainer(string root)
+        public PlatformContainer(string root, Action<ContainerBuilder> register = null)
         {
             Root = root;
             Directory.CreateDirectory(Root);
@@ -45,7 +51,17 @@ namespace RENVINIX.Atlas.Tests.Platform
             containerBuilder.RegisterSingleInstance<ConfigurationCleanupService, IConfigurationCleanupService>();
             containerBuilder.RegisterSingleInstance<RoamingAppDataConfigurationRepository, IConfigurationRepository>();
             containerBuilder.RegisterSingleInstance<DatabaseConnectionConfigurationService, IDatabaseConnectionConfigurationService>();
+            containerBuilder.RegisterModule<FormattingModule>();
+            containerBuilder.RegisterSingleInstance<ParameterFilterService, IParameterFilterService>();
+            containerBuilder.RegisterSingleInstance<AliasingConfigurationFilePersistentService, IAliasingConfigurationPersistentService>();
+            containerBuilder.RegisterSingleInstance<AliasingController, IAliasingController>();
+            containerBuilder.RegisterSingleInstance<Factory<IFormatAdapter>, IFactory<IFormatAdapter>>();
+            containerBuilder.RegisterSingleInstance<FileSerializer, IFileSerializer>();
+            containerBuilder.RegisterSingleInstance<JsonFormatAdapter, IJsonFormatAdapter>();
             containerBuilder.RegisterType<RENVINIX.Atlas.Platform.Diagnostics.Logger, RENVINIX.Atlas.Api.Core.Diagnostics.ILogger>();
+            containerBuilder.RegisterModule<MetricsModule>();
+            containerBuilder.RegisterSingleInstance<StreamWriterFactory, IStreamWriterFactory>();
+            register?.Invoke(containerBuilder);
             Container = containerBuilder.Build();
         }
 

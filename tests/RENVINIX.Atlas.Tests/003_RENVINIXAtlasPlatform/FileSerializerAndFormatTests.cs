@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.IO;
+using RENVINIX.Atlas.Api.Exceptions;
+using RENVINIX.Atlas.Platform.Interfaces;
+
+namespace RENVINIX.Atlas.Tests.Platform
+{
+    public class FileSerializerAndFormatTests
+    {
+        [Fact]
+        public void WorkbookIsWrittenCompressedAndReadBackThroughTheJsonAdapter()
+        {
+            using (var platform = new PlatformContainer())
+            {
+                var serializer = platform.Resolve<IFileSerializer>();
+                serializer.RegisterDefaultFormatAdapter(() => platform.Resolve<IJsonFormatAdapter>());
+                var file = Path.Combine(platform.Root, "Lap.atlasbook");
+                var workbook = new Dictionary<string, List<double>> { ["vCar"] = new List<double> { 1.5, 2.5 } };
+
+                serializer.Serialize(file, workbook);
+
+                var bytes = File.ReadAllBytes(file);
+                Assert.Equal(new byte[] { 0x1F, 0x8B }, new[] { bytes[0], bytes[1] });
+                Assert.Equal(workbook["vCar"], serializer.Deserialize<Dictionary<string, List<double>>>(file)["vCar"]);
+            }
+        }
+
+        [Fact]
+        public void MissingOrUnknownFilesFailWithWorkbookExceptions()
+        {
+            using (var platform = new PlatformContainer())
+            {
+                var serializer = platform.Resolve<IFileSerializer>();
+                Assert.Throws<AtlasWorkbookDeserialisationException>(() => serializer.Deserialize<object>(Path.Combine(platform.Root, "none.atlasbook")));
+                Assert.Throws<AtlasWorkbookSerialisationException>(() => serializer.Serialize(Path.Combine(platform.Root, "a.unknown"), 1));
+            }
+        }
+
+        [Theory]
+        [InlineData("", "{0}")]
+        [InlineData("Speed %d km/h", "Speed {0} km/h")]
+        [InlineData("%08x", "{0:x8}")]
+        [InlineData("%-6x", "{0,-6:x}")]
+        [InlineData("%qIP", "{0:IP}")]
+        public void PrintfFormatsBecomeDotNetFormats(string format, string expected)
+        {
+            using (var platform = new PlatformContainer())
+            {
+                Assert.True(platform.Resolve<IFormatStringConverter>().TryConvert(format, out var conversion));
+                Assert.Equal(expected, conversion.Format);
+            }
+        }
+
+        [Fact]
+        public void FormatWithoutSpecifierIsRefused()
+        {
+            using (var platform = new PlatformContainer())
+            {
+                Assert.False(platform.Resolve<IFormatStringConverter>().TryConvert("km/h", out var conversion));
+                Assert.Null(conversion);
+            }
+        }
+    }
+}
