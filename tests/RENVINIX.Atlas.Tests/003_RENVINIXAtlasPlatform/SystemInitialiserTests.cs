@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using Autofac;
+using RENVINIX.Atlas.Api;
+using RENVINIX.Atlas.Api.Configuration;
+using RENVINIX.Atlas.Api.Core.Autofac;
+using RENVINIX.Atlas.Api.Core.Signals;
+using RENVINIX.Atlas.Api.Exceptions;
+using RENVINIX.Atlas.Api.Initialisation;
+using RENVINIX.Atlas.Api.Plugins;
+using RENVINIX.Atlas.Platform;
+using RENVINIX.Atlas.Platform.Configuration;
+using RENVINIX.Atlas.Platform.Diagnostics.AppInsights;
+using RENVINIX.Atlas.Platform.Initialisers;
+using RENVINIX.Atlas.Platform.Interfaces.Initialisation;
+using RENVINIX.Atlas.Platform.Plugins;
+using RENVINIX.Atlas.Platform.Signals;
+
+namespace RENVINIX.Atlas.Tests.Platform
+{
+    public class SystemInitialiserTests
+    {
+        private sealed class StepInitialiser : IInitialise
+        {
+            private readonly List<string> ran;
+            private readonly InitialisationResult result;
+
+            public StepInitialiser(string name, Priority priority, InitialisationResult result, List<string> ran)
+            {
+                InitialisationText = name;
+                InitialisationPriority = priority;
+                this.result = result;
+                this.ran = ran;
+            }
+
+            public Priority InitialisationPriority { get; }
+
+            public string InitialisationText { get; }
+
+            public InitialisationResult Initialise()
+            {
+                ran.Add(InitialisationText);
+                return result;
+            }
+        }
+
+        [Fact]
+        public void InitialisersRunByPriorityAndAFatalResultStopsStartUp()
+        {
+            var ran = new List<string>();
+            var licence = new InitialisationResult(InitialisationStatus.Error, "licensing server");
+            var fatal = new InitialisationResult(InitialisationStatus.FatalError, "broken");
+            using (var platform = new PlatformContainer(b =>
+            {
+                b.RegisterSingleInstance<SignalBus, ISignalBus>();
+                b.RegisterSingleInstance<SystemEnvironmentInfoProvider, ISystemEnvironmentInfoProvider>();
+                b.RegisterSingleInstance<AssemblyInfoProvider, IAssemblyInfoProvider>();
+                b.RegisterSingleInstance<InitialisationStatusCoordinator, IInitialisationStatusCoordinator>();
+                b.RegisterSingleInstance<ShutdownProcessRegistry, IShutdownProcessRegistry>();
+                b.RegisterSingleInstance<AppInsightsTelemetryClient, ITelemetryClient>();
+                b.RegisterSingleInstance<TelemetryClientAdapterFactory, ITelemetryClientAdapterFactory>();
+                b.RegisterSingleInstance<MetricTelemetryFactory, IMetricTelemetryFactory>();
+                b.RegisterSingleInstance<UniqueUserIdProvider, IUniqueUserIdProvider>();
+                b.RegisterSingleInstance<RegistryAdapter, IRegistryAdapter>();
+                b.RegisterSingleInstance<LicenceService, ILicenceService>();
+                b.RegisterSingleInstance<AtlasPluginManager, IAtlasPluginManager>();
+                b.RegisterType<SystemInitialiser, ISystemInitialiser>();
+                b.RegisterInstance<IInitialise>(new StepInitialiser("tracer", Priority.Lowest, InitialisationResult.Success, ran));
+                b.RegisterInstance<IInitialise>(new StepInitialiser("plugins", Priority.Low, fatal, ran));
+                b.RegisterInstance<IInitialise>(new StepInitialiser("session data", Priority.Critical, licence, ran));
+                b.RegisterInstance<IInitialise>(new StepInitialiser("folders", Priority.Normal, InitialisationResult.Success, ran));
+            }))
+            {
+                Assert.False(platform.Resolve<ITelemetryClient>().IsEnabled);
+
+                var exception = Assert.Throws<FatalInitialisationException>(() => platform.Resolve<ISystemInitialiser>().Start());
+
+                Assert.Equal(new[] { "session data", "folders", "plugins" }, ran);
+                Assert.Same(fatal, exception.InitialisationResult);
+            }
+        }
+    }
+}
