@@ -11,6 +11,7 @@ using RENVINIX.Atlas.Api.Configuration;
 using RENVINIX.Atlas.Api.Diagnostics;
 using RENVINIX.Atlas.Platform.Diagnostics;
 using RENVINIX.Atlas.Platform.Diagnostics.RecordProviders;
+using RENVINIX.Atlas.Platform.Interfaces.Diagnostics;
 
 namespace RENVINIX.Atlas.Tests.Platform
 {
@@ -64,6 +65,35 @@ namespace RENVINIX.Atlas.Tests.Platform
 
                     Assert.Contains("ATLAS_Application,ApplicationStartup,42,ms", text);
                     Assert.Contains(memory.Logs, x => x.Contains("Metric result: (ATLAS_Application.ApplicationStartup) = 42"));
+                }
+            }
+        }
+
+        [Fact]
+        public void SystemCountersOfThisMachineGoToTheUdpCollector()
+        {
+            using (var collector = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            using (var platform = new PlatformContainer())
+            {
+                var settings = platform.Resolve<IConfigurationService>();
+                settings.RegisterDefaultValue("Diagnostics", "Metrics", "Enabled", true);
+                settings.RegisterDefaultValue("Diagnostics", "Metrics", "SystemMetricsEnabled", true);
+                settings.RegisterDefaultValue("Diagnostics", "Metrics", "MetricsTimerInterval", 500);
+                settings.RegisterDefaultValue("Diagnostics", "Metrics", "IPAddress", "127.0.0.1");
+                settings.RegisterDefaultValue("Diagnostics", "Metrics", "Port", ((IPEndPoint)collector.Client.LocalEndPoint).Port);
+                settings.SaveChanges();
+
+                using (var run = new PlatformContainer(platform.Root, b => b.RegisterTypes(typeof(OcsMetricRecordProvider)).As<IMetricRecordProvider>().PropertiesAutowired()))
+                {
+                    var system = run.Resolve<ISystemPerformanceMetrics>();
+                    // The runtime's own counters arrive through EventPipe about a second after start.
+                    system.Start();
+
+                    collector.Client.ReceiveTimeout = 15000;
+                    IPEndPoint from = null;
+                    var datagram = Encoding.UTF8.GetString(collector.Receive(ref from));
+                    system.Stop();
+                    Assert.Contains("\"record\":\"data\"", datagram);
                 }
             }
         }

@@ -14,6 +14,10 @@ using RENVINIX.Atlas.Platform.Initialisers;
 using RENVINIX.Atlas.Platform.Interfaces.Initialisation;
 using RENVINIX.Atlas.Platform.Plugins;
 using RENVINIX.Atlas.Platform.Signals;
+using RENVINIX.Atlas.Platform.Diagnostics;
+using RENVINIX.Atlas.Platform.Interfaces.Data.Adapters;
+using RENVINIX.Atlas.Api.Data.Sessions;
+using RENVINIX.Atlas.Tests.Api;
 
 namespace RENVINIX.Atlas.Tests.Platform
 {
@@ -76,6 +80,33 @@ namespace RENVINIX.Atlas.Tests.Platform
 
                 Assert.Equal(new[] { "session data", "folders", "plugins" }, ran);
                 Assert.Same(fatal, exception.InitialisationResult);
+            }
+        }
+
+        [Fact]
+        public void SessionDataLicenceRefusalGivesTheLicensingErrorStatus()
+        {
+            using (var platform = new PlatformContainer(b =>
+            {
+                b.RegisterSingleInstance<SignalBus, ISignalBus>();
+                b.RegisterSingleInstance<SqlRaceCoreAdapter, ISqlRaceCoreAdapter>();
+                b.RegisterSingleInstance<SqlRaceLogManager, ISqlRaceLogManager>();
+                // The session adapters are reached only once the library has started.
+                b.RegisterInstance(Fake<ISessionManagerAdapter>.Create().Object);
+                b.RegisterInstance(Fake<IFileSessionManagerAdapter>.Create().Object);
+                b.RegisterInstance(Fake<IFileSessionWatcherAdapter>.Create().Object);
+                b.RegisterInstance(Fake<IFileSessionWatcherService>.Create().Object);
+                b.RegisterTypes(typeof(SqlRaceInitialiser)).As<IInitialise>();
+            }))
+            {
+                var initialiser = Assert.Single(platform.Resolve<IEnumerable<IInitialise>>());
+                Assert.Equal(Priority.Critical, initialiser.InitialisationPriority);
+
+                var result = initialiser.Initialise();
+
+                Assert.Equal(InitialisationStatus.Error, result.Status);
+                Assert.False(result.IsFatalError);
+                Assert.StartsWith("ATLAS has failed to establish communication with the licensing server", result.ErrorMessage);
             }
         }
     }
