@@ -36,6 +36,23 @@ namespace RENVINIX.Atlas.Tests.Platform
         }
 
         [Fact]
+        public void CorruptFileIsKeptAsBackupAndReplacedByABlankOne()
+        {
+            using (var platform = new PlatformContainer())
+            {
+                var file = platform.Environment.UserConfigFilePath;
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllText(file, "<configuration><applicationConfiguration><categories");
+
+                var service = platform.Resolve<IConfigurationService>();
+
+                Assert.True(service.TryGetBooleanValue("General", "Data", "Data Backfilling Enabled", out _));
+                var backup = Path.Combine(Path.GetDirectoryName(file), "roaming.user-backup.config");
+                Assert.Equal("<configuration><applicationConfiguration><categories", File.ReadAllText(backup));
+            }
+        }
+
+        [Fact]
         public void WriteWithoutCreateIfMissingRefusesUnknownSetting()
         {
             using (var platform = new PlatformContainer())
