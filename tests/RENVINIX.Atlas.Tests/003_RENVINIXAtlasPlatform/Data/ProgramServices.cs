@@ -61,6 +61,8 @@ internal static class ProgramServices
             builder.RegisterInstance(Fake<IActiveDisplayManager>.Create().Object);
             builder.RegisterInstance(Fake<IXAxisMappingsController>.Create().Object);
             builder.RegisterInstance(Fake<IPerformanceSettingsProvider>.Create().Object);
+            // The program allows one telemetry client a process; other tests' containers hold it.
+            builder.RegisterInstance(Fake<RENVINIX.Atlas.Platform.Diagnostics.AppInsights.ITelemetryClient>.Create().Object);
         };
         bootstrapper.Run(false);
         var services = bootstrapper.Services;
