@@ -370,7 +370,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
 
         /// <summary>
         /// Maps the API compare mode to the SqlRace one; StartGridLaps becomes SummaryAlignedLap.
-        /// Any other value throws ArgumentException.
+        /// Any value without a SqlRace counterpart throws ArgumentException.
         /// </summary>
         private static MESL.SqlRace.Domain.SessionCompareMode ConvertToSqlRaceSessionCompareMode(
             SessionCompareMode sessionCompareMode)
@@ -385,6 +385,14 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
                     return MESL.SqlRace.Domain.SessionCompareMode.None;
                 case SessionCompareMode.StartGridLaps:
                     return MESL.SqlRace.Domain.SessionCompareMode.SummaryAlignedLap;
+                case SessionCompareMode.Fastest:
+                    return MESL.SqlRace.Domain.SessionCompareMode.Fastest;
+                case SessionCompareMode.Specific:
+                    return MESL.SqlRace.Domain.SessionCompareMode.Specific;
+                case SessionCompareMode.Average:
+                    return MESL.SqlRace.Domain.SessionCompareMode.Average;
+                case SessionCompareMode.Automatic:
+                    return MESL.SqlRace.Domain.SessionCompareMode.Automatic;
                 default:
                     throw new ArgumentException($"An unsupported session compare mode is provided");
             }
