@@ -13,5 +13,7 @@ public enum CompareModeSettings
     [Description("Primary session")]
     PrimarySession,
     [Description("User defined")]
-    UserDefined
+    UserDefined,
+    [Description("Silent")]
+    Silent
 }

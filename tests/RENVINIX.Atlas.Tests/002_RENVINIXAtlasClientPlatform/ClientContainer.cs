@@ -52,6 +52,8 @@ internal sealed class ClientContainer : Bootstrapper, IDisposable
     {
         containerBuilder.RegisterModule<ClientPlatformModule>();
         containerBuilder.RegisterInstance(Environment);
+        // The program allows one telemetry client a process; the platform tests' container holds it.
+        containerBuilder.RegisterInstance(RENVINIX.Atlas.Tests.Api.Fake<RENVINIX.Atlas.Platform.Diagnostics.AppInsights.ITelemetryClient>.Create().Object);
     }
 
     /// <summary>

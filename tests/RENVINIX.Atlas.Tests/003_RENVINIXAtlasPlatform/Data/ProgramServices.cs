@@ -57,6 +57,7 @@ internal static class ProgramServices
         // and x-axis mapping services the data layer takes.
         bootstrapper.ContainerConfigured += (_, builder) =>
         {
+            builder.RegisterInstance(new AtlasEnvironmentInfoProvider(Directory.CreateTempSubdirectory("atlas-data-").FullName)).As<RENVINIX.Atlas.Api.IAtlasEnvironmentInfoProvider>();
             builder.RegisterInstance(Fake<IWorkbookService>.Create().Object);
             builder.RegisterInstance(Fake<IActiveDisplayManager>.Create().Object);
             builder.RegisterInstance(Fake<IXAxisMappingsController>.Create().Object);
