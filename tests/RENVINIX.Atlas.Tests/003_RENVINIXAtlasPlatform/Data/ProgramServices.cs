@@ -1,3 +1,7 @@
+// The program's services are shared by the tests of every part and raise their events to every
+// listener, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
 using Autofac;

@@ -23,7 +23,7 @@ public sealed class SessionLoadTests
         var summary = ProgramServices.Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
         var set = this.sessions.AddCompositeSessionContainer();
         var loaded = new TaskCompletionSource<ICompositeSessionController>();
-        this.sessions.CompositeSessionLoaded += (_, e) => loaded.TrySetResult(e.CompositeSessionController);
+        this.sessions.CompositeSessionLoaded += (_, e) => { if (e.CompositeSessionContainerController == set) loaded.TrySetResult(e.CompositeSessionController); };
         var unloaded = new TaskCompletionSource<CompositeSessionKey>();
         this.sessions.CompositeSessionUnloaded += (_, e) => unloaded.TrySetResult(e.CompositeSessionKey);
 
