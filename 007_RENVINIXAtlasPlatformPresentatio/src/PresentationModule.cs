@@ -188,6 +188,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
             containerBuilder.RegisterTypes(typeof(DisplayPluginInitialiser).Assembly.GetTypes()
                 .Where(t => t.GetInterfaces().Contains(typeof(IInitialise)) && !t.GetInterfaces().Contains(typeof(Api.Presentation.Initialisation.IViewRegistrationInitialiser))).ToArray())
                 .As<IInitialise>();
+            // The view-registration initialisers are run by PresentationInitialiser.
+            containerBuilder.RegisterTypes(typeof(DisplayPluginInitialiser).Assembly.GetTypes()
+                .Where(t => !t.IsAbstract && t.GetInterfaces().Contains(typeof(Api.Presentation.Initialisation.IViewRegistrationInitialiser))).ToArray())
+                .As<Api.Presentation.Initialisation.IViewRegistrationInitialiser>();
         }
 
         private void RegisterKeyHandlingCommands(ContainerBuilder containerBuilder)

@@ -103,7 +103,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Initialisers
         /// <summary>
         ///     Initialises the ColorBarControl.
         /// </summary>
-        private void InitialiseColorBarControl() => viewRegistry.RegisterView(PresentationResources.ColorBarDialog, typeof(Wpf.Interfaces.UserControls.IColorBarControl), typeof(IColorBarControlViewModel));
+        private void InitialiseColorBarControl() => viewRegistry.RegisterView(PresentationResources.ColorBarControl, typeof(Wpf.Interfaces.UserControls.IColorBarControl), typeof(IColorBarControlViewModel));
 
         /// <summary>
         ///     Initialises the menu.

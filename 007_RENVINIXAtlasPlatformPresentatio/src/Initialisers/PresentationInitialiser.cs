@@ -11,7 +11,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Initialisers
     /// <summary>
     ///     Class for initialising presentation layer.
     /// </summary>
-    internal sealed class PresentationInitialiser : InitialiserBase
+    internal sealed class PresentationInitialiser : InitialiserBase, IInitialise
     {
         /// <summary>
         ///     Constructor
@@ -36,7 +36,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Initialisers
         /// <summary>
         ///     Text associated with initialsing the plugins.
         /// </summary>
-        public string InitialisationText => PresentationResources.InitialisationTextAtlasTimelinePluginInitialiser;
+        public string InitialisationText => PresentationResources.ViewRegistrationInitialiserText;
 
         /// <summary>
         ///     Initialises the plugins.

@@ -251,7 +251,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Color Bar.
+        ///   Looks up a localized string similar to Color Bar Control.
         /// </summary>
         public static string ColorBarControl {
             get {
