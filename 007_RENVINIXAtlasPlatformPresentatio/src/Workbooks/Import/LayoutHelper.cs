@@ -36,7 +36,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
 
                 case 2:
                     {
-                        if (randIndex % 2 != 0)
+                        if (randIndex % 2 == 0)
                             return "2v";
                         else
                             return "2h";
