@@ -46,7 +46,15 @@ internal static class ProgramServices
         {
             var request = Resolve<ISessionLoadRequestFactory>().Create(set.InstanceIdentifier, CompositeSessionIdentifier.Empty, summary, new FileSessionLoadRequestContext(file));
             Assert.True(sessions.QueueSessionLoadRequest(request, new List<string>()));
-            return await loaded.Task.WaitAsync(TimeSpan.FromSeconds(20));
+            var composite = await loaded.Task.WaitAsync(TimeSpan.FromSeconds(20));
+            // The session controllers sync their laps on the load's own thread, which may finish
+            // after the loaded event.
+            for (var tries = 0; tries < 200 && composite.SessionControllers.Any(s => s.Laps == null); tries++)
+            {
+                await Task.Delay(100);
+            }
+
+            return composite;
         }
         finally
         {
