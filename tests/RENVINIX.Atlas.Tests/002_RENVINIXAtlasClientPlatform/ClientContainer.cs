@@ -29,15 +29,7 @@ internal sealed class ClientContainer : Bootstrapper, IDisposable
 
     public void Dispose()
     {
-        try
-        {
-            Container.Dispose();
-        }
-        catch (NullReferenceException)
-        {
-            // SessionManagerAdapter dereferences the session manager that Initialize (behind the
-            // licence) creates.
-        }
+        Container.Dispose();
 
         try
         {

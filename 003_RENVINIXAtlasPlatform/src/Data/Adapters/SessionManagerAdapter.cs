@@ -390,9 +390,8 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
     protected override void OnDisposeManagedResources()
     {
       ClearAllSessionsAndUnsubscribeFromEvents();
-      // The session manager must have been initialised before disposal, since this dereferences
-      // it.
-      sessionManager.SessionEventOccurred -= HandleSessionEventOccurred;
+      // The session manager is null when InitialiseSessionManager never ran (the licence refused).
+      sessionManager?.SessionEventOccurred -= HandleSessionEventOccurred;
     }
 
     private void ClearAllSessionsAndUnsubscribeFromEvents()
