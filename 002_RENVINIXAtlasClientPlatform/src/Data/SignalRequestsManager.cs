@@ -153,7 +153,7 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 			// calls reuse the same target.
 			if (targetDataCompositePipeline == null)
 			{
-				targetDataCompositePipeline = requestsPipelineFactory.CreateCompositeDataRequestPipeline(CompositeDataResultSignalSender);
+				targetDataCompositePipeline = requestsPipelineFactory.CreateCompositeDataRequestPipeline(CompositeDataResultSignalSender, (ownerId, failed, exception) => LogFailedRequest(ownerId, failed.DataRequestId, exception.Message));
 			}
 
 			try
@@ -173,7 +173,7 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 		{
 			if (targetCompositeSamplePipeline == null)
 			{
-				targetCompositeSamplePipeline = requestsPipelineFactory.CreateCompositeSamplePipeline(CompositeSampleResultSignalSender);
+				targetCompositeSamplePipeline = requestsPipelineFactory.CreateCompositeSamplePipeline(CompositeSampleResultSignalSender, (ownerId, failed, exception) => LogFailedRequest(ownerId, failed.DataRequestId, exception.Message));
 			}
 
 			try
@@ -190,7 +190,7 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 		{
 			if (targetDataPipeline == null)
 			{
-				targetDataPipeline = requestsPipelineFactory.CreateDataRequestPipeline(DataResultSignalSender);
+				targetDataPipeline = requestsPipelineFactory.CreateDataRequestPipeline(DataResultSignalSender, (ownerId, failed, exception) => LogFailedRequest(ownerId, failed.DataRequestId, exception.Message));
 			}
 
 			try
@@ -207,7 +207,7 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 		{
 			if (targetIDataStatisticsPipeline == null)
 			{
-				targetIDataStatisticsPipeline = requestsPipelineFactory.CreateDataStatisticsPipeline(DataStatisticsResultSignalSender);
+				targetIDataStatisticsPipeline = requestsPipelineFactory.CreateDataStatisticsPipeline(DataStatisticsResultSignalSender, (ownerId, failed, exception) => LogFailedRequest(ownerId, failed.DataRequestId, exception.Message));
 			}
 
 			try
@@ -228,7 +228,7 @@ namespace RENVINIX.Atlas.Client.Platform.Data
 		{
 			if (targetSamplePipeline == null)
 			{
-				targetSamplePipeline = requestsPipelineFactory.CreateSampleRequestPipeline(SampleResultSignalSender);
+				targetSamplePipeline = requestsPipelineFactory.CreateSampleRequestPipeline(SampleResultSignalSender, (ownerId, failed, exception) => LogFailedRequest(ownerId, failed.DataRequestId, exception.Message));
 			}
 
 			try

@@ -37,10 +37,9 @@ namespace RENVINIX.Atlas.Platform.Data.Client
 
         /// <summary>
         /// Composite data requests must be concrete CompositeDataRequest instances. Any other
-        /// implementation makes the cast throw, which faults this block and, through completion
-        /// propagation, the blocks after it.
+        /// implementation makes the cast throw, which fails that request through failureAction.
         /// </summary>
-        public ITargetBlock<(Guid requestId, ICompositeDataRequest request)> CreateCompositeDataRequestPipeline(Action<(Guid requestId, ICompositeDataResult response)> outputAction)
+        public ITargetBlock<(Guid requestId, ICompositeDataRequest request)> CreateCompositeDataRequestPipeline(Action<(Guid requestId, ICompositeDataResult response)> outputAction, Action<Guid, ICompositeDataRequest, Exception> failureAction)
         {
             // Every pipeline shares this shape: start timing, fetch the data, stop timing, then
             // call the caller's callback with the request id and result. Timing covers retrieval
@@ -50,23 +49,21 @@ namespace RENVINIX.Atlas.Platform.Data.Client
             var inputBuffer =
                 dataflowBlockFactory.CreateBuffer<(Guid requestId, ICompositeDataRequest request)>();
             var requestHandler =
-                dataflowBlockFactory.CreateTransform<(Guid requestId, ICompositeDataRequest request),
-                    (Guid requestId, ICompositeDataRequest request)>(request =>
+                CreateStage<ICompositeDataRequest, ICompositeDataRequest>(request =>
                 {
                     // This cast is repeated in the next block because each stage sees only the
                     // interface type carried in the tuple.
-                    var compositeDataRequest = (CompositeDataRequest) request.request;
-                    return (request.requestId, compositeDataWorkflow.StartMetric(compositeDataRequest));
-                }, executionBlockOptions);
+                    var compositeDataRequest = (CompositeDataRequest) request;
+                    return compositeDataWorkflow.StartMetric(compositeDataRequest);
+                }, failureAction, executionBlockOptions);
             var responseHandler =
-                dataflowBlockFactory.CreateTransform<(Guid requestId, ICompositeDataRequest request),
-                    (Guid requestId, ICompositeDataResult response)>(request =>
+                CreateStage<ICompositeDataRequest, ICompositeDataResult>(request =>
                 {
-                    var compositeDataRequest = (CompositeDataRequest) request.request;
+                    var compositeDataRequest = (CompositeDataRequest) request;
                     // This is the only workflow call that is given the session service. The other
                     // pipelines fetch with the request alone.
-                    return (request.requestId, compositeDataWorkflow.RetrieveData(compositeDataRequest, sessionService));
-                }, executionBlockOptions);
+                    return compositeDataWorkflow.RetrieveData(compositeDataRequest, sessionService);
+                }, failureAction, executionBlockOptions);
             // StopMetric runs here, before the callback, so the measured time excludes whatever
             // the callback does. The block's output type matches the callback's input, so the
             // result continues on to it.
@@ -96,28 +93,26 @@ namespace RENVINIX.Atlas.Platform.Data.Client
         /// This has the same four stages as the composite data pipeline, but retrieval here takes
         /// no session service.
         /// </summary>
-        public ITargetBlock<(Guid requestId, ICompositeSampleDataRequest request)> CreateCompositeSamplePipeline(Action<(Guid requestId, ICompositeSampleDataResult response)> outputAction)
+        public ITargetBlock<(Guid requestId, ICompositeSampleDataRequest request)> CreateCompositeSamplePipeline(Action<(Guid requestId, ICompositeSampleDataResult response)> outputAction, Action<Guid, ICompositeSampleDataRequest, Exception> failureAction)
         {
             var executionBlockOptions = CreateExecutionBlockOptions();
 
             var inputBuffer =
                 dataflowBlockFactory.CreateBuffer<(Guid requestId, ICompositeSampleDataRequest request)>();
             var requestHandler =
-                dataflowBlockFactory.CreateTransform<(Guid requestId, ICompositeSampleDataRequest request),
-                    (Guid requestId, ICompositeSampleDataRequest request)>(request =>
+                CreateStage<ICompositeSampleDataRequest, ICompositeSampleDataRequest>(request =>
                 {
                     // Composite sample requests must be the concrete CompositeSampleDataRequest
-                    // type. Otherwise the cast throws and faults the chain.
-                    var compositeDataRequest = (CompositeSampleDataRequest) request.request;
-                    return (request.requestId, compositeSampleDataWorkflow.StartMetric(compositeDataRequest));
-                }, executionBlockOptions);
+                    // type. Otherwise the cast throws and the request fails.
+                    var compositeDataRequest = (CompositeSampleDataRequest) request;
+                    return compositeSampleDataWorkflow.StartMetric(compositeDataRequest);
+                }, failureAction, executionBlockOptions);
             var responseHandler =
-                dataflowBlockFactory.CreateTransform<(Guid requestId, ICompositeSampleDataRequest request),
-                    (Guid requestId, ICompositeSampleDataResult response)>(request =>
+                CreateStage<ICompositeSampleDataRequest, ICompositeSampleDataResult>(request =>
                 {
-                    var compositeDataRequest = (CompositeSampleDataRequest) request.request;
-                    return (request.requestId, compositeSampleDataWorkflow.RetrieveData(compositeDataRequest));
-                }, executionBlockOptions);
+                    var compositeDataRequest = (CompositeSampleDataRequest) request;
+                    return compositeSampleDataWorkflow.RetrieveData(compositeDataRequest);
+                }, failureAction, executionBlockOptions);
             var csvResultHandler =
                 dataflowBlockFactory.CreateTransform<(Guid requestId, ICompositeSampleDataResult response)>(results =>
                 {
@@ -141,20 +136,15 @@ namespace RENVINIX.Atlas.Platform.Data.Client
         /// the tuple for the retrieval stage.
         /// </summary>
         public ITargetBlock<(Guid requestId, IDataRequest request)> CreateDataRequestPipeline(
-            Action<(Guid requestId, IDataResult result)> outputAction)
+            Action<(Guid requestId, IDataResult result)> outputAction, Action<Guid, IDataRequest, Exception> failureAction)
         {
             var executionBlockOptions = CreateExecutionBlockOptions();
 
             var inputBuffer = dataflowBlockFactory.CreateBuffer<(Guid requestId, IDataRequest request)>();
             var requestHandler =
-                dataflowBlockFactory.CreateTransform<(Guid requestId, IDataRequest request),
-                    (Guid requestId, IDataRequest request)>(
-                    request => (request.requestId, dataWorkflow.StartMetric(request.request)),
-                    executionBlockOptions);
+                CreateStage<IDataRequest, IDataRequest>(dataWorkflow.StartMetric, failureAction, executionBlockOptions);
             var responseHandler =
-                dataflowBlockFactory.CreateTransform<(Guid requestId, IDataRequest request),
-                    (Guid requestId, IDataResult response)>(
-                    request => (request.requestId, dataWorkflow.RetrieveData(request.request)), executionBlockOptions);
+                CreateStage<IDataRequest, IDataResult>(dataWorkflow.RetrieveData, failureAction, executionBlockOptions);
             var csvResultHandler =
                 dataflowBlockFactory.CreateTransform<(Guid requestId, IDataResult result)>(result =>
                 {
@@ -177,22 +167,14 @@ namespace RENVINIX.Atlas.Platform.Data.Client
         /// This pipeline has the same start, fetch and stop order, applied to statistics requests.
         /// </summary>
         public ITargetBlock<(Guid requestId, IDataStatisticsRequest request)> CreateDataStatisticsPipeline(
-            Action<(Guid requestId, IDataStatisticsResult result)> outputAction)
+            Action<(Guid requestId, IDataStatisticsResult result)> outputAction, Action<Guid, IDataStatisticsRequest, Exception> failureAction)
         {
             var executionBlockOptions = CreateExecutionBlockOptions();
             var inputBuffer = dataflowBlockFactory.CreateBuffer<(Guid requestId, IDataStatisticsRequest request)>();
             var requestHandler =
-                dataflowBlockFactory
-                    .CreateTransform<(Guid requestId, IDataStatisticsRequest request),
-                        (Guid requestId, IDataStatisticsRequest request)>(
-                        request => (request.requestId, dataStatisticsWorkflow.StartMetric(request.request)),
-                        executionBlockOptions);
+                CreateStage<IDataStatisticsRequest, IDataStatisticsRequest>(dataStatisticsWorkflow.StartMetric, failureAction, executionBlockOptions);
             var responseHandler =
-                dataflowBlockFactory
-                    .CreateTransform<(Guid requestId, IDataStatisticsRequest request),
-                        (Guid requestId, IDataStatisticsResult response)>(
-                        request => (request.requestId, dataStatisticsWorkflow.RetrieveData(request.request)),
-                        executionBlockOptions);
+                CreateStage<IDataStatisticsRequest, IDataStatisticsResult>(dataStatisticsWorkflow.RetrieveData, failureAction, executionBlockOptions);
             var csvResultHandler =
                 dataflowBlockFactory
                     .CreateTransform<(Guid requestId, IDataStatisticsResult result)>(result =>
@@ -216,23 +198,16 @@ namespace RENVINIX.Atlas.Platform.Data.Client
         /// This pipeline has the same start, fetch and stop order, applied to sample data requests.
         /// </summary>
         public ITargetBlock<(Guid requestId, ISampleDataRequest request)> CreateSampleRequestPipeline(
-            Action<(Guid requestId, ISampleDataResult response)> outputAction)
+            Action<(Guid requestId, ISampleDataResult response)> outputAction, Action<Guid, ISampleDataRequest, Exception> failureAction)
         {
             var executionBlockOptions = CreateExecutionBlockOptions();
 
             var inputBuffer =
                 dataflowBlockFactory.CreateBuffer<(Guid requestId, ISampleDataRequest request)>();
             var requestHandler =
-                dataflowBlockFactory
-                    .CreateTransform<(Guid requestId, ISampleDataRequest request),
-                        (Guid requestId, ISampleDataRequest request)>(
-                        request => (request.requestId, sampleDataWorkflow.StartMetric(request.request)),
-                        executionBlockOptions);
+                CreateStage<ISampleDataRequest, ISampleDataRequest>(sampleDataWorkflow.StartMetric, failureAction, executionBlockOptions);
             var responseHandler =
-                dataflowBlockFactory.CreateTransform<(Guid requestId, ISampleDataRequest request),
-                    (Guid requestId, ISampleDataResult response)>(
-                    request => (request.requestId, sampleDataWorkflow.RetrieveData(request.request)),
-                    executionBlockOptions);
+                CreateStage<ISampleDataRequest, ISampleDataResult>(sampleDataWorkflow.RetrieveData, failureAction, executionBlockOptions);
             var csvResultHandler =
                 dataflowBlockFactory.CreateTransform<(Guid requestId, ISampleDataResult result)>(result =>
                 {
@@ -249,6 +224,27 @@ namespace RENVINIX.Atlas.Platform.Data.Client
             csvResultHandler.LinkTo(outputBuffer, linkOptions);
 
             return inputBuffer;
+        }
+
+        /// <summary>
+        /// A stage that hands a request it fails on, with the exception, to failureAction and drops
+        /// it, so the pipeline goes on serving the requests after it.
+        /// </summary>
+        private static IPropagatorBlock<(Guid requestId, TIn request), (Guid requestId, TOut response)> CreateStage<TIn, TOut>(
+            Func<TIn, TOut> stage, Action<Guid, TIn, Exception> failureAction, ExecutionDataflowBlockOptions executionBlockOptions)
+        {
+            return new TransformManyBlock<(Guid requestId, TIn request), (Guid requestId, TOut response)>(item =>
+            {
+                try
+                {
+                    return new[] { (item.requestId, stage(item.request)) };
+                }
+                catch (Exception exception)
+                {
+                    failureAction(item.requestId, item.request, exception);
+                    return Array.Empty<(Guid, TOut)>();
+                }
+            }, executionBlockOptions);
         }
 
         /// <summary>
