@@ -5,6 +5,9 @@ using RENVINIX.Atlas.Client.Platform.Data;
 using RENVINIX.Atlas.Client.Platform.Data.Signals;
 using RENVINIX.Atlas.Platform.Data.Request;
 using SELNEVO.Core;
+using RENVINIX.Atlas.Api.Data.Factories;
+using RENVINIX.Atlas.Api.Data.Parameters;
+using RENVINIX.Atlas.Tests.Platform.Data;
 
 namespace RENVINIX.Atlas.Tests.ClientPlatform;
 
@@ -29,5 +32,30 @@ public class SignalRequestsManagerTests
         Assert.Equal(owner, signal.SourceId);
         Assert.Equal(requestId, signal.RequestId);
         Assert.Empty(results);
+    }
+
+    [Fact]
+    public async Task ADataRequestForAParameterOfALoadedSessionIsAnsweredWithItsValues()
+    {
+        var composite = await ProgramServices.LoadFileAsync(SessionFiles.Write(SessionFiles.NewFolder()).File);
+        var bus = ProgramServices.Resolve<ISignalBus>();
+        var results = new BlockingCollection<DataResultSignal>();
+        using var subscription = bus.Subscribe<DataResultSignal>(results.Add) as IDisposable;
+
+        var parameter = ProgramServices.Resolve<IParameterControllerFactory>().Create(composite.GetParameterByIdentifier("vCar:Chassis"), null, null, default, null, null, null);
+        // The parameter set provider puts the controller in its session, as here.
+        parameter.CompositeSessionKey = composite.Key;
+        var owner = Guid.NewGuid();
+        var requestId = Guid.NewGuid();
+        // vCar: 10 Hz, value = sample index; 2 s to 3 s in ten samples holds samples 20 to 29.
+        var range = new DataRange(SessionFiles.Start + 2_000_000_000L, SessionFiles.Start + 3_000_000_000L, 10);
+        var request = ProgramServices.Resolve<IRequestsFactory>().CreateDataRequest(requestId, parameter, range, RENVINIX.Atlas.Api.SampleMode.FirstValue);
+        bus.Send(new DataRequestSignal(owner, new Request(request, null)));
+
+        DataResultSignal signal = null;
+        Assert.True(results.TryTake(out signal, TimeSpan.FromSeconds(10)), "no DataResultSignal");
+        Assert.Equal(owner, signal.SourceId);
+        var values = signal.Data.ParameterValues;
+        Assert.Equal(Enumerable.Range(20, 10).Select(i => (double)i), values.Data.Take(values.SampleCount));
     }
 }

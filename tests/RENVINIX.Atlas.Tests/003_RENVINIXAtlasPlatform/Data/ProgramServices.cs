@@ -69,6 +69,8 @@ internal static class ProgramServices
         // and x-axis mapping services the data layer takes.
         bootstrapper.ContainerConfigured += (_, builder) =>
         {
+            // The client platform part, as the program's start registers it.
+            builder.RegisterModule<RENVINIX.Atlas.Client.Platform.ClientPlatformModule>();
             builder.RegisterInstance(new AtlasEnvironmentInfoProvider(Directory.CreateTempSubdirectory("atlas-data-").FullName)).As<RENVINIX.Atlas.Api.IAtlasEnvironmentInfoProvider>();
             builder.RegisterInstance(Fake<IWorkbookService>.Create().Object);
             builder.RegisterInstance(Fake<IActiveDisplayManager>.Create().Object);
@@ -82,6 +84,10 @@ internal static class ProgramServices
         services.Resolve<ISessionManagerAdapter>().InitialiseSessionManager();
         services.Resolve<IFileSessionManagerAdapter>().InitialiseFileSessionManager();
         services.Resolve<IFileSessionWatcherAdapter>().InitialiseFileSessionWatcher();
+        // The presentation's x-axis mappings controller (faked above) makes the time mapping the default.
+        var time = services.Resolve<RENVINIX.Atlas.Platform.Interfaces.AxisMapping.ITimeModeMappingRegistration>();
+        var adapter = services.Resolve<RENVINIX.Atlas.Platform.AxisMapping.IXAxisMappingAdapterFactory>().Create(time.UniqueId, services.Resolve<RENVINIX.Atlas.Platform.Interfaces.AxisMapping.ITimeModeMapping>(), time.Name, false);
+        services.Resolve<IDefaultXAxisMappingProvider>().DefaultXAxisMappingInstance = services.Resolve<RENVINIX.Atlas.Platform.AxisMapping.IXAxisMappingInstanceFactory>().Create(adapter, null);
         return services;
     }
 
