@@ -40,7 +40,7 @@ public class SignalRequestsManagerTests
         var composite = await ProgramServices.LoadFileAsync(SessionFiles.Write(SessionFiles.NewFolder()).File);
         var bus = ProgramServices.Resolve<ISignalBus>();
         var results = new BlockingCollection<DataResultSignal>();
-        using var subscription = bus.Subscribe<DataResultSignal>(results.Add) as IDisposable;
+        using var subscription = bus.Subscribe<DataResultSignal>(results.Add);
 
         var parameter = ProgramServices.Resolve<IParameterControllerFactory>().Create(composite.GetParameterByIdentifier("vCar:Chassis"), null, null, default, null, null, null);
         // The parameter set provider puts the controller in its session, as here.
@@ -52,8 +52,7 @@ public class SignalRequestsManagerTests
         var request = ProgramServices.Resolve<IRequestsFactory>().CreateDataRequest(requestId, parameter, range, RENVINIX.Atlas.Api.SampleMode.FirstValue);
         bus.Send(new DataRequestSignal(owner, new Request(request, null)));
 
-        DataResultSignal signal = null;
-        Assert.True(results.TryTake(out signal, TimeSpan.FromSeconds(10)), "no DataResultSignal");
+        Assert.True(results.TryTake(out var signal, TimeSpan.FromSeconds(10)), "no DataResultSignal");
         Assert.Equal(owner, signal.SourceId);
         var values = signal.Data.ParameterValues;
         Assert.Equal(Enumerable.Range(20, 10).Select(i => (double)i), values.Data.Take(values.SampleCount));
