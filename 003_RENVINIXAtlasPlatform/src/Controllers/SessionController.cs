@@ -46,7 +46,7 @@ namespace RENVINIX.Atlas.Platform.Controllers
         private readonly object errorsLock = new object();
         private readonly ConcurrentDictionary<int, IList<IConversion>> eventConversionsByDefinitionId = new ConcurrentDictionary<int, IList<IConversion>>();
         private readonly ConcurrentDictionary<int, IEventDefinition> eventDefinitionsByKey = new ConcurrentDictionary<int, IEventDefinition>();
-        private readonly IDictionary<string, IParameter> parametersByIdentifier = new Dictionary<string, IParameter>();
+        private readonly IDictionary<string, IParameter> parametersByIdentifier = new ConcurrentDictionary<string, IParameter>();
         private readonly IAliasingController aliasedController;
         private readonly IDataValueFormattingService dataValueFormattingService;
         private readonly IFormatStringConverter formatStringConverter;
