@@ -83,13 +83,13 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
 
 		public void ShowErrorFilterWindow()
 		{
-			IAtlasErrorFilterPlugin errorFilterWindow = this.atlasPluginManager.GetEnabledPlugins("ErrorFilter").OfType<IAtlasErrorFilterPlugin>().FirstOrDefault();
+			IAtlasErrorFilterPlugin errorFilterWindow = this.atlasPluginManager.GetEnabledPlugins(PresentationResources.PluginManagerGroupErrorFilter).OfType<IAtlasErrorFilterPlugin>().FirstOrDefault();
 			errorFilterWindow?.Show();
 		}
 
 		public void ShowEventFilterWindow()
 		{
-			IAtlasEventFilterPlugin eventFilterWindow = this.atlasPluginManager.GetEnabledPlugins("EventFilter").OfType<IAtlasEventFilterPlugin>().FirstOrDefault();
+			IAtlasEventFilterPlugin eventFilterWindow = this.atlasPluginManager.GetEnabledPlugins(PresentationResources.PluginManagerGroupEventFilter).OfType<IAtlasEventFilterPlugin>().FirstOrDefault();
 			eventFilterWindow?.Show();
 		}
 
@@ -109,7 +109,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
 
 		public void ShowParameterBrowser()
 		{
-			IAtlasParameterBrowserPlugin parameterBrowserWindow = this.atlasPluginManager.GetEnabledPlugins("ParameterBrowser").OfType<IAtlasParameterBrowserPlugin>().FirstOrDefault();
+			IAtlasParameterBrowserPlugin parameterBrowserWindow = this.atlasPluginManager.GetEnabledPlugins(PresentationResources.PluginManagerGroupParameterBrowser).OfType<IAtlasParameterBrowserPlugin>().FirstOrDefault();
 			parameterBrowserWindow?.Show();
 		}
 

@@ -9,6 +9,7 @@ using RENVINIX.Atlas.Api.Extensions;
 using RENVINIX.Atlas.Api.Model;
 using RENVINIX.Atlas.Api.Presentation.Dialogs;
 using RENVINIX.Atlas.Api.Presentation.Displays;
+using RENVINIX.Atlas.Api.Presentation.Input;
 using RENVINIX.Atlas.Api.Presentation.Menu;
 using RENVINIX.Atlas.Api.Presentation.ParameterProperties;
 using RENVINIX.Atlas.Api.Presentation.Workbooks;
@@ -26,8 +27,10 @@ namespace RENVINIX.Atlas.Api.Presentation.ViewModels
     /// Base for the view model of a display: its settings are read from and written to the
     /// <see cref="Model.Display"/> model (falling back to the workbook's global value), it follows
     /// the session set it is associated with, and it owns the parameter set provider of the display.
+    /// Its instance identifier names it to the input command service, so keys pressed in the display
+    /// reach the registered key handlers.
     /// </summary>
-    public abstract class DisplayViewModelBase : ScopedActiveViewModelBase, IDisplayViewModel
+    public abstract class DisplayViewModelBase : ScopedActiveViewModelBase, IDisplayViewModel, IKeyHandlingSupported
     {
         private readonly ObservableCollection<IDisplayViewModel> nestedDisplays = new ObservableCollection<IDisplayViewModel>();
         private ICompositeSessionContainerController compositeSessionContainerController;

@@ -2,6 +2,7 @@ using System.CodeDom.Compiler;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
+using RENVINIX.Atlas.Api.Configuration;
 using RENVINIX.Atlas.Api.Presentation.Views;
 using RENVINIX.Atlas.Api.Presentation.Windows;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Configuration;
@@ -63,6 +64,13 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Configuration
                     viewModel.UndoConfigChanges();
                 }
             }
+        }
+
+        private void HandleSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            // A sub-category selected in the tree becomes the view model's selection, which shows
+            // its page; a category heading has no page.
+            if (DataContext is ConfigurationViewModel viewModel && e.NewValue is ICategoryElement element) { viewModel.SelectedCategory = element; }
         }
 
         private void WindowLoaded(object sender, RoutedEventArgs e)

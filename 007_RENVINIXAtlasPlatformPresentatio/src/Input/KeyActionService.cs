@@ -162,7 +162,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Input
 
             // The first enabled parameter browser plugin is used. If none is enabled the key press
             // does nothing.
-            var plugin = this.atlasPluginManager.GetEnabledPlugins("ParameterBrowser")
+            var plugin = this.atlasPluginManager.GetEnabledPlugins(PresentationResources.PluginManagerGroupParameterBrowser)
                                                 .OfType<IAtlasParameterBrowserPlugin>().FirstOrDefault();
             plugin?.Show();
         }
