@@ -120,12 +120,19 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Initialisers
             {
                 // Each entry gets a fresh Guid, so running this method twice adds a duplicate set
                 // of entries rather than replacing them. The command captures the display name,
-                // not the menu name, because AddDisplay looks displays up by DisplayName.
+                // not the menu name, because AddDisplay looks displays up by DisplayName. The
+                // menu builds only the last item of each path, so the Display submenu under
+                // File > New is registered with the first display.
+                if (i == 0)
+                {
+                    menuRegistry.Register(Guid.NewGuid(), null, 0, PresentationResources.MenuFileTitle, PresentationResources.MenuFileNew, "_Display");
+                }
+
                 menuRegistry.Register(Guid.NewGuid(),
                     CreateAddDisplayCommand(displayRegistration.DisplayName),
                     i++,
-                    "_File",
-                    "_New",
+                    PresentationResources.MenuFileTitle,
+                    PresentationResources.MenuFileNew,
                     "_Display",
                     displayRegistration.MenuRegistration.Name);
             }

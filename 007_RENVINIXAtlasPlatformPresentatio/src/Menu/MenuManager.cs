@@ -12,6 +12,7 @@ using RENVINIX.Atlas.Api.Diagnostics;
 using RENVINIX.Atlas.Api.Presentation.Commands;
 using RENVINIX.Atlas.Api.Presentation.Menu;
 using RENVINIX.Atlas.Platform.Diagnostics;
+using RENVINIX.Atlas.Platform.Presentation.Wpf.Properties;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Menu
 {
@@ -159,9 +160,9 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Menu
                     IsCheckable = menuRegistration.IsCheckable,
                     IsEnabled = menuRegistration.IsEnabled
                 };
-                // A segment made only of '-' characters, such as "-" or "---", is shown as a
-                // separator.
-                if (itemPath[depth].All(x => x == '-'))
+                // A segment made only of '-' characters, such as "-" or "---", or the separator
+                // title the initialisers register is shown as a separator.
+                if (itemPath[depth].All(x => x == '-') || itemPath[depth] == PresentationResources.MenuSeparatorTitle)
                 {
                     menuItemViewModel.IsSeparator = true;
                 }
