@@ -96,9 +96,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
                 SelectedSet = options.First();
             }
 
-            // Assigned to the field directly, so no change notification is raised for SetOptions
-            // here.
-            setOptions = options;
+            // Through the property, so a view already bound to the dialog shows the new options.
+            SetOptions = options;
         }
     }
 }
