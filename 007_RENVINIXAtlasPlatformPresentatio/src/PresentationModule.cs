@@ -257,7 +257,9 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
         private void RegisterTimelineSingletons(ContainerBuilder containerBuilder)
         {
             containerBuilder.RegisterSingleInstance<Timeline.TimelinePlugins, ITimelinePlugins>();
-            containerBuilder.RegisterSingleInstance<Timeline.TimelineManager, ITimelineManager>();
+            // Built with the container: it creates the timeline view on SystemInitialised, which
+            // start-up sends before anything (the main window included) asks for the manager.
+            containerBuilder.RegisterType<Timeline.TimelineManager>().As<ITimelineManager>().SingleInstance().AutoActivate();
         }
 
         private void RegisterToolbarSingletons(ContainerBuilder containerBuilder)
