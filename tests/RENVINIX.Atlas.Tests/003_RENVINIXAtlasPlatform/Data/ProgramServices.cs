@@ -28,7 +28,12 @@ internal static class ProgramServices
     public static T Resolve<T>() => Services.Value.Resolve<T>();
 
     /// <summary>Loads a session file into a new compare set through the session service.</summary>
-    public static async Task<ICompositeSessionController> LoadFileAsync(string file)
+    public static Task<ICompositeSessionController> LoadFileAsync(string file) =>
+        LoadFileAsync(file, (set, summary) => Resolve<ISessionService>().QueueSessionLoadRequest(
+            Resolve<ISessionLoadRequestFactory>().Create(set.InstanceIdentifier, CompositeSessionIdentifier.Empty, summary, new FileSessionLoadRequestContext(file)), new List<string>()));
+
+    /// <summary>Loads a session file into a new compare set, queued by the given call with the file's summary.</summary>
+    public static async Task<ICompositeSessionController> LoadFileAsync(string file, Func<ICompositeSessionContainerController, ISessionSummary, bool> queue)
     {
         var sessions = Resolve<ISessionService>();
         var summary = Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
@@ -44,8 +49,7 @@ internal static class ProgramServices
         sessions.CompositeSessionLoaded += handler;
         try
         {
-            var request = Resolve<ISessionLoadRequestFactory>().Create(set.InstanceIdentifier, CompositeSessionIdentifier.Empty, summary, new FileSessionLoadRequestContext(file));
-            Assert.True(sessions.QueueSessionLoadRequest(request, new List<string>()));
+            Assert.True(queue(set, summary));
             var composite = await loaded.Task.WaitAsync(TimeSpan.FromSeconds(20));
             // The session controllers sync their laps on the load's own thread, which may finish
             // after the loaded event.
