@@ -381,6 +381,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
 
             containerBuilder.RegisterType<FolderBrowserControl>().As<IFolderBrowserControl>();
             containerBuilder.RegisterType<FolderBrowserControlViewModel>().As<IFolderBrowserControlViewModel>();
+            containerBuilder.RegisterType<FolderTreeNodeViewModelFactory>().As<IFolderTreeNodeViewModelFactory>();
 
             containerBuilder.RegisterType<ColorBarDialog>().As<IColorBarDialog>();
             containerBuilder.RegisterType<ColorBarDialogViewModel>().As<IColorBarDialogViewModel>();
