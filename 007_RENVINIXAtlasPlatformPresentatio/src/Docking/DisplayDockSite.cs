@@ -26,7 +26,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
     /// windows open, blocks docking into nested displays and reports closed displays to the dock
     /// site manager.
     /// </summary>
-    public class DisplayDockSite : DockSite, IDisplayDockSite
+    public partial class DisplayDockSite : DockSite, IDisplayDockSite
     {
         #region Fields
         /// <summary>
@@ -65,6 +65,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
             RenamePageCommand = new DelegateCommand<RenameParameters>(ExecuteRenamePageCommand);
 
             atlasDockSiteManager.LinkDockSite(this);
+
+            // The first dock site linked is the main window's; it hosts the displays and tool windows.
+            if (atlasDockSiteManager.GetMainDockSite() == this)
+            {
+                HostWindows();
+            }
         }
         #endregion
 
@@ -351,6 +357,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
                     WindowsDragOver -= OnWindowsDragOver;
                     MenuOpening -= HandleMenuOpening;
                     ContextMenuOpening -= HandleContextMenuOpening;
+                    hostSubscriptions?.Dispose();
                 }
 
                 disposed = true;
@@ -388,6 +395,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
             var displayDockingWindows = GetDisplays(eventArgs.Windows);
 
             NotifyDisplayDockSitesRemoved(displayDockingWindows);
+            OnHostedWindowsClosed(eventArgs.Windows);
         }
         private void NotifyDisplayDockSitesRemoved(IEnumerable<DockingWindow> displayWindows)
         {
