@@ -21,9 +21,10 @@ using System.Windows.Data;
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
 {
     /// <summary>
-    /// The main dock site's share: it adds the displays that AddDisplay asks for, on tabs, and the
-    /// tool windows that ShowToolWindow asks for, docked at their default side. A tool window is
-    /// known by its view type name, kept in its Description.
+    /// The main dock site's share: it shows the loaded workbook's displays and adds those that
+    /// AddDisplay, DuplicateDisplay and PasteDisplay ask for, on tabs, and the tool windows that
+    /// ShowToolWindow asks for, docked at their default side. A tool window is known by its view
+    /// type name, kept in its Description.
     /// </summary>
     public partial class DisplayDockSite
     {
@@ -36,29 +37,111 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
         {
             signalBus = ServiceLocator.Resolve<ISignalBus>();
             displayContainer = new ToolWindowContainer();
+            displayContainer.SelectionChanged += HandleDisplaySelectionChanged;
             hostPanel = new DockPanel();
             hostPanel.Children.Add(displayContainer);
             Child = hostPanel;
 
             hostSubscriptions = new CompositeDisposable()
                 .AddSubscriptionOnUiThread<AddDisplay>(signalBus, HandleAddDisplay)
+                .AddSubscriptionOnUiThread<DuplicateDisplay>(signalBus, HandleDuplicateDisplay)
+                .AddSubscriptionOnUiThread<PasteDisplay>(signalBus, HandlePasteDisplay)
+                .AddSubscriptionOnUiThread<WorkbookLoaded>(signalBus, HandleWorkbookLoaded)
                 .AddSubscriptionOnUiThread<ShowToolWindow>(signalBus, HandleShowToolWindow)
                 .AddSubscriptionOnUiThread<UpdateToolWindowView>(signalBus, HandleUpdateToolWindowView)
                 .AddSubscriptionOnUiThread<SetToolWindowTitle>(signalBus, HandleSetToolWindowTitle);
         }
 
         /// <summary>
-        /// The display goes on the page the signal names, else the active page, else the selected
-        /// or first page; a workbook without pages gets one.
+        /// The display on the selected tab is the active one.
         /// </summary>
+        private void HandleDisplaySelectionChanged(object sender, SelectionChangedEventArgs eventArgs)
+        {
+            if (eventArgs.OriginalSource != displayContainer)
+            {
+                return;
+            }
+
+            foreach (var viewModel in eventArgs.RemovedItems.OfType<TabItem>().Select(tab => (tab.Content as DockingWindow)?.DataContext).OfType<IDisplayViewModel>())
+            {
+                viewModel.IsActive = false;
+            }
+
+            if (displayContainer.SelectedWindow?.DataContext is IDisplayViewModel selected)
+            {
+                atlasDockSiteManager.ActivateDisplay(selected);
+            }
+        }
+
+        /// <summary>
+        /// The loaded workbook's displays replace those shown.
+        /// </summary>
+        private void HandleWorkbookLoaded(WorkbookLoaded signal)
+        {
+            foreach (var window in displayContainer.Windows)
+            {
+                (window.DataContext as IDisposable)?.Dispose();
+            }
+
+            displayContainer.Items.Clear();
+
+            foreach (var display in signal.Data.Pages.SelectMany(page => page.Displays))
+            {
+                ShowDisplay(display);
+            }
+        }
+
         private void HandleAddDisplay(AddDisplay signal)
+        {
+            var page = GetPage(signal.Data.TargetPageIdentity);
+            var display = ServiceLocator.Resolve<IModelController>().CreateDisplay(page.Identity, signal.Data.DisplayTypeName);
+            display.Title = signal.Data.DisplayTypeName;
+            AddDisplay(page, display);
+        }
+
+        /// <summary>
+        /// The copy goes on the page of the display it was made from.
+        /// </summary>
+        private void HandleDuplicateDisplay(DuplicateDisplay signal)
+        {
+            var page = GetPage(signal.Data.ParentIdentity);
+            AddDisplay(page, signal.Data.Clone(page.Identity));
+        }
+
+        /// <summary>
+        /// The pasted copy names the display or page it was pasted on; it goes on that page.
+        /// </summary>
+        private void HandlePasteDisplay(PasteDisplay signal)
+        {
+            var page = GetPage(signal.Data.ParentIdentity);
+            signal.Data.ParentIdentity = page.Identity;
+            AddDisplay(page, signal.Data);
+        }
+
+        private void AddDisplay(Api.Model.Page page, Api.Model.Display display)
+        {
+            if (ShowDisplay(display))
+            {
+                page.Displays.Add(display);
+                ServiceLocator.Resolve<IWorkbookService>().SetWorkbookDirty();
+            }
+        }
+
+        /// <summary>
+        /// The page of that identity, or holding a display of that identity; without an identity
+        /// the active page. Else the selected or first page; a workbook without pages gets one.
+        /// </summary>
+        private static Api.Model.Page GetPage(string identity)
         {
             var pageService = ServiceLocator.Resolve<IPageService>();
             var pages = pageService.GetAllPages();
-            var pageIdentity = string.IsNullOrEmpty(signal.Data.TargetPageIdentity)
-                ? ServiceLocator.Resolve<IActiveDisplayManager>().GetActivePageScopeIdentity()?.Identity
-                : signal.Data.TargetPageIdentity;
-            var page = pages.FirstOrDefault(p => p.Identity == pageIdentity) ?? pages.FirstOrDefault(p => p.IsSelected) ?? pages.FirstOrDefault();
+            if (string.IsNullOrEmpty(identity))
+            {
+                identity = ServiceLocator.Resolve<IActiveDisplayManager>().GetActivePageScopeIdentity()?.Identity;
+            }
+
+            var page = pages.FirstOrDefault(p => p.Identity == identity || p.Displays.Any(d => d.Identity == identity))
+                ?? pages.FirstOrDefault(p => p.IsSelected) ?? pages.FirstOrDefault();
 
             if (page == null)
             {
@@ -67,14 +150,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
                 pageService.AddPage(page);
             }
 
-            var display = ServiceLocator.Resolve<IModelController>().CreateDisplay(page.Identity, signal.Data.DisplayTypeName);
-            display.Title = signal.Data.DisplayTypeName;
-
-            if (ShowDisplay(display))
-            {
-                page.Displays.Add(display);
-                ServiceLocator.Resolve<IWorkbookService>().SetWorkbookDirty();
-            }
+            return page;
         }
 
         /// <summary>
@@ -105,7 +181,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
             var window = new ToolWindow { Description = DisplayType, DataContext = viewModel, Content = view };
             window.SetBinding(DockingWindow.TitleProperty, nameof(IDisplayViewModel.Title));
             AddWindow(displayContainer, window);
-            atlasDockSiteManager.ActivateDisplay(viewModel);
+            // The display's tab is its title bar.
+            ((TabItem)window.Parent).SetBinding(VisibilityProperty, new Binding(nameof(IDisplayViewModel.TitleBarVisible)) { Source = viewModel, Converter = new BooleanToVisibilityConverter() });
             return true;
         }
 
