@@ -10,6 +10,7 @@ using RENVINIX.Atlas.Api.Presentation.Dialogs;
 using RENVINIX.Atlas.Api.Presentation.Displays;
 using RENVINIX.Atlas.Api.Presentation.Menu;
 using RENVINIX.Atlas.Api.Presentation.Signals;
+using RENVINIX.Atlas.Api.Presentation.Timeline;
 using RENVINIX.Atlas.Api.Presentation.Toolbar;
 using RENVINIX.Atlas.Api.Presentation.ViewModels;
 using RENVINIX.Atlas.Api.Presentation.Views;
@@ -22,10 +23,11 @@ using RENVINIX.Atlas.Platform.Properties;
 namespace RENVINIX.Atlas.Client;
 
 /// <summary>
-/// The host window: the menu and toolbars registered during start-up, the status bar and the main
-/// dock site. It is created once the platform has started, as its dock site resolves the dock site
-/// manager through the service locator that start-up sets. It does the View and Help menu jobs
-/// that concern the window itself, and closes when a shutdown goes ahead: closing it asks for one.
+/// The host window: the menu and toolbars registered during start-up, the status bar, the timeline
+/// view and the main dock site. It is created once the platform has started, as its dock site
+/// resolves the dock site manager through the service locator that start-up sets. It does the View
+/// and Help menu jobs that concern the window itself, and closes when a shutdown goes ahead:
+/// closing it asks for one.
 /// </summary>
 public partial class MainWindow : Window, IWindow
 {
@@ -53,6 +55,11 @@ public partial class MainWindow : Window, IWindow
 
         // New windows and dialogs take this window as their owner.
         components.Resolve<IViewRegistry>().RegisterHostWindow(this);
+
+        // The timeline view is created when the platform has started, and may be replaced later.
+        var timelineManager = components.Resolve<ITimelineManager>();
+        TimelineHost.Content = timelineManager.TimelineView;
+        timelineManager.TimelineViewChanged += (_, args) => Dispatcher.Invoke(() => TimelineHost.Content = args.NewTimelineView);
 
         activeDisplayManager = components.Resolve<IActiveDisplayManager>();
         var dialogProvider = components.Resolve<IDialogProvider>();

@@ -9,6 +9,8 @@ using RENVINIX.Atlas.Api.Presentation.Signals;
 using RENVINIX.Atlas.Api.Presentation.ViewModels;
 using RENVINIX.Atlas.Api.Presentation.Workbooks;
 using RENVINIX.Atlas.Api.Signals;
+using RENVINIX.Atlas.Api.Diagnostics;
+using RENVINIX.Atlas.Platform.Diagnostics;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Page;
 using System;
 using System.Collections.Generic;
@@ -93,10 +95,13 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
 
         private void HandleAddDisplay(AddDisplay signal)
         {
-            var page = GetPage(signal.Data.TargetPageIdentity);
-            var display = ServiceLocator.Resolve<IModelController>().CreateDisplay(page.Identity, signal.Data.DisplayTypeName);
-            display.Title = signal.Data.DisplayTypeName;
-            AddDisplay(page, display);
+            using (ServiceLocator.Resolve<IAtlasMetrics>().GetMetricTimer(MetricDefinitions.AddDisplay))
+            {
+                var page = GetPage(signal.Data.TargetPageIdentity);
+                var display = ServiceLocator.Resolve<IModelController>().CreateDisplay(page.Identity, signal.Data.DisplayTypeName);
+                display.Title = signal.Data.DisplayTypeName;
+                AddDisplay(page, display);
+            }
         }
 
         /// <summary>
@@ -104,8 +109,11 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
         /// </summary>
         private void HandleDuplicateDisplay(DuplicateDisplay signal)
         {
-            var page = GetPage(signal.Data.ParentIdentity);
-            AddDisplay(page, signal.Data.Clone(page.Identity));
+            using (ServiceLocator.Resolve<IAtlasMetrics>().GetMetricTimer(MetricDefinitions.DuplicateDisplay))
+            {
+                var page = GetPage(signal.Data.ParentIdentity);
+                AddDisplay(page, signal.Data.Clone(page.Identity));
+            }
         }
 
         /// <summary>
@@ -265,9 +273,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
                 }
                 else if (window.DataContext is IDisplayViewModel viewModel)
                 {
-                    ServiceLocator.Resolve<IPageService>().GetPage(viewModel.Display.ParentIdentity)?.Displays.Remove(viewModel.Display);
-                    ServiceLocator.Resolve<IWorkbookService>().SetWorkbookDirty();
-                    viewModel.Dispose();
+                    using (ServiceLocator.Resolve<IAtlasMetrics>().GetMetricTimer(MetricDefinitions.RemoveDisplay))
+                    {
+                        ServiceLocator.Resolve<IPageService>().GetPage(viewModel.Display.ParentIdentity)?.Displays.Remove(viewModel.Display);
+                        ServiceLocator.Resolve<IWorkbookService>().SetWorkbookDirty();
+                        viewModel.Dispose();
+                    }
                 }
             }
 
