@@ -99,7 +99,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
             {
                 var page = GetPage(signal.Data.TargetPageIdentity);
                 var display = ServiceLocator.Resolve<IModelController>().CreateDisplay(page.Identity, signal.Data.DisplayTypeName);
-                display.Title = signal.Data.DisplayTypeName;
+                // A new display is titled as the menu that offers it.
+                display.Title = ServiceLocator.Resolve<IDisplayRegistry>().GetRegistration(signal.Data.DisplayTypeName)?.MenuRegistration?.Name ?? signal.Data.DisplayTypeName;
                 AddDisplay(page, display);
             }
         }
