@@ -146,10 +146,13 @@ namespace MESL.SqlRace.Domain
                 new Dictionary<string, object> { { "FileSessionSummary", summary } }));
         }
 
+        /// <summary>The index holds .ssn files; .ssn2 session files are SQLite stores that callers query directly.</summary>
+        internal static bool IsIndexed(string path) => Path.GetExtension(path).Equals(".ssn", StringComparison.OrdinalIgnoreCase);
+
         /// <summary>Brings the index up to date with the session files of a folder: new and changed files are indexed, missing ones removed.</summary>
         public void IndexFolder(string folder, bool includeSubdirectories, CancellationToken token)
         {
-            var files = FileSessionManager.SessionFilesIn(folder, includeSubdirectories);
+            var files = FileSessionManager.SessionFilesIn(folder, includeSubdirectories).Where(IsIndexed).ToList();
             var entries = this.Entries();
             var total = files.Count;
             var done = 0;
@@ -382,7 +385,7 @@ namespace MESL.SqlRace.Domain
 
         public static FileSessionWatcher CreateFileSessionWatcher(string connectionString) => new FileSessionWatcher(connectionString);
 
-        public void AddWatchPath(string folder, bool processAssociates, bool processSubFolders)
+        public void AddWatchPath(string folder, bool processSubFolders, bool processAssociates)
         {
             var root = Path.GetFullPath(folder);
             lock (this.watchers)
@@ -449,7 +452,7 @@ namespace MESL.SqlRace.Domain
 
         private void OnChanged(string path)
         {
-            if (SessionFileExtensions(path) && File.Exists(path))
+            if (FileSessionIndex.IsIndexed(path) && File.Exists(path))
             {
                 this.index.IndexFile(path);
             }
@@ -457,16 +460,10 @@ namespace MESL.SqlRace.Domain
 
         private void OnDeleted(string path)
         {
-            if (SessionFileExtensions(path))
+            if (FileSessionIndex.IsIndexed(path))
             {
                 this.index.RemoveFile(path);
             }
-        }
-
-        private static bool SessionFileExtensions(string path)
-        {
-            var extension = Path.GetExtension(path);
-            return extension.Equals(".ssn2", StringComparison.OrdinalIgnoreCase) || extension.Equals(".ssn", StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -75,7 +75,8 @@ internal static class ProgramServices
             builder.RegisterInstance(Fake<IWorkbookService>.Create().Object);
             builder.RegisterInstance(Fake<IActiveDisplayManager>.Create().Object);
             builder.RegisterInstance(Fake<IXAxisMappingsController>.Create().Object);
-            builder.RegisterInstance(Fake<IPerformanceSettingsProvider>.Create().Object);
+            // The workbook service registers a session query limit of 1000 by default.
+            builder.RegisterInstance(Fake<IPerformanceSettingsProvider>.Create().Answer(nameof(IPerformanceSettingsProvider.GetSessionQueryLimit), 1000).Object);
             // The program allows one telemetry client a process; other tests' containers hold it.
             builder.RegisterInstance(Fake<RENVINIX.Atlas.Platform.Diagnostics.AppInsights.ITelemetryClient>.Create().Object);
         };
