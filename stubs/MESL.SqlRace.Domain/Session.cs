@@ -166,9 +166,11 @@ namespace MESL.SqlRace.Domain
     /// <summary>Events of a session: each added event raises <see cref="Session.EventDataAdded"/>.</summary>
     public class EventCollection : ItemCollection<Event>
     {
+        internal Session Session { get; set; }
+
         public void AddEventData(int eventDefinitionId, string groupName, long timestamp, IList<double> rawData, bool isEditable, string statusText)
         {
-            this.Add(new Event(eventDefinitionId, groupName, timestamp, rawData, rawData, isEditable, statusText));
+            this.Add(new Event(eventDefinitionId, groupName, timestamp, rawData, this.Session?.ConvertEventData(eventDefinitionId, rawData) ?? rawData, isEditable, statusText));
         }
 
         public IEnumerable<Event> GetEventData(long startTime, long endTime) =>
@@ -208,6 +210,7 @@ namespace MESL.SqlRace.Domain
             : base(key, identifier, connectionString, sessionType, timeOfRecording)
         {
             this.EpochDate = timeOfRecording.Date;
+            this.Events.Session = this;
             this.Items.ItemAdded += item => this.SessionDetailChangedEventOccurred?.Invoke(this, new SessionDetailChangedEventArgs(this.Key, new KeyValuePair<string, object>(item.Name, item.Value)));
             this.Events.ItemAdded += e => this.EventDataAdded?.Invoke(this, new ItemEventArgs(e));
             this.Markers.ItemAdded += m => this.MarkerAdded?.Invoke(this, new ItemEventArgs(m));
@@ -298,6 +301,14 @@ namespace MESL.SqlRace.Domain
         public IList<ExtendedAssociate> ExtendedAssociates => this.Locked(() => this.extendedAssociates.ToList());
 
         internal SessionStore Store { get; set; }
+
+        /// <summary>An event's converted values: its raw values through its definition's conversions, one value per conversion.</summary>
+        internal IList<double> ConvertEventData(int eventDefinitionId, IList<double> rawData)
+        {
+            var names = this.EventDefinitions.FirstOrDefault(d => d.EventDefinitionId == eventDefinitionId)?.ConversionFunctionNames ?? new List<string>();
+            var conversions = this.Conversions;
+            return (rawData ?? new List<double>()).Take(names.Count).Select((value, i) => conversions.FirstOrDefault(c => c.Name == names[i])?.Convert(value) ?? value).ToList();
+        }
 
         internal bool IsConfigurationLoaded { get; set; } = true;
 

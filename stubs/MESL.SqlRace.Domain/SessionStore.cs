@@ -653,7 +653,7 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
                 .Select(row =>
                 {
                     var raw = JsonSerializer.Deserialize<List<double>>((string)row[3]);
-                    return new Event(Convert.ToInt32(row[0]), row[1] as string, Convert.ToInt64(row[2]), raw, raw, Convert.ToInt64(row[4]) != 0, row[5] as string);
+                    return new Event(Convert.ToInt32(row[0]), row[1] as string, Convert.ToInt64(row[2]), raw, session.ConvertEventData(Convert.ToInt32(row[0]), raw), Convert.ToInt64(row[4]) != 0, row[5] as string);
                 }).ToList());
 
             session.Errors.Load(Rows(connection, "SELECT name, description, group_name, first_timestamp, status_series FROM errors WHERE session_key = $key", key)

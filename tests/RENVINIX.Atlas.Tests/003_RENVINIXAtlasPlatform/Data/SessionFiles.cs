@@ -22,9 +22,9 @@ internal static class SessionFiles
 
     /// <summary>
     /// Ten seconds, two laps: vCar at 10 Hz (value = sample index), nEngine at 2 Hz (value = 1000 + index),
-    /// two events at 2 s and 7 s.
+    /// two events at 2 s and 7 s. A live session is left open, still recording.
     /// </summary>
-    public static (string File, SessionKey Key) Write(string folder, string identifier = "Run 1", string file = null)
+    public static (string File, SessionKey Key) Write(string folder, string identifier = "Run 1", string file = null, bool live = false)
     {
         file ??= Path.Combine(folder, identifier.Replace(' ', '_') + ".ssn2");
         var key = SessionKey.NewKey();
@@ -61,6 +61,11 @@ internal static class SessionFiles
 
         session.Events.AddEventData(7, "Chassis", Start + 2_000_000_000L, new List<double> { 1 }, false, "on");
         session.Events.AddEventData(7, "Chassis", Start + 7_000_000_000L, new List<double> { 0 }, false, "off");
+        if (live)
+        {
+            return (file, key);
+        }
+
         session.EndData();
         client.Close();
         return (file, key);
