@@ -1,6 +1,7 @@
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
 using RENVINIX.Atlas.Api;
+using RENVINIX.Atlas.Api.Configuration;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Search;
 using RENVINIX.Atlas.Platform.Data.Sessions;
@@ -81,5 +82,47 @@ public sealed class FolderWatchTests
         Assert.Equal(keptKey, (await indexed).SessionKey);
         Assert.Equal(goneKey, (await deleted).SessionKey);
         Assert.Equal(new[] { keptKey }, (await Browse(folder)).Select(s => s.Key));
+    }
+
+    [Fact]
+    public async Task AFolderConfiguredForWatchingIsWatchedAtStartAndForgottenWhenUnwatched()
+    {
+        var folder = SessionFiles.NewFolder();
+        var run = Path.Combine(folder, "Run.ssn");
+        var runKey = SessionFiles.Write(folder, "Run", run).Key;
+        var name = "Runs " + Guid.NewGuid().ToString("N");
+        // As FileSessionWatcherService writes a folder it was asked to watch.
+        var settings = ProgramServices.Resolve<IConfigurationService>();
+        settings.WriteInstanceValue("Indexing", "FoldersWatching", "Folders", name, "Folder", folder);
+        settings.WriteInstanceValue("Indexing", "FoldersWatching", "Folders", name, "ProcessAssociates", false.ToString());
+        settings.WriteInstanceValue("Indexing", "FoldersWatching", "Folders", name, "ProcessSubfolders", true.ToString());
+        var service = ProgramServices.Resolve<IFileSessionWatcherService>();
+        service.Refresh();
+        var source = Assert.Single(service.FolderConnections, f => f.FriendlyName == name);
+
+        var indexed = this.Next(run);
+        service.StartWatchingAllConfiguredFolders();
+        Assert.Equal(runKey, (await indexed).SessionKey);
+
+        var removed = false;
+        service.FolderRemoved += (_, _) => removed = true;
+        Assert.True(service.UnwatchFolder(source));
+        Assert.True(removed);
+        Assert.DoesNotContain(service.FolderConnections, f => f.FriendlyName == name);
+        Assert.False(settings.TryGetInstanceSettings("Indexing", "FoldersWatching", "Folders", name, out _));
+    }
+
+    [Fact]
+    public void WatchingIsRefusedForAFolderWithoutANameOrThatIsNotThere()
+    {
+        var service = ProgramServices.Resolve<IFileSessionWatcherService>();
+        var before = service.FolderConnections.Count;
+
+        Assert.False(service.WatchFolder(" ", SessionFiles.NewFolder(), false, true, out var message));
+        Assert.Equal(RENVINIX.Atlas.Platform.Properties.PlatformResources.IndexedFolderFriendlyNameCanNotBeEmpty, message);
+        // A Windows path, the form the rule takes, that names no folder.
+        Assert.False(service.WatchFolder("Missing", @"C:\Runs\Missing", false, true, out message));
+        Assert.StartsWith(RENVINIX.Atlas.Platform.Properties.PlatformResources.FolderNotExists, message);
+        Assert.Equal(before, service.FolderConnections.Count);
     }
 }
