@@ -4,6 +4,7 @@ using RENVINIX.Atlas.Api.Core.Sessions;
 using RENVINIX.Atlas.Api.Data;
 using RENVINIX.Atlas.Api.Data.Events;
 using RENVINIX.Atlas.Api.Data.Events.Interfaces;
+using RENVINIX.Atlas.Api.Data.ParameterDataAccess;
 using RENVINIX.Atlas.Api.Data.Sessions;
 
 public sealed class LiveSessionTests
@@ -63,6 +64,8 @@ public sealed class LiveSessionTests
         Assert.True(transient.AddParameter(composite, "vDelta:Calc", "vDelta", "Speed delta", new[] { "Deltas" }, -50, 50));
         Assert.True(transient.AddData(composite, "vDelta:Calc", SessionFiles.Start, 100_000_000L, new[] { 1.0, 2.0, 3.0 }));
         Assert.NotNull(composite.GetParameterByIdentifier("vDelta:Calc"));
+        var values = ProgramServices.Resolve<IPdaService>().GetCompositePda(composite.Key, "vDelta:Calc").GetSamples(10, SessionFiles.Start, SessionFiles.Start + 200_000_000L);
+        Assert.Equal(new[] { 1.0, 2.0, 3.0 }, values.Data.Take(values.SampleCount));
     }
 
     [Fact]
@@ -88,7 +91,9 @@ public sealed class LiveSessionTests
         Assert.False(transient.AddParameter(composite, "gLat:Calc:Extra", "gLat2", null, Array.Empty<string>(), -5, 5));
         Assert.False(transient.AddData(composite, "gLat:Calc", new[] { SessionFiles.Start }, new[] { 1.0, 2.0 }));
         Assert.False(transient.AddData(composite, "gLong:Calc", SessionFiles.Start, 100_000_000L, new[] { 1.0 }));
+        Assert.True(transient.AddData(composite, "gLat:Calc", new[] { SessionFiles.Start, SessionFiles.Start + 100_000_000L }, new[] { 1.0, 2.0 }));
         Assert.True(transient.RemoveData(composite, "gLat:Calc"));
+        Assert.Equal(0, ProgramServices.Resolve<IPdaService>().GetCompositePda(composite.Key, "gLat:Calc").GetSamples(10, SessionFiles.Start, SessionFiles.End).SampleCount);
         Assert.False(transient.RemoveParameter(composite, "gLong:Calc"));
     }
 }
