@@ -176,6 +176,40 @@ namespace MESL.SqlRace.Domain
             }
         }
 
+        /// <summary>The summaries of the session files indexed into a store; none when the store holds no index.</summary>
+        public static IEnumerable<FileSessionSummary> IndexedSummaries(string connectionString)
+        {
+            var path = SessionStore.GetDataSource(connectionString);
+            if (string.IsNullOrWhiteSpace(path) || !File.Exists(path))
+            {
+                return Enumerable.Empty<FileSessionSummary>();
+            }
+
+            using (var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false, Mode = SqliteOpenMode.ReadOnly }.ToString()))
+            {
+                connection.Open();
+                using var command = connection.CreateCommand();
+                command.CommandText = "SELECT count(*) FROM sqlite_master WHERE type = 'table' AND name = 'file_index'";
+                if (Convert.ToInt64(command.ExecuteScalar()) == 0)
+                {
+                    return Enumerable.Empty<FileSessionSummary>();
+                }
+            }
+
+            return For(connectionString).Entries().Keys.Where(File.Exists).Select(file =>
+            {
+                try
+                {
+                    return FileSessionManager.ReadFileSummary(file);
+                }
+                catch (Exception exception)
+                {
+                    Log.Warn(exception, "Cannot read indexed session file " + file);
+                    return null;
+                }
+            }).Where(s => s != null).ToList();
+        }
+
         public IEnumerable<string> IndexedFilesIn(string folder, bool includeSubdirectories)
         {
             var root = Path.GetFullPath(folder);

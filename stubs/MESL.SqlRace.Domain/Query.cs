@@ -129,6 +129,8 @@ namespace MESL.SqlRace.Domain.Query
     /// <summary>Finds the session summaries of a store that match a filter, sorted and paged.</summary>
     public class QueryManager : IDisposable
     {
+        // One manager for every query: each manager stays subscribed to the session events.
+        private static readonly SessionManager Manager = SessionManager.CreateSessionManager();
         private readonly string connectionString;
         private readonly List<SortCriterion> sortCriteria = new List<SortCriterion>();
 
@@ -157,7 +159,7 @@ namespace MESL.SqlRace.Domain.Query
 
         public IEnumerable<SessionSummary> ExecuteQuery()
         {
-            var matches = SessionManager.CreateSessionManager().Summaries(this.connectionString).Where(s => this.Filter == null || this.Filter.IsMatch(s));
+            var matches = Manager.Summaries(this.connectionString).Where(s => this.Filter == null || this.Filter.IsMatch(s));
             return (this.SearchOptions.HasFlag(SearchOptions.ApplySortFields) ? Sort(matches, this.sortCriteria) : matches.OrderByDescending(s => s.TimeOfRecording)).ToList();
         }
 

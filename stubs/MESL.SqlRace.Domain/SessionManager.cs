@@ -457,6 +457,8 @@ namespace MESL.SqlRace.Domain
                 summaries.AddRange(store.ReadSummaries(connectionString).Where(s => open.All(o => o.Key != s.Key)));
             }
 
+            // Session files indexed into the store are found through it as well.
+            summaries.AddRange(FileSessionIndex.IndexedSummaries(connectionString).Where(s => summaries.All(o => o.Key != s.Key)).ToList());
             return summaries;
         }
 

@@ -82,6 +82,9 @@ public sealed class FolderWatchTests
         Assert.Equal(keptKey, (await indexed).SessionKey);
         Assert.Equal(goneKey, (await deleted).SessionKey);
         Assert.Equal(new[] { keptKey }, (await Browse(folder)).Select(s => s.Key));
+        var source = ProgramServices.Resolve<IDataSourceFactory>().CreateFolderDataSource("Runs", folder, false, true);
+        Assert.Equal(kept, source.GetSessionSummary(keptKey).FileSessionPath);
+        Assert.Null(source.GetSessionSummary(goneKey));
     }
 
     [Fact]
