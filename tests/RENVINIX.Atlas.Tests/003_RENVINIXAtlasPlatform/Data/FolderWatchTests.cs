@@ -104,6 +104,7 @@ public sealed class FolderWatchTests
         var source = Assert.Single(service.FolderConnections, f => f.FriendlyName == name);
 
         var indexed = this.Next(run);
+        // As SqlRaceInitialiser does once the licensed core has started.
         service.StartWatchingAllConfiguredFolders();
         Assert.Equal(runKey, (await indexed).SessionKey);
 
