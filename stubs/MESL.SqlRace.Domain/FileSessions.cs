@@ -146,10 +146,13 @@ namespace MESL.SqlRace.Domain
                 new Dictionary<string, object> { { "FileSessionSummary", summary } }));
         }
 
+        /// <summary>The index holds .ssn files; .ssn2 session files are SQLite stores that callers query directly.</summary>
+        internal static bool IsIndexed(string path) => Path.GetExtension(path).Equals(".ssn", StringComparison.OrdinalIgnoreCase);
+
         /// <summary>Brings the index up to date with the session files of a folder: new and changed files are indexed, missing ones removed.</summary>
         public void IndexFolder(string folder, bool includeSubdirectories, CancellationToken token)
         {
-            var files = FileSessionManager.SessionFilesIn(folder, includeSubdirectories);
+            var files = FileSessionManager.SessionFilesIn(folder, includeSubdirectories).Where(IsIndexed).ToList();
             var entries = this.Entries();
             var total = files.Count;
             var done = 0;
@@ -171,6 +174,40 @@ namespace MESL.SqlRace.Domain
             {
                 this.RemoveFile(stale);
             }
+        }
+
+        /// <summary>The summaries of the session files indexed into a store; none when the store holds no index.</summary>
+        public static IEnumerable<FileSessionSummary> IndexedSummaries(string connectionString)
+        {
+            var path = SessionStore.GetDataSource(connectionString);
+            if (string.IsNullOrWhiteSpace(path) || !File.Exists(path))
+            {
+                return Enumerable.Empty<FileSessionSummary>();
+            }
+
+            using (var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false, Mode = SqliteOpenMode.ReadOnly }.ToString()))
+            {
+                connection.Open();
+                using var command = connection.CreateCommand();
+                command.CommandText = "SELECT count(*) FROM sqlite_master WHERE type = 'table' AND name = 'file_index'";
+                if (Convert.ToInt64(command.ExecuteScalar()) == 0)
+                {
+                    return Enumerable.Empty<FileSessionSummary>();
+                }
+            }
+
+            return For(connectionString).Entries().Keys.Where(File.Exists).Select(file =>
+            {
+                try
+                {
+                    return FileSessionManager.ReadFileSummary(file);
+                }
+                catch (Exception exception)
+                {
+                    Log.Warn(exception, "Cannot read indexed session file " + file);
+                    return null;
+                }
+            }).Where(s => s != null).ToList();
         }
 
         public IEnumerable<string> IndexedFilesIn(string folder, bool includeSubdirectories)
@@ -382,7 +419,7 @@ namespace MESL.SqlRace.Domain
 
         public static FileSessionWatcher CreateFileSessionWatcher(string connectionString) => new FileSessionWatcher(connectionString);
 
-        public void AddWatchPath(string folder, bool processAssociates, bool processSubFolders)
+        public void AddWatchPath(string folder, bool processSubFolders, bool processAssociates)
         {
             var root = Path.GetFullPath(folder);
             lock (this.watchers)
@@ -449,7 +486,7 @@ namespace MESL.SqlRace.Domain
 
         private void OnChanged(string path)
         {
-            if (SessionFileExtensions(path) && File.Exists(path))
+            if (FileSessionIndex.IsIndexed(path) && File.Exists(path))
             {
                 this.index.IndexFile(path);
             }
@@ -457,16 +494,10 @@ namespace MESL.SqlRace.Domain
 
         private void OnDeleted(string path)
         {
-            if (SessionFileExtensions(path))
+            if (FileSessionIndex.IsIndexed(path))
             {
                 this.index.RemoveFile(path);
             }
-        }
-
-        private static bool SessionFileExtensions(string path)
-        {
-            var extension = Path.GetExtension(path);
-            return extension.Equals(".ssn2", StringComparison.OrdinalIgnoreCase) || extension.Equals(".ssn", StringComparison.OrdinalIgnoreCase);
         }
     }
 }
