@@ -71,6 +71,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
         private readonly IXmlSerializerAdapter xmlSerializerAdapter;
         private static int workbookNameSuffix;
 
+        private static string WorkbookFileDialogFilter => string.Format(PlatformResources.SaveFileDialogFilter, PlatformResources.WorkbookExtension.TrimStart('.'));
+
         private volatile bool isSaving;
         private ITimer timer;
         private WorkbookServiceState workbookServiceState;
@@ -119,6 +121,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
 
             SubscribeToSignals();
             SetDefaultSettings();
+            InitialiseTimers(InitializeSettings());
         }
 
         #region Public Properties
@@ -759,7 +762,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             var filename = string.IsNullOrEmpty(this.CurrentWorkbook.Filename)
                 ? PlatformResources.TemporaryWorkbookName
                 : this.CurrentWorkbook.Filename;
-            var filePath = $"{this.atlasEnvironmentInfoProvider.LocalAppDataTempPath}\\{filename}.{PlatformResources.WorkbookExtension}.{PlatformResources.WorkbookExtensionTemporary}";
+            var filePath = this.fileSystemProvider.CombinePaths(this.atlasEnvironmentInfoProvider.LocalAppDataTempPath, $"{filename}.{PlatformResources.WorkbookExtension}.{PlatformResources.WorkbookExtensionTemporary}");
 
             signalBus.Send(new SaveWorkbook(new SaveWorkbookPayload(CurrentWorkbook, true, filePath)));
         }
@@ -938,7 +941,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
                     else
                     {
                         // normal atlas workbook process
-                        workbook = this.workbookSerializerFactory.GetInstance(extension.ToLower()).Deserialize(workbookFilePath);
+                        workbook = this.workbookSerializerFactory.GetInstance("." + extension.ToLower()).Deserialize(workbookFilePath);
                     }
 
                     if (workbook == null)
@@ -1022,6 +1025,15 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             {
                 RemoveCompositeContainer(compositeSessionContainerModel);
                 signalBus.Send(new WorkbookDirty());
+            }
+        }
+
+        private void HandleCreateNewWorkbook(CreateNewWorkbook createNewWorkbook)
+        {
+            if (this.CanChangeWorkbook() && this.PromptAndSaveCurrentWorkbook(out _, true, createNewWorkbook.Data.SkipPromptToSave))
+            {
+                this.SetCurrentWorkbook(createNewWorkbook.Data.Workbook ?? this.CreateDefaultWorkbook());
+                this.signalBus.Send(new WorkbookCreated());
             }
         }
 
@@ -1119,6 +1131,24 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             });
         }
 
+        /// <summary>
+        /// A null file name asks the user for the workbook; the callback gets null when nothing is loaded.
+        /// </summary>
+        private void HandleOpenWorkbook(OpenWorkbook openWorkbook)
+        {
+            var details = openWorkbook.Data;
+            var filePath = details.Filename ?? this.dialogProvider.ShowOpenFileDialog(WorkbookFileDialogFilter, this.GetWorkbookFolderPath() ?? this.atlasEnvironmentInfoProvider.WorkbooksFolderPath);
+
+            if (string.IsNullOrEmpty(filePath) || !this.CanChangeWorkbook() || !this.IsWorkbookLoadLocationValid(filePath)
+                || !this.PromptAndSaveCurrentWorkbook(out _, true, details.SkipPromptToSave))
+            {
+                details.Callback?.Invoke(null);
+                return;
+            }
+
+            this.LoadAsync(filePath, details.Callback);
+        }
+
         private void HandleRemoveRecorderFromWorkbook(RemoveRecorderFromWorkbook payload)
         {
             this.RemoveRecorder(payload.Data);
@@ -1127,6 +1157,15 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
         private void HandleSaveWorkbook(SaveWorkbook payload)
         {
             Save(payload.Data.Workbook ?? CurrentWorkbook, payload.Data.IsAutoSave, payload.Data.FilePath);
+        }
+
+        private void HandleSaveWorkbookAs(SaveWorkbookAs saveWorkbookAs)
+        {
+            var filePath = this.dialogProvider.ShowSaveFileDialog(WorkbookFileDialogFilter, this.GetWorkbookFolderPath() ?? this.atlasEnvironmentInfoProvider.WorkbooksFolderPath, this.CurrentWorkbook.Filename);
+            if (!string.IsNullOrEmpty(filePath))
+            {
+                this.SaveWorkbookAs(this.CurrentWorkbook, filePath);
+            }
         }
 
         private void HandleSystemInitialisedSignal(SystemInitialised obj)
@@ -1262,13 +1301,18 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
                 filePath = workbook.FilePath;
             }
 
-            // If the tmp workbook is being saved, Check if the FilPath is available. If not, Show Save dialog Box for FilePath
-            if (string.IsNullOrEmpty(workbook.FilePath))
+            // If the tmp workbook is being saved, Check if the FilPath is available. If not, Show Save dialog Box for FilePath.
+            // An autosave writes its temporary copy only: the workbook keeps its own path and name.
+            if (!isAutoSaved && string.IsNullOrEmpty(workbook.FilePath))
             {
                 if (string.IsNullOrEmpty(filePath))
                 {
-                    this.isSaving = false;
-                    return true;
+                    filePath = this.dialogProvider.ShowSaveFileDialog(WorkbookFileDialogFilter, this.atlasEnvironmentInfoProvider.WorkbooksFolderPath, workbook.Filename);
+                    if (string.IsNullOrEmpty(filePath))
+                    {
+                        this.isSaving = false;
+                        return false;
+                    }
                 }
 
                 workbook.FilePath = filePath;
@@ -1290,7 +1334,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             {
                 if (string.IsNullOrEmpty(workbook.FilePath) || workbook.State.HasBitFlag(WorkbookState.Modified))
                 {
-                    workbook.FilePath = this.dialogProvider.ShowSaveFileDialog(PlatformResources.SaveFileDialogFilter, this.atlasEnvironmentInfoProvider.WorkbooksFolderPath, workbook.Filename);
+                    filePath = workbook.FilePath = this.dialogProvider.ShowSaveFileDialog(WorkbookFileDialogFilter, this.atlasEnvironmentInfoProvider.WorkbooksFolderPath, workbook.Filename);
 
                     if (string.IsNullOrEmpty(workbook.FilePath))
                     {
@@ -1352,8 +1396,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             {
                 workbookWasBackedUp = this.workbookBackupService.Backup(workbook);
 
-                var extension = workbook.FilePath.Split('.').Last();
-                this.workbookSerializerFactory.GetInstance(extension).Serialize(filePath, workbook);
+                // The file's own extension picks its format, as it does when the file is read back.
+                this.workbookSerializerFactory.GetInstance(this.fileSystemProvider.GetExtension(filePath)).Serialize(filePath, workbook);
 
                 this.logger.Information("{0} serialized.", filePath);
             }
@@ -1376,7 +1420,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             {
                 workbook.FilePath = filePath;
             }
-            workbook.Filename = this.fileSystemProvider.GetFileName(workbook.FilePath);
+            if (!isAutoSaved)
+            {
+                workbook.Filename = this.fileSystemProvider.GetFileName(workbook.FilePath);
+            }
 
             SetWorkbookSaved(workbook);
             CurrentWorkbook = workbook;
@@ -1440,7 +1487,11 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
                 .AddSubscription<RemoveRecorderFromWorkbook>(this.signalBus, this.HandleRemoveRecorderFromWorkbook)
                 .AddSubscription<CompositeSessionContainerAdded>(this.signalBus, this.HandleCompositeSessionContainerAdded)
                 .AddSubscription<CompositeSessionContainerRemoved>(this.signalBus, this.HandleCompositeSessionContainerRemoved)
-                .AddSubscription<SaveWorkbook>(this.signalBus, this.HandleSaveWorkbook);
+                .AddSubscription<SaveWorkbook>(this.signalBus, this.HandleSaveWorkbook)
+                .AddSubscription<WantToSaveWorkbook>(this.signalBus, _ => this.Save(this.CurrentWorkbook, false))
+                .AddSubscription<SaveWorkbookAs>(this.signalBus, this.HandleSaveWorkbookAs)
+                .AddSubscription<OpenWorkbook>(this.signalBus, this.HandleOpenWorkbook)
+                .AddSubscription<CreateNewWorkbook>(this.signalBus, this.HandleCreateNewWorkbook);
         }
         
         /// <summary>
