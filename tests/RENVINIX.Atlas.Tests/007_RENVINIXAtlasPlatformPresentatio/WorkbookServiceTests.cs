@@ -21,8 +21,8 @@ using RENVINIX.Atlas.Tests.Platform.Data;
 
 /// <summary>
 /// The workbook service with the program's own services and fakes for the dialogs and the dock
-/// site's layouts. Its dispatcher scheduler provider can't be had here: the interface names WPF's
-/// DispatcherSynchronizationContext, so neither the WPF one nor a fake loads without WPF. The paths
+/// site's layouts. Its dispatcher scheduler provider can't be had here (it gets null): the interface
+/// names WPF's DispatcherSynchronizationContext, so neither the WPF one nor a fake loads. The paths
 /// that schedule on it (the end of File>Open in LoadAsync, the temporary workbook offer on
 /// MainWindowVisible) are left to the program; the tests load through LoadSynchronously and
 /// LoadTempWorkbook, the same deserialisation.
@@ -126,6 +126,25 @@ public class WorkbookServiceTests
         Assert.Equal(new[] { workbook }, saved);
         Assert.Equal((filePath, "Practice"), (workbook.FilePath, workbook.Filename));
         Assert.True(File.Exists(filePath));
+    }
+
+    [Fact]
+    public void ANewWorkbookReplacesAChangedOneOnlyWhenTheSavePromptIsNotCancelled()
+    {
+        using var service = NewService();
+        this.signals.Send(new CreateNewWorkbook(new CreateNewWorkbookDetails(null)));
+        var changed = service.CurrentWorkbook;
+        this.signals.Send(new WorkbookDirty());
+
+        this.dialogs.Answer(nameof(IDialogProvider.ShowYesNoCancelMessageBox), DialogResult.Cancel);
+        this.signals.Send(new CreateNewWorkbook(new CreateNewWorkbookDetails(null)));
+        Assert.Same(changed, service.CurrentWorkbook);
+
+        this.dialogs.Answer(nameof(IDialogProvider.ShowYesNoCancelMessageBox), DialogResult.No);
+        this.signals.Send(new CreateNewWorkbook(new CreateNewWorkbookDetails(null)));
+        Assert.NotSame(changed, service.CurrentWorkbook);
+        Assert.False(changed.State.HasFlag(WorkbookState.Dirty));
+        Assert.Equal(WorkbookState.New, service.CurrentWorkbook.State);
     }
 
     [Fact]
