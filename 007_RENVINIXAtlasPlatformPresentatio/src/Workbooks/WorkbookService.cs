@@ -1177,6 +1177,17 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             }
         }
 
+        /// <summary>
+        /// The program shuts down once the current workbook is saved or given up; a cancelled prompt keeps it running.
+        /// </summary>
+        private void HandleSystemShutdownRequested(SystemShutdownRequested systemShutdownRequested)
+        {
+            if (this.PromptAndSaveCurrentWorkbook(out _))
+            {
+                this.signalBus.Send(new SystemShutdown());
+            }
+        }
+
         private void HandleWorkbookDirty(WorkbookDirty workbookDirty)
         {
             SetWorkbookDirty();
@@ -1491,7 +1502,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
                 .AddSubscription<WantToSaveWorkbook>(this.signalBus, _ => this.Save(this.CurrentWorkbook, false))
                 .AddSubscription<SaveWorkbookAs>(this.signalBus, this.HandleSaveWorkbookAs)
                 .AddSubscription<OpenWorkbook>(this.signalBus, this.HandleOpenWorkbook)
-                .AddSubscription<CreateNewWorkbook>(this.signalBus, this.HandleCreateNewWorkbook);
+                .AddSubscription<CreateNewWorkbook>(this.signalBus, this.HandleCreateNewWorkbook)
+                .AddSubscription<SystemShutdownRequested>(this.signalBus, this.HandleSystemShutdownRequested);
         }
         
         /// <summary>

@@ -148,6 +148,28 @@ public class WorkbookServiceTests
     }
 
     [Fact]
+    public void AShutdownRequestGoesAheadOnceAChangedWorkbookIsSaved()
+    {
+        using var service = NewService();
+        this.signals.Send(new CreateNewWorkbook(new CreateNewWorkbookDetails(null)));
+        this.signals.Send(new WorkbookDirty());
+        var shutdowns = 0;
+        this.signals.Subscribe<SystemShutdown>(_ => shutdowns++);
+
+        this.dialogs.Answer(nameof(IDialogProvider.ShowYesNoCancelMessageBox), DialogResult.Yes);
+        this.signals.Send(new SystemShutdownRequested());
+        // Saving was cancelled in its dialog.
+        Assert.Equal(0, shutdowns);
+
+        var filePath = this.WorkbookPath("Shutdown");
+        this.dialogs.Answer(nameof(IDialogProvider.ShowSaveFileDialog), filePath);
+        this.signals.Send(new SystemShutdownRequested());
+
+        Assert.Equal(1, shutdowns);
+        Assert.True(File.Exists(filePath));
+    }
+
+    [Fact]
     public void SavingOverAWorkbookKeepsABackupOfTheFormerFile()
     {
         using var service = NewService();
