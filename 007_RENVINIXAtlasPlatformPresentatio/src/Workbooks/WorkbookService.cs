@@ -617,6 +617,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
 
         public void SetCurrentWorkbook(Workbook workbook)
         {
+            // The workbook replaced is closed: its sets go while it is still the current one.
+            if (this.CurrentWorkbook != null && this.CurrentWorkbook != workbook)
+            {
+                this.signalBus.Send(new WorkbookClosed());
+            }
+
             this.recorders.Clear();
             this.logger.Trace("WorkbookService.SetCurrentWorkbook = {0}", workbook);
 

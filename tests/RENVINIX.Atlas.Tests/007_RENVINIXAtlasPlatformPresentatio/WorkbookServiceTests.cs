@@ -135,14 +135,18 @@ public class WorkbookServiceTests
         this.signals.Send(new CreateNewWorkbook(new CreateNewWorkbookDetails(null)));
         var changed = service.CurrentWorkbook;
         this.signals.Send(new WorkbookDirty());
+        var closed = 0;
+        this.signals.Subscribe<WorkbookClosed>(_ => closed++);
 
         this.dialogs.Answer(nameof(IDialogProvider.ShowYesNoCancelMessageBox), DialogResult.Cancel);
         this.signals.Send(new CreateNewWorkbook(new CreateNewWorkbookDetails(null)));
         Assert.Same(changed, service.CurrentWorkbook);
+        Assert.Equal(0, closed);
 
         this.dialogs.Answer(nameof(IDialogProvider.ShowYesNoCancelMessageBox), DialogResult.No);
         this.signals.Send(new CreateNewWorkbook(new CreateNewWorkbookDetails(null)));
         Assert.NotSame(changed, service.CurrentWorkbook);
+        Assert.Equal(1, closed);
         Assert.False(changed.State.HasFlag(WorkbookState.Dirty));
         Assert.Equal(WorkbookState.New, service.CurrentWorkbook.State);
     }
