@@ -14,6 +14,8 @@ using RENVINIX.Atlas.Platform.Interfaces;
 using RENVINIX.Atlas.Platform.Presentation.Wpf;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import;
+using RENVINIX.Atlas.Platform.Presentation.Wpf.WorkBooks;
+using RENVINIX.Atlas.Platform.FileSystem;
 using RENVINIX.Atlas.Platform.Properties;
 using RENVINIX.Atlas.Platform.Services;
 using RENVINIX.Atlas.Tests.Api;
@@ -40,18 +42,22 @@ public class WorkbookServiceTests
         var logger = ProgramServices.Resolve<ILogger>();
         var layouts = Fake<ISerialisedLayoutProvider>.Create().Object;
         var cleanup = new WorkbookCleanupService(logger, layouts);
-        // The serializers as the presentation plugin registers them.
+        // The serializers as the presentation plugin registers them (pages' by their type).
         var serializers = new Factory<ISerializer<Workbook>>();
         serializers.Register(PlatformResources.WorkbookExtension, () => new DefaultWorkbookSerializer(logger, cleanup, files));
         serializers.Register(PlatformResources.WorkbookExtensionTemporary, () => new DefaultWorkbookSerializer(logger, cleanup, files));
         serializers.Register(PlatformResources.WorkbookXMLExtension, () => new XmlWorkbookSerializer(logger, files));
+        var json = ProgramServices.Resolve<IJsonFormatAdapter>();
+        var fileSerializer = new FileSerializer(logger, new Factory<IFormatAdapter>(), files);
+        fileSerializer.Register(typeof(Page).AssemblyQualifiedName, () => new DefaultWorkBookElementFormatAdapter(logger, json));
+        fileSerializer.RegisterDefaultFormatAdapter(() => json);
         var configuration = ProgramServices.Resolve<IConfigurationService>();
         return new WorkbookService(files, this.signals, logger, ProgramServices.Resolve<IAtlasMetrics>(),
             Fake<ITimerFactory>.Create().Answer(nameof(ITimerFactory.Create), this.timer.Object).Object,
             configuration, this.environment, this.dialogs.Object, null, ProgramServices.Resolve<IModelController>(),
             new XmlSerializerAdapter(logger), new WorkbookImportFactory(logger, this.signals),
             ProgramServices.Resolve<ISystemEnvironmentInfoProvider>(), ProgramServices.Resolve<IClipboardService>(),
-            serializers, ProgramServices.Resolve<IFileSerializer>(), layouts,
+            serializers, fileSerializer, layouts,
             new WorkbookBackupService(this.environment, configuration, files, logger, this.signals));
     }
 
@@ -186,6 +192,22 @@ public class WorkbookServiceTests
 
         Assert.True(service.TryGetCurrentWorkbookBackupLocation(out var location));
         Assert.Single(Directory.GetFiles(location, "Qualifying" + PlatformResources.WorkbookExtension, SearchOption.AllDirectories));
+    }
+
+    [Fact]
+    public void AnExportedPageImportsAgainWithItsDisplays()
+    {
+        using var service = NewService();
+        var page = NewWorkbook().Pages[0];
+        var filePath = this.WorkbookPath("Lap analysis page");
+
+        this.signals.Send(new ExportPage(new ExportPageData(filePath, page)));
+        var imported = service.ImportPage(filePath);
+
+        var display = Assert.Single(imported.Displays);
+        Assert.Equal(("Lap analysis", "Waveform", "Speed"), (imported.Title, display.DisplayType, display.Name));
+        Assert.Equal(3, display.GetValue("LineWidth", 0));
+        Assert.Null(service.ImportPage(Path.Combine(this.environment.WorkbooksFolderPath, "none.page")));
     }
 
     [Fact]
