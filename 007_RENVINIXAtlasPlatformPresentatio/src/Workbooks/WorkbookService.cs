@@ -1209,10 +1209,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
         private int InitializeSettings()
         {
             // register default value
-            this.configurationService.RegisterDefaultValue(PlatformResources.SettingsCategoryGeneral, PlatformResources.SettingsSubCategoryWorkbook, "Auto save interval", DefaultIntervalInMins, false);
+            this.configurationService.RegisterDefaultValue(PlatformResources.SettingsCategoryGeneral, PlatformResources.SettingsSubCategoryWorkbook, PlatformResources.ConfigurationAutosaveInterval, DefaultIntervalInMins, false);
 
             // Try to get the last value
-            this.configurationService.TryGetInt32Value(PlatformResources.SettingsCategoryGeneral, PlatformResources.SettingsSubCategoryWorkbook, "Auto save interval", out var intervalInMins);
+            this.configurationService.TryGetInt32Value(PlatformResources.SettingsCategoryGeneral, PlatformResources.SettingsSubCategoryWorkbook, PlatformResources.ConfigurationAutosaveInterval, out var intervalInMins);
 
             return intervalInMins;
         }
@@ -1230,6 +1230,11 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
 
             this.SetCurrentWorkbook(workbook);
             IsCurrentWorkbookClosing = false;
+            if (!IsTempFile(workbook.FilePath))
+            {
+                // Opened again at start when the Options page says so.
+                this.configurationService.WriteValue(ConfigurationGeneral, ConfigurationSubCategoryWorkbook, SettingLastOpenedWorkbook, workbook.FilePath, true);
+            }
 
             this.signalBus.Send(new WorkbookLoaded(workbook));
         }

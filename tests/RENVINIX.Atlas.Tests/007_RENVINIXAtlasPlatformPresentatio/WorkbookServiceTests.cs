@@ -35,6 +35,7 @@ public class WorkbookServiceTests
     private readonly TestSignalBus signals = new();
     private readonly Fake<IDialogProvider> dialogs = Fake<IDialogProvider>.Create();
     private readonly Fake<ITimer> timer = Fake<ITimer>.Create();
+    private long autosaveInterval;
 
     private WorkbookService NewService()
     {
@@ -53,7 +54,7 @@ public class WorkbookServiceTests
         fileSerializer.RegisterDefaultFormatAdapter(() => json);
         var configuration = ProgramServices.Resolve<IConfigurationService>();
         return new WorkbookService(files, this.signals, logger, ProgramServices.Resolve<IAtlasMetrics>(),
-            Fake<ITimerFactory>.Create().Answer(nameof(ITimerFactory.Create), this.timer.Object).Object,
+            Fake<ITimerFactory>.Create().Answer(nameof(ITimerFactory.Create), a => { this.autosaveInterval = (long)a[0]; return this.timer.Object; }).Object,
             configuration, this.environment, this.dialogs.Object, null, ProgramServices.Resolve<IModelController>(),
             new XmlSerializerAdapter(logger), new WorkbookImportFactory(logger, this.signals),
             ProgramServices.Resolve<ISystemEnvironmentInfoProvider>(), ProgramServices.Resolve<IClipboardService>(),
@@ -111,6 +112,9 @@ public class WorkbookServiceTests
         var loaded = service.CurrentWorkbook;
         Assert.Equal((filePath, "Race"), (loaded.FilePath, loaded.Filename));
         AssertSamePagesAndDisplays(workbook, loaded);
+        // The workbook to open again at start.
+        ProgramServices.Resolve<IConfigurationService>().TryGetStringValue(PlatformResources.ConfigurationGeneral, PlatformResources.ConfigurationWorkbook, PlatformResources.SettingLastOpenedWorkbook, out var last);
+        Assert.Equal(filePath, last);
     }
 
     [Fact]
@@ -213,9 +217,14 @@ public class WorkbookServiceTests
     [Fact]
     public void TheAutosaveKeepsADirtyWorkbookInATemporaryFileThatTheNextStartFinds()
     {
+        // The interval is the one the Options page sets.
+        var configuration = ProgramServices.Resolve<IConfigurationService>();
+        configuration.WriteValue(PlatformResources.ConfigurationGeneral, PlatformResources.ConfigurationWorkbook, PlatformResources.ConfigurationAutosaveInterval, 1, true);
         Workbook workbook;
         using (var service = NewService())
         {
+            configuration.WriteValue(PlatformResources.ConfigurationGeneral, PlatformResources.ConfigurationWorkbook, PlatformResources.ConfigurationAutosaveInterval, 5);
+            Assert.Equal(60_000_000_000L, this.autosaveInterval);
             // At start the service looks for a temporary workbook (making the folder) and finds none.
             Assert.Null(service.LoadTempWorkbook());
             this.signals.Send(new CreateNewWorkbook(new CreateNewWorkbookDetails(null)));
