@@ -71,6 +71,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
         private readonly IXmlSerializerAdapter xmlSerializerAdapter;
         private static int workbookNameSuffix;
 
+        private static string WorkbookFileDialogFilter => string.Format(PlatformResources.SaveFileDialogFilter, PlatformResources.WorkbookExtension.TrimStart('.'));
+
         private volatile bool isSaving;
         private ITimer timer;
         private WorkbookServiceState workbookServiceState;
@@ -119,6 +121,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
 
             SubscribeToSignals();
             SetDefaultSettings();
+            InitialiseTimers(InitializeSettings());
         }
 
         #region Public Properties
@@ -614,6 +617,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
 
         public void SetCurrentWorkbook(Workbook workbook)
         {
+            // The workbook replaced is closed: its sets go while it is still the current one.
+            if (this.CurrentWorkbook != null && this.CurrentWorkbook != workbook)
+            {
+                this.signalBus.Send(new WorkbookClosed());
+            }
+
             this.recorders.Clear();
             this.logger.Trace("WorkbookService.SetCurrentWorkbook = {0}", workbook);
 
@@ -759,7 +768,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             var filename = string.IsNullOrEmpty(this.CurrentWorkbook.Filename)
                 ? PlatformResources.TemporaryWorkbookName
                 : this.CurrentWorkbook.Filename;
-            var filePath = $"{this.atlasEnvironmentInfoProvider.LocalAppDataTempPath}\\{filename}.{PlatformResources.WorkbookExtension}.{PlatformResources.WorkbookExtensionTemporary}";
+            var filePath = this.fileSystemProvider.CombinePaths(this.atlasEnvironmentInfoProvider.LocalAppDataTempPath, $"{filename}.{PlatformResources.WorkbookExtension}.{PlatformResources.WorkbookExtensionTemporary}");
 
             signalBus.Send(new SaveWorkbook(new SaveWorkbookPayload(CurrentWorkbook, true, filePath)));
         }
@@ -938,7 +947,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
                     else
                     {
                         // normal atlas workbook process
-                        workbook = this.workbookSerializerFactory.GetInstance(extension.ToLower()).Deserialize(workbookFilePath);
+                        workbook = this.workbookSerializerFactory.GetInstance("." + extension.ToLower()).Deserialize(workbookFilePath);
                     }
 
                     if (workbook == null)
@@ -1022,6 +1031,15 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             {
                 RemoveCompositeContainer(compositeSessionContainerModel);
                 signalBus.Send(new WorkbookDirty());
+            }
+        }
+
+        private void HandleCreateNewWorkbook(CreateNewWorkbook createNewWorkbook)
+        {
+            if (this.CanChangeWorkbook() && this.PromptAndSaveCurrentWorkbook(out _, true, createNewWorkbook.Data.SkipPromptToSave))
+            {
+                this.SetCurrentWorkbook(createNewWorkbook.Data.Workbook ?? this.CreateDefaultWorkbook());
+                this.signalBus.Send(new WorkbookCreated());
             }
         }
 
@@ -1119,6 +1137,24 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             });
         }
 
+        /// <summary>
+        /// A null file name asks the user for the workbook; the callback gets null when nothing is loaded.
+        /// </summary>
+        private void HandleOpenWorkbook(OpenWorkbook openWorkbook)
+        {
+            var details = openWorkbook.Data;
+            var filePath = details.Filename ?? this.dialogProvider.ShowOpenFileDialog(WorkbookFileDialogFilter, this.GetWorkbookFolderPath() ?? this.atlasEnvironmentInfoProvider.WorkbooksFolderPath);
+
+            if (string.IsNullOrEmpty(filePath) || !this.CanChangeWorkbook() || !this.IsWorkbookLoadLocationValid(filePath)
+                || !this.PromptAndSaveCurrentWorkbook(out _, true, details.SkipPromptToSave))
+            {
+                details.Callback?.Invoke(null);
+                return;
+            }
+
+            this.LoadAsync(filePath, details.Callback);
+        }
+
         private void HandleRemoveRecorderFromWorkbook(RemoveRecorderFromWorkbook payload)
         {
             this.RemoveRecorder(payload.Data);
@@ -1129,12 +1165,32 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             Save(payload.Data.Workbook ?? CurrentWorkbook, payload.Data.IsAutoSave, payload.Data.FilePath);
         }
 
+        private void HandleSaveWorkbookAs(SaveWorkbookAs saveWorkbookAs)
+        {
+            var filePath = this.dialogProvider.ShowSaveFileDialog(WorkbookFileDialogFilter, this.GetWorkbookFolderPath() ?? this.atlasEnvironmentInfoProvider.WorkbooksFolderPath, this.CurrentWorkbook.Filename);
+            if (!string.IsNullOrEmpty(filePath))
+            {
+                this.SaveWorkbookAs(this.CurrentWorkbook, filePath);
+            }
+        }
+
         private void HandleSystemInitialisedSignal(SystemInitialised obj)
         {
             // Enable the timer only after everything was loaded.
             if(this.timer != null &&  !this.timer.Enabled)
             {
                 this.timer.Enabled = true;
+            }
+        }
+
+        /// <summary>
+        /// The program shuts down once the current workbook is saved or given up; a cancelled prompt keeps it running.
+        /// </summary>
+        private void HandleSystemShutdownRequested(SystemShutdownRequested systemShutdownRequested)
+        {
+            if (this.PromptAndSaveCurrentWorkbook(out _))
+            {
+                this.signalBus.Send(new SystemShutdown());
             }
         }
 
@@ -1153,10 +1209,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
         private int InitializeSettings()
         {
             // register default value
-            this.configurationService.RegisterDefaultValue(PlatformResources.SettingsCategoryGeneral, PlatformResources.SettingsSubCategoryWorkbook, "Auto save interval", DefaultIntervalInMins, false);
+            this.configurationService.RegisterDefaultValue(PlatformResources.SettingsCategoryGeneral, PlatformResources.SettingsSubCategoryWorkbook, PlatformResources.ConfigurationAutosaveInterval, DefaultIntervalInMins, false);
 
             // Try to get the last value
-            this.configurationService.TryGetInt32Value(PlatformResources.SettingsCategoryGeneral, PlatformResources.SettingsSubCategoryWorkbook, "Auto save interval", out var intervalInMins);
+            this.configurationService.TryGetInt32Value(PlatformResources.SettingsCategoryGeneral, PlatformResources.SettingsSubCategoryWorkbook, PlatformResources.ConfigurationAutosaveInterval, out var intervalInMins);
 
             return intervalInMins;
         }
@@ -1174,6 +1230,11 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
 
             this.SetCurrentWorkbook(workbook);
             IsCurrentWorkbookClosing = false;
+            if (!IsTempFile(workbook.FilePath))
+            {
+                // Opened again at start when the Options page says so.
+                this.configurationService.WriteValue(ConfigurationGeneral, ConfigurationSubCategoryWorkbook, SettingLastOpenedWorkbook, workbook.FilePath, true);
+            }
 
             this.signalBus.Send(new WorkbookLoaded(workbook));
         }
@@ -1262,13 +1323,18 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
                 filePath = workbook.FilePath;
             }
 
-            // If the tmp workbook is being saved, Check if the FilPath is available. If not, Show Save dialog Box for FilePath
-            if (string.IsNullOrEmpty(workbook.FilePath))
+            // If the tmp workbook is being saved, Check if the FilPath is available. If not, Show Save dialog Box for FilePath.
+            // An autosave writes its temporary copy only: the workbook keeps its own path and name.
+            if (!isAutoSaved && string.IsNullOrEmpty(workbook.FilePath))
             {
                 if (string.IsNullOrEmpty(filePath))
                 {
-                    this.isSaving = false;
-                    return true;
+                    filePath = this.dialogProvider.ShowSaveFileDialog(WorkbookFileDialogFilter, this.atlasEnvironmentInfoProvider.WorkbooksFolderPath, workbook.Filename);
+                    if (string.IsNullOrEmpty(filePath))
+                    {
+                        this.isSaving = false;
+                        return false;
+                    }
                 }
 
                 workbook.FilePath = filePath;
@@ -1290,7 +1356,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             {
                 if (string.IsNullOrEmpty(workbook.FilePath) || workbook.State.HasBitFlag(WorkbookState.Modified))
                 {
-                    workbook.FilePath = this.dialogProvider.ShowSaveFileDialog(PlatformResources.SaveFileDialogFilter, this.atlasEnvironmentInfoProvider.WorkbooksFolderPath, workbook.Filename);
+                    filePath = workbook.FilePath = this.dialogProvider.ShowSaveFileDialog(WorkbookFileDialogFilter, this.atlasEnvironmentInfoProvider.WorkbooksFolderPath, workbook.Filename);
 
                     if (string.IsNullOrEmpty(workbook.FilePath))
                     {
@@ -1352,8 +1418,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             {
                 workbookWasBackedUp = this.workbookBackupService.Backup(workbook);
 
-                var extension = workbook.FilePath.Split('.').Last();
-                this.workbookSerializerFactory.GetInstance(extension).Serialize(filePath, workbook);
+                // The file's own extension picks its format, as it does when the file is read back.
+                this.workbookSerializerFactory.GetInstance(this.fileSystemProvider.GetExtension(filePath)).Serialize(filePath, workbook);
 
                 this.logger.Information("{0} serialized.", filePath);
             }
@@ -1376,7 +1442,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             {
                 workbook.FilePath = filePath;
             }
-            workbook.Filename = this.fileSystemProvider.GetFileName(workbook.FilePath);
+            if (!isAutoSaved)
+            {
+                workbook.Filename = this.fileSystemProvider.GetFileName(workbook.FilePath);
+            }
 
             SetWorkbookSaved(workbook);
             CurrentWorkbook = workbook;
@@ -1440,7 +1509,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
                 .AddSubscription<RemoveRecorderFromWorkbook>(this.signalBus, this.HandleRemoveRecorderFromWorkbook)
                 .AddSubscription<CompositeSessionContainerAdded>(this.signalBus, this.HandleCompositeSessionContainerAdded)
                 .AddSubscription<CompositeSessionContainerRemoved>(this.signalBus, this.HandleCompositeSessionContainerRemoved)
-                .AddSubscription<SaveWorkbook>(this.signalBus, this.HandleSaveWorkbook);
+                .AddSubscription<SaveWorkbook>(this.signalBus, this.HandleSaveWorkbook)
+                .AddSubscription<WantToSaveWorkbook>(this.signalBus, _ => this.Save(this.CurrentWorkbook, false))
+                .AddSubscription<SaveWorkbookAs>(this.signalBus, this.HandleSaveWorkbookAs)
+                .AddSubscription<OpenWorkbook>(this.signalBus, this.HandleOpenWorkbook)
+                .AddSubscription<CreateNewWorkbook>(this.signalBus, this.HandleCreateNewWorkbook)
+                .AddSubscription<SystemShutdownRequested>(this.signalBus, this.HandleSystemShutdownRequested);
         }
         
         /// <summary>
