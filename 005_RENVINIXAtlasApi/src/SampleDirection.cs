@@ -7,10 +7,10 @@ namespace RENVINIX.Atlas.Api
   {
     Next,
     Previous,
-    // Names other versions use.
-    After = 2,
-    Backward = 3,
+    // Names other versions use: After and Forward are Next, Backward is Previous.
+    After = Next,
+    Backward = Previous,
     Center = 4,
-    Forward = 5
+    Forward = Next
   }
 }

@@ -1,5 +1,6 @@
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
+using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core;
 using RENVINIX.Atlas.Api.Data;
 using RENVINIX.Atlas.Api.Data.Parameters;
@@ -23,6 +24,25 @@ public class ParameterSetDataTests
         await changed.Task.WaitAsync(TimeSpan.FromSeconds(10));
         var values = controller.GetDataResultLocked().Result;
         Assert.Equal(Enumerable.Range(20, 10).Select(i => (double)i), values.Data.Take(values.SampleCount));
+    }
+
+    [Fact]
+    public async Task AProvidersSetGetsTheSamplesAfterAPointAndItsParameterThoseBefore()
+    {
+        var provider = await DisplayOfVCarAsync();
+        var controller = provider.ParameterSetControllers.Single().Primary;
+        var changed = new TaskCompletionSource();
+        controller.SampleDataResultChanged += (_, _) => changed.TrySetResult();
+
+        // The next samples from 2 s up to 2.5 s; then, from the point at 2 s, the three before it.
+        var range = new DataRange(SessionFiles.Start + 2_000_000_000L, SessionFiles.Start + 2_500_000_000L);
+        provider.RefreshCompositeSampleData(provider.CompositeSessionContainerController.Key, range, range.Start, 0, false);
+
+        await changed.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        var next = controller.GetSampleDataResultLocked().Result;
+        Assert.Equal(Enumerable.Range(20, 6).Select(i => (double)i), next.Data.Take(next.SampleCount));
+        var previous = controller.GetSample(SampleDirection.Previous, false, 3).Result;
+        Assert.Equal(new[] { 17.0, 18, 19 }, previous.Data.Take(previous.SampleCount));
     }
 
     /// <summary>A provider set up as a display sets up its own, on the loaded session's set, holding vCar.</summary>
