@@ -9,8 +9,8 @@ namespace RENVINIX.Atlas.Api
     Paused,
     RunOnce,
     Faulted,
-    // Names other versions use.
-    Normal = 4,
-    Stepped = 5
+    // Names other versions use: Normal is Running, Stepped is RunOnce.
+    Normal = Running,
+    Stepped = RunOnce
   }
 }

@@ -9,9 +9,9 @@ namespace RENVINIX.Atlas.Api.Work
         Allowed,
         BlockedAndDiscarded,
         BlockedAndDelayed,
-        // Names other versions use.
-        Concurrent = 3,
+        // Names other versions use: Concurrent is Allowed, Requeue is BlockedAndDelayed.
+        Concurrent = Allowed,
         MultipleWorksPerProcessor = 4,
-        Requeue = 5
+        Requeue = BlockedAndDelayed
     }
 }

@@ -27,10 +27,10 @@ namespace RENVINIX.Atlas.Api.Work
         Continue = 0,
         Delay,
         Discard,
-        // Names other versions use.
-        FilterOut = 3,
-        Process = 4,
-        Skip = 5
+        // Names other versions use: Process is Continue, FilterOut and Skip are Discard.
+        FilterOut = Discard,
+        Process = Continue,
+        Skip = Discard
     }
 
     /// <summary>
@@ -44,13 +44,13 @@ namespace RENVINIX.Atlas.Api.Work
         LongRunningOnDispatcher,
         LongRunningOnTaskPool,
         LongRunningWithManualCompletion,
-        // Names other versions use.
-        Async = 4,
-        Dispatcher = 5,
-        LongRunning = 6,
-        LongRunningPooled = 7,
-        Self = 8,
-        TaskPool = 9
+        // Names other versions use, for the four above.
+        Async = Immediate,
+        Dispatcher = LongRunningOnDispatcher,
+        LongRunning = LongRunningWithManualCompletion,
+        LongRunningPooled = LongRunningOnTaskPool,
+        Self = LongRunningWithManualCompletion,
+        TaskPool = LongRunningOnTaskPool
     }
 
     /// <summary>

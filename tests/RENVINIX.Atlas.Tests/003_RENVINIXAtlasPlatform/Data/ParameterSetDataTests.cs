@@ -45,6 +45,39 @@ public class ParameterSetDataTests
         Assert.Equal(new[] { 17.0, 18, 19 }, previous.Data.Take(previous.SampleCount));
     }
 
+    [Fact]
+    public async Task StatisticsForTheTimebaseTheLapUnderThePointAndTheSessionComeFromTheSessionsValues()
+    {
+        var provider = await DisplayOfVCarAsync();
+        var set = provider.ParameterSetControllers.Single();
+        var composite = provider.CompositeSessionContainerController.PrimaryCompositeSession;
+        // vCar: 10 Hz, value = sample index; the timebase 6 s to 6.9 s holds 60 to 69, lap 2 (from 5 s) 50 to 99.
+        composite.SetPoint(SessionFiles.Start + 6_500_000_000L);
+        composite.SetTimebase(SessionFiles.Start + 6_000_000_000L, SessionFiles.Start + 6_900_000_000L);
+        using var controller = ProgramServices.Resolve<IStatisticsControllerFactory>().Create();
+        controller.ShouldUpdate = true;
+        controller.RegisterForStatistics(set.ParameterControllers, StatisticLevel.Chunk);
+        controller.RegisterForStatistics(set.ParameterControllers, StatisticLevel.Lap);
+        controller.RegisterForStatistics(set.ParameterControllers, StatisticLevel.Session);
+        var completed = new TaskCompletionSource();
+        // The update loop may send the three requests in more than one batch.
+        controller.StatisticsRequestCompleted += (_, _) =>
+        {
+            if (set.Primary.Statistics.Count == 3)
+            {
+                completed.TrySetResult();
+            }
+        };
+
+        controller.RefreshDataStatistics(composite, null, set, false);
+
+        await completed.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        var results = set.Primary.Statistics;
+        Assert.Equal((60, 69, 64.5), (results[StatisticLevel.Chunk].Minimum, results[StatisticLevel.Chunk].Maximum, results[StatisticLevel.Chunk].Mean));
+        Assert.Equal((50, 99, 74.5), (results[StatisticLevel.Lap].Minimum, results[StatisticLevel.Lap].Maximum, results[StatisticLevel.Lap].Mean));
+        Assert.Equal((0, 99, 49.5), (results[StatisticLevel.Session].Minimum, results[StatisticLevel.Session].Maximum, results[StatisticLevel.Session].Mean));
+    }
+
     /// <summary>A provider set up as a display sets up its own, on the loaded session's set, holding vCar.</summary>
     internal static async Task<IParameterSetProvider> DisplayOfVCarAsync()
     {

@@ -76,6 +76,10 @@ internal static class ProgramServices
             builder.RegisterInstance(Fake<IActiveDisplayManager>.Create().Object);
             builder.RegisterInstance(Fake<IXAxisMappingsController>.Create().Object);
             builder.RegisterInstance(Fake<IPerformanceSettingsProvider>.Create().Object);
+            // Its dispatcher scheduler provider (WPF) does not load here: the program's work queues
+            // get none, and the data layer's queues (statistics) run their work on the update loop.
+            builder.RegisterType<RENVINIX.Atlas.Platform.Work.WorkQueueFactory>().As<RENVINIX.Atlas.Api.Work.IWorkQueueFactory>().SingleInstance()
+                .WithParameter(new TypedParameter(typeof(RENVINIX.Atlas.Api.Presentation.IDispatcherSchedulerProvider), null));
             // The program allows one telemetry client a process; other tests' containers hold it.
             builder.RegisterInstance(Fake<RENVINIX.Atlas.Platform.Diagnostics.AppInsights.ITelemetryClient>.Create().Object);
         };
