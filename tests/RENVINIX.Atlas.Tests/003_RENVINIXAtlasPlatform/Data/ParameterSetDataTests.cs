@@ -1,10 +1,14 @@
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
+using System.ComponentModel;
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core;
 using RENVINIX.Atlas.Api.Data;
+using RENVINIX.Atlas.Api.Data.ParameterDataAccess;
 using RENVINIX.Atlas.Api.Data.Parameters;
+using RENVINIX.Atlas.Api.Data.Request;
 using RENVINIX.Atlas.Api.Data.Sessions;
+using RENVINIX.Atlas.Api.Model;
 
 /// <summary>Parameter data through the parameter set provider, as a display asks for it.</summary>
 public class ParameterSetDataTests
@@ -78,8 +82,34 @@ public class ParameterSetDataTests
         Assert.Equal((0, 99, 49.5), (results[StatisticLevel.Session].Minimum, results[StatisticLevel.Session].Maximum, results[StatisticLevel.Session].Mean));
     }
 
+    [Fact]
+    public async Task ASetForAParameterTheSessionDoesNotHoldCompletesItsRefreshWithoutData()
+    {
+        var provider = await DisplayOfVCarAsync();
+        var set = provider.AddParameterSet(new ParameterSetModel { Identifier = "nGear:Chassis", Name = "nGear", ApplicationName = "Chassis" });
+        Assert.False(set.IsAvailable);
+        var completed = new TaskCompletionSource<AsyncCompletedEventArgs>();
+        set.RefreshCompleted += (_, e) => completed.TrySetResult(e);
+
+        set.RefreshAsync(provider.CompositeSessionContainerController.Key, false, DataRequestFlags.None, "task");
+
+        var args = await completed.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal(("task", (Exception)null), (args.UserState, args.Error));
+    }
+
+    [Fact]
+    public async Task NoDataAccessIsMadeForAParameterTheSessionDoesNotHoldAndTheFailureIsKept()
+    {
+        var composite = await ProgramServices.LoadFileAsync(SessionFiles.Write(SessionFiles.NewFolder()).File);
+        var pdas = ProgramServices.Resolve<IPdaService>();
+
+        Assert.Null(pdas.GetCompositePda(composite.Key, "nGear:Chassis"));
+        Assert.True(pdas.IsInError(composite.Key, "nGear:Chassis"));
+        Assert.False(pdas.IsInError(composite.Key, "vCar:Chassis"));
+    }
+
     /// <summary>A provider set up as a display sets up its own, on the loaded session's set, holding vCar.</summary>
-    internal static async Task<IParameterSetProvider> DisplayOfVCarAsync()
+    private static async Task<IParameterSetProvider> DisplayOfVCarAsync()
     {
         var composite = await ProgramServices.LoadFileAsync(SessionFiles.Write(SessionFiles.NewFolder()).File);
         var provider = ProgramServices.Resolve<IParameterSetProvider>();
