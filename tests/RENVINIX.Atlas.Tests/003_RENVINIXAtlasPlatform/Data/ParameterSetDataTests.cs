@@ -1,14 +1,19 @@
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
+using System.Collections.Concurrent;
 using System.ComponentModel;
+using System.Threading.Tasks.Dataflow;
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core;
 using RENVINIX.Atlas.Api.Data;
+using RENVINIX.Atlas.Api.Data.Factories;
 using RENVINIX.Atlas.Api.Data.ParameterDataAccess;
 using RENVINIX.Atlas.Api.Data.Parameters;
 using RENVINIX.Atlas.Api.Data.Request;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Model;
+using RENVINIX.Atlas.Platform.Data.Client;
+using RENVINIX.Atlas.Platform.Interfaces.Data.Request;
 
 /// <summary>Parameter data through the parameter set provider, as a display asks for it.</summary>
 public class ParameterSetDataTests
@@ -31,22 +36,43 @@ public class ParameterSetDataTests
     }
 
     [Fact]
-    public async Task AProvidersSetGetsTheSamplesAfterAPointAndItsParameterThoseBefore()
+    public async Task AProvidersSetGetsTheSamplesOfARange()
     {
         var provider = await DisplayOfVCarAsync();
         var controller = provider.ParameterSetControllers.Single().Primary;
         var changed = new TaskCompletionSource();
         controller.SampleDataResultChanged += (_, _) => changed.TrySetResult();
 
-        // The next samples from 2 s up to 2.5 s; then, from the point at 2 s, the three before it.
+        // vCar: 10 Hz, value = sample index; 2 s to 2.5 s holds samples 20 to 25.
         var range = new DataRange(SessionFiles.Start + 2_000_000_000L, SessionFiles.Start + 2_500_000_000L);
         provider.RefreshCompositeSampleData(provider.CompositeSessionContainerController.Key, range, range.Start, 0, false);
 
         await changed.Task.WaitAsync(TimeSpan.FromSeconds(10));
-        var next = controller.GetSampleDataResultLocked().Result;
-        Assert.Equal(Enumerable.Range(20, 6).Select(i => (double)i), next.Data.Take(next.SampleCount));
-        var previous = controller.GetSample(SampleDirection.Previous, false, 3).Result;
-        Assert.Equal(new[] { 17.0, 18, 19 }, previous.Data.Take(previous.SampleCount));
+        var samples = controller.GetSampleDataResultLocked().Result;
+        Assert.Equal(Enumerable.Range(20, 6).Select(i => (double)i), samples.Data.Take(samples.SampleCount));
+    }
+
+    [Fact]
+    public async Task ASampleRequestGetsAsManySamplesAsItCountsAfterOrBeforeItsStart()
+    {
+        var provider = await DisplayOfVCarAsync();
+        var set = provider.ParameterSetControllers.Single();
+        var results = new BlockingCollection<ICompositeSampleDataResult>();
+        var pipeline = ProgramServices.Resolve<IRequestsPipelineFactory>().CreateCompositeSamplePipeline(r => results.Add(r.response), (_, _, e) => Assert.Fail(e.Message));
+        var at = SessionFiles.Start + 2_000_000_000L;
+
+        double[] Samples(SampleDirection direction)
+        {
+            var request = (ICompositeSampleDataRequest)ProgramServices.Resolve<IRequestsFactory>().CreateCompositeSampleRequest(Guid.NewGuid(), provider.CompositeSessionContainerController.Key, set, new DataRange(at, at), 3, direction);
+            pipeline.Post((request.DataRequestId, request));
+            Assert.True(results.TryTake(out var result, TimeSpan.FromSeconds(10)), "no result");
+            var values = result.Results.Single().Value.Result;
+            return values.Data.Take(values.SampleCount).ToArray();
+        }
+
+        // vCar: 10 Hz, value = sample index; three from 2 s on are 20 to 22, three before it 17 to 19.
+        Assert.Equal(new[] { 20.0, 21, 22 }, Samples(SampleDirection.Next));
+        Assert.Equal(new[] { 17.0, 18, 19 }, Samples(SampleDirection.Previous));
     }
 
     [Fact]
