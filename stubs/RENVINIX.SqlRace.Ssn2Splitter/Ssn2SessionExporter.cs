@@ -16,10 +16,16 @@ namespace RENVINIX.SqlRace.Ssn2Splitter
 
         /// <summary>
         /// Writes the session with the key into "&lt;identifier&gt;.ssn2" in the target folder (characters
-        /// a file name can't hold become '_'); progress goes from 0 to 100.
+        /// a file name can't hold become '_'); progress goes from 0 to 100. The source is a session
+        /// file's path or a connection string.
         /// </summary>
         public void Export(string sessionKey, string connectionString, string targetDir, Action<int> progress)
         {
+            if (connectionString != null && !connectionString.Contains('='))
+            {
+                connectionString = $"DbEngine=SQLite;Data Source={connectionString};Pooling=false;";
+            }
+
             if (targetDir == null)
             {
                 throw new ArgumentNullException(nameof(targetDir));

@@ -9,8 +9,8 @@ using RENVINIX.Atlas.Api.Core;
 namespace RENVINIX.Atlas.Platform.Recorders
 {
     /// <summary>
-    /// Queues a live session from a recorder as an archive load, and optionally promotes it to
-    /// primary.
+    /// Queues a live session from a recorder to replace the mapped composite session, and optionally
+    /// promotes it to primary.
     /// </summary>
     internal class ReplaceLiveSessionLoadStrategy : ILiveSessionLoadStrategy
     {
@@ -39,7 +39,7 @@ namespace RENVINIX.Atlas.Platform.Recorders
                sessionSummary,
                context);
 
-            sessionLoadRequest.LoadStrategy = SessionLoadStrategy.Archive;
+            sessionLoadRequest.LoadStrategy = SessionLoadStrategy.ReplaceCompositeSession;
 
             // Only the first occurrence of a mapping in a set can request promotion, so one load
             // in the set at most becomes primary.

@@ -12,9 +12,9 @@ namespace RENVINIX.Atlas.Api.Model
         Replace,
         Append,
         Create,
-        // Names other versions use.
-        ADD = 3,
-        APPEND = 4,
-        REPLACE = 5
+        // Names other versions use for the same modes.
+        ADD = Create,
+        APPEND = Append,
+        REPLACE = Replace
     }
 }

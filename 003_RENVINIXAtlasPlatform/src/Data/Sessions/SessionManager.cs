@@ -347,8 +347,9 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
                 }
 
                 // Promotion runs after the load, because it needs the identifier of the composite
-                // session controller that the load produced.
-                if (request.LoadStrategy.HasFlag(SessionLoadStrategy.UseBatchComparePromote))
+                // session controller that the load produced. Recorder loads ask for it as
+                // MarkAsPrimary or PromoteToPrimary.
+                if ((request.LoadStrategy & (SessionLoadStrategy.UseBatchComparePromote | SessionLoadStrategy.MarkAsPrimary | SessionLoadStrategy.PromoteToPrimary)) != 0)
                 {
                     SetPrimaryCompositeSession(compositeSessionContainerController.InstanceIdentifier,
                                    session.CompositeSessionController.InstanceIdentifier);

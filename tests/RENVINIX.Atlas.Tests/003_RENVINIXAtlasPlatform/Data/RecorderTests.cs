@@ -1,0 +1,119 @@
+namespace RENVINIX.Atlas.Tests.Platform.Data;
+
+using System.Collections.Concurrent;
+using RENVINIX.Atlas.Api.Core.Sessions;
+using RENVINIX.Atlas.Api.Core.Signals;
+using RENVINIX.Atlas.Api.Data.Sessions;
+using RENVINIX.Atlas.Api.Data.Workflows;
+using RENVINIX.Atlas.Api.Model;
+using RENVINIX.Atlas.Api.Recorders;
+using RENVINIX.Atlas.Api.Signals;
+using RENVINIX.Atlas.Platform.Interfaces.Data.Sessions;
+
+public class RecorderTests
+{
+    [Theory]
+    [InlineData(RecorderMode.Create)]
+    [InlineData(RecorderMode.Append)]
+    [InlineData(RecorderMode.Replace)]
+    public async Task ARecordingIsLoadedIntoItsMappedSetByTheMappingsMode(RecorderMode mode)
+    {
+        var existing = await ProgramServices.LoadFileAsync(SessionFiles.Write(SessionFiles.NewFolder()).File);
+        var file = existing.SessionControllers.Single().Key;
+        var mapping = new RecorderMappingModel { Mode = mode, CompositeSessionIdentifier = (Guid)existing.InstanceIdentifier };
+
+        var (recorder, set, live) = await RecordIntoSetOfAsync(existing, mapping);
+
+        try
+        {
+            var keys = set.CompositeSessions.Select(c => c.SessionControllers.Select(s => s.Key).ToArray()).ToArray();
+            switch (mode)
+            {
+                case RecorderMode.Create:
+                    Assert.Equal(new[] { new[] { file }, new[] { recorder.SessionKey } }, keys);
+                    break;
+                case RecorderMode.Append:
+                    Assert.Same(existing, live);
+                    Assert.Equal(new[] { new[] { file, recorder.SessionKey } }, keys);
+                    break;
+                default:
+                    Assert.Equal(new[] { new[] { recorder.SessionKey } }, keys);
+                    // The mapping follows the composite session that now holds the recording.
+                    Assert.Equal(live.InstanceIdentifier, ProgramServices.Resolve<IRecordersMappingManager>().GetMappings(recorder.InstanceIdentifier).Single().CompositeSessionId);
+                    break;
+            }
+        }
+        finally
+        {
+            recorder.StopRecording();
+        }
+    }
+
+    [Fact]
+    public async Task AMappingThatPromotesMakesTheRecordingTheSetsPrimary()
+    {
+        var existing = await ProgramServices.LoadFileAsync(SessionFiles.Write(SessionFiles.NewFolder()).File);
+        Assert.True(existing.IsPrimary);
+
+        var (recorder, set, live) = await RecordIntoSetOfAsync(existing, new RecorderMappingModel { Mode = RecorderMode.Create, PromoteToPrimary = true });
+
+        recorder.StopRecording();
+        Assert.Same(live, set.PrimaryCompositeSession);
+        Assert.False(existing.IsPrimary);
+    }
+
+    /// <summary>
+    /// Maps a new recorder of the test plugin to the set of the composite session, starts it and
+    /// waits for its live session to load.
+    /// </summary>
+    private static async Task<(TestRecorder Recorder, ICompositeSessionContainerController Set, ICompositeSessionController Live)> RecordIntoSetOfAsync(ICompositeSessionController existing, RecorderMappingModel mapping)
+    {
+        var set = ProgramServices.Resolve<ISessionService>().CompositeSessionContainerControllers.Single(c => c.CompositeSessions.Contains(existing));
+        var recorder = TestRecorderPlugin.CreateRecorder();
+        recorder.DbEngine = "SQLite";
+        recorder.DataSource = Path.Combine(SessionFiles.NewFolder(), "live.ssndb");
+        mapping.RecorderId = recorder.InstanceIdentifier;
+        ProgramServices.Resolve<IRecordersMappingManager>().AddMapping(set.InstanceIdentifier, mapping);
+        var loaded = new BlockingCollection<ISessionLoadResult>();
+        using var subscription = ProgramServices.Resolve<ISignalBus>().Subscribe<SessionLoaded>(s => loaded.Add(s.Data), s => s.Data.Request.RecorderMappingInfo?.InstanceIdentifier == mapping.InstanceIdentifier);
+
+        recorder.StartRecording();
+
+        Assert.True(loaded.TryTake(out var result, TimeSpan.FromSeconds(20)), "the recording was not loaded");
+        Assert.Equal(SessionLoadState.Successful, result.SessionLoadState);
+        return (recorder, set, result.CompositeSessionController);
+    }
+
+    [Fact]
+    public void AClosedRecordingIsExportedBesideItsDataSource()
+    {
+        var folder = SessionFiles.NewFolder();
+        var recorder = TestRecorderPlugin.CreateRecorder();
+        recorder.DbEngine = "SQLite";
+        recorder.DataSource = Path.Combine(folder, "live.ssndb");
+        recorder.AutoExportSessionsEnabled = true;
+        var completed = new BlockingCollection<string>();
+        using var subscription = ProgramServices.Resolve<ISignalBus>().Subscribe<StatusMessage>(m => completed.Add(m.Data.Text), m => m.Data.Text.StartsWith("Completed exporting"));
+
+        recorder.StartRecording();
+        var key = recorder.SessionKey;
+        recorder.StopRecording();
+
+        Assert.True(completed.TryTake(out var message, TimeSpan.FromSeconds(20)), "no export");
+        Assert.Contains(key.ToString(), message);
+        var file = Assert.Single(Directory.GetFiles(Path.Combine(folder, "Exports"), "*.ssn2"));
+        var summary = Assert.Single(ProgramServices.Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()));
+        Assert.Equal((key, "Live 1"), (summary.Key, summary.Identifier));
+    }
+
+    [Fact]
+    public void ARecorderOfAnUnregisteredTypeIsRefusedWithAnErrorMessage()
+    {
+        var errors = new List<string>();
+        using var subscription = ProgramServices.Resolve<ISignalBus>().Subscribe<StatusMessage>(m => errors.Add(m.Data.Text), m => m.Data.State == RENVINIX.Atlas.Api.Status.StatusMessageState.Error);
+        var unknown = Guid.NewGuid();
+
+        Assert.Null(ProgramServices.Resolve<IRecordersService>().CreateRecorder(unknown));
+        Assert.Contains(unknown.ToString(), Assert.Single(errors));
+    }
+}
