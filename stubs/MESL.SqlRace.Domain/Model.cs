@@ -400,6 +400,12 @@ namespace MESL.SqlRace.Domain
 
     public class Parameter : ChannelBasedParameter
     {
+        /// <summary>A stored parameter read back; its other values are set by the reader.</summary>
+        internal Parameter(string identifier, string name, string description, IList<uint> channelIds)
+            : base(identifier, name, description, channelIds)
+        {
+        }
+
         public Parameter(
             string identifier,
             string name,

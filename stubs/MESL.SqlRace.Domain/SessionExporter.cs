@@ -176,7 +176,7 @@ namespace MESL.SqlRace.Domain
                 return parameter;
             }
 
-            return new ChannelBasedParameter(parameter.Identifier, parameter.Name, parameter.Description, channelBased.ChannelIds.ToList())
+            return new Parameter(parameter.Identifier, parameter.Name, parameter.Description, channelBased.ChannelIds.ToList())
             {
                 ApplicationName = parameter.ApplicationName,
                 BitShift = parameter.BitShift,

@@ -619,7 +619,7 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
             foreach (var row in Rows(connection, "SELECT identifier, name, description, data FROM parameters WHERE session_key = $key", key))
             {
                 var data = JsonSerializer.Deserialize<ParameterData>((string)row[3]);
-                var parameter = new ChannelBasedParameter(row[0] as string, row[1] as string, row[2] as string, data.ChannelIds)
+                var parameter = new Parameter(row[0] as string, row[1] as string, row[2] as string, data.ChannelIds)
                 {
                     ApplicationName = data.ApplicationName,
                     BitShift = data.BitShift,

@@ -146,7 +146,7 @@ namespace RENVINIX.Atlas.Client.Platform.Parameters
         public bool IsFunction => parameter.IsFunction;
         public bool IsSlowRow => parameter.IsSlowRow;
 
-        public bool IsVirtual => parameter.IsSlowRow;
+        public bool IsVirtual => parameter.IsVirtual;
         public double Maximum => parameter.Maximum;
         public double Minimum => parameter.Minimum;
         public string Name => parameter.Name;
