@@ -78,12 +78,21 @@ internal static class ProgramServices
             builder.RegisterInstance(Fake<IPerformanceSettingsProvider>.Create().Object);
             // The program allows one telemetry client a process; other tests' containers hold it.
             builder.RegisterInstance(Fake<RENVINIX.Atlas.Platform.Diagnostics.AppInsights.ITelemetryClient>.Create().Object);
+            // A recorder plugin, as a plugin's module registers it.
+            builder.RegisterType<TestRecorderPlugin>().As<RENVINIX.Atlas.Api.Plugins.IAtlasRecorderPlugin>();
         };
         bootstrapper.Run(false);
         var services = bootstrapper.Services;
         services.Resolve<ISessionManagerAdapter>().InitialiseSessionManager();
         services.Resolve<IFileSessionManagerAdapter>().InitialiseFileSessionManager();
         services.Resolve<IFileSessionWatcherAdapter>().InitialiseFileSessionWatcher();
+        // The program's start creates its monitors and initialises the recorder plugins.
+        foreach (var monitor in services.Resolve<IEnumerable<RENVINIX.Atlas.Api.Initialisation.MonitorInstanceRegistration>>())
+        {
+            services.Resolve(monitor.Type);
+        }
+
+        services.Resolve<IEnumerable<RENVINIX.Atlas.Api.Initialisation.IInitialise>>().OfType<RENVINIX.Atlas.Platform.Interfaces.Initialisation.IAtlasRecorderPluginInitialiser>().Single().Initialise();
         // The presentation's x-axis mappings controller (faked above) makes the time mapping the default.
         var time = services.Resolve<RENVINIX.Atlas.Platform.Interfaces.AxisMapping.ITimeModeMappingRegistration>();
         var adapter = services.Resolve<RENVINIX.Atlas.Platform.AxisMapping.IXAxisMappingAdapterFactory>().Create(time.UniqueId, services.Resolve<RENVINIX.Atlas.Platform.Interfaces.AxisMapping.ITimeModeMapping>(), time.Name, false);

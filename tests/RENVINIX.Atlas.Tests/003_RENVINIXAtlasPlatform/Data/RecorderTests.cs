@@ -1,6 +1,7 @@
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
 using System.Collections.Concurrent;
+using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core.Sessions;
 using RENVINIX.Atlas.Api.Core.Signals;
 using RENVINIX.Atlas.Api.Data.Sessions;
@@ -115,5 +116,35 @@ public class RecorderTests
 
         Assert.Null(ProgramServices.Resolve<IRecordersService>().CreateRecorder(unknown));
         Assert.Contains(unknown.ToString(), Assert.Single(errors));
+    }
+
+    [Fact]
+    public void AWorkbooksRecordersAreRestoredOnceWithTheirSettings()
+    {
+        var id = Guid.NewGuid();
+        var legacy = Path.Combine(SessionFiles.NewFolder(), "car1.ssn2");
+        var settings = new WorkbookSettings { Id = id.ToString() };
+        settings.Values["Type"] = TestRecorderPlugin.RecorderTypeId.ToString();
+        settings.Values["Name"] = "Car 1";
+        settings.Values["DbEngine"] = "SQLite";
+        settings.Values["DataSource"] = legacy;
+        settings.Values["AutoExportSessionsEnabled"] = "true";
+        var workbook = new Workbook();
+        workbook.Sections["Recorders"] = new WorkbookSection { Name = "Recorders", Settings = new List<WorkbookSettings> { settings } };
+        var bus = ProgramServices.Resolve<ISignalBus>();
+        var added = new List<IRecorder>();
+        using var subscription = bus.Subscribe<AddRecorderToWorkbook>(s => added.Add(s.Data));
+
+        bus.Send(new WorkbookLoaded(workbook));
+        bus.Send(new WorkbookLoaded(workbook));
+
+        Assert.Equal(2, added.Count);
+        var recorder = Assert.IsType<TestRecorder>(added[0]);
+        Assert.Same(recorder, added[1]);
+        Assert.Equal((id, "Car 1", true), (recorder.InstanceIdentifier, recorder.Name, recorder.AutoExportSessionsEnabled));
+        // A data source with the old .ssn2 extension is renamed to .ssndb.
+        Assert.Equal(Path.ChangeExtension(legacy, ".ssndb"), recorder.DataSource);
+        Assert.True(recorder.HasPersistenceLevel(PersistenceLevel.Workbook));
+        Assert.Contains(recorder, ProgramServices.Resolve<IRecordersService>().RecorderTypeControllers.Single(c => c.Id == TestRecorderPlugin.RecorderTypeId).Recorders);
     }
 }

@@ -1,33 +1,20 @@
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
-using Autofac;
 using MESL.SqlRace.Domain;
 using MESL.SqlRace.Enumerators;
-using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core.Diagnostics;
-using RENVINIX.Atlas.Api.Initialisation;
 using RENVINIX.Atlas.Api.Plugins;
 using RENVINIX.Atlas.Api.Recorders;
-using RENVINIX.Atlas.Platform.Interfaces.Initialisation;
 using SELNEVO.Core;
 
 /// <summary>
-/// A recorder plugin as a plugin's module brings it: it registers its recorder type with the
-/// recorders service when the recorder plugin initialiser starts it.
+/// A recorder plugin as a plugin's module brings it (the program's test container registers it):
+/// it registers its recorder type with the recorders service when the recorder plugin initialiser
+/// starts it.
 /// </summary>
 internal sealed class TestRecorderPlugin : IAtlasRecorderPlugin
 {
     public static readonly Guid RecorderTypeId = new("6a1f3c52-0b7e-4d8e-9a55-3c1d2b7e0f01");
-
-    private static readonly Lazy<bool> Started = new(() =>
-    {
-        // The program's start creates its monitors (the live session load manager among them).
-        ProgramServices.Resolve<ILiveSessionLoadManager>();
-        // The program's recorder plugin initialiser, given this plugin as the container gives it
-        // the plugins that modules register.
-        using var scope = ProgramServices.Resolve<ILifetimeScope>().BeginLifetimeScope(b => b.RegisterType<TestRecorderPlugin>().As<IAtlasRecorderPlugin>());
-        return scope.Resolve<IEnumerable<IInitialise>>().OfType<IAtlasRecorderPluginInitialiser>().Single().Initialise() == InitialisationResult.Success;
-    });
 
     private readonly IRecordersService recordersService;
 
@@ -46,11 +33,7 @@ internal sealed class TestRecorderPlugin : IAtlasRecorderPlugin
     public string AssemblyVersion => "1.0.0.0";
 
     /// <summary>A recorder of this plugin, created by the program's recorders service.</summary>
-    public static TestRecorder CreateRecorder()
-    {
-        Assert.True(Started.Value);
-        return (TestRecorder)ProgramServices.Resolve<IRecordersService>().CreateRecorder(RecorderTypeId);
-    }
+    public static TestRecorder CreateRecorder() => (TestRecorder)ProgramServices.Resolve<IRecordersService>().CreateRecorder(RecorderTypeId);
 
     public void Initialise() => this.recordersService.Register<TestRecorder>(RecorderTypeId, this.Name);
 }
