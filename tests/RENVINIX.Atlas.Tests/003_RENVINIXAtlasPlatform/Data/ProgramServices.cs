@@ -48,8 +48,8 @@ internal static class ProgramServices
             Assert.True(sessions.QueueSessionLoadRequest(request, new List<string>()));
             var composite = await loaded.Task.WaitAsync(TimeSpan.FromSeconds(20));
             // The session controllers sync their laps on the load's own thread, which may finish
-            // after the loaded event.
-            for (var tries = 0; tries < 200 && composite.SessionControllers.Any(s => s.Laps == null); tries++)
+            // after the loaded event; the parameters not asked for load afterwards on the task pool.
+            for (var tries = 0; tries < 200 && (composite.SessionControllers.Any(s => s.Laps == null) || composite.Parameters.Count == 0); tries++)
             {
                 await Task.Delay(100);
             }

@@ -23,7 +23,8 @@ public class RecorderTests
         var file = existing.SessionControllers.Single().Key;
         var mapping = new RecorderMappingModel { Mode = mode, CompositeSessionIdentifier = (Guid)existing.InstanceIdentifier };
 
-        var (recorder, set, live) = await RecordIntoSetOfAsync(existing, mapping);
+        var (recorder, set, loaded) = RecordIntoSetOf(existing, mapping);
+        var live = loaded.Single();
 
         try
         {
@@ -51,38 +52,48 @@ public class RecorderTests
     }
 
     [Fact]
-    public async Task AMappingThatPromotesMakesTheRecordingTheSetsPrimary()
+    public async Task TheFirstOfARecordersMappingsInASetPromotesItsRecording()
     {
         var existing = await ProgramServices.LoadFileAsync(SessionFiles.Write(SessionFiles.NewFolder()).File);
-        Assert.True(existing.IsPrimary);
 
-        var (recorder, set, live) = await RecordIntoSetOfAsync(existing, new RecorderMappingModel { Mode = RecorderMode.Create, PromoteToPrimary = true });
+        var (recorder, set, live) = RecordIntoSetOf(existing,
+            new RecorderMappingModel { Mode = RecorderMode.Create, PromoteToPrimary = true, Index = 1 },
+            new RecorderMappingModel { Mode = RecorderMode.Create, PromoteToPrimary = true, Index = 0 });
 
         recorder.StopRecording();
-        Assert.Same(live, set.PrimaryCompositeSession);
-        Assert.False(existing.IsPrimary);
+        Assert.Same(live[1], set.PrimaryCompositeSession);
     }
 
     /// <summary>
     /// Maps a new recorder of the test plugin to the set of the composite session, starts it and
-    /// waits for its live session to load.
+    /// waits for its live session to load for each mapping (in the mappings' order).
     /// </summary>
-    private static async Task<(TestRecorder Recorder, ICompositeSessionContainerController Set, ICompositeSessionController Live)> RecordIntoSetOfAsync(ICompositeSessionController existing, RecorderMappingModel mapping)
+    private static (TestRecorder Recorder, ICompositeSessionContainerController Set, ICompositeSessionController[] Live) RecordIntoSetOf(ICompositeSessionController existing, params RecorderMappingModel[] mappings)
     {
         var set = ProgramServices.Resolve<ISessionService>().CompositeSessionContainerControllers.Single(c => c.CompositeSessions.Contains(existing));
         var recorder = TestRecorderPlugin.CreateRecorder();
         recorder.DbEngine = "SQLite";
         recorder.DataSource = Path.Combine(SessionFiles.NewFolder(), "live.ssndb");
-        mapping.RecorderId = recorder.InstanceIdentifier;
-        ProgramServices.Resolve<IRecordersMappingManager>().AddMapping(set.InstanceIdentifier, mapping);
+        foreach (var mapping in mappings)
+        {
+            mapping.RecorderId = recorder.InstanceIdentifier;
+            ProgramServices.Resolve<IRecordersMappingManager>().AddMapping(set.InstanceIdentifier, mapping);
+        }
+
         var loaded = new BlockingCollection<ISessionLoadResult>();
-        using var subscription = ProgramServices.Resolve<ISignalBus>().Subscribe<SessionLoaded>(s => loaded.Add(s.Data), s => s.Data.Request.RecorderMappingInfo?.InstanceIdentifier == mapping.InstanceIdentifier);
+        using var subscription = ProgramServices.Resolve<ISignalBus>().Subscribe<SessionLoaded>(s => loaded.Add(s.Data), s => mappings.Any(m => s.Data.Request.RecorderMappingInfo?.InstanceIdentifier == m.InstanceIdentifier));
 
         recorder.StartRecording();
 
-        Assert.True(loaded.TryTake(out var result, TimeSpan.FromSeconds(20)), "the recording was not loaded");
-        Assert.Equal(SessionLoadState.Successful, result.SessionLoadState);
-        return (recorder, set, result.CompositeSessionController);
+        var results = new List<ISessionLoadResult>();
+        while (results.Count < mappings.Length)
+        {
+            Assert.True(loaded.TryTake(out var result, TimeSpan.FromSeconds(20)), "the recording was not loaded");
+            Assert.Equal(SessionLoadState.Successful, result.SessionLoadState);
+            results.Add(result);
+        }
+
+        return (recorder, set, mappings.Select(m => results.Single(r => r.Request.RecorderMappingInfo.InstanceIdentifier == m.InstanceIdentifier).CompositeSessionController).ToArray());
     }
 
     [Fact]
