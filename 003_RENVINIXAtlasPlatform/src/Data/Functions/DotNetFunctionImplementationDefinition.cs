@@ -7,14 +7,15 @@ namespace RENVINIX.Atlas.Platform.Data.Functions
                                                                  ISqlRaceWrapper<DotNetFunctionImplementationDefinition_MESL>
   {
     /// <summary>
-    /// One function adapter lives for the whole lifetime of this wrapper and is attached to the
-    /// library definition once, at construction.
+    /// One function adapter lives with the library definition: a new wrapper takes the adapter the
+    /// definition already holds, so re-wrapping keeps the function it points to.
     /// </summary>
-    private readonly SqlRaceDotNetFunction sqlRaceDotNetFunction = new SqlRaceDotNetFunction();
+    private readonly SqlRaceDotNetFunction sqlRaceDotNetFunction;
 
     public DotNetFunctionImplementationDefinition(DotNetFunctionImplementationDefinition_MESL sqlRaceDotNetFunctionImplementationDefinition)
     {
       Internal = sqlRaceDotNetFunctionImplementationDefinition;
+      this.sqlRaceDotNetFunction = this.Internal.Function as SqlRaceDotNetFunction ?? new SqlRaceDotNetFunction();
       this.Internal.Function = this.sqlRaceDotNetFunction;
     }
 

@@ -1,0 +1,65 @@
+namespace RENVINIX.Atlas.Tests.Platform.Data;
+
+using RENVINIX.Atlas.Api.Data.Functions;
+using RENVINIX.Atlas.Api.Data.ParameterDataAccess;
+using RENVINIX.Atlas.Platform.Data.Functions;
+
+public sealed class FunctionRunTests : IDisposable
+{
+    private readonly IFunctionService service = ProgramServices.Resolve<IFunctionService>();
+    private readonly IFunctionDefinition function;
+
+    public FunctionRunTests()
+    {
+        var constants = ProgramServices.Resolve<IFunctionConstants>();
+        this.function = this.service.CreateFunctionDefinition(constants.DotNetUniqueId);
+        this.function.Name = "vDoubled";
+        this.function.AddInputParameterIdentifiers("vCar:Chassis");
+        this.function.AddOutputParameterDefinition(new FunctionOutputParameterDefinition { Name = "vDoubled", Description = "vDoubled", ApplicationName = constants.FunctionsApplication });
+        ((IDotNetFunctionImplementationDefinition)this.function.ImplementationDefinition).Function = new Doubled();
+    }
+
+    private static async Task<IReadOnlyList<double>> RunOnNewSession()
+    {
+        var composite = await ProgramServices.LoadFileAsync(SessionFiles.Write(SessionFiles.NewFolder()).File);
+        var pda = ProgramServices.Resolve<IPdaService>().GetCompositePda(composite.Key, "vDoubled:Functions");
+        var values = pda.GetSamples(100, SessionFiles.Start + 2_000_000_000L, SessionFiles.Start + 2_400_000_000L);
+        return values.Data.Take(values.SampleCount).ToList();
+    }
+
+    [Fact]
+    public async Task ADotNetFunctionComputesItsOutputOverALoadedSessionsData()
+    {
+        Assert.Empty(this.service.BuildFunction(this.function).Errors);
+
+        // vCar = sample index at 10 Hz: samples 20 to 24 doubled.
+        Assert.Equal(new double[] { 40, 42, 44, 46, 48 }, await RunOnNewSession());
+    }
+
+    [Fact]
+    public async Task ADotNetFunctionKeepsItsCodeWhenTheFunctionsAreListed()
+    {
+        Assert.Empty(this.service.BuildFunction(this.function).Errors);
+        Assert.Contains(this.service.FunctionDefinitions, f => f.Name == "vDoubled");
+
+        Assert.Equal(new double[] { 40, 42, 44, 46, 48 }, await RunOnNewSession());
+    }
+
+    public void Dispose() => this.service.RemoveFunction(this.function);
+
+    private sealed class Doubled : IDotNetFunction
+    {
+        public string Name => "vDoubled";
+
+        public void Execute(IExecutionContext executionContext)
+        {
+            var input = executionContext.FunctionInput;
+            var values = input.Values[input.InputParameterIndexes["vCar:Chassis"]];
+            var output = executionContext.FunctionOutput.OutputParametersData[executionContext.FunctionOutput.OutputParameterIndexes["vDoubled:Functions"]];
+            for (var i = 0; i < input.Timestamps.Length; i++)
+            {
+                output.Write(input.Timestamps[i], values[i] * 2);
+            }
+        }
+    }
+}
