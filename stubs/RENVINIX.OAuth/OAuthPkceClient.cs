@@ -1,7 +1,7 @@
 // Stands in for the outside library RENVINIX.OAuth (OAuthPkceClient): plain stand-in. No sign-in
-// service can be reached, so it signs nobody in: it issues no token (Token is null), runs the
-// probe without one so the caller still checks the service and builds its page, and hands back
-// the empty token, which expires at once. Logout has no session to end.
+// service can be reached, so it signs the local user in itself: it issues a new random access token
+// for the scope asked for (none: an empty scope), valid for an hour, runs the probe with it so the caller checks the
+// service and builds its page, and hands the token back. Logout has no session to end.
 namespace RENVINIX.OAuth
 {
     using System;
@@ -28,6 +28,7 @@ namespace RENVINIX.OAuth
                 throw new ArgumentNullException(nameof(config));
             }
 
+            var token = new OAuthAccessToken(Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32)), DateTime.UtcNow.AddHours(1), config.Scope ?? string.Empty, null);
             using (var timeoutSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken))
             {
                 timeoutSource.CancelAfter(timeout);
@@ -36,7 +37,7 @@ namespace RENVINIX.OAuth
                     if (probe != null)
                     {
                         // The page the probe builds would be shown in the sign-in browser; there is none.
-                        await probe(null, config.Scope, timeoutSource.Token).ConfigureAwait(false);
+                        await probe(token.Token, config.Scope, timeoutSource.Token).ConfigureAwait(false);
                     }
                 }
                 catch (OperationCanceledException ex) when (!cancellationToken.IsCancellationRequested)
@@ -45,7 +46,7 @@ namespace RENVINIX.OAuth
                 }
             }
 
-            return new OAuthAccessToken(null, DateTime.UtcNow, config.Scope, null);
+            return token;
         }
 
         public void RequestLogout(Uri logoutUri, string clientId)

@@ -28,10 +28,16 @@ internal static class ProgramServices
     public static T Resolve<T>() => Services.Value.Resolve<T>();
 
     /// <summary>Loads a session file into a new compare set through the session service.</summary>
-    public static async Task<ICompositeSessionController> LoadFileAsync(string file)
+    public static Task<ICompositeSessionController> LoadFileAsync(string file)
+    {
+        var summary = Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
+        return LoadAsync(summary, new FileSessionLoadRequestContext(file));
+    }
+
+    /// <summary>Loads the session a summary and load context name into a new compare set through the session service.</summary>
+    public static async Task<ICompositeSessionController> LoadAsync(ISessionSummary summary, ISessionLoadRequestContext context)
     {
         var sessions = Resolve<ISessionService>();
-        var summary = Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
         var set = sessions.AddCompositeSessionContainer();
         var loaded = new TaskCompletionSource<ICompositeSessionController>();
         EventHandler<CompositeSessionControllerEventArgs> handler = (_, e) =>
@@ -44,7 +50,7 @@ internal static class ProgramServices
         sessions.CompositeSessionLoaded += handler;
         try
         {
-            var request = Resolve<ISessionLoadRequestFactory>().Create(set.InstanceIdentifier, CompositeSessionIdentifier.Empty, summary, new FileSessionLoadRequestContext(file));
+            var request = Resolve<ISessionLoadRequestFactory>().Create(set.InstanceIdentifier, CompositeSessionIdentifier.Empty, summary, context);
             Assert.True(sessions.QueueSessionLoadRequest(request, new List<string>()));
             var composite = await loaded.Task.WaitAsync(TimeSpan.FromSeconds(20));
             // The session controllers sync their laps on the load's own thread, which may finish

@@ -1,6 +1,8 @@
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
 using RENVINIX.Atlas.Api.Data.DataSource;
+using RENVINIX.Atlas.Api.Data.ParameterDataAccess;
+using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Search;
 using RENVINIX.Atlas.Platform.Data.DataSource;
 using RENVINIX.Atlas.Platform.RTA;
@@ -37,8 +39,65 @@ public sealed class RemoteSessionServiceTests : IDisposable
         Assert.Equal(run.Key, found.Key);
     }
 
+    [Fact]
+    public async Task ASessionListedByTheServiceLoadsWithItsData()
+    {
+        var run = (await this.queries.ListSessionsAsync(this.connection, 10)).Single(s => s.Identifier == "Run 1");
+        var composite = await ProgramServices.LoadAsync(run, new ServiceSessionLoadRequestContext(run.ServiceUri, null, run.Identity));
+
+        Assert.Equal(new short[] { 1, 2 }, composite.Laps.Select(l => l.Number));
+        var values = ProgramServices.Resolve<IPdaService>().GetCompositePda(composite.Key, "nEngine:Chassis").GetSamples(10, SessionFiles.Start, SessionFiles.Start + 1_500_000_000L);
+        Assert.Equal(new double[] { 1000, 1001, 1002, 1003 }, values.Data.Take(values.SampleCount));
+    }
+
+    private static ServiceConfig SignInConfig(Uri service) =>
+        new(service, null, new ServiceAuthorizationConfig("atlas", new Uri("https://sign-in.invalid/authorize"), new Uri("https://sign-in.invalid/token")));
+
+    private readonly List<Guid> added = new();
+
+    private async Task<IServiceDataSource> AddConnection(Guid instance, ServiceConfig config, ServiceAccessToken token)
+    {
+        var controller = ProgramServices.Resolve<IServiceConnectionController>();
+        controller.AddOrUpdate(instance, "Loopback", config, token);
+        this.added.Add(instance);
+        var source = controller.ServiceConnections.Single(s => s.Connection.Instance == instance);
+        for (var tries = 0; tries < 100 && source.State == DataSourceConnectionState.Unknown; tries++)
+        {
+            await Task.Delay(50);
+        }
+
+        return source;
+    }
+
+    [Fact]
+    public async Task SigningInChecksTheServiceAndTheConnectionKeepsTheToken()
+    {
+        var config = SignInConfig(this.connection.Config.Uri);
+        var (token, state) = await ProgramServices.Resolve<IServiceAuthorization>().ServiceLoginAsync(config);
+        Assert.Equal(DataSourceConnectionState.Connected, state);
+
+        var source = await AddConnection(this.connection.Instance, config, token);
+        Assert.Same(token, source.Connection.AccessToken);
+        Assert.Equal(DataSourceConnectionState.Active, source.State);
+    }
+
+    [Fact]
+    public async Task SigningInToAServiceThatDoesNotAnswerIsRefusedAndItsConnectionIsUnavailable()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var silent = new Uri($"http://127.0.0.1:{((System.Net.IPEndPoint)probe.LocalEndpoint).Port}/");
+        probe.Stop();
+        var config = SignInConfig(silent);
+
+        var (token, state) = await ProgramServices.Resolve<IServiceAuthorization>().ServiceLoginAsync(config);
+        Assert.Equal(DataSourceConnectionState.Invalid, state);
+        Assert.Equal(DataSourceConnectionState.Unavailable, (await AddConnection(Guid.NewGuid(), config, token)).State);
+    }
+
     public void Dispose()
     {
+        this.added.ForEach(ProgramServices.Resolve<IServiceConnectionController>().Remove);
         this.provider.Dispose();
         this.service.Dispose();
     }
