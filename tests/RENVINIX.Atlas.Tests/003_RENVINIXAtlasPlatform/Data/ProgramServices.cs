@@ -27,18 +27,18 @@ internal static class ProgramServices
 
     public static T Resolve<T>() => Services.Value.Resolve<T>();
 
-    /// <summary>Loads a session file into a new compare set through the session service.</summary>
-    public static Task<ICompositeSessionController> LoadFileAsync(string file)
+    /// <summary>Loads a session file into a compare set (a new one unless given) through the session service.</summary>
+    public static Task<ICompositeSessionController> LoadFileAsync(string file, ICompositeSessionContainerController set = null)
     {
         var summary = Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
-        return LoadAsync(summary, new FileSessionLoadRequestContext(file));
+        return LoadAsync(summary, new FileSessionLoadRequestContext(file), set);
     }
 
-    /// <summary>Loads the session a summary and load context name into a new compare set through the session service.</summary>
-    public static async Task<ICompositeSessionController> LoadAsync(ISessionSummary summary, ISessionLoadRequestContext context)
+    /// <summary>Loads the session a summary and load context name into a compare set (a new one unless given) through the session service.</summary>
+    public static async Task<ICompositeSessionController> LoadAsync(ISessionSummary summary, ISessionLoadRequestContext context, ICompositeSessionContainerController set = null)
     {
         var sessions = Resolve<ISessionService>();
-        var set = sessions.AddCompositeSessionContainer();
+        set ??= sessions.AddCompositeSessionContainer();
         var loaded = new TaskCompletionSource<ICompositeSessionController>();
         EventHandler<CompositeSessionControllerEventArgs> handler = (_, e) =>
         {
