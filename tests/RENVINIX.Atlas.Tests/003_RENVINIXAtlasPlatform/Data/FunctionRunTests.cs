@@ -45,8 +45,24 @@ public sealed class FunctionRunTests : IDisposable
         Assert.Equal(new double[] { 40, 42, 44, 46, 48 }, await RunOnNewSession());
     }
 
+    [Fact]
+    public async Task ADotNetFunctionReadsAConstantAndGetsNoneForAnUnknownName()
+    {
+        this.service.AddConstantDefinition(new ConstantDefinition("kDoubledGain", ConstantType.UserDefined, "3", ConstantValueType.Scalar));
+        try
+        {
+            Assert.Empty(this.service.BuildFunction(this.function).Errors);
+            Assert.Equal(new double[] { 60, 63, 66, 69, 72 }, await RunOnNewSession());
+        }
+        finally
+        {
+            this.service.RemoveConstantDefinition("kDoubledGain");
+        }
+    }
+
     public void Dispose() => this.service.RemoveFunction(this.function);
 
+    /// <summary>vCar times the constant kDoubledGain, or twice vCar without it.</summary>
     private sealed class Doubled : IDotNetFunction
     {
         public string Name => "vDoubled";
@@ -55,10 +71,11 @@ public sealed class FunctionRunTests : IDisposable
         {
             var input = executionContext.FunctionInput;
             var values = input.Values[input.InputParameterIndexes["vCar:Chassis"]];
+            var gain = executionContext.GetConstant("kDoubledGain") ?? 2;
             var output = executionContext.FunctionOutput.OutputParametersData[executionContext.FunctionOutput.OutputParameterIndexes["vDoubled:Functions"]];
             for (var i = 0; i < input.Timestamps.Length; i++)
             {
-                output.Write(input.Timestamps[i], values[i] * 2);
+                output.Write(input.Timestamps[i], values[i] * gain);
             }
         }
     }

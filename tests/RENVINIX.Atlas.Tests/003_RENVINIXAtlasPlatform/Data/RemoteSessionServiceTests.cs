@@ -1,13 +1,21 @@
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
+using RENVINIX.Atlas.Api.Configuration;
+using RENVINIX.Atlas.Api.Core.Diagnostics;
+using RENVINIX.Atlas.Api.Core.Signals;
+using RENVINIX.Atlas.Api.Core.Sessions;
 using RENVINIX.Atlas.Api.Data.DataSource;
 using RENVINIX.Atlas.Api.Data.ParameterDataAccess;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Search;
+using RENVINIX.Atlas.Api.Signals;
 using RENVINIX.Atlas.Platform.Data.DataSource;
+using RENVINIX.Atlas.Platform.Data.Sessions;
+using RENVINIX.Atlas.Platform.Properties;
 using RENVINIX.Atlas.Platform.RTA;
 using RENVINIX.Atlas.Tests.Api;
 using RTA.LoopbackService;
+using SELNEVO.RTA.API;
 
 public sealed class RemoteSessionServiceTests : IDisposable
 {
@@ -48,6 +56,21 @@ public sealed class RemoteSessionServiceTests : IDisposable
         Assert.Equal(new short[] { 1, 2 }, composite.Laps.Select(l => l.Number));
         var values = ProgramServices.Resolve<IPdaService>().GetCompositePda(composite.Key, "nEngine:Chassis").GetSamples(10, SessionFiles.Start, SessionFiles.Start + 1_500_000_000L);
         Assert.Equal(new double[] { 1000, 1001, 1002, 1003 }, values.Data.Take(values.SampleCount));
+    }
+
+    [Fact]
+    public async Task ASessionTheServiceNoLongerHasFailsToLoadWithTheServicesAnswer()
+    {
+        var run = (await this.queries.ListSessionsAsync(this.connection, 10)).First();
+        var failed = new TaskCompletionSource<Exception>();
+        using var subscription = ProgramServices.Resolve<ISignalBus>().Subscribe<SessionLoadError>(e => failed.TrySetResult(e.Exception));
+        var sessions = ProgramServices.Resolve<ISessionService>();
+        var request = ProgramServices.Resolve<ISessionLoadRequestFactory>().Create(sessions.AddCompositeSessionContainer().InstanceIdentifier, CompositeSessionIdentifier.Empty, run,
+            new ServiceSessionLoadRequestContext(run.ServiceUri, null, run.Identity + "-gone"));
+        Assert.True(sessions.QueueSessionLoadRequest(request, new List<string>()));
+
+        var error = Assert.IsType<RTAServerException>(await failed.Task.WaitAsync(TimeSpan.FromSeconds(20)));
+        Assert.Equal(System.Net.HttpStatusCode.NotFound, error.StatusCode);
     }
 
     private static ServiceConfig SignInConfig(Uri service) =>
@@ -95,9 +118,31 @@ public sealed class RemoteSessionServiceTests : IDisposable
         Assert.Equal(DataSourceConnectionState.Unavailable, (await AddConnection(Guid.NewGuid(), config, token)).State);
     }
 
+    [Fact]
+    public async Task SavedConnectionsAreReadBackAtStartAndABrokenOneIsSkipped()
+    {
+        var config = SignInConfig(this.connection.Config.Uri);
+        await AddConnection(this.connection.Instance, config, null);
+        var broken = Guid.NewGuid();
+        var settings = ProgramServices.Resolve<IConfigurationService>();
+        settings.WriteInstanceValue(PlatformResources.SettingsCategoryGeneral, PlatformResources.SettingsSubCategoryServiceConnections, PlatformResources.SettingServiceConnections, broken.ToString(), "Json", "{ \"name\": \"Broken\" }");
+        this.added.Add(broken);
+
+        using var restarted = new ServiceConnectionController(Fake<ILogger>.Create().Object, ProgramServices.Resolve<IDataSourceFactory>(), settings);
+        restarted.Initialise();
+        var read = restarted.ServiceConnections.Select(s => s.Connection).Where(c => c.Instance == this.connection.Instance || c.Instance == broken).ToList();
+        var saved = Assert.Single(read);
+        Assert.Equal(("Loopback", config.Uri, "atlas"), (saved.FriendlyName, saved.Config.Uri, saved.Config.Authorization.ClientId));
+    }
+
     public void Dispose()
     {
-        this.added.ForEach(ProgramServices.Resolve<IServiceConnectionController>().Remove);
+        foreach (var instance in this.added)
+        {
+            ProgramServices.Resolve<IServiceConnectionController>().Remove(instance);
+            ProgramServices.Resolve<IConfigurationService>().RemoveInstance(PlatformResources.SettingsCategoryGeneral, PlatformResources.SettingsSubCategoryServiceConnections, PlatformResources.SettingServiceConnections, instance.ToString());
+        }
+
         this.provider.Dispose();
         this.service.Dispose();
     }
