@@ -24,7 +24,8 @@ namespace RENVINIX.Atlas.Api.Data.Sessions
         SingleSession = WholeSession,
         Fastest = FastestLap,
         Specific = SingleLap,
-        None = 4,
+        // The session-data library's mode without a lap comparison: the whole session.
+        None = WholeSession,
         Average = 5,
         Automatic = 6,
         Delta = 7,

@@ -15,9 +15,9 @@ public class LapMappingTests
 
     /// <summary>
     /// Two sessions as SessionFiles writes them in one compare set, mapped by vCar (which counts
-    /// up ten a second: a stand-in for distance), the second compared by the lap given.
+    /// up ten a second: a stand-in for distance), the second compared by the lap given (none: as loaded).
     /// </summary>
-    private async Task CompareByLap(short lap)
+    private async Task CompareByLap(short? lap)
     {
         var folder = SessionFiles.NewFolder();
         var primary = await ProgramServices.LoadFileAsync(SessionFiles.Write(folder, "Run 1").File);
@@ -25,7 +25,10 @@ public class LapMappingTests
         this.set = sessions.GetCompositeSessionContainerController(primary.Key);
         var (file, key) = SessionFiles.Write(folder, "Run 2");
         this.compare = await ProgramServices.LoadFileAsync(file, this.set);
-        sessions.SetSessionCompareMode(this.set.InstanceIdentifier, this.compare.InstanceIdentifier, SessionCompareMode.SingleLap, key, this.compare.GetLap(lap)?.LapId ?? 99);
+        if (lap != null)
+        {
+            sessions.SetSessionCompareMode(this.set.InstanceIdentifier, this.compare.InstanceIdentifier, SessionCompareMode.SingleLap, key, this.compare.GetLap(lap.Value)?.LapId ?? 99);
+        }
 
         var adapter = ProgramServices.Resolve<IXAxisMappingAdapterFactory>().Create(Guid.NewGuid(), new SpeedCount(), "Distance", true);
         this.mapping = ProgramServices.Resolve<IXAxisMappingInstanceFactory>().Create(adapter, this.set);
@@ -71,6 +74,15 @@ public class LapMappingTests
 
         this.set.SetOffsets(this.compare.InstanceIdentifier, 0, 10);
         Assert.Equal((7.5, 8.5), this.Convert());
+    }
+
+    [Fact]
+    public async Task AsLoadedTheComparedSessionFollowsTheWholeSessionShiftedByItsOffset()
+    {
+        await this.CompareByLap(null);
+
+        this.set.SetOffsets(this.compare.InstanceIdentifier, 0, 10);
+        Assert.Equal((2.5, 3.5), this.Convert());
     }
 
     [Fact]
