@@ -86,6 +86,18 @@ public class LapMappingTests
     }
 
     [Fact]
+    public async Task TheComparedSessionPromotedToPrimaryDropsItsOffset()
+    {
+        await this.CompareByLap(null);
+        this.set.SetOffsets(this.compare.InstanceIdentifier, 0, 10);
+
+        ProgramServices.Resolve<ISessionService>().SetPrimaryCompositeSession(this.set.InstanceIdentifier, this.compare.InstanceIdentifier);
+        Assert.Same(this.compare, this.set.PrimaryCompositeSession);
+        Assert.Equal(ManualOffset.Zero, this.compare.ManualOffset);
+        Assert.Equal((1.5, 2.5), this.Convert());
+    }
+
+    [Fact]
     public async Task WithoutTheComparedLapThePrimaryRangeIsKept()
     {
         await this.CompareByLap(3);
