@@ -31,7 +31,7 @@ public sealed class DatabaseSessionTests
         var summary = Assert.Single(await source.GetSessionSummariesAsync(new Expression { Keywords = identifier }, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()));
         Assert.Equal(key, summary.Key);
 
-        var set = this.sessions.AddCompositeSessionContainer();
+        var set = ProgramServices.NewSet();
         var loaded = new TaskCompletionSource<ICompositeSessionController>();
         this.sessions.CompositeSessionLoaded += (_, e) => { if (e.CompositeSessionContainerController == set) loaded.TrySetResult(e.CompositeSessionController); };
         var request = ProgramServices.Resolve<ISessionLoadRequestFactory>().Create(set.InstanceIdentifier, CompositeSessionIdentifier.Empty, summary, new DatabaseSessionLoadRequestContext(summary.ConnectionString));

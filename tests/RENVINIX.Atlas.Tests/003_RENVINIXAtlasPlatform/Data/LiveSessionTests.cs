@@ -18,7 +18,7 @@ public sealed class LiveSessionTests
         var connection = SessionFiles.ConnectionString(file);
         var summary = ProgramServices.Resolve<ISessionQueryService>().LoadSessionSummary(connection, key);
         var sessions = ProgramServices.Resolve<ISessionService>();
-        var set = sessions.AddCompositeSessionContainer();
+        var set = ProgramServices.NewSet();
         var loaded = new TaskCompletionSource<ICompositeSessionController>();
         EventHandler<CompositeSessionControllerEventArgs> handler = (_, e) => { if (e.CompositeSessionContainerController == set) loaded.TrySetResult(e.CompositeSessionController); };
         sessions.CompositeSessionLoaded += handler;

@@ -27,17 +27,44 @@ internal static class ProgramServices
 
     public static T Resolve<T>() => Services.Value.Resolve<T>();
 
-    /// <summary>Loads a session file into a new compare set through the session service.</summary>
-    public static Task<ICompositeSessionController> LoadFileAsync(string file) =>
-        LoadFileAsync(file, (set, summary) => Resolve<ISessionService>().QueueSessionLoadRequest(
-            Resolve<ISessionLoadRequestFactory>().Create(set.InstanceIdentifier, CompositeSessionIdentifier.Empty, summary, new FileSessionLoadRequestContext(file)), new List<string>()));
+    /// <summary>Loads a session file into a compare set (a new one unless given) through the session service.</summary>
+    public static Task<ICompositeSessionController> LoadFileAsync(string file, ICompositeSessionContainerController set = null) =>
+        LoadAsync(Summary(file), new FileSessionLoadRequestContext(file), set);
 
     /// <summary>Loads a session file into a new compare set, queued by the given call with the file's summary.</summary>
-    public static async Task<ICompositeSessionController> LoadFileAsync(string file, Func<ICompositeSessionContainerController, ISessionSummary, bool> queue)
+    public static Task<ICompositeSessionController> LoadFileAsync(string file, Func<ICompositeSessionContainerController, ISessionSummary, bool> queue) =>
+        LoadAsync(Summary(file), null, queue);
+
+    /// <summary>Loads the session a summary and load context name into a compare set (a new one unless given) through the session service.</summary>
+    public static Task<ICompositeSessionController> LoadAsync(ISessionSummary summary, ISessionLoadRequestContext context, ICompositeSessionContainerController set = null) =>
+        LoadAsync(summary, set, (target, _) => Resolve<ISessionService>().QueueSessionLoadRequest(
+            Resolve<ISessionLoadRequestFactory>().Create(target.InstanceIdentifier, CompositeSessionIdentifier.Empty, summary, context), new List<string>()));
+
+    /// <summary>
+    /// A new compare set. The program holds 22 at most, so when they run low the sets of earlier
+    /// tests (the oldest) are removed first.
+    /// </summary>
+    public static ICompositeSessionContainerController NewSet()
     {
         var sessions = Resolve<ISessionService>();
-        var summary = Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
-        var set = sessions.AddCompositeSessionContainer();
+        if (sessions.CompositeSessionContainerControllers.Count() >= 18)
+        {
+            foreach (var old in sessions.CompositeSessionContainerControllers.SkipLast(4).ToList())
+            {
+                sessions.RemoveCompositeSessionContainer(old.InstanceIdentifier);
+            }
+        }
+
+        return sessions.AddCompositeSessionContainer();
+    }
+
+    private static ISessionSummary Summary(string file) =>
+        Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
+
+    private static async Task<ICompositeSessionController> LoadAsync(ISessionSummary summary, ICompositeSessionContainerController set, Func<ICompositeSessionContainerController, ISessionSummary, bool> queue)
+    {
+        var sessions = Resolve<ISessionService>();
+        set ??= NewSet();
         var loaded = new TaskCompletionSource<ICompositeSessionController>();
         EventHandler<CompositeSessionControllerEventArgs> handler = (_, e) =>
         {

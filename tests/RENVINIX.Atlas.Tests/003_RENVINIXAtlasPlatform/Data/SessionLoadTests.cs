@@ -21,7 +21,7 @@ public sealed class SessionLoadTests
     {
         var (file, key) = SessionFiles.Write(SessionFiles.NewFolder());
         var summary = ProgramServices.Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
-        var set = this.sessions.AddCompositeSessionContainer();
+        var set = ProgramServices.NewSet();
         var loaded = new TaskCompletionSource<ICompositeSessionController>();
         this.sessions.CompositeSessionLoaded += (_, e) => { if (e.CompositeSessionContainerController == set) loaded.TrySetResult(e.CompositeSessionController); };
         var unloaded = new TaskCompletionSource<CompositeSessionKey>();
@@ -45,7 +45,7 @@ public sealed class SessionLoadTests
         var (file, _) = SessionFiles.Write(folder);
         var summary = ProgramServices.Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
         File.Delete(file);
-        var set = this.sessions.AddCompositeSessionContainer();
+        var set = ProgramServices.NewSet();
         var failed = new TaskCompletionSource<Exception>();
         ProgramServices.Resolve<ISignalBus>().Subscribe<SessionLoadError>(e => failed.TrySetResult(e.Exception));
 
