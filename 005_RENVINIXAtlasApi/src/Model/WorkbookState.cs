@@ -4,7 +4,8 @@ namespace RENVINIX.Atlas.Api.Model
 {
     /// <summary>
     /// Temp (0x40) breaks the 0x00N style of the other values; every member is a single bit, and
-    /// Modified and IsLoading are other names for Dirty and SessionLoading.
+    /// IsLoading is another name for SessionLoading. Modified marks a workbook recovered from a
+    /// temporary file, which is saved to a path the user chooses.
     /// </summary>
     [Flags]
     public enum WorkbookState
@@ -31,7 +32,7 @@ namespace RENVINIX.Atlas.Api.Model
         Unsaved = 0x40000,
         LoadInProgress = 0x80000,
         Busy = 0x100000,
-        Modified = Dirty,
+        Modified = 0x200000,
         IsLoading = SessionLoading
     }
 }

@@ -11,10 +11,10 @@ namespace RENVINIX.Atlas.Api.Work
         All = 0,
         FirstOnly,
         LastOnly,
-        // Names other versions use.
-        First = 3,
+        // Names other versions use: First and Last are FirstOnly and LastOnly.
+        First = FirstOnly,
         Gentle = 4,
-        Last = 5,
+        Last = LastOnly,
         Multiple = 6
     }
 

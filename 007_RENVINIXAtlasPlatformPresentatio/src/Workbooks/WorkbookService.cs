@@ -1445,6 +1445,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
             if (!isAutoSaved)
             {
                 workbook.Filename = this.fileSystemProvider.GetFileName(workbook.FilePath);
+                workbook.State &= ~WorkbookState.Modified;
             }
 
             SetWorkbookSaved(workbook);

@@ -112,6 +112,12 @@ public class WorkbookServiceTests
         var loaded = service.CurrentWorkbook;
         Assert.Equal((filePath, "Race"), (loaded.FilePath, loaded.Filename));
         AssertSamePagesAndDisplays(workbook, loaded);
+        // File>Save of the changed workbook writes to its own file without asking again.
+        this.dialogs.Answer(nameof(IDialogProvider.ShowSaveFileDialog), _ => throw new InvalidOperationException("asked for a path"));
+        loaded.State |= WorkbookState.Dirty;
+        this.signals.Send(new WantToSaveWorkbook());
+        Assert.Same(loaded, saved.Last());
+        Assert.Equal(filePath, loaded.FilePath);
         // The workbook to open again at start.
         ProgramServices.Resolve<IConfigurationService>().TryGetStringValue(PlatformResources.ConfigurationGeneral, PlatformResources.ConfigurationWorkbook, PlatformResources.SettingLastOpenedWorkbook, out var last);
         Assert.Equal(filePath, last);
