@@ -655,6 +655,9 @@ public class Bootstrapper
 		containerBuilder.RegisterSingleInstance<SessionStateMonitorFactory, ISessionStateMonitorFactory>();
 		containerBuilder.RegisterSingleInstance<SessionLoadActionStrategyFactory, ISessionLoadActionStrategyFactory>();
 		containerBuilder.RegisterSingleInstance<RecordersConfigurationAdapter, IRecordersConfigurationAdapter>();
+		containerBuilder.RegisterSingleInstance<Initialisers.SqlRaceCoreInitialiserWrapper, Interfaces.Initialisation.ISqlRaceCoreInitialiserWrapper>();
+		containerBuilder.RegisterSingleInstance<Data.SQLite.SqliteConfigurationReaderWriter, Api.Data.SQLite.ISqliteConfigurationReaderWriter>();
+		containerBuilder.RegisterSingleInstance<Data.SQLite.SqliteConfigurationService, Data.SQLite.ISqliteConfigurationService>();
 		containerBuilder.RegisterSingleInstance<SessionReferenceService, ISessionReferenceService>();
 		containerBuilder.RegisterSingleInstance<LicenceService, ILicenceService>();
 		containerBuilder.RegisterSingleInstance<ProgressSessionProcessingStatusUpdateFactory, IProgressSessionProcessingStatusUpdateFactory>();

@@ -25,9 +25,11 @@ namespace RENVINIX.Atlas.Platform.Initialisers
         private readonly ISessionManagerAdapter sessionManagerAdapter;
         private readonly ISqlRaceCoreAdapter coreAdapter;
         private readonly ISqlRaceLogManager logManager;
+        private readonly Data.SQLite.ISqliteConfigurationService sqliteConfigurationService;
 
-        public SqlRaceInitialiser(ILogger logger, ISessionManagerAdapter sessionManagerAdapter, IFileSessionManagerAdapter fileSessionManagerAdapter, IFileSessionWatcherAdapter fileSessionWatcherAdapter, IFileSessionWatcherService fileSessionWatcherService, ISqlRaceCoreAdapter coreAdapter, ISqlRaceLogManager logManager)
+        public SqlRaceInitialiser(ILogger logger, ISessionManagerAdapter sessionManagerAdapter, IFileSessionManagerAdapter fileSessionManagerAdapter, IFileSessionWatcherAdapter fileSessionWatcherAdapter, IFileSessionWatcherService fileSessionWatcherService, ISqlRaceCoreAdapter coreAdapter, ISqlRaceLogManager logManager, Data.SQLite.ISqliteConfigurationService sqliteConfigurationService)
         {
+            this.sqliteConfigurationService = sqliteConfigurationService;
             this.logger = logger;
             this.sessionManagerAdapter = sessionManagerAdapter;
             this.fileSessionManagerAdapter = fileSessionManagerAdapter;
@@ -62,6 +64,7 @@ namespace RENVINIX.Atlas.Platform.Initialisers
                 // Applied right after the engine starts, so engine logging follows the configured
                 // level from then on.
                 logManager.SetConfiguredLoggingLevel();
+                sqliteConfigurationService.Initialize();
 
                 InitialiseSessionManager();
                 InitialiseFileSessionManager();

@@ -27,7 +27,7 @@ public class SystemInitialiserTests
         var c = platform.Container;
         // No file session watcher service: the licence refusal returns before the watchers start,
         // and the service needs the WPF part's performance settings.
-        var sqlRace = new SqlRaceInitialiser(c.Resolve<ILogger>(), c.Resolve<ISessionManagerAdapter>(), c.Resolve<IFileSessionManagerAdapter>(), c.Resolve<IFileSessionWatcherAdapter>(), null, c.Resolve<ISqlRaceCoreAdapter>(), c.Resolve<ISqlRaceLogManager>());
+        var sqlRace = new SqlRaceInitialiser(c.Resolve<ILogger>(), c.Resolve<ISessionManagerAdapter>(), c.Resolve<IFileSessionManagerAdapter>(), c.Resolve<IFileSessionWatcherAdapter>(), null, c.Resolve<ISqlRaceCoreAdapter>(), c.Resolve<ISqlRaceLogManager>(), c.Resolve<RENVINIX.Atlas.Platform.Data.SQLite.ISqliteConfigurationService>());
         var sessionData = new Recorded("session data", sqlRace, ran);
         var steps = new IInitialise[]
         {
