@@ -32,6 +32,7 @@ namespace RENVINIX.Atlas.Platform.Recorders
             this.signalBus = signalBus;
             // Subscribed for the manager's lifetime; no unsubscribe is shown.
             signalBus.Subscribe<SessionLoaded>(this.HandlSessionLoaded);
+            signalBus.Subscribe<WorkbookModelProcessing>(this.HandleWorkbookModelProcessing);
         }
 
         /// <summary>

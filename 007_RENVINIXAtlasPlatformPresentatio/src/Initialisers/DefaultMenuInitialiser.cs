@@ -1,9 +1,12 @@
 using System;
+using System.Linq;
 using System.Reactive.Concurrency;
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core.Signals;
+using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Presentation;
 using RENVINIX.Atlas.Api.Presentation.Commands;
+using RENVINIX.Atlas.Api.Presentation.Dialogs;
 using RENVINIX.Atlas.Api.Presentation.Input;
 using RENVINIX.Atlas.Api.Presentation.Menu;
 using RENVINIX.Atlas.Api.Presentation.Signals;
@@ -32,6 +35,9 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Initialisers
         private readonly IKeyHandlingService keyHandlingService;
         private readonly IMenuRegistry menuRegistry;
         private readonly IDispatcherSchedulerProvider schedulerProvider;
+        private readonly IDialogProvider dialogProvider;
+        private readonly ISessionReferenceService sessionReferenceService;
+        private readonly ISessionService sessionService;
         private readonly ISignalBus signalBus;
         private readonly IWorkbookService workbookService;
 
@@ -40,19 +46,27 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Initialisers
         #region Constructor
 
         /// <summary>
-        /// Only stores the services and builds the key handling service. Nothing is registered
-        /// until Initialise runs.
+        /// Stores the services, builds the key handling service and takes the session reference
+        /// signals (the File menu's and any other sender's). Menus are registered when Initialise runs.
         /// </summary>
         public DefaultMenuInitialiser( IMenuRegistry menuRegistry,
             ISignalBus signalBus,
             IWorkbookService workbookService,
             IDispatcherSchedulerProvider schedulerProvider,
-            IKeyHandlingServiceFactory keyHandlingServiceFactory )
+            IKeyHandlingServiceFactory keyHandlingServiceFactory,
+            ISessionService sessionService,
+            ISessionReferenceService sessionReferenceService,
+            IDialogProvider dialogProvider )
         {
             this.menuRegistry = menuRegistry;
             this.signalBus = signalBus;
             this.workbookService = workbookService;
             this.schedulerProvider = schedulerProvider;
+            this.sessionService = sessionService;
+            this.sessionReferenceService = sessionReferenceService;
+            this.dialogProvider = dialogProvider;
+            signalBus.Subscribe<SessionReferenceCopy>( HandleSessionReferenceCopy );
+            signalBus.Subscribe<SessionReferenceLoad>( HandleSessionReferenceLoad );
 
             // A new Guid per instance, so a second instance would register a second, separate set
             // of entries.
@@ -129,6 +143,46 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Initialisers
         private void HandleSaveWorkbook( object sender, KeyInputInfo keyInputInfo )
         {
             SaveWorkbook();
+        }
+
+        /// <summary>
+        /// Copies the reference of the only set's primary session, or of the set the user picks.
+        /// </summary>
+        private void HandleSessionReferenceCopy( SessionReferenceCopy signal )
+        {
+            var sets = sessionService.CompositeSessionContainerControllers;
+            var setName = sets.Count > 1 ? dialogProvider.ShowSetSelectionDialog( sets, null, false, PresentationResources.MenuFileSessionReferenceCopy ) : sets.FirstOrDefault()?.DisplayName;
+            if ( !string.IsNullOrEmpty( setName ) )
+            {
+                sessionService.SessionReferenceCopy( setName );
+            }
+        }
+
+        /// <summary>
+        /// A reference sent with the signal loads into a new set without asking; otherwise the user
+        /// enters one and picks the set (or a new one) to load it into.
+        /// </summary>
+        private void HandleSessionReferenceLoad( SessionReferenceLoad signal )
+        {
+            var reference = signal.SessionReference;
+            var setName = PresentationResources.SetSelectionDialogNewSet;
+            if ( reference == null )
+            {
+                var text = dialogProvider.ShowInputLabelDialog( null, PresentationResources.MenuFileSessionReferenceLoad );
+                if ( string.IsNullOrEmpty( text ) || !sessionReferenceService.TryParseSessionReference( text, signalBus, out reference ) )
+                {
+                    return;
+                }
+
+                setName = dialogProvider.ShowSetSelectionDialog( sessionService.CompositeSessionContainerControllers, null, true, PresentationResources.MenuFileSessionReferenceLoad );
+            }
+
+            var set = sessionService.CompositeSessionContainerControllers.FirstOrDefault( s => s.DisplayName == setName )
+                ?? ( string.IsNullOrEmpty( setName ) ? null : sessionService.TryAddCompositeSessionContainer() );
+            if ( set != null )
+            {
+                sessionService.SessionReferenceLoad( reference, set.InstanceIdentifier );
+            }
         }
 
         private void HandleShowAllTitleBars( object sender, KeyInputInfo keyInputInfo )

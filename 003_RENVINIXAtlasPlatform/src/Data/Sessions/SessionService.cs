@@ -420,13 +420,15 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
         }
 
         /// <summary>
-        /// Runs on the task pool, so the caller is not blocked. The order matters: containers must
-        /// exist before recorder mappings attach to them and before sessions are queued into them.
+        /// Runs on the task pool, so the caller is not blocked. The order matters: what the last
+        /// workbook left (mappings, live sessions) is cleared first, and containers must exist
+        /// before recorder mappings attach to them and before sessions are queued into them.
         /// </summary>
         public void ScheduleBackgroundWorkbookProcessing(Workbook workbook, IList<string> parameterIdentifiersToLoad)
         {
             Scheduler.Schedule(this.schedulerProvider.TaskPool, () =>
                                                                 {
+                                                                    this.signalBus.Send(new WorkbookModelProcessing());
                                                                     this.ProcessWorkbookCompositeSessionContainers(workbook);
                                                                     this.ProcessWorkbookRecorderMappings(workbook);
                                                                     this.ProcessWorkbookSessions(workbook, parameterIdentifiersToLoad);
@@ -459,9 +461,10 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
         }
 
         /// <summary>
-        /// Resolves a reference to a session summary and load context by type. Database locations
-        /// use "server#database", or just a server name, which takes the first matching connection.
-        /// A LiveServer location matches on database name. A missing data source or session reports
+        /// Resolves a reference to a session summary and load context by type (the parser's names:
+        /// a window capture is a file, a database session a database, an open session file a
+        /// SQLite connection). Database locations use "server#database", or just a server name,
+        /// which takes the first matching connection. A LiveServer location matches on database name. A missing data source or session reports
         /// a message and queues nothing; an unknown type throws.
         /// </summary>
         public void SessionReferenceLoad(SessionReference sessionReference, CompositeSessionContainerIdentifier compositeSessionContainerControllerIdentifier)
@@ -469,14 +472,14 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
             ISessionSummary sessionSummary;
             ISessionLoadRequestContext context;
             ISessionLoadRequest request;
-            if (sessionReference.SessionType == SessionType.File)
+            if (sessionReference.SessionType == SessionType.File || sessionReference.SessionType == SessionType.WindowCapture)
             {
                 List<string> files = new List<string> { sessionReference.SessionLocation };
                 IProgressSessionProcessingStatusUpdate statusUpdate = this.progressSessionProcessingStatusUpdateFactory.Create();
                 sessionSummary = this.fileSessionService.LoadSessionSummariesForFiles(files, null, null, CancellationToken.None, statusUpdate).FirstOrDefault();
                 context = new FileSessionLoadRequestContext(sessionReference.SessionLocation, null);
             }
-            else if (sessionReference.SessionType == SessionType.Database)
+            else if (sessionReference.SessionType == SessionType.Database || sessionReference.SessionType == SessionType.DatabaseSession)
             {
                 string connection;
                 string database;
@@ -509,7 +512,7 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
                 sessionSummary = this.sessionQueryService.LoadSessionSummary(fullConnection, new SessionKey(sessionReference.SessionKey));
                 context = new DatabaseSessionLoadRequestContext(fullConnection, null);
             }
-            else if (sessionReference.SessionType == SessionType.LiveServer)
+            else if (sessionReference.SessionType == SessionType.LiveServer || sessionReference.SessionType == SessionType.OpenSessionFile)
             {
                 IDatabaseDataSource databaseConnection = this.dataConnectionController.DataConnections
                         .FirstOrDefault(c => c.Connection.DatabaseName.Equals(sessionReference.SessionLocation, StringComparison.InvariantCultureIgnoreCase));

@@ -64,6 +64,18 @@ public class RecorderTests
         Assert.Same(live[1], set.PrimaryCompositeSession);
     }
 
+    [Fact]
+    public void ANewWorkbooksProcessingDropsTheLastWorkbooksRecorderMappings()
+    {
+        var signals = new RENVINIX.Atlas.Tests.Api.TestSignalBus();
+        var mappings = new RENVINIX.Atlas.Platform.Recorders.RecordersMappingManager(signals);
+        mappings.AddMapping(new CompositeSessionContainerIdentifier(Guid.NewGuid()), new RecorderMappingModel { RecorderId = Guid.NewGuid() });
+
+        signals.Send(new WorkbookModelProcessing());
+
+        Assert.Empty(mappings.GetMappings());
+    }
+
     /// <summary>
     /// Maps a new recorder of the test plugin to the set of the composite session, starts it and
     /// waits for its live session to load for each mapping (in the mappings' order).
