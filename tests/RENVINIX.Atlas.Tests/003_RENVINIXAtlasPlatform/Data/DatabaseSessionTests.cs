@@ -42,6 +42,23 @@ public sealed class DatabaseSessionTests
     }
 
     [Fact]
+    public async Task ASessionReferenceToASessionInAnOpenSessionFileLoadsThroughItsSqliteConnection()
+    {
+        var database = ProgramServices.Resolve<IConnectionManager>().GetSqliteSessionIndexingCacheConnection();
+        var (_, key) = SessionFiles.Write(SessionFiles.NewFolder(), "Referenced run " + Guid.NewGuid().ToString("N"), database.DatabaseName);
+        // The program lists its data sources once it starts (the controller's Initialise).
+        ProgramServices.Resolve<IDataConnectionController>().Refresh();
+        var set = ProgramServices.NewSet();
+        var loaded = new TaskCompletionSource<ICompositeSessionController>();
+        this.sessions.CompositeSessionLoaded += (_, e) => { if (e.CompositeSessionContainerController == set) loaded.TrySetResult(e.CompositeSessionController); };
+
+        // As the parser makes it of "file.ssndb\key, time, before, after".
+        this.sessions.SessionReferenceLoad(new SessionReference(SessionType.OpenSessionFile, string.Empty, 3_000_000_000L, 2_000_000_000L, 4_000_000_000L, database.DatabaseName.ToLower(), (Guid)key), set.InstanceIdentifier);
+
+        Assert.Equal(key, Assert.Single((await loaded.Task.WaitAsync(Wait)).SessionControllers).Key);
+    }
+
+    [Fact]
     public async Task ADatabaseThatCannotBeReachedIsShownInvalidWithOneMessageAndGoesWhenItsConnectionIsRemoved()
     {
         var configuration = ProgramServices.Resolve<IDatabaseConnectionConfigurationService>();
