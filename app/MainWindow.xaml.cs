@@ -8,6 +8,7 @@ using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core.Signals;
 using RENVINIX.Atlas.Api.Presentation.Dialogs;
 using RENVINIX.Atlas.Api.Presentation.Displays;
+using RENVINIX.Atlas.Api.Presentation.Input;
 using RENVINIX.Atlas.Api.Presentation.Menu;
 using RENVINIX.Atlas.Api.Presentation.Signals;
 using RENVINIX.Atlas.Api.Presentation.Timeline;
@@ -29,7 +30,7 @@ namespace RENVINIX.Atlas.Client;
 /// and Help menu jobs that concern the window itself, and closes when a shutdown goes ahead:
 /// closing it asks for one.
 /// </summary>
-public partial class MainWindow : Window, IWindow
+public partial class MainWindow : Window, IWindow, IKeyHandlingSupported
 {
     private readonly ISignalBus signalBus;
     private readonly IStatusBarViewModel statusBar;
@@ -43,10 +44,16 @@ public partial class MainWindow : Window, IWindow
     internal MainWindow(IComponentContext components)
     {
         InitializeComponent();
+        // Keys go to the shortcuts from the nearest element whose data context takes part in key
+        // handling: outside the displays that is the window, so the menu's shortcuts work anywhere.
+        DataContext = this;
 
         signalBus = components.Resolve<ISignalBus>();
 
-        MenuBar.ItemsSource = components.Resolve<IMenuManager>().MenuItems;
+        // Each menu registration rebuilds the menu into a new collection.
+        var menuManager = components.Resolve<IMenuManager>();
+        MenuBar.ItemsSource = menuManager.MenuItems;
+        menuManager.MenuUpdated += (_, _) => Dispatcher.Invoke(() => MenuBar.ItemsSource = menuManager.MenuItems);
         ToolbarCreatorBehaviour.SetItemsSource(ToolBarTray, components.Resolve<IToolbarRegistry>().RetrieveAll());
 
         statusBar = components.Resolve<IStatusBarViewModel>();
@@ -76,6 +83,8 @@ public partial class MainWindow : Window, IWindow
     }
 
     public Action ClosedAction { get; set; }
+
+    public Guid InstanceIdentifier { get; } = Guid.NewGuid();
 
     public Action LoadedAction { get; set; }
 

@@ -233,6 +233,10 @@ public class Bootstrapper
 		// Container stays null until this point, so nothing may resolve from it during
 		// registration.
 		Container = containerBuilder.Build();
+		// The program's shutdown actions run once, as its container is disposed and before any of
+		// its services is (nothing resolves from a container being disposed).
+		var shutdownProcessRegistry = Container.Resolve<IShutdownProcessRegistryInternal>();
+		Container.CurrentScopeEnding += (_, _) => shutdownProcessRegistry.Shutdown();
 	}
 
 	private static AggregateCatalog CreateCompatiblePluginsCatalog(string path)
@@ -712,7 +716,7 @@ public class Bootstrapper
 		containerBuilder.RegisterSingleInstance<CloneService, ICloneService>();
 		containerBuilder.RegisterSingleInstance<FormatStringConverter, IFormatStringConverter>();
 		containerBuilder.RegisterSingleInstance<CStyleStringFormatConverter, ICStyleStringFormatConverter>();
-		containerBuilder.RegisterSingleInstance<ShutdownProcessRegistry, IShutdownProcessRegistry>();
+		containerBuilder.RegisterType<ShutdownProcessRegistry>().As<IShutdownProcessRegistry, IShutdownProcessRegistryInternal>().SingleInstance();
 		containerBuilder.RegisterSingleInstance<ItemCacheFactory, IItemCacheFactory>();
 		containerBuilder.RegisterSingleInstance<PannerFactory, IPannerFactory>();
 		RegisterParameterSingletons(containerBuilder);

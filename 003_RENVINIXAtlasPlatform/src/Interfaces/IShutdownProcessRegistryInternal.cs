@@ -8,4 +8,9 @@ internal interface IShutdownProcessRegistryInternal : IShutdownProcessRegistry
     /// Internal side of the registry, exposing every registered shutdown action as a list.
     /// </summary>
     IList<Action> GetAll();
+
+    /// <summary>
+    /// Runs every registered action.
+    /// </summary>
+    void Shutdown();
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
+using RENVINIX.Atlas.Api.Presentation;
+using RENVINIX.Atlas.Api.Presentation.Displays;
+using RENVINIX.Atlas.Api.Presentation.ViewModels;
 using RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Dialogs;
 
 namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
@@ -18,6 +21,20 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
         public Action ClosedAction { get; set; }
 
         public Action LoadedAction { get; set; }
+
+        /// <summary>
+        /// The previewed display is shown in a view of its own, made as the dock site makes it.
+        /// </summary>
+        private void HandlePrintTargetChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var view = e.NewValue is IDisplayViewModel viewModel ? ServiceLocator.Resolve<IDisplayFactory>().CreateDisplay(viewModel.Key) : null;
+            if (view is FrameworkElement element)
+            {
+                element.DataContext = e.NewValue;
+            }
+
+            PrintTarget.Content = view;
+        }
 
         /// <summary>
         /// With the preview skipped the print starts at once, and the window closes after it.

@@ -2,6 +2,7 @@ using ActiproSoftware.Windows.Controls.Docking;
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Core.Signals;
 using RENVINIX.Atlas.Api.Core.System;
+using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Presentation;
 using RENVINIX.Atlas.Api.Presentation.CommandSignalHandlers;
 using RENVINIX.Atlas.Api.Presentation.Displays;
@@ -49,6 +50,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
                 .AddSubscriptionOnUiThread<DuplicateDisplay>(signalBus, HandleDuplicateDisplay)
                 .AddSubscriptionOnUiThread<PasteDisplay>(signalBus, HandlePasteDisplay)
                 .AddSubscriptionOnUiThread<WorkbookLoaded>(signalBus, HandleWorkbookLoaded)
+                .AddSubscriptionOnUiThread<WorkbookCreated>(signalBus, _ => ShowWorkbook(ServiceLocator.Resolve<IWorkbookService>().CurrentWorkbook))
                 .AddSubscriptionOnUiThread<ShowToolWindow>(signalBus, HandleShowToolWindow)
                 .AddSubscriptionOnUiThread<UpdateToolWindowView>(signalBus, HandleUpdateToolWindowView)
                 .AddSubscriptionOnUiThread<SetToolWindowTitle>(signalBus, HandleSetToolWindowTitle);
@@ -76,9 +78,21 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
         }
 
         /// <summary>
-        /// The loaded workbook's displays replace those shown.
+        /// The loaded workbook's displays replace those shown; then its load is complete and its
+        /// sessions are loaded in the background with the parameters of its visible pages.
         /// </summary>
         private void HandleWorkbookLoaded(WorkbookLoaded signal)
+        {
+            ShowWorkbook(signal.Data);
+            var workbookService = ServiceLocator.Resolve<IWorkbookService>();
+            workbookService.SetWorkbookLoaded();
+            ServiceLocator.Resolve<ISessionService>().ScheduleBackgroundWorkbookProcessing(signal.Data, workbookService.GetAllParametersOnVisiblePages());
+        }
+
+        /// <summary>
+        /// The workbook's displays (none for a new one) replace those shown.
+        /// </summary>
+        private void ShowWorkbook(Api.Model.Workbook workbook)
         {
             foreach (var window in displayContainer.Windows)
             {
@@ -87,7 +101,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Docking
 
             displayContainer.Items.Clear();
 
-            foreach (var display in signal.Data.Pages.SelectMany(page => page.Displays))
+            foreach (var display in workbook.Pages.SelectMany(page => page.Displays))
             {
                 ShowDisplay(display);
             }

@@ -87,6 +87,26 @@ public class PlatformStartTests
         Assert.IsType<TestPlugin>(Assert.Single(bootstrapper.Services.Resolve<IEnumerable<IAtlasPlugin>>()));
     }
 
+    /// <summary>
+    /// The program's exit disposes its container: the actions registered for shutdown (telemetry
+    /// flush, metrics stop, panners) run then, once.
+    /// </summary>
+    [Fact]
+    public void DisposingTheContainerRunsTheShutdownActionsOnce()
+    {
+        var folder = Directory.CreateTempSubdirectory("atlas-start-").FullName;
+        var bootstrapper = new TestBootstrapper(new AtlasEnvironmentInfoProvider(folder));
+        bootstrapper.Run(false);
+        var runs = 0;
+        bootstrapper.Services.Resolve<IShutdownProcessRegistry>().Register(Guid.NewGuid(), () => runs++);
+
+        bootstrapper.Services.Dispose();
+        bootstrapper.Services.Dispose();
+
+        Assert.Equal(1, runs);
+        Directory.Delete(folder, true);
+    }
+
     private sealed class TestBootstrapper : Bootstrapper
     {
         public TestBootstrapper(IAtlasEnvironmentInfoProvider environment)
