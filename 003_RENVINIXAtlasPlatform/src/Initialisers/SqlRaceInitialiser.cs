@@ -26,9 +26,13 @@ namespace RENVINIX.Atlas.Platform.Initialisers
         private readonly ISqlRaceCoreAdapter coreAdapter;
         private readonly ISqlRaceLogManager logManager;
         private readonly Data.SQLite.ISqliteConfigurationService sqliteConfigurationService;
+        private readonly IDataConnectionController dataConnectionController;
+        private readonly IServiceConnectionController serviceConnectionController;
 
-        public SqlRaceInitialiser(ILogger logger, ISessionManagerAdapter sessionManagerAdapter, IFileSessionManagerAdapter fileSessionManagerAdapter, IFileSessionWatcherAdapter fileSessionWatcherAdapter, IFileSessionWatcherService fileSessionWatcherService, ISqlRaceCoreAdapter coreAdapter, ISqlRaceLogManager logManager, Data.SQLite.ISqliteConfigurationService sqliteConfigurationService)
+        public SqlRaceInitialiser(ILogger logger, ISessionManagerAdapter sessionManagerAdapter, IFileSessionManagerAdapter fileSessionManagerAdapter, IFileSessionWatcherAdapter fileSessionWatcherAdapter, IFileSessionWatcherService fileSessionWatcherService, ISqlRaceCoreAdapter coreAdapter, ISqlRaceLogManager logManager, Data.SQLite.ISqliteConfigurationService sqliteConfigurationService, IDataConnectionController dataConnectionController, IServiceConnectionController serviceConnectionController)
         {
+            this.dataConnectionController = dataConnectionController;
+            this.serviceConnectionController = serviceConnectionController;
             this.sqliteConfigurationService = sqliteConfigurationService;
             this.logger = logger;
             this.sessionManagerAdapter = sessionManagerAdapter;
@@ -51,6 +55,7 @@ namespace RENVINIX.Atlas.Platform.Initialisers
                 InitialiseSessionManager();
                 InitialiseFileSessionManager();
                 InitialiseFileSessionWatcher();
+                InitialiseConnections();
 
                 return InitialisationResult.Success;
             }
@@ -69,6 +74,7 @@ namespace RENVINIX.Atlas.Platform.Initialisers
                 InitialiseSessionManager();
                 InitialiseFileSessionManager();
                 InitialiseFileSessionWatcher();
+                InitialiseConnections();
             }
             catch (LicenceException ex)
             {
@@ -105,6 +111,15 @@ namespace RENVINIX.Atlas.Platform.Initialisers
             {
                 logger.Error("StartWatchingAllConfiguredFolders error: {0}", ex.Message);
             }
+        }
+
+        /// <summary>
+        /// The database and service connections are checked through the session manager.
+        /// </summary>
+        private void InitialiseConnections()
+        {
+            dataConnectionController.Initialise();
+            serviceConnectionController.Initialise();
         }
 
         private void InitialiseSessionManager()

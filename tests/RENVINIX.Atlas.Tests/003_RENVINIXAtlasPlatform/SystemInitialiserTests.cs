@@ -25,9 +25,10 @@ public class SystemInitialiserTests
     {
         var ran = new List<string>();
         var c = platform.Container;
-        // No file session watcher service: the licence refusal returns before the watchers start,
-        // and the service needs the WPF part's performance settings.
-        var sqlRace = new SqlRaceInitialiser(c.Resolve<ILogger>(), c.Resolve<ISessionManagerAdapter>(), c.Resolve<IFileSessionManagerAdapter>(), c.Resolve<IFileSessionWatcherAdapter>(), null, c.Resolve<ISqlRaceCoreAdapter>(), c.Resolve<ISqlRaceLogManager>(), c.Resolve<RENVINIX.Atlas.Platform.Data.SQLite.ISqliteConfigurationService>());
+        // No file session watcher service nor connection controllers: the licence refusal returns
+        // before the watchers and connections start, and the service needs the WPF part's
+        // performance settings.
+        var sqlRace = new SqlRaceInitialiser(c.Resolve<ILogger>(), c.Resolve<ISessionManagerAdapter>(), c.Resolve<IFileSessionManagerAdapter>(), c.Resolve<IFileSessionWatcherAdapter>(), null, c.Resolve<ISqlRaceCoreAdapter>(), c.Resolve<ISqlRaceLogManager>(), c.Resolve<RENVINIX.Atlas.Platform.Data.SQLite.ISqliteConfigurationService>(), null, null);
         var sessionData = new Recorded("session data", sqlRace, ran);
         var steps = new IInitialise[]
         {
