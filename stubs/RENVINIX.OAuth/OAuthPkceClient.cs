@@ -1,7 +1,8 @@
 // Stands in for the outside library RENVINIX.OAuth (OAuthPkceClient): plain stand-in. No sign-in
-// service can be reached, so it signs the local user in itself: it issues a new random access token
-// for the scope asked for (none: an empty scope), valid for an hour, runs the probe with it so the caller checks the
-// service and builds its page, and hands the token back. Logout has no session to end.
+// service can be reached, so it signs the local user in itself: it issues a new random access
+// token for the scope asked for (an empty scope when none is), valid for an hour, runs the probe
+// with it so the caller checks the service and builds its page, and hands the token back. Logout
+// has no session to end.
 namespace RENVINIX.OAuth
 {
     using System;

@@ -13,7 +13,8 @@ using SELNEVO.Utilities;
 namespace RENVINIX.Atlas.Platform.Initialisers
 {
     /// <summary>
-    /// Brings up the licensed data-session engine, its session managers and the folder watchers.
+    /// Brings up the licensed data-session engine, its session managers, the folder watchers and
+    /// the database and service connection controllers.
     /// Critical priority makes it run before the Normal and Lowest initialisers.
     /// </summary>
     internal sealed class SqlRaceInitialiser : ISqlRaceInitialiser
@@ -48,8 +49,8 @@ namespace RENVINIX.Atlas.Platform.Initialisers
 
         public InitialisationResult Initialise()
         {
-            // If the engine is already running, only the managers and watchers are set up. The
-            // logging level is not reapplied, and no licence error can occur on this path.
+            // If the engine is already running, only the managers, watchers and connections are set
+            // up. The logging level is not reapplied, and no licence error can occur on this path.
             if (coreAdapter.IsInitialized)
             {
                 InitialiseSessionManager();
@@ -114,7 +115,8 @@ namespace RENVINIX.Atlas.Platform.Initialisers
         }
 
         /// <summary>
-        /// The database and service connections are checked through the session manager.
+        /// The database and service connections are listed and their states checked from here on;
+        /// a repeat call does nothing.
         /// </summary>
         private void InitialiseConnections()
         {

@@ -464,8 +464,9 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
         /// Resolves a reference to a session summary and load context by type (the parser's names:
         /// a window capture is a file, a database session a database, an open session file a
         /// SQLite connection). Database locations use "server#database", or just a server name,
-        /// which takes the first matching connection. A LiveServer location matches on database name. A missing data source or session reports
-        /// a message and queues nothing; an unknown type throws.
+        /// which takes the first matching connection. A LiveServer or open session file location
+        /// matches on database name. A missing data source or session reports a message and queues
+        /// nothing; an unknown type throws.
         /// </summary>
         public void SessionReferenceLoad(SessionReference sessionReference, CompositeSessionContainerIdentifier compositeSessionContainerControllerIdentifier)
         {
