@@ -27,26 +27,19 @@ public sealed class FunctionRunTests : IDisposable
         return values.Data.Take(values.SampleCount).ToList();
     }
 
+    /// <summary>Listing the functions wraps them again, which must keep the function's code.</summary>
     [Fact]
-    public async Task ADotNetFunctionComputesItsOutputOverALoadedSessionsData()
-    {
-        Assert.Empty(this.service.BuildFunction(this.function).Errors);
-
-        // vCar = sample index at 10 Hz: samples 20 to 24 doubled.
-        Assert.Equal(new double[] { 40, 42, 44, 46, 48 }, await RunOnNewSession());
-    }
-
-    [Fact]
-    public async Task ADotNetFunctionKeepsItsCodeWhenTheFunctionsAreListed()
+    public async Task ADotNetFunctionComputesItsOutputOverALoadedSessionsDataOnceListed()
     {
         Assert.Empty(this.service.BuildFunction(this.function).Errors);
         Assert.Contains(this.service.FunctionDefinitions, f => f.Name == "vDoubled");
 
+        // vCar = sample index at 10 Hz: samples 20 to 24 doubled (no constant: the default gain).
         Assert.Equal(new double[] { 40, 42, 44, 46, 48 }, await RunOnNewSession());
     }
 
     [Fact]
-    public async Task ADotNetFunctionReadsAConstantAndGetsNoneForAnUnknownName()
+    public async Task ADotNetFunctionReadsADefinedConstant()
     {
         this.service.AddConstantDefinition(new ConstantDefinition("kDoubledGain", ConstantType.UserDefined, "3", ConstantValueType.Scalar));
         try

@@ -19,7 +19,8 @@ using RENVINIX.Atlas.Tests.Api;
 /// <summary>
 /// The program's container (Bootstrapper.Run(false), once per test run: it may be built only once a
 /// process) with what SqlRaceInitialiser sets up once the licensed core has started: the session
-/// manager, the file session manager and the watcher.
+/// manager, the file session manager and the watcher. The connection controllers are not started
+/// (their state checks would run through every test): the tests refresh them where they need them.
 /// </summary>
 internal static class ProgramServices
 {
