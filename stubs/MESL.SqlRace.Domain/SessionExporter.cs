@@ -176,24 +176,7 @@ namespace MESL.SqlRace.Domain
                 return parameter;
             }
 
-            return new Parameter(parameter.Identifier, parameter.Name, parameter.Description, channelBased.ChannelIds.ToList())
-            {
-                ApplicationName = parameter.ApplicationName,
-                BitShift = parameter.BitShift,
-                ByteOrder = parameter.ByteOrder,
-                ConversionFunctionName = parameter.ConversionFunctionName,
-                DataBitMask = parameter.DataBitMask,
-                ErrorBitmask = parameter.ErrorBitmask,
-                FormatOverride = parameter.FormatOverride,
-                GroupIdentifiers = parameter.GroupIdentifiers.ToList(),
-                MaximumValue = parameter.MaximumValue,
-                MinimumValue = parameter.MinimumValue,
-                WarningMaximumValue = parameter.WarningMaximumValue,
-                WarningMinimumValue = parameter.WarningMinimumValue,
-                ShowInBrowser = parameter.ShowInBrowser,
-                Unit = parameter.Unit,
-                ParameterType = parameter.ParameterType
-            };
+            return SessionStore.ParameterData.From(channelBased).ToParameter(parameter.Identifier, parameter.Name, parameter.Description);
         }
     }
 }

@@ -442,25 +442,7 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
 
             foreach (var parameter in session.Parameters.OfType<ChannelBasedParameter>().Where(p => !p.ChannelIds.Any(session.IsTransientChannel)))
             {
-                var data = new ParameterData
-                {
-                    ChannelIds = parameter.ChannelIds.ToList(),
-                    ApplicationName = parameter.ApplicationName,
-                    BitShift = parameter.BitShift,
-                    ByteOrder = parameter.ByteOrder,
-                    ConversionFunctionName = parameter.ConversionFunctionName,
-                    DataBitMask = parameter.DataBitMask,
-                    ErrorBitmask = parameter.ErrorBitmask,
-                    FormatOverride = parameter.FormatOverride,
-                    GroupIdentifiers = parameter.GroupIdentifiers.ToList(),
-                    MaximumValue = parameter.MaximumValue,
-                    MinimumValue = parameter.MinimumValue,
-                    WarningMaximumValue = parameter.WarningMaximumValue,
-                    WarningMinimumValue = parameter.WarningMinimumValue,
-                    ShowInBrowser = parameter.ShowInBrowser,
-                    Unit = parameter.Unit,
-                    ParameterType = parameter.ParameterType
-                };
+                var data = ParameterData.From(parameter);
                 Execute(connection, transaction, "INSERT INTO parameters (session_key, identifier, name, description, data) VALUES ($key, $id, $name, $description, $data)",
                     ("$key", key), ("$id", parameter.Identifier), ("$name", parameter.Name), ("$description", parameter.Description), ("$data", JsonSerializer.Serialize(data)));
             }
@@ -619,24 +601,7 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
             foreach (var row in Rows(connection, "SELECT identifier, name, description, data FROM parameters WHERE session_key = $key", key))
             {
                 var data = JsonSerializer.Deserialize<ParameterData>((string)row[3]);
-                var parameter = new Parameter(row[0] as string, row[1] as string, row[2] as string, data.ChannelIds)
-                {
-                    ApplicationName = data.ApplicationName,
-                    BitShift = data.BitShift,
-                    ByteOrder = data.ByteOrder,
-                    ConversionFunctionName = data.ConversionFunctionName,
-                    DataBitMask = data.DataBitMask,
-                    ErrorBitmask = data.ErrorBitmask,
-                    FormatOverride = data.FormatOverride,
-                    GroupIdentifiers = data.GroupIdentifiers,
-                    MaximumValue = data.MaximumValue,
-                    MinimumValue = data.MinimumValue,
-                    WarningMaximumValue = data.WarningMaximumValue,
-                    WarningMinimumValue = data.WarningMinimumValue,
-                    ShowInBrowser = data.ShowInBrowser,
-                    Unit = data.Unit,
-                    ParameterType = data.ParameterType
-                };
+                var parameter = data.ToParameter(row[0] as string, row[1] as string, row[2] as string);
                 set.AddParameter(parameter);
             }
 
@@ -783,8 +748,48 @@ VALUES ($key, $identifier, $type, $time, $start, $end, $state, $version, $team)"
             public string DefaultValue { get; set; }
         }
 
-        private sealed class ParameterData
+        /// <summary>What a stored parameter holds beside its identifier, name and description.</summary>
+        internal sealed class ParameterData
         {
+            public static ParameterData From(ChannelBasedParameter parameter) => new ParameterData
+            {
+                ChannelIds = parameter.ChannelIds.ToList(),
+                ApplicationName = parameter.ApplicationName,
+                BitShift = parameter.BitShift,
+                ByteOrder = parameter.ByteOrder,
+                ConversionFunctionName = parameter.ConversionFunctionName,
+                DataBitMask = parameter.DataBitMask,
+                ErrorBitmask = parameter.ErrorBitmask,
+                FormatOverride = parameter.FormatOverride,
+                GroupIdentifiers = parameter.GroupIdentifiers.ToList(),
+                MaximumValue = parameter.MaximumValue,
+                MinimumValue = parameter.MinimumValue,
+                WarningMaximumValue = parameter.WarningMaximumValue,
+                WarningMinimumValue = parameter.WarningMinimumValue,
+                ShowInBrowser = parameter.ShowInBrowser,
+                Unit = parameter.Unit,
+                ParameterType = parameter.ParameterType
+            };
+
+            public Parameter ToParameter(string identifier, string name, string description) => new Parameter(identifier, name, description, this.ChannelIds)
+            {
+                ApplicationName = this.ApplicationName,
+                BitShift = this.BitShift,
+                ByteOrder = this.ByteOrder,
+                ConversionFunctionName = this.ConversionFunctionName,
+                DataBitMask = this.DataBitMask,
+                ErrorBitmask = this.ErrorBitmask,
+                FormatOverride = this.FormatOverride,
+                GroupIdentifiers = this.GroupIdentifiers,
+                MaximumValue = this.MaximumValue,
+                MinimumValue = this.MinimumValue,
+                WarningMaximumValue = this.WarningMaximumValue,
+                WarningMinimumValue = this.WarningMinimumValue,
+                ShowInBrowser = this.ShowInBrowser,
+                Unit = this.Unit,
+                ParameterType = this.ParameterType
+            };
+
             public List<uint> ChannelIds { get; set; }
 
             public string ApplicationName { get; set; }

@@ -1,81 +1,17 @@
 // Stands in for the Microsoft.Xaml.Behaviors namespace (WPF behaviours library): working replacement.
 using System;
 using System.Windows;
-using System.Windows.Media.Animation;
 
 namespace Microsoft.Xaml.Behaviors
 {
     /// <summary>
-    /// Adds behaviour to the element it is attached to. It is a freezable, so bindings on its
-    /// properties see the data context of that element.
+    /// Adds behaviour to the element it is attached to.
     /// </summary>
-    public abstract class Behavior : Animatable, IAttachedObject
+    public abstract class Behavior : AttachableObject
     {
-        private readonly Type associatedType;
-        private DependencyObject associatedObject;
-
         internal Behavior(Type associatedType)
+            : base(associatedType)
         {
-            this.associatedType = associatedType;
-        }
-
-        protected Type AssociatedType => this.associatedType;
-
-        protected DependencyObject AssociatedObject
-        {
-            get
-            {
-                this.ReadPreamble();
-                return this.associatedObject;
-            }
-        }
-
-        DependencyObject IAttachedObject.AssociatedObject => this.AssociatedObject;
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            if (dependencyObject == this.associatedObject)
-            {
-                return;
-            }
-
-            if (this.associatedObject != null)
-            {
-                throw new InvalidOperationException("The behavior is already attached to another element.");
-            }
-
-            if (dependencyObject != null && !this.associatedType.IsInstanceOfType(dependencyObject))
-            {
-                throw new InvalidOperationException($"{this.GetType().Name} cannot be attached to {dependencyObject.GetType().Name}; it needs {this.associatedType.Name}.");
-            }
-
-            this.WritePreamble();
-            this.associatedObject = dependencyObject;
-            this.WritePostscript();
-
-            this.OnAttached();
-        }
-
-        public void Detach()
-        {
-            this.OnDetaching();
-
-            this.WritePreamble();
-            this.associatedObject = null;
-            this.WritePostscript();
-        }
-
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
-        {
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return (Freezable)Activator.CreateInstance(this.GetType());
         }
     }
 

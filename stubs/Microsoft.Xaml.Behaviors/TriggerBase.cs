@@ -2,7 +2,6 @@
 using System;
 using System.Windows;
 using System.Windows.Markup;
-using System.Windows.Media.Animation;
 
 namespace Microsoft.Xaml.Behaviors
 {
@@ -10,72 +9,35 @@ namespace Microsoft.Xaml.Behaviors
     /// Runs its actions when something happens on the element it is attached to.
     /// </summary>
     [ContentProperty("Actions")]
-    public abstract class TriggerBase : Animatable, IAttachedObject
+    public abstract class TriggerBase : AttachableObject
     {
         private static readonly DependencyPropertyKey ActionsPropertyKey =
             DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new FrameworkPropertyMetadata());
 
         public static readonly DependencyProperty ActionsProperty = ActionsPropertyKey.DependencyProperty;
 
-        private readonly Type associatedType;
-        private DependencyObject associatedObject;
-
         internal TriggerBase(Type associatedType)
+            : base(associatedType)
         {
-            this.associatedType = associatedType;
             // Held as a dependency property value, so the actions share this trigger's context.
             this.SetValue(ActionsPropertyKey, new TriggerActionCollection());
         }
 
         public TriggerActionCollection Actions => (TriggerActionCollection)this.GetValue(ActionsProperty);
 
-        protected Type AssociatedObjectTypeConstraint => this.associatedType;
-
-        protected DependencyObject AssociatedObject
+        /// <summary>
+        /// The actions follow the trigger onto its element and off it.
+        /// </summary>
+        internal override void OnAssociatedObjectChanged(DependencyObject dependencyObject)
         {
-            get
+            if (dependencyObject != null)
             {
-                this.ReadPreamble();
-                return this.associatedObject;
+                this.Actions.Attach(dependencyObject);
             }
-        }
-
-        DependencyObject IAttachedObject.AssociatedObject => this.AssociatedObject;
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            if (dependencyObject == this.associatedObject)
+            else
             {
-                return;
+                this.Actions.Detach();
             }
-
-            if (this.associatedObject != null)
-            {
-                throw new InvalidOperationException("The trigger is already attached to another element.");
-            }
-
-            if (dependencyObject != null && !this.associatedType.IsInstanceOfType(dependencyObject))
-            {
-                throw new InvalidOperationException($"{this.GetType().Name} cannot be attached to {dependencyObject.GetType().Name}; it needs {this.associatedType.Name}.");
-            }
-
-            this.WritePreamble();
-            this.associatedObject = dependencyObject;
-            this.WritePostscript();
-
-            this.Actions.Attach(dependencyObject);
-            this.OnAttached();
-        }
-
-        public void Detach()
-        {
-            this.OnDetaching();
-
-            this.WritePreamble();
-            this.associatedObject = null;
-            this.WritePostscript();
-
-            this.Actions.Detach();
         }
 
         /// <summary>
@@ -87,19 +49,6 @@ namespace Microsoft.Xaml.Behaviors
             {
                 action.CallInvoke(parameter);
             }
-        }
-
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
-        {
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return (Freezable)Activator.CreateInstance(this.GetType());
         }
     }
 

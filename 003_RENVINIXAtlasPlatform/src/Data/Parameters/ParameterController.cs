@@ -758,8 +758,8 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
         public void ClearParameter()
         {
             DetachParameter();
-            ReplaceDataResult(null);
-            ReplaceSampleDataResult(null);
+            ReplaceResult(ref dataResult, null);
+            ReplaceResult(ref sampleDataResult, null);
             Statistics.Clear();
             SetValueAndStatus(null, DataStatusType.CanNotFillRequest);
 
@@ -920,7 +920,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 
         public void SetDataResult(IDataResult result)
         {
-            ReplaceDataResult(result);
+            ReplaceResult(ref dataResult, result);
             DataResultChanged?.Invoke(this, EventArgs.Empty);
             UpdateValue();
         }
@@ -938,7 +938,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 
         public void SetSampleDataResult(ISampleDataResult result)
         {
-            ReplaceSampleDataResult(result);
+            ReplaceResult(ref sampleDataResult, result);
             SampleDataResultChanged?.Invoke(this, EventArgs.Empty);
             UpdateValue();
         }
@@ -963,8 +963,8 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
             }
 
             DetachParameter();
-            ReplaceDataResult(null);
-            ReplaceSampleDataResult(null);
+            ReplaceResult(ref dataResult, null);
+            ReplaceResult(ref sampleDataResult, null);
             AttachParameter(newParameter);
 
             if (newParameter != null)
@@ -1027,8 +1027,8 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
             isDisposed = true;
             DetachParameter();
             valueUpdateThrottle.Dispose();
-            ReplaceDataResult(null);
-            ReplaceSampleDataResult(null);
+            ReplaceResult(ref dataResult, null);
+            ReplaceResult(ref sampleDataResult, null);
             if (model != null)
             {
                 model.PropertyChanged -= HandleModelPropertyChanged;
@@ -1108,8 +1108,8 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 
         private void HandleParameterUnderlyingDataSourceChanged(object sender, EventArgs e)
         {
-            ReplaceDataResult(null);
-            ReplaceSampleDataResult(null);
+            ReplaceResult(ref dataResult, null);
+            ReplaceResult(ref sampleDataResult, null);
             UnderlyingDataSourceChanged?.Invoke(this, EventArgs.Empty);
         }
 
@@ -1131,12 +1131,13 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
             OnPropertyChanged(nameof(IsAvailable));
         }
 
-        private void ReplaceDataResult(IDataResult result)
+        private void ReplaceResult<TResult>(ref TResult kept, TResult result)
+            where TResult : class, IDataResultBase
         {
-            IDataResult old;
+            TResult old;
             lock (resultLock)
             {
-                old = dataResult;
+                old = kept;
                 if (ReferenceEquals(old, result))
                 {
                     return;
@@ -1145,25 +1146,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
                 // The controller holds one lock on the result it keeps, so its buffer is not
                 // handed back to the pool while shown.
                 result?.Lock();
-                dataResult = result;
-            }
-
-            old?.Unlock();
-        }
-
-        private void ReplaceSampleDataResult(ISampleDataResult result)
-        {
-            ISampleDataResult old;
-            lock (resultLock)
-            {
-                old = sampleDataResult;
-                if (ReferenceEquals(old, result))
-                {
-                    return;
-                }
-
-                result?.Lock();
-                sampleDataResult = result;
+                kept = result;
             }
 
             old?.Unlock();
