@@ -200,7 +200,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
                 .Select(sc => sc.Config.WebSocketUri)
                 .FirstOrDefault();
             
-            ServiceSessionLoadRequestContext context = new ServiceSessionLoadRequestContext(sessionSummary.ServiceUri, webSocketUri, sessionSummary.Identity, associateIdentities);
+            ServiceSessionLoadRequestContext context = new ServiceSessionLoadRequestContext(sessionSummary.ServiceUri, webSocketUri, sessionSummary.Identity, associateIdentities ?? Enumerable.Empty<string>());
             ISessionLoadRequest request = sessionLoadRequestFactory.Create(compositeSessionContainerInstanceIdentifier, compositeSessionInstanceIdentifier, sessionSummary, context, loadStrategy, appendBatchIdentifier);
             request.RecorderMappingInfo = recorderMappingInfo;
             return sessionService.QueueSessionLoadRequest(request, parameterIdentifiersToLoad);

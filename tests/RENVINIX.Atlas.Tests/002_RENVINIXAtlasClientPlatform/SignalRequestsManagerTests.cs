@@ -57,4 +57,24 @@ public class SignalRequestsManagerTests
         var values = signal.Data.ParameterValues;
         Assert.Equal(Enumerable.Range(20, 10).Select(i => (double)i), values.Data.Take(values.SampleCount));
     }
+
+    [Fact]
+    public async Task ACompositeDataRequestForADisplaysSetIsAnsweredWithItsValues()
+    {
+        var provider = await ParameterSetDataTests.DisplayOfVCarAsync();
+        var set = ProgramServices.Resolve<RENVINIX.Atlas.Client.Platform.Factories.IParameterInstanceRegistry>().GetParameterContainer(provider.ParameterSetControllers.Single());
+        var bus = ProgramServices.Resolve<ISignalBus>();
+        var results = new BlockingCollection<CompositeDataResultSignal>();
+        using var subscription = bus.Subscribe<CompositeDataResultSignal>(results.Add);
+
+        var owner = Guid.NewGuid();
+        // vCar: 10 Hz, value = sample index; 2 s to 3 s in ten samples holds samples 20 to 29.
+        var range = new RENVINIX.Atlas.Api.Core.Data.TimeRange(SessionFiles.Start + 2_000_000_000L, SessionFiles.Start + 3_000_000_000L);
+        bus.Send(ProgramServices.Resolve<IDataRequestSignalFactory>().CreateCompositeDataRequestSignal(owner, provider.CompositeSessionContainerController.Key, set, range, 10, SampleMode.FirstValue));
+
+        Assert.True(results.TryTake(out var signal, TimeSpan.FromSeconds(10)), "no CompositeDataResultSignal");
+        Assert.Equal(owner, signal.SourceId);
+        var values = Assert.Single(signal.Data.Results).Value.ParameterValues;
+        Assert.Equal(Enumerable.Range(20, 10).Select(i => (double)i), values.Data.Take(values.SampleCount));
+    }
 }

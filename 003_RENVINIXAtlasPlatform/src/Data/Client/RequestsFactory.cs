@@ -27,6 +27,8 @@ namespace RENVINIX.Atlas.Platform.Data.Client
                 ParameterSet = parameterSetController,
                 AxisMappingInstance = parameterSetController.AxisMappingInstance,
                 CompositeSessionKey = parameterSetController.Primary.CompositeSessionKey,
+                ParameterInstance = parameterSetController.Primary,
+                DataRange = dataRange,
                 SampleMode = sampleMode
             };
         }

@@ -135,7 +135,7 @@ public class ParameterSetDataTests
     }
 
     /// <summary>A provider set up as a display sets up its own, on the loaded session's set, holding vCar.</summary>
-    private static async Task<IParameterSetProvider> DisplayOfVCarAsync()
+    internal static async Task<IParameterSetProvider> DisplayOfVCarAsync()
     {
         var composite = await ProgramServices.LoadFileAsync(SessionFiles.Write(SessionFiles.NewFolder()).File);
         var provider = ProgramServices.Resolve<IParameterSetProvider>();

@@ -62,7 +62,8 @@ internal static class ProgramServices
     private static ISessionSummary Summary(string file) =>
         Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
 
-    private static async Task<ICompositeSessionController> LoadAsync(ISessionSummary summary, ICompositeSessionContainerController set, Func<ICompositeSessionContainerController, ISessionSummary, bool> queue)
+    /// <summary>Loads the session of a summary into a compare set (a new one unless given), queued by the given call.</summary>
+    public static async Task<ICompositeSessionController> LoadAsync(ISessionSummary summary, ICompositeSessionContainerController set, Func<ICompositeSessionContainerController, ISessionSummary, bool> queue)
     {
         var sessions = Resolve<ISessionService>();
         set ??= NewSet();
