@@ -15,8 +15,8 @@ namespace RENVINIX.Atlas.Api.Data.Functions
 
         [Description("Highest rate")]
         HighestRate = 2,
-        // Names other versions use.
-        Standard = 3,
+        // Names other versions use: Standard is EachSamplePoint.
+        Standard = EachSamplePoint,
         SummaryCountMatching = 4,
         SummaryCountNotMatching = 5
     }

@@ -53,6 +53,15 @@ public sealed class FunctionRunTests : IDisposable
         }
     }
 
+    [Fact]
+    public void AFunctionDefinedWithTheFactorysDefaultCalculationModeCalculatesAtEachSamplePoint()
+    {
+        var calculationMode = ProgramServices.Resolve<IFunctionsFactory>().CreateCalculationModeInfoDefinition();
+        var defined = this.service.CreateFunctionDefinition(ProgramServices.Resolve<IFunctionConstants>().DotNetUniqueId, FunctionMode.DotNet, calculationMode);
+        this.service.RemoveFunction(defined);
+        Assert.Equal(CalculationMode.EachSamplePoint, defined.CalculationModeInfoDefinition.Mode);
+    }
+
     public void Dispose() => this.service.RemoveFunction(this.function);
 
     /// <summary>vCar times the constant kDoubledGain, or twice vCar without it.</summary>
