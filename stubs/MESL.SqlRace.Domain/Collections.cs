@@ -193,7 +193,7 @@ namespace MESL.SqlRace.Domain.Collections
         void Overwrite(Lap lap, Func<Lap, bool> match);
     }
 
-    /// <summary>The laps of a session, kept in start time order; each new lap closes the one before it.</summary>
+    /// <summary>The laps of a session, kept in start time order; each new lap closes the one before it, which ends just before it starts.</summary>
     public class LapCollection : ItemCollection<Lap>, ILapCollection
     {
         public Lap FastestLap
@@ -221,9 +221,9 @@ namespace MESL.SqlRace.Domain.Collections
         public override void Add(Lap item)
         {
             Lap previous = this.Where(l => l.StartTime < item.StartTime).OrderBy(l => l.StartTime).LastOrDefault();
-            if (previous != null && (!previous.EndTime.HasValue || previous.EndTime > item.StartTime))
+            if (previous != null && (!previous.EndTime.HasValue || previous.EndTime >= item.StartTime))
             {
-                previous.EndTime = item.StartTime;
+                previous.EndTime = item.StartTime - 1;
             }
 
             lock (this.SyncRoot)

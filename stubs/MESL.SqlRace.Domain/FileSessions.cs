@@ -146,7 +146,7 @@ namespace MESL.SqlRace.Domain
                 new Dictionary<string, object> { { "FileSessionSummary", summary } }));
         }
 
-        /// <summary>The index holds .ssn files; .ssn2 session files are SQLite stores that callers query directly.</summary>
+        /// <summary>The index and the file listings hold .ssn files; .ssn2 session files are SQLite stores that callers query directly.</summary>
         internal static bool IsIndexed(string path) => Path.GetExtension(path).Equals(".ssn", StringComparison.OrdinalIgnoreCase);
 
         /// <summary>Brings the index up to date with the session files of a folder: new and changed files are indexed, missing ones removed.</summary>
@@ -258,7 +258,7 @@ namespace MESL.SqlRace.Domain
             }
 
             return Directory.EnumerateFiles(folder, "*.*", includeSubdirectories ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly)
-                            .Where(f => SessionFileExtensions.Contains(Path.GetExtension(f), StringComparer.OrdinalIgnoreCase))
+                            .Where(FileSessionIndex.IsIndexed)
                             .ToList();
         }
 
@@ -367,6 +367,7 @@ namespace MESL.SqlRace.Domain
 
         public IEnumerable<SessionSummary> LoadSessionSummariesForFiles(List<string> files, CancellationToken token, IProgress<SessionProcessingStatusUpdate> progress)
         {
+            files = files.Where(FileSessionIndex.IsIndexed).ToList();
             var summaries = new List<SessionSummary>();
             var total = files.Count;
             for (var i = 0; i < total; i++)

@@ -75,14 +75,17 @@ public class ParameterSetDataTests
         Assert.Equal(new[] { 17.0, 18, 19 }, Samples(SampleDirection.Previous));
     }
 
-    [Fact]
-    public async Task StatisticsForTheTimebaseTheLapUnderThePointAndTheSessionComeFromTheSessionsValues()
+    [Theory]
+    // vCar: 10 Hz, value = sample index; lap 2 (from 5 s, the last) holds 50 to 99, lap 1 (closed by lap 2) 0 to 49.
+    [InlineData(6_500_000_000L, 50, 99, 74.5)]
+    [InlineData(2_500_000_000L, 0, 49, 24.5)]
+    public async Task StatisticsForTheTimebaseTheLapUnderThePointAndTheSessionComeFromTheSessionsValues(long point, double lapMinimum, double lapMaximum, double lapMean)
     {
         var provider = await DisplayOfVCarAsync();
         var set = provider.ParameterSetControllers.Single();
         var composite = provider.CompositeSessionContainerController.PrimaryCompositeSession;
-        // vCar: 10 Hz, value = sample index; the timebase 6 s to 6.9 s holds 60 to 69, lap 2 (from 5 s) 50 to 99.
-        composite.SetPoint(SessionFiles.Start + 6_500_000_000L);
+        // The timebase 6 s to 6.9 s holds 60 to 69.
+        composite.SetPoint(SessionFiles.Start + point);
         composite.SetTimebase(SessionFiles.Start + 6_000_000_000L, SessionFiles.Start + 6_900_000_000L);
         using var controller = ProgramServices.Resolve<IStatisticsControllerFactory>().Create();
         controller.ShouldUpdate = true;
@@ -104,7 +107,7 @@ public class ParameterSetDataTests
         await completed.Task.WaitAsync(TimeSpan.FromSeconds(10));
         var results = set.Primary.Statistics;
         Assert.Equal((60, 69, 64.5), (results[StatisticLevel.Chunk].Minimum, results[StatisticLevel.Chunk].Maximum, results[StatisticLevel.Chunk].Mean));
-        Assert.Equal((50, 99, 74.5), (results[StatisticLevel.Lap].Minimum, results[StatisticLevel.Lap].Maximum, results[StatisticLevel.Lap].Mean));
+        Assert.Equal((lapMinimum, lapMaximum, lapMean), (results[StatisticLevel.Lap].Minimum, results[StatisticLevel.Lap].Maximum, results[StatisticLevel.Lap].Mean));
         Assert.Equal((0, 99, 49.5), (results[StatisticLevel.Session].Minimum, results[StatisticLevel.Session].Maximum, results[StatisticLevel.Session].Mean));
     }
 

@@ -13,7 +13,6 @@ using RENVINIX.Atlas.Api.Presentation.Displays;
 using RENVINIX.Atlas.Api.Presentation.Workbooks;
 using RENVINIX.Atlas.Platform;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Adapters;
-using RENVINIX.Atlas.Platform.Interfaces.Data.Sessions;
 using RENVINIX.Atlas.Tests.Api;
 
 /// <summary>
@@ -60,7 +59,7 @@ internal static class ProgramServices
     }
 
     private static ISessionSummary Summary(string file) =>
-        Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
+        Resolve<IFileSessionService>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
 
     private static async Task<ICompositeSessionController> LoadAsync(ISessionSummary summary, ICompositeSessionContainerController set, Func<ICompositeSessionContainerController, ISessionSummary, bool> queue)
     {

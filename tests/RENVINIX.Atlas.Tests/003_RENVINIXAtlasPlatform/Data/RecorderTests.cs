@@ -9,7 +9,6 @@ using RENVINIX.Atlas.Api.Data.Workflows;
 using RENVINIX.Atlas.Api.Model;
 using RENVINIX.Atlas.Api.Recorders;
 using RENVINIX.Atlas.Api.Signals;
-using RENVINIX.Atlas.Platform.Interfaces.Data.Sessions;
 
 public class RecorderTests
 {
@@ -126,7 +125,7 @@ public class RecorderTests
         Assert.True(completed.TryTake(out var message, TimeSpan.FromSeconds(20)), "no export");
         Assert.Contains(key.ToString(), message);
         var file = Assert.Single(Directory.GetFiles(Path.Combine(folder, "Exports"), "*.ssn2"));
-        var summary = Assert.Single(ProgramServices.Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()));
+        var summary = Assert.Single(ProgramServices.Resolve<IFileSessionService>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()));
         Assert.Equal((key, "Live 1"), (summary.Key, summary.Identifier));
     }
 

@@ -23,7 +23,7 @@ public class SessionContentTests
         var composite = await ProgramServices.LoadFileAsync(SessionFiles.Write(SessionFiles.NewFolder()).File);
         var session = composite.SessionControllers.Single();
 
-        Assert.Equal(new[] { (SessionFiles.Start, SessionFiles.LapTwoStart), (SessionFiles.LapTwoStart, SessionFiles.End) }, session.Laps.Select(l => (l.StartTime, l.EndTime ?? 0)));
+        Assert.Equal(new[] { (SessionFiles.Start, SessionFiles.LapTwoStart - 1), (SessionFiles.LapTwoStart, SessionFiles.End) }, session.Laps.Select(l => (l.StartTime, l.EndTime ?? 0)));
         session.SyncEventsWithSession();
         Assert.Equal(new[] { SessionFiles.Start + 2 * 1_000_000_000L, SessionFiles.Start + 7 * 1_000_000_000L }, session.Events.Select(e => e.Timestamp));
         Assert.All(session.Events, e => Assert.Equal("Chassis", e.GroupName));

@@ -1,7 +1,6 @@
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
 using RENVINIX.Atlas.Api.Data.Sessions;
-using RENVINIX.Atlas.Platform.Interfaces.Data.Sessions;
 
 public class SessionExportTests
 {
@@ -18,7 +17,7 @@ public class SessionExportTests
 
         Assert.Equal(100, progress.Last());
         var file = Assert.Single(Directory.GetFiles(target, "*.ssn2"));
-        var summary = Assert.Single(ProgramServices.Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()));
+        var summary = Assert.Single(ProgramServices.Resolve<IFileSessionService>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()));
         Assert.Equal((key, "Run 1"), (summary.Key, summary.Identifier));
         var composite = await ProgramServices.LoadFileAsync(file);
         Assert.Equal(2, composite.SessionControllers.Single().Laps.Count);

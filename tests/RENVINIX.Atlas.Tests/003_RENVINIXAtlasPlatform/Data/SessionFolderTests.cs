@@ -1,6 +1,7 @@
 namespace RENVINIX.Atlas.Tests.Platform.Data;
 
 using RENVINIX.Atlas.Api.Core.Diagnostics;
+using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Exceptions;
 using RENVINIX.Atlas.Api.Search;
 using RENVINIX.Atlas.Platform.Data.Adapters;
@@ -21,10 +22,12 @@ public class SessionFolderTests
     [Fact]
     public void SessionFilesInAFolderAreSummarisedAndFilteredByKeyword()
     {
+        // The file session manager lists .ssn files; .ssn2 files are left to the program's SQLite file processor.
         var folder = SessionFiles.NewFolder();
-        var run = SessionFiles.Write(folder, "Run 1");
-        SessionFiles.Write(folder, "Warmup");
-        var nested = SessionFiles.Write(Directory.CreateDirectory(Path.Combine(folder, "day2")).FullName, "Run 2");
+        var run = SessionFiles.Write(folder, "Run 1", Path.Combine(folder, "Run_1.ssn"));
+        SessionFiles.Write(folder, "Warmup", Path.Combine(folder, "Warmup.ssn"));
+        var day2 = Directory.CreateDirectory(Path.Combine(folder, "day2")).FullName;
+        var nested = SessionFiles.Write(day2, "Run 2", Path.Combine(day2, "Run_2.ssn"));
 
         var top = this.files.LoadSessionSummariesForPath(folder, false, new Expression { Keywords = "Run" }, null, CancellationToken.None, new ProgressSessionProcessingStatusUpdateFactory().Create());
         Assert.Equal(new[] { run.Key }, top.Select(s => s.Key));
@@ -32,6 +35,18 @@ public class SessionFolderTests
         Assert.Equal(new[] { "Run 1", "Run 2", "Warmup" }, all.Select(s => s.Identifier));
         Assert.Equal(new[] { nested.Key }, this.files.LoadSessionSummariesForFiles(new[] { nested.File }, null, null, CancellationToken.None, null).Select(s => s.Key));
         Assert.True(this.files.IsSessionFile(run.File));
+    }
+
+    [Fact]
+    public void AFolderOrFileListHoldingOneSsn2FileListsItOnce()
+    {
+        var folder = SessionFiles.NewFolder();
+        var (file, key) = SessionFiles.Write(folder);
+        var service = ProgramServices.Resolve<IFileSessionService>();
+        var progress = ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>();
+
+        Assert.Equal(key, Assert.Single(service.LoadSessionSummariesForFolder(folder, false, Expression.Empty, null, CancellationToken.None, progress.Create())).Key);
+        Assert.Equal(key, Assert.Single(service.LoadSessionSummariesForFiles(service.GetSessionFiles(new[] { file }), Expression.Empty, null, CancellationToken.None, progress.Create())).Key);
     }
 
     [Fact]

@@ -5,7 +5,6 @@ using RENVINIX.Atlas.Api.Signals;
 using RENVINIX.Atlas.Api.Core.Sessions;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Data.Workflows;
-using RENVINIX.Atlas.Platform.Interfaces.Data.Sessions;
 using SELNEVO.Core;
 
 public sealed class SessionLoadTests
@@ -20,7 +19,7 @@ public sealed class SessionLoadTests
     public async Task ASessionFileIsLoadedIntoACompareSetAndUnloaded()
     {
         var (file, key) = SessionFiles.Write(SessionFiles.NewFolder());
-        var summary = ProgramServices.Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
+        var summary = ProgramServices.Resolve<IFileSessionService>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
         var set = ProgramServices.NewSet();
         var loaded = new TaskCompletionSource<ICompositeSessionController>();
         this.sessions.CompositeSessionLoaded += (_, e) => { if (e.CompositeSessionContainerController == set) loaded.TrySetResult(e.CompositeSessionController); };
@@ -43,7 +42,7 @@ public sealed class SessionLoadTests
     {
         var folder = SessionFiles.NewFolder();
         var (file, _) = SessionFiles.Write(folder);
-        var summary = ProgramServices.Resolve<IFileSessionManager>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
+        var summary = ProgramServices.Resolve<IFileSessionService>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
         File.Delete(file);
         var set = ProgramServices.NewSet();
         var failed = new TaskCompletionSource<Exception>();
