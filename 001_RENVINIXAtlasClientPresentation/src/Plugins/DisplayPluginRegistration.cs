@@ -46,7 +46,7 @@ namespace RENVINIX.Atlas.Client.Presentation.Plugins
             var name = atlasPlugin.Name;
 
             var iconUri = displayPlugin.IconUri;
-            if (!iconUri.StartsWith("pack:", StringComparison.InvariantCultureIgnoreCase))
+            if (iconUri != null && !iconUri.StartsWith("pack:", StringComparison.InvariantCultureIgnoreCase))
             {
                 iconUri = "pack://application:,,,/" + displayPlugin.DisplayPluginType.Assembly.GetName().Name +
                           ";component/" + iconUri;
