@@ -52,7 +52,7 @@ namespace RENVINIX.Atlas.Client.Platform.Parameters
 
         public bool IsSlowRow => this.parameter.IsSlowRow;
 
-        public bool IsVirtual => this.parameter.IsSlowRow;
+        public bool IsVirtual => this.parameter.IsVirtual;
 
         public double Maximum => this.parameter.Maximum;
 
