@@ -105,8 +105,8 @@ namespace RENVINIX.Atlas.Platform.Aliasing
                     var aliasedParameter = CreateAlias(parameterObject, itemRewritedName, parameterObject.ApplicationName);
 
                     // Two sources from the same application give the same identifier, and the
-                    // second Add throws.
-                    aliasedDictionary.Add(aliasedParameter.Identifier, aliasedParameter);
+                    // first one is kept.
+                    aliasedDictionary.TryAdd(aliasedParameter.Identifier, aliasedParameter);
                 }
             }
 

@@ -70,5 +70,19 @@ namespace RENVINIX.Atlas.Tests.Platform
                 }
             }
         }
+
+        [Fact]
+        public void TwoReplacedSourcesFromOneApplicationGiveOneAlias()
+        {
+            var configuration = new AliasingConfiguration();
+            configuration.Aliases.Add(new Alias { Mode = AliasingMethod.Replace, NewName = "Speed", OriginalNames = new List<string> { "vCar:Chassis", "vCarRear:Chassis" } });
+            var persistence = Fake<IAliasingConfigurationPersistentService>.Create().Answer("Load", configuration);
+            IParameter Chassis(string name) => new Parameter(Fake<IParameterAdapter>.Create()
+                .Answer("Identifier", name + ":Chassis").Answer("Name", name).Answer("ApplicationName", "Chassis").Answer("DataType", "Double").Object);
+
+            var aliased = new AliasingController(persistence.Object).GetAliasedParameters(new[] { Chassis("vCar"), Chassis("vCarRear") });
+
+            Assert.Equal(new[] { "Speed:Chassis" }, aliased.Select(x => x.Identifier));
+        }
     }
 }
