@@ -59,7 +59,7 @@ namespace RENVINIX.Atlas.Platform.AxisMapping
             this.compositeSessionContainerController = compositeSessionContainerController;
             this.timestampService = timestampService;
 
-            if (UseMappingTables)
+            if (HasParameterInputs && compositeSessionContainerController != null)
             {
                 this.mappingTables = mappingTablesFactory.Create(this.xAxisMapping, this.compositeSessionContainerController);
             }
@@ -351,7 +351,7 @@ namespace RENVINIX.Atlas.Platform.AxisMapping
         {
             if (xAxisMapping.ParameterInputs.Count == 0)
             {
-                return startTimestamp;
+                return elapsedTime;
             }
 
             if (!UseMappingTables)
@@ -466,6 +466,6 @@ namespace RENVINIX.Atlas.Platform.AxisMapping
         /// Both parameter inputs and a session container are needed before any table call is
         /// allowed.
         /// </summary>
-        private bool UseMappingTables => HasParameterInputs && compositeSessionContainerController != null;
+        private bool UseMappingTables => HasParameterInputs && compositeSessionContainerController != null && mappingTables != null;
     }
 }

@@ -105,6 +105,30 @@ public class LapMappingTests
         Assert.Equal((1.5, 2.5), this.Convert());
     }
 
+    [Fact]
+    public void OnATimeAxisARelativeMovementIsTheElapsedTime()
+    {
+        var adapter = ProgramServices.Resolve<IXAxisMappingAdapterFactory>().Create(Guid.NewGuid(), new TimeAxis(), "Time", true);
+        var time = ProgramServices.Resolve<IXAxisMappingInstanceFactory>().Create(adapter, null);
+
+        Assert.Equal(2.0 * Second, time.GetValueFromRelativeMovement(null, SessionFiles.Start, 2 * Second));
+    }
+
+    private sealed class TimeAxis : IXAxisMapping
+    {
+        public event EventHandler ConfigurationChanged;
+
+        public IXAxisMappingConfigurationView ConfigurationView => null;
+
+        public IReadOnlyList<IXAxisMappingParameterInput> ParameterInputs { get; } = Array.Empty<IXAxisMappingParameterInput>();
+
+        public IAxis GetAxis() => null;
+
+        public XAxisMappingOutput Map(IXAxisMappingInput input) => null;
+
+        public void Dispose() => this.ConfigurationChanged = null;
+    }
+
     private sealed class SpeedCount : IXAxisMapping
     {
         public event EventHandler ConfigurationChanged;
