@@ -150,7 +150,7 @@ namespace RENVINIX.Atlas.Platform
                 buffer.Builder.Append('}');
             }
 
-            return DataValueConversion.Create(buffer.ToStringAndFree(), TransformInputType.Float);
+            return DataValueConversion.Create(buffer.ToStringAndFree(), TransformInputType.Integer);
         }
 
         /// <summary>
@@ -260,18 +260,28 @@ namespace RENVINIX.Atlas.Platform
         }
 
         /// <summary>
-        /// Field length, not precision, becomes the exponent digit count: "%10e" gives "{0:e10}",
-        /// and the C precision is dropped.
+        /// Precision becomes the exponent digit count and field length the alignment: "%10.3e"
+        /// gives "{0,10:e3}".
         /// </summary>
         private static DataValueConversion FormatScientificNotation(ConversionProperties properties)
         {
             var buffer = PooledStringBuilder.GetInstance();
             var exponentSpecifier = properties.FormatSpecifier;
-            buffer.Builder.Append("{0:");
-            buffer.Builder.Append(exponentSpecifier);
+            buffer.Builder.Append("{0");
             if (properties.FieldLength != Int32.MinValue)
             {
+                buffer.Builder.Append(',');
+                if (properties.Left2Right)
+                {
+                    buffer.Builder.Append('-');
+                }
                 buffer.Builder.Append(properties.FieldLength);
+            }
+            buffer.Builder.Append(':');
+            buffer.Builder.Append(exponentSpecifier);
+            if (properties.FieldPrecision != Int32.MinValue)
+            {
+                buffer.Builder.Append(properties.FieldPrecision);
             }
             buffer.Builder.Append('}');
             return DataValueConversion.Create(buffer.ToStringAndFree(), TransformInputType.Float);

@@ -41,6 +41,7 @@ namespace RENVINIX.Atlas.Tests.Platform
         [InlineData("Speed %d km/h", "Speed {0} km/h")]
         [InlineData("%08x", "{0:x8}")]
         [InlineData("%-6x", "{0,-6:x}")]
+        [InlineData("%10.3e", "{0,10:e3}")]
         [InlineData("%qIP", "{0:IP}")]
         public void PrintfFormatsBecomeDotNetFormats(string format, string expected)
         {
