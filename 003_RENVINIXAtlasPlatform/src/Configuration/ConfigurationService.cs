@@ -83,8 +83,10 @@ namespace RENVINIX.Atlas.Platform.Configuration
             var subCategory = GetSubCategory(category, subCategoryName, true);
             if (subCategory == null) return false;
 
-            var multiInstanceSetting = GetMultiInstanceSetting(categoryName, subCategoryName, settingName);
+            var multiInstanceSetting = GetMultiInstanceSetting(categoryName, subCategoryName, settingName)
+                ?? CreateMultiInstanceSetting(categoryName, subCategory, settingName);
             if (multiInstanceSetting == null) return false;
+            if (multiInstanceSetting.InstanceSettings.Any(x => x.Name == instanceName)) return true;
 
             CreateInstance(multiInstanceSetting, instanceName);
             var newInstance =
@@ -92,12 +94,10 @@ namespace RENVINIX.Atlas.Platform.Configuration
 
             if (newInstance != null)
             {
-                multiInstanceSetting.AddInstance(newInstance);
                 IsDirty = true;
                 return true;
             }
-            // CreateInstance already adds the instance; it is added a second time here, so the
-            // instance object is passed to AddInstance twice.
+            // CreateInstance already adds the instance, so it is not added again here.
             logger.Error("Failed to register default instance value {0}:{1}:{2}:{3}", categoryName, subCategoryName,
                 settingName, instanceName);
 

@@ -53,6 +53,20 @@ namespace RENVINIX.Atlas.Tests.Platform
         }
 
         [Fact]
+        public void DefaultInstanceCreatesItsSettingAndIsRegisteredOnce()
+        {
+            using (var platform = new PlatformContainer())
+            {
+                var service = platform.Resolve<IConfigurationService>();
+                Assert.True(service.RegisterDefaultInstanceValue("Plugins", "Recorders", "Recorder", "Car 1"));
+                Assert.True(service.RegisterDefaultInstanceValue("Plugins", "Recorders", "Recorder", "Car 1"));
+
+                Assert.True(service.TryGetInstanceNames("Plugins", "Recorders", "Recorder", out var names));
+                Assert.Equal(new[] { "Car 1" }, names);
+            }
+        }
+
+        [Fact]
         public void WriteWithoutCreateIfMissingRefusesUnknownSetting()
         {
             using (var platform = new PlatformContainer())
