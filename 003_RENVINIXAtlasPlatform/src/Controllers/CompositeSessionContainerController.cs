@@ -811,9 +811,12 @@ namespace RENVINIX.Atlas.Platform.Controllers
                 RemoveFromPdaCache();
                 RemoveInErrorPdas(compositeSessionController);
 
-                // Subscribing happens for an existing controller too. A controller loaded twice
-                // therefore gets duplicate handlers, because nothing here guards against that.
-                SubscribeToCompositeSessionControllerEvents(compositeSessionController);
+                // Subscribing happens only for a new controller. An existing controller was
+                // subscribed when it was first loaded, so it keeps a single set of handlers.
+                if(isNewCompositeSessionController)
+                {
+                    SubscribeToCompositeSessionControllerEvents(compositeSessionController);
+                }
                 ISessionLoadResultInternal compositeSessionLoadResult;
                 try
                 {
