@@ -209,10 +209,13 @@ namespace RENVINIX.Atlas.Platform.Controllers
             {
                 return null;
             }
-            SyncParameter(parameterIdentifier, parameterAdapter);
-            // SyncParameter always writes an entry for the requested identifier, so this indexer
-            // cannot throw; a null adapter leaves a null entry and the caller receives null.
-            return parametersByIdentifier[parameterIdentifier];
+            lock (configurationLock)
+            {
+                SyncParameter(parameterIdentifier, parameterAdapter);
+                // SyncParameter always writes an entry for the requested identifier, so this indexer
+                // cannot throw; a null adapter leaves a null entry and the caller receives null.
+                return parametersByIdentifier[parameterIdentifier];
+            }
         }
 
         public IList<IParameter> GetParametersForGroup(string groupIdentifier)
@@ -653,8 +656,8 @@ namespace RENVINIX.Atlas.Platform.Controllers
             }
 
             // Events whose definition is missing or whose conversions do not match yield null from
-            // ProcessEvent and are kept in the list as null entries.
-            Events = new List<IEventData>(events.Select(ProcessEvent));
+            // ProcessEvent and are left out of the list.
+            Events = new List<IEventData>(events.Select(ProcessEvent).Where(eventData => eventData != null));
         }
 
         private void SyncLaps()
