@@ -79,7 +79,11 @@ namespace RENVINIX.Atlas.Platform.Controllers
 					{
 						// LastOrDefault gives null when no lap is significant with a lap time, so
 						// the Any check alone does not guarantee a lap here.
-						timebase = TimebaseForInterval(laps.LastOrDefault(IsValidLap), compositeSession);
+						ILap lastLap = laps.LastOrDefault(IsValidLap);
+						if (lastLap != null)
+						{
+							timebase = TimebaseForInterval(lastLap, compositeSession);
+						}
 					}
 
 					break;
