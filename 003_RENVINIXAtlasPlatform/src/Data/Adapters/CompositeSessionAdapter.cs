@@ -48,7 +48,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
         private readonly object markersLock = new object();
 
 
-        private List<(IMarker, SessionKey)> markers;
+        private List<(IMarker, SessionKey)> markers = new List<(IMarker, SessionKey)>();
 
         public CompositeSessionAdapter(CompositeSession compositeSession, ILogger logger, IAtlasMetrics atlasMetrics,
             ISessionManagerAdapter sessionManagerAdapter, IFileSessionManagerAdapter fileSessionManagerAdapter, ISignalBus signalBus, ITimestampService timestampService)
