@@ -45,7 +45,14 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
         public long? EndTime
         {
             get => lapAdapter.EndTime;
-            set => lapAdapter.EndTime = value;
+            set
+            {
+                lapAdapter.EndTime = value;
+                if (value.HasValue)
+                {
+                    LapTime = value.Value - StartTime;
+                }
+            }
         }
 
         /// <inheritdoc />
