@@ -478,6 +478,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
                                                      .Sample(TimeSpan.FromMilliseconds(ConfigurationProcessedThrottling))
                                                      .ObserveOn(schedulerProvider.TaskPool)
                                                      .Subscribe(HandleSessionSummaryConfigurationProcessed);
+      sessionStore.ConfigurationProcessedSubscription = configurationProcessedSubscription;
       session.LapStarted += HandleSessionSummaryLapStarted;
       session.LapCompleted += HandleSessionSummaryLapCompleted;
       session.SessionStartTimeChanged += HandleSessionSummarySessionStartTimeChanged;
@@ -646,7 +647,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
     {
       var session = sessionStore.Session;
 
-      configurationProcessedSubscription.Dispose();
+      sessionStore.ConfigurationProcessedSubscription?.Dispose();
       session.LapStarted -= HandleSessionSummaryLapStarted;
       session.LapCompleted -= HandleSessionSummaryLapCompleted;
       session.SessionStartTimeChanged -= HandleSessionSummarySessionStartTimeChanged;
@@ -679,6 +680,8 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
       #region Properties
 
       public bool IsCreated { get; set; }
+
+      public IDisposable ConfigurationProcessedSubscription { get; set; }
 
       public SessionBase Session { get; }
 
