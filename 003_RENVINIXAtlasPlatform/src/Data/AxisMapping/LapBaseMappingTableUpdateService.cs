@@ -139,9 +139,9 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
                 // example, values 980 and 1000 over 20 ticks, with 10 ticks remaining, add 10.
                 double lapValueChange = (immutableTable.LastValue - immutableTable.SecondToLastValue);
                 long totalTimestampsInLap = immutableTable.LastTimestamp - immutableTable.SecondToLastTimestamp;
-                // If the last two timestamps are equal, this divides by zero in floating point and
-                // gives an infinite or NaN ratio.
-                double timeRatioInLapEnd = (immutableTable.LapEndTime - immutableTable.LastTimestamp) / (double)totalTimestampsInLap;
+                // If the last two timestamps are equal, the slope is undefined and no extrapolation
+                // is applied.
+                double timeRatioInLapEnd = totalTimestampsInLap == 0 ? 0 : (immutableTable.LapEndTime - immutableTable.LastTimestamp) / (double)totalTimestampsInLap;
 
                 double newLastAbsolute = firstAbsolute + immutableTable.TotalChange;
                 // The raw (not absolute) end value is kept so the next lap's discontinuity check
