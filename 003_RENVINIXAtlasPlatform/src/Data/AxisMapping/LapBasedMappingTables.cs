@@ -778,7 +778,7 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
                 return 0;
             }
 
-            return GetTimestampValuePairFromFractionOfRange(range.Start, range.End, fractionOfRange).Key;
+            return GetTimestampValuePairFromFractionOfRange(compositeSession, range.Start, range.End, fractionOfRange).Key;
         }
 
         /// <inheritdoc />
@@ -802,7 +802,7 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
                 return double.NaN;
             }
 
-            return GetTimestampValuePairFromFractionOfRange(range.Start, range.End, fractionOfRange).Value;
+            return GetTimestampValuePairFromFractionOfRange(compositeSession, range.Start, range.End, fractionOfRange).Value;
         }
 
         /// <inheritdoc />
@@ -1030,10 +1030,15 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
                                                                                      Int64 rangeEnd, 
                                                                                      Double fractionOfRange)
         {
-            var compositeSession = compositeSessionContainerController.PrimaryCompositeSession;
+            return GetTimestampValuePairFromFractionOfRange(compositeSessionContainerController.PrimaryCompositeSession, rangeStart, rangeEnd, fractionOfRange);
+        }
 
-            // This always uses the primary session, even when the public caller passed a different
-            // composite session.
+        private KeyValuePair<Int64, Double> GetTimestampValuePairFromFractionOfRange(ICompositeSessionController compositeSession,
+                                                                                     Int64 rangeStart, 
+                                                                                     Int64 rangeEnd, 
+                                                                                     Double fractionOfRange)
+        {
+            // The session passed by the caller supplies the tables used below.
             if (compositeSession == null)
             {
                 return new KeyValuePair<long, double>(0, 0);
