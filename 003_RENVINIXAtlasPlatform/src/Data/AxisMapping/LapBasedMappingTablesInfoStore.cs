@@ -14,14 +14,15 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
     {
         private readonly ConcurrentDictionary<CompositeSessionIdentifier, MappingTableInfo> mappingTables = new ConcurrentDictionary<CompositeSessionIdentifier, MappingTableInfo>();
         private readonly object tableLock = new object();
+        private int lastVersion;
 
         public bool TryAdd(CompositeSessionIdentifier identifier, IMappingTable[] tables)
         {
-            // New entries start at version 1. Updates and removals bump the version so that
-            // callers holding an older snapshot can tell it went stale.
-            MappingTableInfo newMappingTableInfo = new MappingTableInfo(tables, 1);
+            // New entries and every change take a version from a store-wide counter, so that
+            // callers holding an older snapshot can tell it went stale, even after a re-add.
             lock (tableLock)
             {
+                MappingTableInfo newMappingTableInfo = new MappingTableInfo(tables, ++lastVersion);
                 return mappingTables.TryAdd(identifier, newMappingTableInfo);
             }
         }
@@ -50,10 +51,9 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
                 {
                     return false;
                 }
-                // This mutates the stored instance in place, so callers already holding this
-                // MappingTableInfo see the new tables too.
-                currentMappingTableInfo.Tables = newValue;
-                mappingTables[identifier].Version++;
+                // The entry is replaced with a new object, so callers already holding the old
+                // MappingTableInfo keep their old tables and old version.
+                mappingTables[identifier] = new MappingTableInfo(newValue, ++lastVersion);
             }
 
             return true;
@@ -95,7 +95,7 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
                     return false;
                 }
                 IMappingTable[] newTables = currentMappingTableInfo.Tables.RemoveAtIndexes(indexesToRemove);
-                int newVersion = currentMappingTableInfo.Version + 1;
+                int newVersion = ++lastVersion;
 
                 // The entry is replaced with a new object rather than mutated, so snapshots taken
                 // earlier keep their old tables and old version.
