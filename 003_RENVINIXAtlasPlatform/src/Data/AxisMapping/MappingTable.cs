@@ -289,7 +289,7 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
             bool val = false;
             // A fetch is needed when the previously fetched end differs from the current one. The
             // end is then clamped so it is never before the lap start.
-            if (state.LapEndTime != state.TimeRangeOfPreviousRequest.End)
+            if (Math.Max(state.LapStartTime, newEndTime) != state.TimeRangeOfPreviousRequest.End)
             {
                 requiresUpdate = true;
                 immutableMappingTable = null;
@@ -308,7 +308,7 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
             bool val = false;
             // A start change invalidates all cached samples, so the contents are cleared as well
             // as flagged for refetch.
-            if (state.LapStartTime != state.TimeRangeOfPreviousRequest.Start)
+            if (newStartTime != state.TimeRangeOfPreviousRequest.Start)
             {
                 ForceRefresh(state);
                 requiresUpdate = true;
