@@ -121,18 +121,21 @@ namespace RENVINIX.Atlas.Platform.Data.Cache
         public int IncrementRefCounter(TKey sessionKey, string parameterIdentifier)
         {
             ConcurrentDictionary<string, int> parameterSpecificRefCounts = parameterDataAccessCacheBySessionCount.GetOrAdd(sessionKey, _ => new ConcurrentDictionary<string, int>());
-            // The read and the write below are separate steps, so two concurrent increments can
-            // both store the same value.
-            if (parameterSpecificRefCounts.ContainsKey(parameterIdentifier))
+            // The read and the write below run under a lock on the session's count dictionary,
+            // so concurrent increments cannot both store the same value.
+            lock (parameterSpecificRefCounts)
             {
-                parameterSpecificRefCounts.TryGetValue(parameterIdentifier, out int currentCount);
-                int newCount = currentCount + 1;
-                parameterSpecificRefCounts[parameterIdentifier] = newCount;
-                return newCount;
-            }
+                if (parameterSpecificRefCounts.ContainsKey(parameterIdentifier))
+                {
+                    parameterSpecificRefCounts.TryGetValue(parameterIdentifier, out int currentCount);
+                    int newCount = currentCount + 1;
+                    parameterSpecificRefCounts[parameterIdentifier] = newCount;
+                    return newCount;
+                }
 
-            parameterSpecificRefCounts.TryAdd(parameterIdentifier, 1);
-            return 1;
+                parameterSpecificRefCounts.TryAdd(parameterIdentifier, 1);
+                return 1;
+            }
         }
 
         /// <summary>
@@ -141,14 +144,17 @@ namespace RENVINIX.Atlas.Platform.Data.Cache
         public int DecrementRefCounter(TKey sessionKey, string parameterIdentifier)
         {
             ConcurrentDictionary<string, int> parameterSpecificRefCounts = parameterDataAccessCacheBySessionCount.GetOrAdd(sessionKey, _ => new ConcurrentDictionary<string, int>());
-            if (parameterSpecificRefCounts.ContainsKey(parameterIdentifier))
+            lock (parameterSpecificRefCounts)
             {
-                parameterSpecificRefCounts.TryGetValue(parameterIdentifier, out int currentCount);
-                // The count is not clamped at zero, so decrementing past zero gives negative
-                // values.
-                int newCount = currentCount - 1;
-                parameterSpecificRefCounts[parameterIdentifier] = newCount;
-                return newCount;
+                if (parameterSpecificRefCounts.ContainsKey(parameterIdentifier))
+                {
+                    parameterSpecificRefCounts.TryGetValue(parameterIdentifier, out int currentCount);
+                    // The count is not clamped at zero, so decrementing past zero gives negative
+                    // values.
+                    int newCount = currentCount - 1;
+                    parameterSpecificRefCounts[parameterIdentifier] = newCount;
+                    return newCount;
+                }
             }
 
             // -1 marks a parameter that was never counted, which a real count of -1 would also
