@@ -298,8 +298,8 @@ internal sealed class DataRepository : IDataRepository
 		foreach (var parameterController in request.Parameter.AvailableParameterControllers)
 		{
 			var compositeSessionKey = parameterController.CompositeSessionKey;
-			// An invalidated data access still returns true here after clearing the parameter, so
-			// the loop keeps using it.
+			// An invalidated data access returns false here after clearing the parameter, so the
+			// loop skips it.
 			if (!TryGetCompositePda(compositeSessionKey, parameterController, out var pda))
 			{
 				continue;
@@ -394,6 +394,7 @@ internal sealed class DataRepository : IDataRepository
 		if (compositePdaAdapter.IsInvalidated)
 		{
 			parameterController.ClearParameter();
+			return false;
 		}
 		return true;
 	}
