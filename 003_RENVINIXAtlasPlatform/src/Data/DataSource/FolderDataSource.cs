@@ -133,13 +133,15 @@ namespace RENVINIX.Atlas.Platform.Data.DataSource
 
                 // Each source has its own try/catch, so a failure in one is logged and the other's
                 // summaries are still returned.
+                string connectionString = null;
                 try
                 {
-                    sessionSummaries.AddRange(sessionQueryService.LoadSessionSummaries(GetConnectionString(), Path, processSubfolders));
+                    connectionString = GetConnectionString();
+                    sessionSummaries.AddRange(sessionQueryService.LoadSessionSummaries(connectionString, Path, processSubfolders));
                 }
                 catch (Exception ex)
                 {
-                    logger.Error($"Error retrieving session summaries from db {GetConnectionString()}", ex);
+                    logger.Error($"Error retrieving session summaries from db {connectionString}", ex);
                 }
 
                 try
