@@ -284,12 +284,12 @@ namespace RENVINIX.Atlas.Platform.Data.DataSource
         {
             try
             {
-                // The Where filter checks the tasks, which are never null, not their results.
+                // The Where filter drops lookups whose result is null.
                 // Lookups run concurrently, and one failure drops the whole batch and returns an
                 // empty list.
                 var children = await Task.WhenAll(
-                    identities.Select(child => queryService.FindSessionByIdentityAsync(Connection, child, token)).Where(s => s != null).ToList());
-                return children;
+                    identities.Select(child => queryService.FindSessionByIdentityAsync(Connection, child, token)).ToList());
+                return children.Where(s => s != null).ToList();
             }
             catch (OperationCanceledException)
             {
