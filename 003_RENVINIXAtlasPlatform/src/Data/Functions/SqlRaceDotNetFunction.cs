@@ -26,7 +26,7 @@ namespace RENVINIX.Atlas.Platform.Data.Functions
         /// Holder for the current <see cref="ExecutionContext"/>.
         /// </summary>
         [NonSerialized]
-        private readonly ExecutionContext executionContext = new ExecutionContext();
+        private ExecutionContext executionContext = new ExecutionContext();
 
         /// <summary>
         /// Set by the caller after construction; while null, Execute does nothing and Name throws.
@@ -54,6 +54,11 @@ namespace RENVINIX.Atlas.Platform.Data.Functions
         /// </summary>
         public void Execute( IExecutionContext sqlRaceExecutionContext )
         {
+            if ( this.executionContext == null )
+            {
+                this.executionContext = new ExecutionContext();
+            }
+
             this.executionContext.Internal = sqlRaceExecutionContext;
             
             this.Internal?.Execute( this.executionContext );
