@@ -64,7 +64,7 @@ namespace RENVINIX.Atlas.Platform.Data
         }
     
         /// <summary>
-        /// Clearing the action makes any tick that is already in flight return without acting.
+        /// Clearing the action makes any tick that has not yet read it return without acting.
         /// </summary>
         protected override void OnDisposeManagedResources()
         {
@@ -74,7 +74,8 @@ namespace RENVINIX.Atlas.Platform.Data
     
         private void OnTimerElapsed()
         {
-            if (actionToPerform == null)
+            var action = actionToPerform;
+            if (action == null)
             {
                 return;
             }
@@ -91,7 +92,7 @@ namespace RENVINIX.Atlas.Platform.Data
             // the pop and the clear is lost.
             stack.Clear();
             // Runs on the timer's thread, not on the thread that called Post.
-            actionToPerform(nextValue);
+            action(nextValue);
         }
     }
 }
