@@ -166,9 +166,8 @@ namespace RENVINIX.Atlas.Platform.Data
                throw new ArgumentOutOfRangeException(nameof(direction), direction, null);
          }
 
-         // The result is passed as an absolute value minus the lap's FirstValue. This treats the
-         // lap's own axis offset as part of the absolute position.
-         return this.GetTimeFromAbsoluteValue(compositeSession, absoluteAxisValue - mappingTableSlice[currentLapIndex].AsImmutable().FirstValue);
+         // The result is passed as the absolute value into the session.
+         return this.GetTimeFromAbsoluteValue(compositeSession, absoluteAxisValue);
       }
 
       public Int64 CalculateTimeFromValue(Int64 lastStartTime, PanningDirection direction, Double actualPosition)
@@ -184,6 +183,11 @@ namespace RENVINIX.Atlas.Platform.Data
       public Double GetAbsoluteAxisValueIntoSessionAtTimestamp(Int64 timestamp)
       {
          var primaryCompositeSessionController = this.compositeSessionContainerController.PrimaryCompositeSession;
+         if (primaryCompositeSessionController == null)
+         {
+            return 0.0;
+         }
+
          return this.GetAbsoluteAxisValueIntoSessionAtTimestamp(primaryCompositeSessionController, timestamp);
       }
 
@@ -216,7 +220,12 @@ namespace RENVINIX.Atlas.Platform.Data
             }
          }
 
-         // Index validity is not checked here, unlike GetLapLength.
+         // Index validity is checked here, as in GetLapLength.
+         if (index < 0)
+         {
+            return 0.0;
+         }
+
          var immutableMappingTable = mappingTables[index].AsImmutable();
          // Converts the lap-local value into the session-wide axis by swapping the lap's first
          // value for its absolute start. For example, a value of 350 in a lap with first value 50
@@ -692,6 +701,11 @@ namespace RENVINIX.Atlas.Platform.Data
             }
          }
 
+         if (index < 0)
+         {
+            return 0.0;
+         }
+
          var mappingTable = mappingTables[index];
          return mappingTable.AsImmutable()[timestamp];
       }
@@ -706,7 +720,7 @@ namespace RENVINIX.Atlas.Platform.Data
             return 0;
          }
 
-         return this.GetTimestampValuePairFromFractionOfRange(timeRange.Start, timeRange.End, fractionOfRange)
+         return this.GetTimestampValuePairFromFractionOfRange(compositeSession, timeRange.Start, timeRange.End, fractionOfRange)
                     .Key;
       }
 
@@ -730,7 +744,7 @@ namespace RENVINIX.Atlas.Platform.Data
             return double.NaN;
          }
 
-         return this.GetTimestampValuePairFromFractionOfRange(timeRange.Start, timeRange.End, fractionOfRange)
+         return this.GetTimestampValuePairFromFractionOfRange(compositeSession, timeRange.Start, timeRange.End, fractionOfRange)
                     .Value;
       }
 
@@ -915,17 +929,22 @@ namespace RENVINIX.Atlas.Platform.Data
             return new KeyValuePair<Int64, Double>(0, 0.0);
          }
 
-         if (!primaryCompositeSession.TryValidateTimeRange(rangeStart, rangeEnd, out IDataRange timeRange))
+         return this.GetTimestampValuePairFromFractionOfRange(primaryCompositeSession, rangeStart, rangeEnd, fractionOfRange);
+      }
+
+      private KeyValuePair<Int64, Double> GetTimestampValuePairFromFractionOfRange(ICompositeSessionController compositeSession, Int64 rangeStart, Int64 rangeEnd, Double fractionOfRange)
+      {
+         if (!compositeSession.TryValidateTimeRange(rangeStart, rangeEnd, out IDataRange timeRange))
          {
             return new KeyValuePair<Int64, Double>(0, 0.0);
          }
 
-         if (!this.mappingTablesByIdentifier.TryGetValue(primaryCompositeSession.InstanceIdentifier, out IMappingTable[] mappingTablesSlice))
+         if (!this.mappingTablesByIdentifier.TryGetValue(compositeSession.InstanceIdentifier, out IMappingTable[] mappingTablesSlice))
          {
             return new KeyValuePair<Int64, Double>(0, 0.0);
          }
 
-         if (mappingTablesSlice.Length == 0 || !this.MappingTablesAreUpToDate(mappingTablesSlice, primaryCompositeSession))
+         if (mappingTablesSlice.Length == 0 || !this.MappingTablesAreUpToDate(mappingTablesSlice, compositeSession))
          {
             return new KeyValuePair<Int64, Double>(0, 0.0);
          }
@@ -933,7 +952,7 @@ namespace RENVINIX.Atlas.Platform.Data
          try
          {
             this.mappingTablesLock.EnterReadLock();
-            mappingTablesSlice = mappingTablesSlice.GetMappingTablesCoveringTimeRange(timeRange.Start, timeRange.End, primaryCompositeSession.State);
+            mappingTablesSlice = mappingTablesSlice.GetMappingTablesCoveringTimeRange(timeRange.Start, timeRange.End, compositeSession.State);
          }
          finally
          {
