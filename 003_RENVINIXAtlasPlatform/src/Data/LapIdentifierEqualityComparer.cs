@@ -34,7 +34,7 @@ namespace RENVINIX.Atlas.Platform.Data
                 throw new ArgumentNullException(nameof(x));
             }
 
-            return x.Identifier.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(x.Identifier);
         }
     }
 }
