@@ -322,12 +322,12 @@ namespace RENVINIX.Atlas.Platform.Data
         }
 
         /// <summary>
-        /// The comparison uses the end value before the new one is assigned, so requiresUpdate is
-        /// driven by the previous assignment, not by this one.
+        /// The comparison uses the clamped new end value, so requiresUpdate is driven by this
+        /// assignment.
         /// </summary>
         public void UpdateLapEndTime(long newEndTime)
         {
-            if (lapEndTime != timeRangeOfPreviousRequest.End)
+            if (Math.Max(lapStartTime, newEndTime) != timeRangeOfPreviousRequest.End)
             {
                 requiresUpdate = true;
             }
@@ -339,7 +339,7 @@ namespace RENVINIX.Atlas.Platform.Data
 
         public void UpdateLapStartTime(long newStartTime)
         {
-            if (lapStartTime != timeRangeOfPreviousRequest.Start)
+            if (newStartTime != timeRangeOfPreviousRequest.Start)
             {
                 requiresUpdate = true;
             }
