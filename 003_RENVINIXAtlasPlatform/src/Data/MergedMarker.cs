@@ -13,8 +13,8 @@ namespace RENVINIX.Atlas.Platform.Data
         private readonly IMarker marker;
 
         /// <summary>
-        /// With this constructor no marker is wrapped, so reading Properties throws a
-        /// NullReferenceException. That includes instances made by CreateTransientMarker.
+        /// With this constructor no marker is wrapped, so reading Properties returns an
+        /// empty list. That includes instances made by CreateTransientMarker.
         /// </summary>
         public MergedMarker()
         {
@@ -54,7 +54,7 @@ namespace RENVINIX.Atlas.Platform.Data
         /// <summary>
         /// Marker's properties.
         /// </summary>
-        public ImmutableList<IMarkerProperty> Properties => marker.Properties;
+        public ImmutableList<IMarkerProperty> Properties => marker?.Properties ?? ImmutableList<IMarkerProperty>.Empty;
 
         /// <summary>
         /// The marker's guid.
