@@ -56,21 +56,21 @@ namespace RENVINIX.Atlas.Platform.Data
             }
 
             var length = result.Length;
-            // Only formats of the form "O" followed by a width are padded. A null format throws
-            // here.
-            if (format.Length <= 1 || format[0] != 'O')
+            // Only formats of the form "O" followed by a width are padded. A null format is
+            // returned unpadded.
+            if (format == null || format.Length <= 1 || format[0] != 'O')
             {
                 return result;
             }
 
             var requiredLength = 0;
             // The width is read from decimal digits after the 'O'. Parsing stops at the first
-            // character outside 1 to 9, so "O12" gives 12 but "O10" gives 1. For example, the
+            // character outside 0 to 9, so "O12" gives 12 and "O10" gives 10. For example, the
             // value 8 with format "O4" becomes "0010".
             for (var k = 1; k < format.Length; k++)
             {
                 var c = format[k];
-                if (!(c >= '1' && c <= '9'))
+                if (!(c >= '0' && c <= '9'))
                 {
                     break;
                 }

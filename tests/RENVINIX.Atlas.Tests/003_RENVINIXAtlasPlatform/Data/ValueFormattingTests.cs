@@ -20,6 +20,7 @@ public class ValueFormattingTests
     [Theory]
     [InlineData("{0:X4}", 255.0, "00FF")]
     [InlineData("{0:O4}", 8.0, "0010")]
+    [InlineData("{0:O10}", 8.0, "0000000010")]
     [InlineData("{0:B}", 10.0, "0000 0000 0000 0000 0000 0000 0000 1010")]
     [InlineData("{0:I}", 3232235777.0, "192.168.1.1")]
     [InlineData("{0:L}", 65548.0, "AB012")]
