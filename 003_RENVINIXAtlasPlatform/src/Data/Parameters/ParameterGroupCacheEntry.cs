@@ -19,8 +19,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 
         public ParameterGroupCacheEntry(string identifier)
         {
-            // Equality relies on this hash alone, so two different identifiers with colliding
-            // hashes count as the same entry.
+            // The hash is precomputed for fast lookups; equality also compares the identifier text.
             hashCode = identifier.GetHashCode();
             this.identifier = identifier;
 
@@ -47,7 +46,7 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 
         public bool Equals(IParameterGroupCacheEntry other)
         {
-            return (other != null) && (other.GetHashCode() == hashCode);
+            return (other != null) && (other.GetHashCode() == hashCode) && string.Equals(other.Identifier, identifier, StringComparison.Ordinal);
         }
 
         public override bool Equals(object obj)
