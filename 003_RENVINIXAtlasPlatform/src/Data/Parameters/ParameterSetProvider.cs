@@ -538,11 +538,10 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 				}
 				else
 				{
-					// The loop always appends targetIndex nulls, even when the list already has
-					// entries. With a non-empty list the controller is therefore inserted at
-					// targetIndex among the existing entries while the padding goes to the end.
+					// The loop pads with nulls only up to targetIndex, so the controller is
+					// inserted at targetIndex and existing entries keep their positions before it.
 					// Link lists can hold nulls, so readers must skip them.
-					for (int i = 0; i < targetIndex; i++)
+					for (int i = linkedParams.Count; i < targetIndex; i++)
 					{
 						linkedParams.Add(default);
 					}
@@ -2041,8 +2040,16 @@ namespace RENVINIX.Atlas.Platform.Data.Parameters
 
 			foreach (var p in parameterControllers.ToList())
 			{
+				if (p == null)
+				{
+					parameterControllers.Remove(p);
+					continue;
+				}
+
 				UnlinkParameter(linkIdentifier, p.InstanceIdentifier);
 			}
+
+			RemoveLinkIfEmpty(linkIdentifier);
 		}
 
 		private void UnregisterEventSubscriptions(IParameterSetController parameterSetController)
