@@ -92,8 +92,8 @@ namespace RENVINIX.Atlas.Platform.Data
                     compositePdaCache.TryAdd(compositeSessionKey, pda);
                     return pda;
                 }
-                // A null from the controller marks the pair as failed; the failure set is written
-                // only inside the lock, though IsInError reads it outside.
+                // A null from the controller marks the pair as failed; the failure set is read
+                // and written only under the lock.
                 compositePdaInError.Add(new KeyValuePair<CompositeSessionKey, string>(compositeSessionKey, parameterIdentifier));
                 return null;
             }
@@ -185,13 +185,19 @@ namespace RENVINIX.Atlas.Platform.Data
 
         public bool IsInError(CompositeSessionKey compositeSessionKey, string parameterDataAccessIdentifier)
         {
-            return compositePdaInError.Contains(new KeyValuePair<CompositeSessionKey, string>(compositeSessionKey,parameterDataAccessIdentifier));
+            lock (locker)
+            {
+                return compositePdaInError.Contains(new KeyValuePair<CompositeSessionKey, string>(compositeSessionKey,parameterDataAccessIdentifier));
+            }
         }
 
         public bool IsInError(CompositeSessionContainerKey compositeSessionContainerKey,
             string parameterDataAccessIdentifier)
         {
-            return compositeContainerPdaInError.Contains(new KeyValuePair<CompositeSessionContainerKey, string>(compositeSessionContainerKey, parameterDataAccessIdentifier));
+            lock (locker)
+            {
+                return compositeContainerPdaInError.Contains(new KeyValuePair<CompositeSessionContainerKey, string>(compositeSessionContainerKey, parameterDataAccessIdentifier));
+            }
         }
 
         public long[] TimestampsFor(long start, long end, double frequency)
@@ -235,12 +241,18 @@ namespace RENVINIX.Atlas.Platform.Data
 
         public void RemoveInErrorPda(CompositeSessionKey compositeSessionKey)
         {
-            compositePdaInError.RemoveWhere(x => x.Key == compositeSessionKey);
+            lock (locker)
+            {
+                compositePdaInError.RemoveWhere(x => x.Key == compositeSessionKey);
+            }
         }
 
         public void RemoveInErrorPda(CompositeSessionContainerKey compositeSessionContainerKey)
         {
-            compositeContainerPdaInError.RemoveWhere(x => x.Key == compositeSessionContainerKey);
+            lock (locker)
+            {
+                compositeContainerPdaInError.RemoveWhere(x => x.Key == compositeSessionContainerKey);
+            }
         }
 
         // Get composite session controller.
