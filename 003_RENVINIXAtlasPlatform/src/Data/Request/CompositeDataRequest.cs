@@ -25,6 +25,12 @@ namespace RENVINIX.Atlas.Platform.Data.Request
         {
             this.CompositeSessionContainerKey = other.CompositeSessionContainerKey;
             this.asyncRequestMixin = other.asyncRequestMixin;
+            this.DesiredInterval = other.DesiredInterval;
+            this.Flags = other.Flags;
+            this.ParameterDataAccess = other.ParameterDataAccess;
+            this.ParameterSet = other.ParameterSet;
+            this.PartialSampleToAdvance = other.PartialSampleToAdvance;
+            this.SampleMode = other.SampleMode;
         }
 
         /// <summary>
