@@ -407,12 +407,11 @@ namespace RENVINIX.Atlas.Platform.Data.Request.Pipelines
               calculatedTimestampsToQueryWith.TimestampValues[i] = resolution;
             }
 
-            // If no sample in a segment maps to a positive timestamp, the whole method returns
-            // without writing a result for this session, and segments already added to the buffer
-            // stay there.
+            // If no sample in a segment maps to a positive timestamp, that segment is skipped and
+            // its positions keep their preallocated values.
             if (validCalculatedSamples == 0)
             {
-              return;
+              continue;
             }
 
             // Each info keeps the segment offset so its values land at the matching primary sample
@@ -613,7 +612,7 @@ namespace RENVINIX.Atlas.Platform.Data.Request.Pipelines
       if (request.DataRange.Start > 0)
       {
         // This is the index (or the complement of the index that would be used if the item was there).
-        startIndex = Array.BinarySearch(cached.Timestamp, 0, length, request.DataRange.Start);
+        startIndex = Array.BinarySearch(cached.Timestamp, 0, cached.Timestamp.Length, request.DataRange.Start);
 
         if (startIndex < 0)
         {
