@@ -119,9 +119,9 @@ namespace RENVINIX.Atlas.Platform.Data.Request.Pipelines
             // When the start is 0 or less, copying begins at index 0 and no search is made.
             if (request.DataRange.Start > 0)
             {
-                // The search covers only the first length entries; a miss returns the complement
+                // The search covers all the mapped timestamps; a miss returns the complement
                 // of the insertion point. For example, -3 becomes index 2.
-                offset = Array.BinarySearch(mappedTimestamps1.Timestamp, 0, length, request.DataRange.Start);
+                offset = Array.BinarySearch(mappedTimestamps1.Timestamp, 0, mappedTimestamps1.Timestamp.Length, request.DataRange.Start);
                 if (offset < 0)
                     offset = ~offset;
             }
