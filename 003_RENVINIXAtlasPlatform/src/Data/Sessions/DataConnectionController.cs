@@ -19,8 +19,8 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
         private const int ConnectionMonitorIntervalMilliseconds = 10000;
         private readonly IConnectionManager connectionManager;
         /// <summary>
-        /// Written under the refresh lock but read by the monitor loop without it, so reads may
-        /// overlap with a refresh.
+        /// Written under the refresh lock; the monitor loop copies the values under the same lock
+        /// before reading them.
         /// </summary>
         private readonly IDictionary<string, IDatabaseDataSource> dataConnections;
         private readonly object dataConnectionRefreshLock = new object();
@@ -130,7 +130,13 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
                             // Waits up to ten seconds, or less if Refresh or Stop sets the signal.
                             statusCheckSignal.WaitOne(ConnectionMonitorIntervalMilliseconds);
 
-                            List<Task> refreshTasks = DataConnections
+                            List<IDatabaseDataSource> sources;
+                            lock (dataConnectionRefreshLock)
+                            {
+                                sources = dataConnections.Values.ToList();
+                            }
+
+                            List<Task> refreshTasks = sources
                                 .Where(source => 
                                 { 
                                     return source.IsChecked; 
