@@ -188,7 +188,7 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
                 compositeSessionContainerController.SetNumber = setNumber;
                 // The index is computed before the new controller is appended, so it comes from
                 // the count of the current snapshot.
-                compositeSessionContainerController.CompositeSessionContainerModel.Index = CompositeSessionContainerControllers.Count - 1;
+                compositeSessionContainerController.CompositeSessionContainerModel.Index = CompositeSessionContainerControllers.Count;
 
                 // Handlers are attached before the controller joins the list, so events it raises
                 // once it is visible are already forwarded.
