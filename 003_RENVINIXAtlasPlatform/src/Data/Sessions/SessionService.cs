@@ -411,7 +411,7 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
             {
                 this.logger.Trace(
                     "Removed composite session container controller {0} from display: {1}",
-                    controller.InstanceIdentifier,
+                    controller?.InstanceIdentifier ?? CompositeSessionContainerIdentifier.Empty,
                     scopeIdentity.Identity);
                 this.DisplayCompositeSessionContainerChanged?.Invoke(
                     this,
@@ -724,14 +724,14 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
                 return false;
             }
 
-            IAsyncSessionLoadRequest asyncSessionLoadRequest = new AsyncSessionLoadRequest(sessionLoadRequest, onComplete, new CompositeSessionContainerTaskIdentifier(sessionLoadRequest.CompositeSessionContainerInstanceIdentifier, Guid.NewGuid()));
-
             // An empty set identifier is handed to the load-action strategy first. The request is
             // queued under its container identifier after that call returns.
             if (sessionLoadRequest.CompositeSessionContainerInstanceIdentifier == CompositeSessionContainerIdentifier.Empty)
             {
                 this.sessionLoadActionStrategy.ProcessSessionLoadAction(sessionLoadRequest);
             }
+
+            IAsyncSessionLoadRequest asyncSessionLoadRequest = new AsyncSessionLoadRequest(sessionLoadRequest, onComplete, new CompositeSessionContainerTaskIdentifier(sessionLoadRequest.CompositeSessionContainerInstanceIdentifier, Guid.NewGuid()));
 
             // Throws LoadSessionException for a non-empty identifier the session manager does not
             // know. The exception propagates to the caller and nothing is queued.

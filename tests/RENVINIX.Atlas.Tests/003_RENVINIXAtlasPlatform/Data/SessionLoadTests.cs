@@ -38,6 +38,29 @@ public sealed class SessionLoadTests
     }
 
     [Fact]
+    public async Task ASessionFileLoadedIntoANewCompareSetCanThenBeUnloaded()
+    {
+        var (file, key) = SessionFiles.Write(SessionFiles.NewFolder());
+        var summary = ProgramServices.Resolve<IFileSessionService>().LoadSessionSummariesForFiles(new[] { file }, null, null, CancellationToken.None, ProgramServices.Resolve<IProgressSessionProcessingStatusUpdateFactory>().Create()).Single();
+        // Keeps the compare sets under the program's limit.
+        ProgramServices.NewSet();
+        var loaded = new TaskCompletionSource<(ICompositeSessionContainerController, ICompositeSessionController)>();
+        this.sessions.CompositeSessionLoaded += (_, e) => { if (e.CompositeSessionController.SessionControllers.Any(s => s.Key == key)) loaded.TrySetResult((e.CompositeSessionContainerController, e.CompositeSessionController)); };
+
+        // No set given: the load-action strategy adds one, and the set's queue must be freed once the load completes.
+        var request = ProgramServices.Resolve<ISessionLoadRequestFactory>().Create(CompositeSessionContainerIdentifier.Empty, CompositeSessionIdentifier.Empty, summary, new FileSessionLoadRequestContext(file));
+        Assert.True(this.sessions.QueueSessionLoadRequest(request, new List<string>()));
+        var (set, composite) = await loaded.Task.WaitAsync(Wait);
+
+        var unloaded = new TaskCompletionSource<bool>();
+        this.sessions.CompositeSessionUnloaded += (_, e) => { if (e.CompositeSessionKey == composite.Key) unloaded.TrySetResult(true); };
+        var unload = ProgramServices.Resolve<ISessionUnloadRequestFactory>().Create(set.InstanceIdentifier, set.Key, composite.InstanceIdentifier, composite.Key);
+        Assert.True(this.sessions.QueueSessionUnloadRequest(unload));
+        await unloaded.Task.WaitAsync(Wait);
+        Assert.Empty(set.CompositeSessions);
+    }
+
+    [Fact]
     public async Task LoadingASessionFileThatIsNotThereEndsInTheLoadErrorPath()
     {
         var folder = SessionFiles.NewFolder();
