@@ -66,9 +66,8 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
             // events.
             if (this.timer != null) return;
 
-            // The poll only starts in the Completed, Loading or Ended states; any other state
-            // leaves the timer null.
-            if (this.currentState == SessionState.Completed || this.currentState == SessionState.Loading || this.currentState == SessionState.Ended)
+            // The poll starts in every state except Unavailable, which leaves the timer null.
+            if (this.currentState != SessionState.Unavailable)
             {
                 this.timer = this.timerFactory.Create((TimeSpan.FromSeconds(1.0 / LiveSessionUpdateIntervalHz)).ToNanoseconds(), false);
                 this.timer.Elapsed += OnTimerElapsed;

@@ -69,6 +69,21 @@ public sealed class LiveSessionTests
     }
 
     [Fact]
+    public async Task TheGrowingEndOfALiveSessionIsReported()
+    {
+        var composite = await LoadLiveAsync();
+        var session = Assert.Single(composite.SessionControllers);
+        var grown = new TaskCompletionSource<bool>();
+        session.EndTimeChanged += (_, _) => grown.TrySetResult(true);
+
+        var transient = ProgramServices.Resolve<ITransientDataService>();
+        Assert.True(transient.AddParameter(composite, "vLate:Calc", "vLate", null, new[] { "Deltas" }, 0, 10));
+        Assert.True(transient.AddData(composite, "vLate:Calc", SessionFiles.End + 1_000_000_000L, 100_000_000L, new[] { 1.0, 2.0 }));
+        await grown.Task.WaitAsync(Wait);
+        Assert.True(session.EndTime > SessionFiles.End);
+    }
+
+    [Fact]
     public async Task AnEventOutsideEverySessionOfTheCompositeIsRefused()
     {
         var composite = await LoadLiveAsync();
