@@ -26,7 +26,7 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
         private bool disposed;
         private string identifier;
         /// <summary>
-        /// Guards Properties and transientProperties; TryGetValue reads without taking it.
+        /// Guards Properties and transientProperties; TryGetValue reads under it too.
         /// </summary>
         private readonly object propertiesLock;
         private IReadOnlyList<ILap> laps;
@@ -295,7 +295,10 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
 
         public bool TryGetValue(string key, out object value)
         {
-            return this.Properties.TryGetValue(key, out value);
+            lock (this.propertiesLock)
+            {
+                return this.Properties.TryGetValue(key, out value);
+            }
         }
 
         public void UpdateLiveSessionDetails(long startTime, long endTime, IEnumerable<ILap> sessionSummaryLaps = null)
