@@ -131,8 +131,8 @@ namespace RENVINIX.Atlas.Platform.Data.Workflows
                         dataRange.SampleCount = sampleCount;
                         request.DataRange = dataRange;
                         // The interval is the gap between the first two samples. With a single
-                        // timestamp it falls back to 1000000.
-                        request.DesiredInterval = timestamps.Length > 1 ? timestamps[1] - timestamps[0] : 1000000L;
+                        // sample it falls back to 1000000.
+                        request.DesiredInterval = timestamps.Length > 1 && sampleCount > 1 ? timestamps[1] - timestamps[0] : 1000000L;
                         (secondaryRequest as IBaseRequest).DataRange = dataRange;
                         request.MappedTimestamps = new TimestampValuesBase();
                         request.MappedTimestamps.AssignTimestamps(timestamps);
