@@ -82,7 +82,7 @@ namespace RENVINIX.Atlas.Platform.Data.Workflows
                     //Associate with best fit parameter
                     parameterSetController.AvailableParameterControllers
                         .FirstOrDefault(p => p.CompositeSessionKey == statisticResult.Key)
-                        .AddOrUpdateStatisticResult(resultInternal.Request.StatisticLevel, statisticResult.Value, resultInternal.Lap);
+                        ?.AddOrUpdateStatisticResult(resultInternal.Request.StatisticLevel, statisticResult.Value, resultInternal.Lap);
                 }
             }
 
