@@ -15,7 +15,10 @@ internal static class StringExtensions
 		for (int i = 0; i < source.Length; i++)
 		{
 			string[] array = source[i].Split(':');
-			dictionary.TryAdd(array[0], array[1]);
+			if (array.Length > 1)
+			{
+				dictionary.TryAdd(array[0], array[1]);
+			}
 		}
 		return dictionary;
 	}
