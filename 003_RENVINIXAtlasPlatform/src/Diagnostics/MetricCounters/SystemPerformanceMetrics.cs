@@ -102,16 +102,24 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.MetricCounters
             // Lock access
             _ = Interlocked.Add(ref lockTimerCounter, 1);
 
-            // Send an event to every provider asking for a counter refresh
-            foreach (IMetricProvider provider in metricProvidersRegistrant.GetRegisteredProviders())
+            try
             {
-                // An exception from a provider would skip the decrement below and leave
-                // lockTimerCounter above zero, which blocks all later polls.
-                metricLogger.LogMetrics(provider.Provide());
+                // Send an event to every provider asking for a counter refresh
+                foreach (IMetricProvider provider in metricProvidersRegistrant.GetRegisteredProviders())
+                {
+                    // The decrement below runs even if a provider throws, so later polls still run.
+                    metricLogger.LogMetrics(provider.Provide());
+                }
             }
-
-            // Unlock access
-            _ = Interlocked.Add(ref lockTimerCounter, -1);
+            catch (Exception)
+            {
+                // A failed poll is dropped; the next timer tick samples again.
+            }
+            finally
+            {
+                // Unlock access
+                _ = Interlocked.Add(ref lockTimerCounter, -1);
+            }
         }
     }
 }
