@@ -102,6 +102,27 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
       {
         if (disposing)
         {
+          this.Stop();
+          lock (gate)
+          {
+            foreach (var counter in new[]
+            {
+              this.gcAllocatedBytesSec, this.gcGen0Collections, this.gcGen1Collections, this.gcGen2Collections,
+              this.gcInducedCollections, this.gcPercentTimeInGarbageCollection, this.ioDataBytesPerSec,
+              this.ioDataOperationsPerSec, this.ioReadBytesPerSec, this.ioReadOperationsPerSec,
+              this.ioWriteBytesPerSec, this.ioWriteOperationsPerSec, this.memoryAvailableBytes,
+              this.memoryBytesInAllHeaps, this.memoryDisplayGroupsInputPerSecond, this.memoryGen2HeapSize,
+              this.memoryLargeObjectHeapSize, this.memoryPrivateBytes, this.memoryWorkingSet,
+              this.memoryWorkingSetPrivate, this.processPercentUserTime, this.processThreadCount,
+              this.processorPercentProcessorTime, this.processorQueueLength
+            })
+            {
+              if (counter != null)
+              {
+                counter.Dispose();
+              }
+            }
+          }
         }
 
         this.disposed = true;
