@@ -64,8 +64,8 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
             InitialiseDefaultSettings();
             RefreshSettings();
 
-            // Settings are read only once here, so the enabled state and the saved-settings
-            // subscription are fixed for the lifetime of the instance.
+            // The saved-settings subscription is made only here, so it is fixed for the lifetime
+            // of the instance.
             if (IsEnabled)
             {
                 InitialiseLogfile();
@@ -193,10 +193,11 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
         {
             this.logger.Trace("Application configuration updated, so re-initialising CSV metrics.");
 
-            // Reopening uses the overwrite flag and file name read at construction, because
-            // RefreshSettings is not called again here.
+            // Settings are re-read so reopening uses the current overwrite flag and file name.
+            RefreshSettings();
             CloseFile();
-            InitialiseLogfile();
+            if (IsEnabled)
+                InitialiseLogfile();
         }
 
         private void InitialiseDefaultSettings()
@@ -265,7 +266,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
                 DateTime.UtcNow.ToString(DefaultDateTimeFormat, new CultureInfo("en-GB")),
                 category,
                 name,
-                value,
+                value.ToString(CultureInfo.InvariantCulture),
                 units
             );
 
