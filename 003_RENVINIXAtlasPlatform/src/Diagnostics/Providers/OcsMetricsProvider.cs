@@ -132,9 +132,8 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
             }
 
             double val;
-            // A finite double always survives a round trip through the invariant culture. Only
-            // infinities can fail here, and those are dropped.
-            if (!double.TryParse(value.ToString(CultureInfo.InvariantCulture), out val))
+            // The text is read back in the invariant culture it was written in.
+            if (!double.TryParse(value.ToString(CultureInfo.InvariantCulture), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
             {
                 return;
             }
@@ -158,7 +157,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
             InitializeMetrics();
 
             double val;
-            if (double.TryParse(value.ToString(CultureInfo.InvariantCulture), out val))
+            if (double.TryParse(value.ToString(CultureInfo.InvariantCulture), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
             {
                 // Units are fixed at "ms" here. LogCounter uses the definition's own units
                 // instead.
@@ -182,7 +181,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
             foreach (KeyValuePair<System.Type, double> measurement in measurements)
             {
                 double value;
-                if (!double.TryParse(measurement.Value.ToString(CultureInfo.InvariantCulture), out value))
+                if (!double.TryParse(measurement.Value.ToString(CultureInfo.InvariantCulture), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                 {
                     continue;
                 }
