@@ -169,7 +169,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
             }
 
             double val;
-            if (!double.TryParse(value.ToString(CultureInfo.InvariantCulture), out val))
+            if (!double.TryParse(value.ToString(CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out val))
             {
                 return;
             }
@@ -192,7 +192,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
             }
 
             double val;
-            if (double.TryParse(value.ToString(CultureInfo.InvariantCulture), out val))
+            if (double.TryParse(value.ToString(CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out val))
             {
                 MetricsSession.LogData(definition.Name, definition.Description, definition.Category, "ms", val);
                 if (definition.EventEnabled)
@@ -232,7 +232,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
             foreach (KeyValuePair<System.Type, double> measurement in measurements)
             {
                 double value;
-                if (!double.TryParse(measurement.Value.ToString(CultureInfo.InvariantCulture), out value))
+                if (!double.TryParse(measurement.Value.ToString(CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                 {
                     continue;
                 }
