@@ -150,6 +150,10 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
                 {
                     clientSession = sessionManager.Load(sqlRaceSessionSummary.Key, ConnectionString);
                     session = clientSession.Session;
+                    lastChannelId = Math.Max(lastChannelId,
+                        session.Parameters.OfType<ChannelBasedParameter>().SelectMany(p => p.ChannelIds).DefaultIfEmpty(0u).Max());
+                    nextEventId = Math.Max(nextEventId,
+                        session.EventDefinitions.Select(e => e.EventDefinitionId).DefaultIfEmpty(0).Max());
                 }
             }
             else
@@ -269,7 +273,12 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.Providers
             var filter = new ScalarFilter("Identifier", MatchingRule.EqualTo, sessionName, true);
             queryManager.Filter = filter;
             var getSessions = queryManager.ExecuteQuery();
-            return sessionManager.Load(getSessions.First().Key, ConnectionString);
+            var found = getSessions.FirstOrDefault();
+            if (found == null)
+            {
+                return null;
+            }
+            return sessionManager.Load(found.Key, ConnectionString);
         }
 
         private uint GetNextChannelId()
