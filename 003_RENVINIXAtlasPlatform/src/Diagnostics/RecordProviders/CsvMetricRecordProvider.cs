@@ -224,10 +224,10 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.RecordProviders
             }
             
             // The en-GB culture and fixed format keep timestamps day-first, e.g. "05/03/24
-            // 14:07:09.123". The value itself is joined using the current culture, so a comma
-            // decimal separator would split it across two columns.
+            // 14:07:09.123". The value itself is formatted using the invariant culture, so its
+            // decimal separator never splits it across two columns.
             var entry = string.Join(Seperator, DateTime.UtcNow.ToString(DefaultDateTimeFormat, new CultureInfo(@"en-GB")),
-                                          category, name, value, units);
+                                          category, name, value.ToString(CultureInfo.InvariantCulture), units);
 
             if (additionalInformation is {Length: > 0})
             {
