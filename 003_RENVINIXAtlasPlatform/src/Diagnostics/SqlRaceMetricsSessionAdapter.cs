@@ -70,8 +70,8 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
     }
 
     /// <summary>
-    /// The value is written as eight little-endian bytes of a double, whatever data type the
-    /// channel declares. A returned id of 0 means no session, a closing session or a failed commit,
+    /// The value is written as four little-endian bytes of a float, matching the 32-bit channel
+    /// type. A returned id of 0 means no session, a closing session or a failed commit,
     /// and the value is dropped.
     /// </summary>
     public void LogData(string name, string description, string category, string units, double convertedValue)
@@ -82,7 +82,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
         return;
       }
 
-      var convertedData = BitConverter.GetBytes(convertedValue);
+      var convertedData = BitConverter.GetBytes((float)convertedValue);
       this.session.AddRowData(this.metricsTime.Now, new List<uint> { parameterId }, convertedData, false);
     }
 
@@ -167,10 +167,10 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
         }
         else
         {
-          // A reloaded session does not restore lastChannelId or the event id counter from its
-          // items.
+          // A reloaded session continues channel ids after the highest channel its parameters use.
           this.clientSession = this.sessionManager.Load(this.sqlRaceSessionSummary.Key, this.ConnectionString);
           this.session = this.clientSession.Session;
+          this.lastChannelId = this.session.Parameters.OfType<ChannelBasedParameter>().SelectMany(p => p.ChannelIds).DefaultIfEmpty(0u).Max();
         }
       }
       else
@@ -365,7 +365,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
         return null;
       }
 
-      IClientSession session = this.sessionManager.Load(summary.Key, this.ConnectionString);
+      IClientSession session = (this.sessionManager ?? SessionManager.CreateSessionManager()).Load(summary.Key, this.ConnectionString);
       return session;
     }
 
@@ -409,9 +409,8 @@ namespace RENVINIX.Atlas.Platform.Diagnostics
             "%s", new double[1], new[] { string.Empty }, string.Empty),
         };
 
-        // Event ids start at 1 per adapter instance and are not reconciled with definitions
-        // already in a reloaded session.
-        this.nextEventId++;
+        // Event ids continue after the highest definition id already in the session.
+        this.nextEventId = Math.Max(this.nextEventId, this.session.EventDefinitions.Select(evnt => evnt.EventDefinitionId).DefaultIfEmpty(0).Max()) + 1;
         ConfigurationSet config = this.session.CreateConfiguration();
         var eventDefinitions = new List<EventDefinition> { new EventDefinition(
           this.nextEventId,
