@@ -16,7 +16,7 @@ namespace RENVINIX.Atlas.Platform.Extensions
                 return 0;
             }
 
-            if (value > lap.EndTime.GetValueOrDefault())
+            if (value > (lap.EndTime ?? lap.StartTime + lap.LapTime.GetValueOrDefault()))
             {
                 return 1;
             }
