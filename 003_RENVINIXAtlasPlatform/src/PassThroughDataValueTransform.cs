@@ -34,18 +34,22 @@ namespace RENVINIX.Atlas.Platform
         {
             try
             {
-                // A timeout of zero means the call throws at once if a writer holds the lock,
-                // rather than waiting.
-                TransformCacheLock.AcquireReaderLock(0);
+                // An infinite timeout means the call waits until any writer releases the lock.
+                TransformCacheLock.AcquireReaderLock(Timeout.Infinite);
 
                 if (TransformCache.TryGetValue(transformType, out var currentTransform))
                 {
                     return currentTransform;
                 }
 
-                // Upgrading also uses a zero timeout, so it throws if another reader holds the
-                // lock.
-                TransformCacheLock.UpgradeToWriterLock(0);
+                // Upgrading also uses an infinite timeout, so it waits for other readers to
+                // release the lock.
+                TransformCacheLock.UpgradeToWriterLock(Timeout.Infinite);
+
+                if (TransformCache.TryGetValue(transformType, out currentTransform))
+                {
+                    return currentTransform;
+                }
 
                 var transform = new PassThroughDataValueTransform(transformType);
                 TransformCache.Add(transformType, transform);
