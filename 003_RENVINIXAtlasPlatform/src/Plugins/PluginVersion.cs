@@ -1,6 +1,7 @@
 using RENVINIX.Atlas.Api;
 using RENVINIX.Atlas.Api.Plugins;
 using System;
+using System.Reflection;
 
 namespace RENVINIX.Atlas.Platform.Plugins
 {
@@ -21,12 +22,14 @@ namespace RENVINIX.Atlas.Platform.Plugins
             private set;
         }
         /// <summary>
-        /// Both values come from the provider's executing-assembly calls and are set only here.
+        /// Both values come from the assembly that defines the given type and are set only here.
         /// </summary>
         public void Initialise(Type type, IAssemblyInfoProvider assemblyInfoProvider)
         {
-            AssemblyFileVersion = assemblyInfoProvider.GetExecutingAssemblyFileVersion();
-            AssemblyVersion = assemblyInfoProvider.GetExecutingAssemblyVersion();
+            Assembly assembly = type.Assembly;
+            AssemblyFileVersionAttribute fileVersion = (AssemblyFileVersionAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyFileVersionAttribute));
+            AssemblyFileVersion = fileVersion != null ? fileVersion.Version : null;
+            AssemblyVersion = assembly.GetName().Version.ToString();
         }
     }
 }
