@@ -37,11 +37,12 @@ namespace RENVINIX.Atlas.Platform
             {
                 if (isProcessingQueue)
                 {
-                    // A running flag with an empty queue is treated as a finished drain, and a new
-                    // one is started.
+                    // A running drain checks the queue again before it ends, so no new one is
+                    // started.
                     if (processingQueue.Count == 0)
                     {
                         logger.Trace("Attempted to process empty queue, aborting.");
+                        return;
                     }
                     else
                     {
@@ -75,7 +76,10 @@ namespace RENVINIX.Atlas.Platform
                 {
                     lock (isProcessingQueueFlagLock)
                     {
-                        isProcessingQueue = false;
+                        if (processingQueue.IsEmpty)
+                        {
+                            isProcessingQueue = false;
+                        }
                     }
                 }
             } while (isProcessingQueue);
