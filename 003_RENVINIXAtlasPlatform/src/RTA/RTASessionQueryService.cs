@@ -8,6 +8,7 @@ using PRIDETIX.SqlRace.RTA;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -19,8 +20,23 @@ namespace RENVINIX.Atlas.Platform.RTA
     /// </summary>
     internal sealed class RTASessionQueryService : IServiceSessionQueryService
     {
+        private static readonly ConditionalWeakTable<object, SemaphoreSlim> Gates = new ConditionalWeakTable<object, SemaphoreSlim>();
         private readonly IRTASessionManagerProvider provider;
         private readonly ISignalBus signalBus;
+
+        private static async Task<T> RunExclusiveAsync<T>(object manager, Func<Task<T>> query, CancellationToken cancellationToken)
+        {
+            var gate = Gates.GetValue(manager, _ => new SemaphoreSlim(1, 1));
+            await gate.WaitAsync(cancellationToken);
+            try
+            {
+                return await query();
+            }
+            finally
+            {
+                gate.Release();
+            }
+        }
 
         public RTASessionQueryService(ISignalBus signalBus, IRTASessionManagerProvider provider)
         {
@@ -44,8 +60,11 @@ namespace RENVINIX.Atlas.Platform.RTA
             var sessionManager = provider.GetSessionManager(config.Uri, config.WebSocketUri);
             // The manager is shared per address, so the token is set on every call to use this
             // connection's current credentials; a null token is passed through as null.
-            sessionManager.SetAccessToken(connection.AccessToken?.Token);
-            var session = await sessionManager.FindSessionAsync(identity, cancellationToken: cancellationToken);
+            var session = await RunExclusiveAsync(sessionManager, () =>
+            {
+                sessionManager.SetAccessToken(connection.AccessToken?.Token);
+                return sessionManager.FindSessionAsync(identity, cancellationToken: cancellationToken);
+            }, cancellationToken);
             // A session the service does not find gives null rather than an exception.
             return session is null ? null : new RTASessionSummary(config.Uri, session, signalBus);
         }
@@ -59,9 +78,11 @@ namespace RENVINIX.Atlas.Platform.RTA
 
             var config = connection.Config;
             var sessionManager = provider.GetSessionManager(config.Uri, config.WebSocketUri);
-            sessionManager.SetAccessToken(connection.AccessToken?.Token);
-
-            var metamodel = await sessionManager.GetSessionMetamodelAsync(sessionOptions: null, cancellationToken: cancellationToken);
+            var metamodel = await RunExclusiveAsync(sessionManager, () =>
+            {
+                sessionManager.SetAccessToken(connection.AccessToken?.Token);
+                return sessionManager.GetSessionMetamodelAsync(sessionOptions: null, cancellationToken: cancellationToken);
+            }, cancellationToken);
             // A missing metamodel gives an empty group list instead of failing.
             if (metamodel == null)
             {
@@ -95,8 +116,11 @@ namespace RENVINIX.Atlas.Platform.RTA
 
             var config = connection.Config;
             var sessionManager = provider.GetSessionManager(config.Uri, config.WebSocketUri);
-            sessionManager.SetAccessToken(connection.AccessToken?.Token);
-            var info = await sessionManager.GetServiceInfoAsync(cancellationToken);
+            var info = await RunExclusiveAsync(sessionManager, () =>
+            {
+                sessionManager.SetAccessToken(connection.AccessToken?.Token);
+                return sessionManager.GetServiceInfoAsync(cancellationToken);
+            }, cancellationToken);
             // Availability only means the service returned some info; a null reply counts as
             // unavailable.
             return info != null;
@@ -114,14 +138,16 @@ namespace RENVINIX.Atlas.Platform.RTA
 
             var config = connection.Config;
             var sessionManager = provider.GetSessionManager(config.Uri, config.WebSocketUri);
-            sessionManager.SetAccessToken(connection.AccessToken?.Token);
-
             // The expression may be null; ToRtaQuery then returns no criterion and no sorts.
             var (filterCriteria, sorts) = expression.ToRtaQuery();
             // The query starts at offset 0 and passes resultLimit as given, including its default
             // of 0.
-            var page = await sessionManager.QuerySessionsAsync(filterCriteria != null ? SessionFilterQuery.ToQuery(filterCriteria) : null, null,
-                sorts, 0, resultLimit, null, cancellationToken: cancellationToken);
+            var page = await RunExclusiveAsync(sessionManager, () =>
+            {
+                sessionManager.SetAccessToken(connection.AccessToken?.Token);
+                return sessionManager.QuerySessionsAsync(filterCriteria != null ? SessionFilterQuery.ToQuery(filterCriteria) : null, null,
+                    sorts, 0, resultLimit, null, cancellationToken: cancellationToken);
+            }, cancellationToken);
             var propertyCollection = page?.Sessions.Select(s => new RTASessionSummary(config.Uri, s, signalBus)).ToList();
             // A null page gives an empty list.
             return propertyCollection ?? new List<RTASessionSummary>();
