@@ -151,16 +151,19 @@ namespace RENVINIX.Atlas.Platform.RTA
         }
 
         /// <summary>
-        /// Unlike the other property methods, this one does not take the properties lock.
+        /// Takes the properties lock for the change; the events are raised after it is released.
         /// </summary>
         public bool RemoveProperty(string propertyName, bool invokeRefreshEvent = true)
         {
-            if (!properties.ContainsKey(propertyName))
+            lock (propertiesLock)
             {
-                return false;
-            }
+                if (!properties.ContainsKey(propertyName))
+                {
+                    return false;
+                }
 
-            properties.Remove(propertyName);
+                properties.Remove(propertyName);
+            }
             if (invokeRefreshEvent)
             {
                 // Listeners hear about the removed item before the general refresh.
