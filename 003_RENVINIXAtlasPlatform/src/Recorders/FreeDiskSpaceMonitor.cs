@@ -147,7 +147,14 @@ namespace RENVINIX.Atlas.Platform.Recorders
                             }
                         };
 
-                        TestFreeSpaceForGroup(lowDiskSpaceAction, path.Key, recorderConfigLowDiskSpaceThreshold, registeredRecorders);
+                        try
+                        {
+                            TestFreeSpaceForGroup(lowDiskSpaceAction, path.Key, recorderConfigLowDiskSpaceThreshold, registeredRecorders);
+                        }
+                        catch (Exception e)
+                        {
+                            logger.Error("Free space tracking failed.", e);
+                        }
                     }
 
                     // Interval is in seconds, e.g. 60 gives a 60000 ms wait; cancellation ends the
@@ -162,6 +169,13 @@ namespace RENVINIX.Atlas.Platform.Recorders
                     // Failures are logged and the loop retries on the next pass instead of ending
                     // monitoring.
                     logger.Error("Free space tracking failed.", e);
+                    try
+                    {
+                        await Task.Delay(RecorderConfigLowDiskSpacePollingFrequencyDefault * 1000, cancellationTokenSource.Token);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                    }
                 }
             }
         }
