@@ -265,6 +265,11 @@ namespace RENVINIX.Atlas.Platform.Recorders
     private void HandleRemoveRecorder(RemoveRecorder payload)
     {
       var recorder = payload.Recorder;
+      if (!this.Recorders.Contains(recorder))
+      {
+        return;
+      }
+
       RemoveRecorder(recorder);
     }
   }
