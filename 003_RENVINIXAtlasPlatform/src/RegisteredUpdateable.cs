@@ -30,7 +30,8 @@ namespace RENVINIX.Atlas.Platform
         public IUpdateable Target { get; }
 
         /// <summary>
-        /// Running and paused targets both update; any other state skips the update.
+        /// Running targets update; a stepped target updates once and goes back to paused; any other
+        /// state, paused included, skips the update.
         /// </summary>
         public bool ShouldUpdate()
         {
@@ -40,7 +41,7 @@ namespace RENVINIX.Atlas.Platform
             {
                 case UpdateableState.Running:
                     return true;
-                case UpdateableState.Paused:
+                case UpdateableState.RunOnce:
                     Stats.Pause(); // the result is ignored as the state may have changed since it was read
                     return true;
                 default:
