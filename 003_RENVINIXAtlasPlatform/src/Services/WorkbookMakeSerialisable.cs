@@ -30,7 +30,7 @@ namespace RENVINIX.Atlas.Platform.Services
                     // resulting strings are serialisable, so a later pass over the same entity
                     // leaves this property alone.
                     string currentValueByType = TypeDescriptor.GetConverter(modelProperty.CurrentValueByType.GetType()).ConvertToString(modelProperty.CurrentValueByType);
-                    string originalValueByType = TypeDescriptor.GetConverter(modelProperty.OriginalValueByType.GetType()).ConvertToString(modelProperty.OriginalValueByType);
+                    string originalValueByType = modelProperty.OriginalValueByType == null ? null : TypeDescriptor.GetConverter(modelProperty.OriginalValueByType.GetType()).ConvertToString(modelProperty.OriginalValueByType);
                     modelProperty.CurrentValueByType = currentValueByType;
                     modelProperty.OriginalValueByType = originalValueByType;
                 }
