@@ -153,7 +153,7 @@ namespace RENVINIX.Atlas.Platform
         }
 
         /// <summary>
-        /// Out-of-range numbers are ignored. Runs without the lock.
+        /// Out-of-range numbers are ignored.
         /// </summary>
         public void ReleaseSetNumber(int setNumber)
         {
@@ -162,7 +162,10 @@ namespace RENVINIX.Atlas.Platform
                 return;
             }
 
-            numbersUsed[setNumber] = false;
+            lock (numberSyncLock)
+            {
+                numbersUsed[setNumber] = false;
+            }
         }
 
         /// <summary>
@@ -205,7 +208,10 @@ namespace RENVINIX.Atlas.Platform
                 return;
             }
 
-            numbersUsed[setNumber] = true;
+            lock (numberSyncLock)
+            {
+                numbersUsed[setNumber] = true;
+            }
         }
     }
 }
