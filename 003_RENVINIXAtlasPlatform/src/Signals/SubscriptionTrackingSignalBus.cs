@@ -22,6 +22,7 @@ namespace RENVINIX.Atlas.Platform.Signals
     internal sealed class SubscriptionTrackingSignalBus : ISubscriptionTrackingSignalBus
     {
         private readonly Subject<ISignal> signals;
+        private readonly IScheduler uiScheduler;
         private bool disposed;
 
         public IObservable<ISignal> Signals => signals;
@@ -32,13 +33,14 @@ namespace RENVINIX.Atlas.Platform.Signals
         public SubscriptionTrackingSignalBus()
         {
             signals = new Subject<ISignal>();
+            uiScheduler = new DispatcherScheduler(System.Windows.Threading.Dispatcher.CurrentDispatcher);
         }
 
         /// <summary>
-        /// DispatcherScheduler.Current is read on each access, so it binds to the dispatcher of the
-        /// calling thread, not the one that built the bus.
+        /// The scheduler is bound once to the dispatcher of the thread that built the bus,
+        /// so it is the same whichever thread reads it.
         /// </summary>
-        public IScheduler UiScheduler => DispatcherScheduler.Current;
+        public IScheduler UiScheduler => uiScheduler;
 
         public void Dispose()
         {
