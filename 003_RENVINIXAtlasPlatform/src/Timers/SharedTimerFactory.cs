@@ -89,6 +89,7 @@ namespace RENVINIX.Atlas.Platform.Timers
 
         internal void RemoveCallback(long intervalInNanoseconds, Action callBackAction)
         {
+            SharedTimerInstance timerToDispose = null;
             lock (sharedTimersLock)
             {
                 SharedTimerInstance timerInfoNew;
@@ -109,10 +110,12 @@ namespace RENVINIX.Atlas.Platform.Timers
                 {
                     logger.Trace($"Removing existing {intervalInNanoseconds}ns shared timer");
                     this.sharedTimers.Remove(intervalInNanoseconds);
-                    timerInfoNew.Dispose();
+                    timerToDispose = timerInfoNew;
                     LogNumberOfTimers();
                 }
             }
+
+            timerToDispose?.Dispose();
         }
 
         private ISharedTimer CreateInternal(TimeSpan interval, Action callBackAction, bool startImmediately)
