@@ -129,6 +129,13 @@ namespace RENVINIX.Atlas.Platform.Timers
 
                 stopwatch.Restart();
                 CallbackChain?.Invoke();
+
+                // A callback may have disposed this instance on the same thread during the chain.
+                if (stopwatch == null)
+                {
+                    return;
+                }
+
                 stopwatch.Stop();
 
                 MonitorTimerInterval(
