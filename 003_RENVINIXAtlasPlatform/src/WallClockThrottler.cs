@@ -104,7 +104,7 @@ namespace RENVINIX.Atlas.Platform
                 // nothing to throttle because our interval is zero
                 if (this.interval == TimeSpan.Zero)
                 {
-                    return false;
+                    return true;
                 }
 
                 var elapsed = this.stopwatch.Elapsed;
