@@ -40,7 +40,10 @@ namespace RENVINIX.Atlas.Api.Presentation.Commands
 
         public override void Execute(Object parameter)
         {
-            executeDelegate((TParameter)parameter);
+            if (parameter == null)
+                executeDelegate(default);
+            else
+                executeDelegate((TParameter)parameter);
         }
 
         private static Boolean DefaultCanExecuteDelegate(TParameter parameter)

@@ -38,4 +38,15 @@ public class DelegateCommandTests
 
         Assert.True(new DelegateCommand<string>(_ => { }).CanExecute("anything"));
     }
+
+    [Fact]
+    public void NullParameterExecutesTheTypedCommandWithTheDefaultValue()
+    {
+        var executed = new List<int>();
+        System.Windows.Input.ICommand command = new DelegateCommand<int>(executed.Add);
+
+        command.Execute(null);
+
+        Assert.Equal(new[] { 0 }, executed);
+    }
 }
