@@ -133,9 +133,12 @@ namespace RENVINIX.Atlas.Api.Presentation.Displays
                 }
 
                 // Default values are taken from the newly attached view model before listeners are
-                // told. Reset later restores these captured values. With a null view model this
-                // throws.
-                SyncDefaultValues();
+                // told. Reset later restores these captured values. With a null view model they are
+                // left as they were.
+                if (DisplayViewModel != null)
+                {
+                    SyncDefaultValues();
+                }
 
                 // An empty property name tells bindings that every property has changed.
                 NotifyPropertyChanged(string.Empty);
@@ -155,8 +158,9 @@ namespace RENVINIX.Atlas.Api.Presentation.Displays
                 return;
             }
 
-            // Unlike SetDisplayViewModel, this does not remove the SyncProperty handler from the
-            // old view model.
+            // Like SetDisplayViewModel, this removes the SyncProperty handler from the old view
+            // model.
+            viewModel.PropertyChanged -= SyncProperty;
             DisplayViewModel = null;
 
             DisplayViewModelChanged?.Invoke(this, EventArgs.Empty);
