@@ -88,7 +88,8 @@ namespace RENVINIX.Atlas.Api
         {
             // A string is returned whatever destType asks for. Members without a description use
             // ToString.
-            var attribute = Attribute.GetCustomAttribute(this.enumType.GetField(Enum.GetName(this.enumType, value)), typeof(DescriptionAttribute)) as DescriptionAttribute;
+            var name = Enum.GetName(this.enumType, value);
+            var attribute = name == null ? null : Attribute.GetCustomAttribute(this.enumType.GetField(name), typeof(DescriptionAttribute)) as DescriptionAttribute;
 
             return attribute != null ? attribute.Description : value.ToString();
         }
