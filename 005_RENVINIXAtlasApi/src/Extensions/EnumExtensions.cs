@@ -55,7 +55,7 @@ public static class EnumExtensions
         string name = @enum.ToString();
 
         // try to get specific description
-        string description = type.GetField(name).GetCustomAttributes(typeof(DescriptionAttribute), false)
+        string description = type.GetField(name)?.GetCustomAttributes(typeof(DescriptionAttribute), false)
                                 .OfType<DescriptionAttribute>().Select(a => a.Description).FirstOrDefault();
         if (!string.IsNullOrEmpty(description))
         {
