@@ -85,7 +85,7 @@ public static class NanosecondExtensions
         nanoseconds -= day * NanosecondsPerDay;
 
         //hh:mm:ss.SSSZ
-        char[] c = millisecondFractionalCount > 0 ? new char[2 + 3 + 3 + 1 + millisecondFractionalCount] : new char[2 + 3 + 3 + millisecondFractionalCount];
+        char[] c = millisecondFractionalCount > 0 ? new char[2 + 3 + 3 + 1 + millisecondFractionalCount] : new char[2 + 3 + 3];
         fixed (char* a = &c[0])
         {
             // Despite its name, this holds milliseconds within the day. Hours, minutes and seconds

@@ -12,6 +12,7 @@ public class NanosecondExtensionsTests
         Assert.Equal("01:02:03.456", time.ToTimeString());
         Assert.Equal("01:02:03.4", time.ToTimeString(1));
         Assert.Equal("01:02:03", time.ToTimeString(0));
+        Assert.Equal("01:02:03", time.ToTimeString(-1));
     }
 
     [Fact]
