@@ -119,13 +119,22 @@ namespace RENVINIX.Atlas.Api.Model
                 child.SetValueWithoutNotify(ClonedIdentityPropertyName, child.Identity);
                 child.Initialize(parentDisplay.Identity);
 
-                foreach (var parameterSetModel in parentDisplay.ParameterSets)
+                foreach (var parameterSetModel in child.ParameterSets)
                 {
                     parameterSetModel.Initialize(parameterSetModel.Identity);
                     foreach (var parameterModel in parameterSetModel.Parameters)
                     {
                         parameterModel.Initialize(parameterModel.Identity);
                     }
+                }
+            }
+
+            foreach (var parameterSetModel in parentDisplay.ParameterSets)
+            {
+                parameterSetModel.Initialize(parameterSetModel.Identity);
+                foreach (var parameterModel in parameterSetModel.Parameters)
+                {
+                    parameterModel.Initialize(parameterModel.Identity);
                 }
             }
         }
