@@ -471,7 +471,7 @@ namespace RENVINIX.Atlas.Api.Recorders
             // An explicit export folder wins; otherwise the export goes to an "Exports" folder
             // beside the data source. For example, a data source C:\Data\live.db3 exports to
             // C:\Data\Exports.
-            if (this.ExportFolder != null)
+            if (!String.IsNullOrEmpty(this.ExportFolder))
             {
                 exportDirectory = this.ExportFolder;
             }

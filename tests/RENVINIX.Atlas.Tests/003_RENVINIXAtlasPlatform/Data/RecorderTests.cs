@@ -107,11 +107,14 @@ public class RecorderTests
         return (recorder, set, mappings.Select(m => results.Single(r => r.Request.RecorderMappingInfo.InstanceIdentifier == m.InstanceIdentifier).CompositeSessionController).ToArray());
     }
 
-    [Fact]
-    public void AClosedRecordingIsExportedBesideItsDataSource()
+    [Theory]
+    [InlineData(null)]
+    [InlineData("")]
+    public void AClosedRecordingIsExportedBesideItsDataSource(string exportFolder)
     {
         var folder = SessionFiles.NewFolder();
         var recorder = TestRecorderPlugin.CreateRecorder();
+        recorder.ExportFolder = exportFolder;
         recorder.DbEngine = "SQLite";
         recorder.DataSource = Path.Combine(folder, "live.ssndb");
         recorder.AutoExportSessionsEnabled = true;
