@@ -37,7 +37,13 @@ namespace System.ComponentModel
             {
                 // Reads the DescriptionAttribute from the enum field named by ToString. The first
                 // description wins, and the member name is the fallback.
-                return ((IEnumerable)value.GetType().GetField(value.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false))
+                var field = value.GetType().GetField(value.ToString());
+                if (field == null)
+                {
+                    return value.ToString();
+                }
+
+                return ((IEnumerable)field.GetCustomAttributes(typeof(DescriptionAttribute), false))
                     .OfType<DescriptionAttribute>()
                     .Select(a => a.Description).FirstOrDefault() ?? value.ToString();
             }
