@@ -51,15 +51,14 @@ namespace System.Linq
         /// <returns>True if item was removed; otherwise false.</returns>
         public static bool RemoveFirst<T>(this LinkedList<T> linkedList, Func<T, bool> predicate)
         {
-            // When nothing matches, Enumerable.FirstOrDefault returns default(T), and the null
-            // test below treats that as not found.
-            var item = linkedList.FirstOrDefault(predicate);
-            if (item != null)
+            // Walk the nodes from the head and remove the first one whose value matches.
+            for (var node = linkedList.First; node != null; node = node.Next)
             {
-                // Remove(T) deletes the first node equal to item. That is the node found above,
-                // because both scan from the head.
-                linkedList.Remove(item);
-                return true;
+                if (predicate(node.Value))
+                {
+                    linkedList.Remove(node);
+                    return true;
+                }
             }
 
             return false;
