@@ -289,10 +289,14 @@ namespace System.Linq
         /// <param name="list">The list to be trimmed.</param>
         public static void ClearAndTrimExcess<T>(this IList<T> list)
         {
-            // Any IList that is not a List<T> is left as it is, neither cleared nor trimmed.
+            // Any IList that is not a List<T> is cleared but not trimmed.
             if (list is List<T> concreteList)
             {
                 ClearAndTrimExcess(concreteList);
+            }
+            else
+            {
+                list.Clear();
             }
         }
 
