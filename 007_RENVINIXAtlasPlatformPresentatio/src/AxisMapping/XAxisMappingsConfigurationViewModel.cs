@@ -157,11 +157,14 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.AxisMapping
         }
 
         /// <summary>
-        /// Reads SelectedXAxisMapping without a null check, so the command relies on a selection
-        /// existing when it runs.
+        /// Does nothing when no mapping is selected.
         /// </summary>
         private void ExecuteRemoveXAxisMappingCommand()
         {
+            if (this.SelectedXAxisMapping == null)
+            {
+                return;
+            }
             var message = string.Format(
                 PresentationResources.RemoveXAxisMappingConfirmationFormat, this.SelectedXAxisMapping.Name);
             var result = this.dialogProvider.ShowYesNoMessageBox(message);
