@@ -147,12 +147,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Behaviors
                 case NotifyCollectionChangedAction.Replace:
                 case NotifyCollectionChangedAction.Move:
                 case NotifyCollectionChangedAction.Reset:
-                    // These actions rebuild the grid only from the event's NewItems; an event
-                    // without any leaves the grid with no columns.
+                    // These actions rebuild the grid from the whole current list.
                     dataGrid.Columns.Clear();
-                    if (e.NewItems != null)
+                    var currentColumns = GetColumns(dataGrid);
+                    if (currentColumns != null)
                     {
-                        foreach (var newColumn in e.NewItems.OfType<IColumnDefinition>())
+                        foreach (var newColumn in currentColumns.ToList())
                         {
                             dataGrid.AddColumn(newColumn);
                         }
