@@ -48,7 +48,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Behaviors
 					setFocusEventHandler = (s, args) => { ((FrameworkElement) s).Focus(); };
 					SetSetFocusEventHandler(d, setFocusEventHandler);
 
-					element.GotFocus += (s, args) => SetIsFocused((DependencyObject) s, true);
+					element.GotFocus += (s, args) => { if (args.OriginalSource == s) SetIsFocused((DependencyObject) s, true); };
 					element.LostFocus += (s, args) => SetIsFocused((DependencyObject) s, false);
 				}
 
