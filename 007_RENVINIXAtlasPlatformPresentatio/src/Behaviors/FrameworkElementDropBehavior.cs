@@ -70,7 +70,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Behaviors
 		protected virtual void SetDragDropEffects(DragEventArgs e)
 		{
 			e.Effects = DragDropEffects.None;
-				if(DataTypes.Any(dataType => e.Data.GetDataPresent(dataType)))
+				if(DataTypes != null && DataTypes.Any(dataType => e.Data.GetDataPresent(dataType)))
 				{
 				e.Effects = DragDropEffects.All;
 			}
