@@ -133,6 +133,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
 
             if (viewModelsToUpdateSave != null)
             {
+                var selectedColorBarChanged = false;
                 if (viewModelsToUpdateSave.Count > 0)
                     foreach (var viewModel in viewModelsToUpdateSave)
                     {
@@ -161,7 +162,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
 
                             // Create a colorbar when we click save and its the selected colorbar and theres not one enabled already for this display
                             if (model.Title.Equals(selectedColorBarTitle) && selectedColorBarTitle?.Equals(activeDisplayColorBarTitle) == false)
+                            {
                                 ColorBarChanged?.Invoke(this, new ColorBarChangedEventArgs(ownerDisplayID, selectedColorBarTitle));
+                                selectedColorBarChanged = true;
+                            }
                         }
 
                         // Cleared after saving so a repeat save with no further edits does
@@ -169,7 +173,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf
                         viewModel.IsDirty = false;
                         workbookService.SetWorkbookDirty();
                     }
-                else if (selectedColorBarTitle?.Equals(activeDisplayColorBarTitle) == false)
+
+                if (!selectedColorBarChanged && selectedColorBarTitle?.Equals(activeDisplayColorBarTitle) == false)
                     ColorBarChanged?.Invoke(this, new ColorBarChangedEventArgs(ownerDisplayID, selectedColorBarTitle));
             }
         }
