@@ -135,6 +135,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Configuration
         private void HandleSQLRaceInitialized(object sender, EventArgs e)
         {
             ReadResolveWithoutAppNameEnabled();
+            NotifyPropertyChanged(nameof(ResolveWithoutAppNameEnabled));
         }
 
         private void ReadResolveWithoutAppNameEnabled()
