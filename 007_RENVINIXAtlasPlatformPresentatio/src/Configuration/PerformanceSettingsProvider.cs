@@ -198,9 +198,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Configuration
 
         private static TimeSpan TimeSpanFromFrequency(double hz)
         {
-            // For example, 4 Hz gives 250 ms. A value of 0 gives positive infinity, which
-            // TimeSpan.FromMilliseconds rejects with an exception.
-            return TimeSpan.FromMilliseconds(1000.0 / hz);
+            // For example, 4 Hz gives 250 ms. A value of 0 gives positive infinity, which is
+            // returned as TimeSpan.MaxValue, as is any period too long for a TimeSpan.
+            double milliseconds = 1000.0 / hz;
+            return milliseconds >= TimeSpan.MaxValue.TotalMilliseconds ? TimeSpan.MaxValue : TimeSpan.FromMilliseconds(milliseconds);
         }
 
         #endregion
