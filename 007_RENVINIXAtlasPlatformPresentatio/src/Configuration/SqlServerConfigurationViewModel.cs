@@ -132,9 +132,15 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Configuration
                     // refresh that returns new connection objects.
                     this.defaultConnectionString = this.SelectedDataConnection.ConnectionString;
                 }
+                else
+                {
+                    // With nothing selected (e.g. DataSource cleared), the stored identifier decides.
+                    this.defaultConnectionString = null;
+                }
 
                 IReadOnlyList<IDatabaseConnection> connections = connectionManager.GetSqlServerDatabaseConnections();
                 var list = new List<IDatabaseConnection>();
+                var matched = false;
 
                 foreach (var connection in connections)
                 {
@@ -143,15 +149,19 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Configuration
                     if (connection.ConnectionString.Equals(this.defaultConnectionString, StringComparison.OrdinalIgnoreCase))
                     {
                         this.SelectedDataConnection = connection;
+                        matched = true;
                     }
                 }
 
                 Scheduler.Schedule(this.schedulerProvider.BackgroundDispatcher, () =>
                 {
                     this.DataConnections = new ObservableCollection<IDatabaseConnection>(list);
-                    // The stored identifier is applied after the swap, so the selection by
-                    // DataSource takes precedence over the connection-string match above.
-                    SelectDataConnection();
+                    // The stored identifier is applied after the swap when no connection-string
+                    // match was found above.
+                    if (!matched)
+                    {
+                        SelectDataConnection();
+                    }
                 });
             });
         }
