@@ -229,14 +229,17 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Configuration
         public DelegateCommand<object> DeleteTextSessionFileExtensionRowCommand =>
             deleteTextSessionFileExtensionRowCommand ?? (deleteTextSessionFileExtensionRowCommand = new DelegateCommand<object>(p =>
             {
-                // Deletion is written to the file at once, without the duplicate check that Apply
-                // performs.
+                // Deletion is written to the file at once, unless duplicate extensions remain, using
+                // the same check that Apply performs.
                 var result = dialogProvider.ShowYesNoMessageBox(
                     $@"Are you sure you want to delete this File Extension: ""{SelectedTextSessionFileExtensionRow.Extension}""?");
                 if (result == DialogResult.Yes)
                 {
                     TextSessionFileExtensionsCollection.Remove(SelectedTextSessionFileExtensionRow);
-                    UpdateDataProvidersFile();
+                    if (!TextSessionFileExtensionsCollection.Any(s => TextSessionFileExtensionsCollection.Count(x => x.Extension.ToLower() == s.Extension.ToLower()) > 1))
+                    {
+                        UpdateDataProvidersFile();
+                    }
                 }
             }, p => CanDeleteTextSessionFileExtensionRowExecute));
 
