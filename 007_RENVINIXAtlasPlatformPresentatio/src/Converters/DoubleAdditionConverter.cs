@@ -29,18 +29,14 @@ public sealed class DoubleAdditionConverter : IValueConverter
 
     public object ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
-        // A zero parameter or a zero value makes ConvertBack return 0.0 rather than value minus
+        // Operands are parsed as in Convert; any failure gives 0.0, otherwise value minus
         // parameter.
         if (value != null &&
             parameter != null &&
             double.TryParse(string.Format(CultureInfo.InvariantCulture, "{0}", value), NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleValue) &&
-            double.TryParse(string.Format(CultureInfo.InvariantCulture, "{0}", parameter), NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleParameter) &&
-            !doubleParameter.Equals(0))
+            double.TryParse(string.Format(CultureInfo.InvariantCulture, "{0}", parameter), NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleParameter))
         {
-            if (!doubleParameter.Equals(0) && !doubleValue.Equals(0))
-            {
-                return doubleValue - doubleParameter;
-            }
+            return doubleValue - doubleParameter;
         }
 
         return 0.0;
