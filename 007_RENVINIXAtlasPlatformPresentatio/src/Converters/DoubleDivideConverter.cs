@@ -32,7 +32,7 @@ public sealed class DoubleDivideConverter : IValueConverter
     }
 
     /// <summary>
-    /// ConvertBack multiplies by the parameter, and gives 0.0 when the parameter is zero.
+    /// ConvertBack divides the parameter by the value, and gives 0.0 when the parameter or the value is zero.
     /// </summary>
     public object ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
@@ -42,7 +42,7 @@ public sealed class DoubleDivideConverter : IValueConverter
             double.TryParse(string.Format(CultureInfo.InvariantCulture, "{0}", parameter), NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleParameter) &&
             !doubleParameter.Equals(0))
         {
-            return doubleValue * doubleParameter;
+            return doubleValue.Equals(0) ? 0.0 : doubleParameter / doubleValue;
         }
 
         return 0.0;
