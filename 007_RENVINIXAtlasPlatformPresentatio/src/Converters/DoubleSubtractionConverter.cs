@@ -28,17 +28,13 @@ public sealed class DoubleSubtractionConverter : IValueConverter
 
     public object ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
-        // A zero parameter or a zero value makes ConvertBack return 0.0 instead of the sum.
+        // A null or unparseable operand gives 0.0.
         if (value != null &&
             parameter != null &&
             double.TryParse(string.Format(CultureInfo.InvariantCulture, "{0}", value), NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleValue) &&
-            double.TryParse(string.Format(CultureInfo.InvariantCulture, "{0}", parameter), NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleParameter) &&
-            !doubleParameter.Equals(0))
+            double.TryParse(string.Format(CultureInfo.InvariantCulture, "{0}", parameter), NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleParameter))
         {
-            if (!doubleParameter.Equals(0) && !doubleValue.Equals(0))
-            {
-                return doubleValue + doubleParameter;
-            }
+            return doubleValue + doubleParameter;
         }
 
         return 0.0;
