@@ -39,14 +39,14 @@ public sealed class ImageSourceToHexCodeConverter :
             bitmapSource.CopyPixels(pixels, stride, 0);
 
             // Row 3 plus 12 bytes is pixel 3 of that row, and the final + 3 skips its blue, green
-            // and red bytes, so the index lands on its alpha byte. The next three bytes are in the
-            // following pixel, and the image must be at least five pixels wide and four tall.
+            // and red bytes, so the index lands on its alpha byte. The three bytes before it are the
+            // same pixel's colour, and the image must be at least four pixels wide and four tall.
             int oneDimensionalMatrixIndexOfAlphaChannel = 3 * stride + 12 + 3;
 
             a = pixels[oneDimensionalMatrixIndexOfAlphaChannel];
-            r = pixels[oneDimensionalMatrixIndexOfAlphaChannel + 1];
-            g = pixels[oneDimensionalMatrixIndexOfAlphaChannel + 2];
-            b = pixels[oneDimensionalMatrixIndexOfAlphaChannel + 3];
+            r = pixels[oneDimensionalMatrixIndexOfAlphaChannel - 3];
+            g = pixels[oneDimensionalMatrixIndexOfAlphaChannel - 2];
+            b = pixels[oneDimensionalMatrixIndexOfAlphaChannel - 1];
         }
 
         // The bytes are written as alpha, b, g, r.
