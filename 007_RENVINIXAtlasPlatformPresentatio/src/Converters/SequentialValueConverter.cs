@@ -37,8 +37,11 @@ public sealed class SequentialValueConverter :
     public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
         ExtractParameters(parameter);
-        Reverse();
-        shouldReverse = true;
+        if (!shouldReverse)
+        {
+            Reverse();
+            shouldReverse = true;
+        }
 
         return this.Aggregate(value, (current, converter) => converter.ConvertBack(current, targetType, GetParameter(converter), culture));
     }
@@ -62,7 +65,7 @@ public sealed class SequentialValueConverter :
 
         // IndexOf finds the first equal entry, so the same converter added twice gets the first
         // one's parameter.
-        int converterIndex = IndexOf(converter);
+        int converterIndex = shouldReverse ? Count - 1 - LastIndexOf(converter) : IndexOf(converter);
 
         string? parameter;
         try
