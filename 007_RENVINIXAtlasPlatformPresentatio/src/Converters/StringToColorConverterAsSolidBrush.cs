@@ -13,6 +13,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Converters
             // The value must be a string or null. Any other type fails the cast. A colour string
             // that can't be parsed makes BrushConverter throw, and a parsed brush that is not
             // solid gives null.
+            if (value == null)
+                return null;
             return new BrushConverter().ConvertFromString((string)value) as SolidColorBrush;
         }
 
