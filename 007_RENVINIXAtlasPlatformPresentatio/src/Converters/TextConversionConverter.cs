@@ -41,7 +41,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Converters
 
             // Second attempt takes the leading number of input such as "-1-Text", which ConvertTo
             // produces.
-            var regex = new Regex(@"^-.\d+");
+            var regex = new Regex(@"^-?\d+(\.\d+)?");
             var match = regex.Match(strValue);
 
             // An unparseable match leaves the raw string, letting the caller reject it.
