@@ -22,8 +22,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Only "mm:ss" with two-digit minutes parses; anything else gives zero.
-            return TimeSpan.TryParseExact((string)value, "mm\\:ss", CultureInfo.InvariantCulture, out var ts)
+            // Only "m:ss" or "mm:ss" parses; anything else gives zero.
+            return TimeSpan.TryParseExact((string)value, new[] { "m\\:ss", "mm\\:ss" }, CultureInfo.InvariantCulture, out var ts)
                 ? ts
                 : default(TimeSpan);
         }
