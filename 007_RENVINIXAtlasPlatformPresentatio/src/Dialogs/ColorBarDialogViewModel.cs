@@ -74,7 +74,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
             {
                 // SetProperty reports no change when the value is unchanged, so segments are only
                 // added or removed when the count really moves.
-                if (!SetProperty(ref itemCount, value))
+                if (!SetProperty(ref itemCount, value) || SelectedColorBar?.Segments == null)
                 {
                     return;
                 }
@@ -133,7 +133,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
                 SelectedSegment = null;
                 // Setting ItemCount here goes through SetProperty, so the new count always matches
                 // the bar. The resize branches in ItemCount see equal counts and do nothing.
-                ItemCount = value.Segments?.Count ?? 0;
+                ItemCount = value?.Segments?.Count ?? 0;
                 UpdateColorBarsSelection();
                 NotifyPropertyChanged(nameof(SelectedColorBarType));
                 NotifyPropertyChanged(nameof(IsDefaultColorBarSelected));
@@ -195,8 +195,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
             }
 
             activeDisplayColorBarTitle = title;
-            // When no bar has this title, SelectedColorBar becomes null. The ItemCount line in its
-            // setter then reads a null value.
+            // When no bar has this title, SelectedColorBar becomes null and ItemCount becomes 0.
             SelectedColorBar = ColorBarViewModels.FirstOrDefault(x => x.Title == title);
         }
 
