@@ -273,7 +273,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
       }
 
       // A fresh source per attempt, because the previous one is disposed in the finally block.
-      loginCancellationTokenSource = new CancellationTokenSource();
+      var cancellationTokenSource = new CancellationTokenSource();
+      loginCancellationTokenSource = cancellationTokenSource;
 
       IsLoginInProgress = true;
       try
@@ -303,8 +304,11 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
       }
       finally
       {
-        IsLoginInProgress = false;
-        loginCancellationTokenSource.Dispose();
+        if (ReferenceEquals(loginCancellationTokenSource, cancellationTokenSource))
+        {
+          IsLoginInProgress = false;
+        }
+        cancellationTokenSource.Dispose();
       }
     }
 
