@@ -34,9 +34,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
             {
                 if (SetProperty(ref compositeSessionContainerControllers, value))
                 {
-                    // Assigning the controllers rebuilds the options, so
-                    // CompositeSessionContainerControllers must be non-null whenever a refresh
-                    // runs.
+                    // Assigning the controllers rebuilds the options; a null collection
+                    // contributes no existing sets.
                     RefreshSetOptions();
                 }
             }
@@ -87,13 +86,16 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
             }
 
             // Add all the existing sets
-            options.AddRange(CompositeSessionContainerControllers.Select(s => s.DisplayName));
+            if (CompositeSessionContainerControllers != null)
+            {
+                options.AddRange(CompositeSessionContainerControllers.Select(s => s.DisplayName));
+            }
 
-            // options.First() throws if the list is empty, i.e. NewSetOption is false and there
+            // SelectedSet stays null if the list is empty, i.e. NewSetOption is false and there
             // are no controllers.
             if (SelectedSet == null)
             {
-                SelectedSet = options.First();
+                SelectedSet = options.FirstOrDefault();
             }
 
             // Through the property, so a view already bound to the dialog shows the new options.
