@@ -237,7 +237,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
         private void ExecuteResetCommand()
         {
             // A fresh source per run means a cancel from an earlier close cannot affect this run.
-            this.cancellationTokenSource = new CancellationTokenSource();
+            var source = new CancellationTokenSource();
+            this.cancellationTokenSource = source;
             this.IsBusy = true;
 
             Scheduler.Schedule(
@@ -249,12 +250,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
                     // option afterwards does not alter a run already queued.
                     if (this.ResetToPrimaryChecked)
                     {
-                        signalBus.Send(new AllParametersBatchOperation(AllParametersBatchOperationType.SyncToPrimary, cancellationTokenSource.Token));
+                        signalBus.Send(new AllParametersBatchOperation(AllParametersBatchOperationType.SyncToPrimary, source.Token));
                         message = "Parameter properties have been synced to primary";
                     }
                     else
                     {
-                        signalBus.Send(new AllParametersBatchOperation(AllParametersBatchOperationType.ResetToDefault, cancellationTokenSource.Token));
+                        signalBus.Send(new AllParametersBatchOperation(AllParametersBatchOperationType.ResetToDefault, source.Token));
                         message = "Parameter properties have been reset to default";
                     }
 
@@ -263,9 +264,9 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
                     this.IsBusy = false;
                     // A run cancelled by closing the window ends without a message box. Only an
                     // uncancelled run clears the source and reports completion.
-                    if (!this.cancellationTokenSource.IsCancellationRequested)
+                    if (!source.IsCancellationRequested)
                     {
-                        this.cancellationTokenSource = null;
+                        Interlocked.CompareExchange(ref this.cancellationTokenSource, null, source);
                         Scheduler.Schedule(
                             dispatcherSchedulerProvider.Dispatcher,
                             () =>
