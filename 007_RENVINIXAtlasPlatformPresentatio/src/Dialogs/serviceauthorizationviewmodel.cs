@@ -185,7 +185,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Dialogs
         /// other than space, '"' and '\'. For example, "openid  profile " matches, while "a\\b"
         /// does not.
         /// </summary>
-        private static readonly Regex ScopeValidationRegex = new Regex(@"^( *[!#-\[\]-~]+ *)*$");
+        private static readonly Regex ScopeValidationRegex = new Regex(@"^( *[!#-\[\]-~][ !#-\[\]-~]*)?$");
 
         private const string DefaultScope = "openid offline_access";
 
