@@ -152,6 +152,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Displays
             var viewName = activeDisplay.DisplayPropertiesViewName;
             var displayPropertiesView = CreateView(viewName);
             var displayPropertiesViewModel = displayPropertiesView?.DataContext as IDisplayPropertiesViewModel;
+            UnsubscribeFromDisplayViewModelEvents();
             if (displayPropertiesViewModel != null)
             {
                 // Rebind before publishing the view so the window never shows properties of the
@@ -240,7 +241,9 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Displays
             // for another display type leaves it unbound and the window hidden.
             if (displayViewModel != null && displayViewModel.DisplayPropertiesViewName == displayPropertiesViewName)
             {
+                UnsubscribeFromDisplayViewModelEvents();
                 displayPropertiesViewModel?.SetDisplayViewModel(displayViewModel);
+                SubscribeToDisplayViewModelEvents();
                 if (showToolWindow)
                 {
                     var formattedTitle = GetFormattedTitle(displayViewModel.Title);
