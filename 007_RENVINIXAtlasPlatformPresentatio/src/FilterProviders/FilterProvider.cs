@@ -280,14 +280,26 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.FilterProviders
                 filter.FromDto(x.Value);
                 return filter;
             });
+            foreach (var key in FilterIdsToGroupedFiltersConfigs.Keys.ToList())
+            {
+                if (!dictionaryOfFilterConfig.ContainsKey(key))
+                {
+                    dictionaryOfFilterConfig[key] = new GroupedFiltersConfiguration(key != GroupedFiltersConstants.GlobalFiltersId);
+                }
+            }
+
             // Update our dictionary - make sure to notify globalfilterchanged event listeners
             if (dictionaryOfFilterConfig.Count > 0)
             {
                 foreach (var (key, value) in dictionaryOfFilterConfig)
                 {
                     // Stored entries overwrite matching keys, while registered IDs that are absent
-                    // from the workbook are kept.
+                    // from the workbook are reset to empty configurations.
                     FilterIdsToGroupedFiltersConfigs[key] = value;
+                }
+
+                foreach (var key in dictionaryOfFilterConfig.Keys)
+                {
                     // No need to notify about the global filter
                     if (key != GroupedFiltersConstants.GlobalFiltersId)
                     {
