@@ -132,7 +132,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Initialisers
 
         private void HandleOpenWorkbook( object sender, KeyInputInfo keyInputInfo )
         {
-            OpenWorkbook();
+            if ( CanChangeWorkbook() )
+                OpenWorkbook();
         }
 
         private void HandleSaveAsWorkbook( object sender, KeyInputInfo keyInputInfo )
@@ -208,7 +209,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Initialisers
         /// <summary>
         /// The same Open, Save, Save As, full screen and title bar actions as the menu, reached by
         /// key input. Each handler drops the sender and key info and calls the shared method. Open
-        /// has no CanChangeWorkbook check on this path.
+        /// checks CanChangeWorkbook on this path too.
         /// </summary>
         private void InitialiseKeyboardShorcuts()
         {
