@@ -39,7 +39,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Configuration
             // parse is case-sensitive: "Menu" parses but "menu" does not. Numeric strings also
             // parse.
             configurationService.TryGetStringValue(PlatformResources.ConfigurationGeneral,
-                PlatformResources.ConfigurationSubCategoryAppearence,
+                PlatformResources.ConfigurationSubCategoryTextSessionFormat,
                 PlatformResources.ConfigurationTabOverflow, out string optionSelected);
 
             if (Enum.TryParse<TabOverflowBehavior>(optionSelected, out var selSetting))
@@ -55,7 +55,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interfaces.Configuration
             // A missing or unparseable value falls back to Top, just as the overflow getter falls
             // back to Menu.
             configurationService.TryGetStringValue(PlatformResources.ConfigurationGeneral,
-                PlatformResources.ConfigurationSubCategoryAppearence,
+                PlatformResources.ConfigurationSubCategoryTextSessionFormat,
                 PlatformResources.ConfigurationTabStripSide, out string optionSelected);
 
             if (Enum.TryParse<Side>(optionSelected, out var selSetting))
