@@ -25,7 +25,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.MarkupExtensions
         public UpdateBindingAndExitEditingCommandExtension(UpdateMode mode, DependencyProperty dependencyProperty)
         {
             this.Mode = mode;
-            this.DependencyProperty = dependencyProperty;
+            this.Property = dependencyProperty;
         }
 
         public DependencyProperty DependencyProperty { get; set; }
