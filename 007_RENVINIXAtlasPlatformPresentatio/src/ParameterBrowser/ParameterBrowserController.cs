@@ -348,7 +348,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.ParameterBrowser
         {
             // When the presenter cannot add parameters itself, the request is broadcast as a
             // signal and no display is changed here.
-            if (!SelectedParameterPresenterInstance.CanAddParametersToDisplay)
+            var presenterInstance = SelectedParameterPresenterInstance;
+            if (presenterInstance != null && !presenterInstance.CanAddParametersToDisplay)
             {
                 signalBus.Send(new ParametersAdding(parameterSets));
                 return;
