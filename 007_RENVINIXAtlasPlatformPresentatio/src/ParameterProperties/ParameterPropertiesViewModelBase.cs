@@ -384,10 +384,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.ParameterProperties
                     return TrendType != TrendType.None;
                 }
 
-                // IsDifference is always reported as read-only. Its setter is only reached from
-                // code, never from the grid editor.
+                // IsDifference is editable in the grid while a parameter is available, and
+                // read-only otherwise.
                 case nameof(IsDifference):
-                    return true;
+                    return !ParameterController.IsAvailable;
             }
 
             return base.GetPropertyReadOnly(propertyName);
