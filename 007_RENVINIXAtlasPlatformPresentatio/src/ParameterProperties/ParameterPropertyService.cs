@@ -370,7 +370,7 @@ internal sealed class ParameterPropertyService : RENVINIX.Atlas.Api.Presentation
             if (parametersSet.Parameters.Count(p => p != null) >= 2)
             {
                 var propertiesSetOnPrimary = new System.Collections.Generic.List<string>();
-                foreach (var localPropertyToSyncOnPrimaryParameter in parametersSet.Parameters[0].Properties.Where(property => this.ParameterPropertiesToSync.Contains(property.PropertyName)))
+                foreach (var localPropertyToSyncOnPrimaryParameter in parametersSet.Parameters.First(p => p != null).Properties.Where(property => this.ParameterPropertiesToSync.Contains(property.PropertyName)))
                 {
                     propertiesSetOnPrimary.Add(localPropertyToSyncOnPrimaryParameter.PropertyName);
                     // Change signals are only sent for the selected display.
