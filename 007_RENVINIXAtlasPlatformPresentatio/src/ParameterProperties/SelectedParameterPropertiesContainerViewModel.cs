@@ -107,7 +107,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.ParameterProperties
             IDisplayViewModel activeDisplay = this.activeDisplayManager.GetActiveDisplay();
             // This caches the display's properties view name, which SetParameterSetProvider and
             // later display changes compare against.
-            this.associatedParameterPropertiesViewName = activeDisplay.ParameterPropertiesViewName;
+            this.associatedParameterPropertiesViewName = activeDisplay?.ParameterPropertiesViewName;
 
             this.SetParameterSetProvider();
         }
