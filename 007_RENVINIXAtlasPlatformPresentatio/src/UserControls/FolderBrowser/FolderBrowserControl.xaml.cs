@@ -151,6 +151,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.FolderBrowser
             {
                 ViewModel.SelectedItem.Name = newText;
                 ViewModel.SelectedItem.Path = newPath;
+                oldText = newText;
             }
         }
 
