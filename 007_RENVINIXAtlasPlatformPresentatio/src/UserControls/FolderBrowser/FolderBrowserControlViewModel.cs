@@ -283,7 +283,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.FolderBrowser
         /// <summary>
         /// The returned task finishes only after the dispatcher has added the children, because of
         /// the wait below. On an error, GetChildFolders returns null and the method returns early,
-        /// leaving the children and IsLoading as they were.
+        /// leaving the children as they were and clearing IsLoading on the dispatcher.
         /// </summary>
         public Task EnumerateFolders(IFolderTreeNodeViewModel viewModel)
         {
@@ -292,6 +292,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.FolderBrowser
                 var childFolders = GetChildFolders(viewModel.Path);
                 if (childFolders == null)
                 {
+                    Scheduler.Schedule(this.schedulerProvider.BackgroundDispatcher, () =>
+                    {
+                        viewModel.IsLoading = false;
+                    });
                     return;
                 }
                 // OrderBy is deferred, so the sorting, and any lazy listing behind it, actually
@@ -549,11 +553,11 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.FolderBrowser
         }
 
         /// <summary>
-        /// Unlike the other populate methods, this one adds to the existing children without
-        /// clearing them first.
+        /// Like the other populate methods, this one clears the existing children first.
         /// </summary>
         private void PopulateNetworkChildren(IFolderTreeNodeViewModel viewModel, IEnumerable<INetworkMachineInfoAdapter> networkMachines)
         {
+            viewModel.Children.Clear();
             if (networkMachines != null)
             {
                 foreach (var networkMachine in networkMachines)
