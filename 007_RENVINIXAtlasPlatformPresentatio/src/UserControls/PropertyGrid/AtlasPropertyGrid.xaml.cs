@@ -113,10 +113,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.PropertyGrid
 
             control.displayViewModelChangedHandler = handler;
 
-            // Subscribes only when the new object already has a display view model.
-            if ((eventArgs.NewValue as IDisplayPropertiesViewModel)?.DisplayViewModel is not null)
+            // Subscribes whenever the new object is display properties, even before it has a display view model.
+            if (eventArgs.NewValue is IDisplayPropertiesViewModel newDataObject)
             {
-                (eventArgs.NewValue as IDisplayPropertiesViewModel)!.DisplayViewModelChanged += handler;
+                newDataObject.DisplayViewModelChanged += handler;
             }
 
             SetInternalPropertyGridDataObject(control, eventArgs);
@@ -217,7 +217,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.PropertyGrid
         private static void SetInternalPropertyGridDataObject(AtlasPropertyGrid control, DependencyPropertyChangedEventArgs eventArgs)
         {
 
-            if (eventArgs.NewValue is IDisplayPropertiesViewModel dataObject && dataObject.DisplayViewModel == null && control.MainPropertyGrid.DataObject != null)
+            if (eventArgs.NewValue is IDisplayPropertiesViewModel dataObject && dataObject.DisplayViewModel == null)
             {
                 control.MainPropertyGrid.DataObject = null;
             }
