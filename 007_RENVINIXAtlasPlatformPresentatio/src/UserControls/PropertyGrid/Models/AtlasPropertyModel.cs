@@ -498,7 +498,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.PropertyGrid.Mod
                 return null;
             }
 
-            return targets.Cast<ParameterPropertiesViewModelBase>();
+            return targets.OfType<ParameterPropertiesViewModelBase>();
         }
     }
 }
