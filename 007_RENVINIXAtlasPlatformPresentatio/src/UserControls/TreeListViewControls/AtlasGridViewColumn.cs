@@ -143,11 +143,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.TreeListViewCont
             {
                 return;
             }
+            var key = thisColumn.Name ?? string.Empty;
             if (!GetIsVisible(thisColumn))
             {
                 // A positive width already stored is kept, so hiding twice does not overwrite it
                 // with 0.
-                if (OriginalColumnWidths.ContainsKey(thisColumn.Name) && OriginalColumnWidths[thisColumn.Name] > 0)
+                if (OriginalColumnWidths.ContainsKey(key) && OriginalColumnWidths[key] > 0)
                 {
                     thisColumn.Width = 0;
                 }
@@ -155,7 +156,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.TreeListViewCont
                 {
                     // Stores the current width before collapsing so showing the column can restore
                     // it; a NaN auto width is stored as is.
-                    OriginalColumnWidths[thisColumn.Name] = thisColumn.Width;
+                    OriginalColumnWidths[key] = thisColumn.Width;
                     thisColumn.Width = 0;
                 }
             }
@@ -165,11 +166,11 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.TreeListViewCont
                 if (thisColumn.Width <= 0)
                 {
                     // set the width either to the original or a default value.
-                    if (OriginalColumnWidths[thisColumn.Name] > 0)
+                    if (OriginalColumnWidths[key] > 0)
                     {
                         // Assumes the Name was stored by an earlier hide; showing a column that
                         // was never hidden with a width of 0 or less throws on the missing key.
-                        thisColumn.Width = OriginalColumnWidths[thisColumn.Name];
+                        thisColumn.Width = OriginalColumnWidths[key];
                     }
                     else
                     {
