@@ -30,7 +30,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.TreeListViewCont
 
         public static readonly DependencyProperty CustomSelectedItemsProperty
             = DependencyProperty.Register("CustomSelectedItems", typeof(ObservableCollection<object>), typeof(GridViewExtended),
-                new PropertyMetadata(new ObservableCollection<object>()));
+                new PropertyMetadata(null));
+
+        public GridViewExtended()
+        {
+            SetCurrentValue(CustomSelectedItemsProperty, new ObservableCollection<object>());
+        }
 
         public static readonly DependencyProperty IsSummaryGridProperty
             = DependencyProperty.Register("IsSummaryGrid", typeof(bool), typeof(GridViewExtended));
