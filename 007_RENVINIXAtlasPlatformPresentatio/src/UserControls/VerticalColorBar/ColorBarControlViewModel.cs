@@ -375,7 +375,12 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.VerticalColorBar
             Scheduler.Schedule(schedulerProvider.Dispatcher, () =>
             {
                 // Runs later on the dispatcher, so the view model may have been replaced by then,
-                // and a null view model here throws.
+                // and a null view model here is skipped.
+                if (ColorBarViewModel == null)
+                {
+                    return;
+                }
+
                 ColorBarViewModel.AxisMinValue = minValue ?? 0.0;
                 ColorBarViewModel.AxisMinValueLabel = minValueText;
                 ColorBarViewModel.AxisMaxValue = maxValue ?? 0.0;
