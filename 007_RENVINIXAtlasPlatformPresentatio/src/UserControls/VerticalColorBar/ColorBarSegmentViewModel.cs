@@ -126,7 +126,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.VerticalColorBar
                     // to the current text leaves the value as it is.
                     if (SetProperty(ref text, updatedText))
                     {
-                        SetProperty(ref this.value, updatedValue);
+                        SetProperty(ref this.value, updatedValue, nameof(Value));
                     }
                 }
                 else
@@ -145,7 +145,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.VerticalColorBar
                             ? updatedValue
                             : 0;
                     }
-                    SetProperty(ref this.value, val);
+                    SetProperty(ref this.value, val, nameof(Value));
                 }
             }
         }
@@ -159,7 +159,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.VerticalColorBar
                 {
                     // Writes the text field directly, so Text's parsing is skipped and the two
                     // setters do not call each other.
-                    SetProperty(ref text, value.ToString(CultureInfo.InvariantCulture));
+                    SetProperty(ref text, value.ToString(CultureInfo.InvariantCulture), nameof(Text));
                 }
             }
         }
