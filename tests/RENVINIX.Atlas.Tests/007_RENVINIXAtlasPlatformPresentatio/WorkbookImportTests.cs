@@ -43,4 +43,16 @@ public class WorkbookImportTests
         Assert.Equal("vCar:Chassis", set.Element("Identifier")!.Value);
         Assert.Equal("vCar:Chassis", set.Descendants("ParameterModel").Single().Element("Identifier")!.Value);
     }
+
+    [Fact]
+    public void ADisplayOptionWithoutADefaultIsImportedWithItsValue()
+    {
+        var import = new WorkbookImportFactory(Fake<ILogger>.Create().Object, new TestSignalBus()).Create();
+
+        var display = XElement.Parse(import.ImportDisplayXml(
+            "<Display DisplayType='Event' Name='Events'><DisplayOption Name='SortColumn' Value='Time' /></Display>"));
+
+        var property = display.Element("Properties")!.Elements("ModelProperty").Single(p => p.Element("PropertyName")!.Value == "SortColumn");
+        Assert.Equal("Time", property.Element("CurrentValueByType")!.Value);
+    }
 }

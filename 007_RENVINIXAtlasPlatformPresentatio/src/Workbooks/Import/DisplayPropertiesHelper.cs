@@ -498,7 +498,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
 			var value = a9Option.Attribute("Value").Value;
             // The value is converted before typing, so the xsd type reflects the new value, for
             // example Scatterplot true becomes "3" typed xsd:int.
-            value = ConvertTypeSpecificValue(displayType, propertyName, value, Options[propertyName]).ToString();
+            Options.TryGetValue(propertyName, out object defaultValue);
+            value = ConvertTypeSpecificValue(displayType, propertyName, value, defaultValue).ToString();
 
             var modelPropertyElement = new XElement("ModelProperty");
 			modelPropertyElement.Add(new XElement("CurrentValue", value));
