@@ -319,10 +319,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
                 case "SampleMode":
                     return (int)ToEnum<SampleMode>(value.FirstCharToUpper());
                 case "HighlightMode":
-                    // This reads the default from Options rather than the imported value, so the
-                    // result comes from the default flag alone.
+                    // The imported flag text selects the mode: true gives 3, anything else gives
+                    // 0.
                     bool result;
-                    if (bool.TryParse(defaultValue.ToString(), out result))
+                    if (bool.TryParse(value, out result))
                     {
                         return result ? 3 : 0;
                     }
