@@ -36,8 +36,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
         private readonly ISignalBus signalBus;
         /// <summary>
         /// Created only in ImportWorkbookXml. ProcessDisplayProperties calls it whenever an option
-        /// value is MULTI, so importing a single display or page that has such an option reaches a
-        /// null decoder.
+        /// value is MULTI, and skips it when no decoder exists, as for a single display or page
+        /// import.
         /// </summary>
         private A9ToA10FilterDecoder? a9ToA10FilterDecoder;
         /// <summary>
@@ -572,7 +572,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
                 {
                     DisplayPropertiesHelper.ProcessMultiProperty(currentDisplayType, a9DisplayOption, a10DisplayModelProperty);
                     properties?.Add(a10DisplayModelProperty);
-                    a9ToA10FilterDecoder.AddDisplayModelProperty(identity, a10DisplayModelProperty);
+                    a9ToA10FilterDecoder?.AddDisplayModelProperty(identity, a10DisplayModelProperty);
                     continue;
                 }
 
@@ -699,8 +699,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
                     var propertyValue = option.Attribute("Value").Value;
                     if (propertyName.ToUpper() == "YSCALELOCATION")
                     {
-                        // A copy is held back until a later YScaleVisible option is seen. If none
-                        // follows, the location option is never written.
+                        // A copy is held back until YScaleVisible has been seen or the options
+                        // end, and is then written with the known visibility.
                         cachedYScaleLocationOption = new XElement(option);
                         continue;
                     }
@@ -717,17 +717,17 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
                     var toMergePropertyName = string.Empty;
                     
                     // This branch fires on the first option processed after YScaleVisible while a
-                    // location is cached. It writes the cached location into this option's
-                    // ModelProperty, and the current option itself is not converted.
+                    // location is cached. It writes the cached location as its own ModelProperty,
+                    // and the current option is then converted as usual.
                     if (isA9YScaleVisiblePropertySet && cachedYScaleLocationOption != null)
                     {
                         // This is Atlas 9 YScaleLocation attribute, and Atlas 9 YScaleVisible has been set.  
-                        ParameterPropertiesHelper.AddParameterProperty(cachedYScaleLocationOption,
-                            a10ParameterModelProperty,
-                            isYScaleVisible);
+                        AddCachedYScaleLocationProperty(cachedYScaleLocationOption, properties);
+                        cachedYScaleLocationOption = null;
                         isA9YScaleVisiblePropertySet = false;
                     }
-                    else if (ParameterPropertiesHelper.ShouldWeMergeProperty(currentDisplayType, propertyName,
+
+                    if (ParameterPropertiesHelper.ShouldWeMergeProperty(currentDisplayType, propertyName,
                                  out toMergePropertyName))
                     {
                         ParameterPropertiesHelper.MergeParameterProperties(toMergePropertyName, option,
@@ -750,7 +750,25 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
                 }
             }
 
+            if (cachedYScaleLocationOption != null)
+            {
+                AddCachedYScaleLocationProperty(cachedYScaleLocationOption, parentElement.Element("Properties"));
+            }
+
             ModifyParametersBasedOffExistingParameters(parentElement.Element("Properties"));
+        }
+
+        private void AddCachedYScaleLocationProperty(XElement cachedYScaleLocationOption, XElement properties)
+        {
+            var a10YScaleLocationProperty = new XElement("ModelProperty");
+            ParameterPropertiesHelper.AddParameterProperty(cachedYScaleLocationOption,
+                a10YScaleLocationProperty,
+                isYScaleVisible);
+            if (!a10YScaleLocationProperty.IsEmpty &&
+                !ParameterPropertiesHelper.ContainsModelProperty(properties, a10YScaleLocationProperty))
+            {
+                properties?.Add(a10YScaleLocationProperty);
+            }
         }
 
         private void SetDisplayPropertyZAxis(XElement displayElement)
