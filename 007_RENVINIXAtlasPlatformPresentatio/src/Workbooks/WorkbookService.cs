@@ -960,7 +960,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks
                         throw new AtlasWorkbookDeserialisationException(PlatformResources.WorkbookSerializationVersionFailedText);
                     }
 
-                    if (workbookServiceState.Equals(WorkbookServiceState.Atlas9Import))
+                    if (isAtlas9 && workbookServiceState.Equals(WorkbookServiceState.Atlas9Import))
                     {
                         workbookServiceState = WorkbookServiceState.Atlas9PostProcessing;
                         workbook = WorkbookImportPostProcessing.Process(workbook);
