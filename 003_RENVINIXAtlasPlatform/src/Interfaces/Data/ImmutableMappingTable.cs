@@ -91,10 +91,12 @@ namespace RENVINIX.Atlas.Platform.Interfaces.Data
 
             // Extrapolates past the last sample using the slope of the final two samples. Example:
             // the last change is 10 over 100 ticks and the lap ends 50 ticks later, which adds 5.
+            // Equal last two timestamps give no slope, so nothing is extrapolated.
             var lastChange = LastValue - SecondToLastValue;
             this.LapEndAbsoluteValue = FirstAbsoluteValue + TotalChange +
+                                      (LastTimestamp == SecondToLastTimestamp ? 0 :
                                       ExtendedMath.Lerp(0, lastChange, (LapEndTime - LastTimestamp) /
-                                                                       (double)(LastTimestamp - SecondToLastTimestamp));
+                                                                       (double)(LastTimestamp - SecondToLastTimestamp)));
         }
 
         #region IImmutableMappingTable Members
