@@ -51,6 +51,7 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.MetricCounters
         {
             if (!disposed)
             {
+                Stop();
                 disposed = true;
             }
         }
