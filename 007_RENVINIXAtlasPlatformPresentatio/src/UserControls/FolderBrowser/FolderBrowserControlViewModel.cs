@@ -325,6 +325,10 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.FolderBrowser
                 var networkMachines = GetNetworkMachines();
                 if (networkMachines == null)
                 {
+                    Scheduler.Schedule(this.schedulerProvider.BackgroundDispatcher, () =>
+                    {
+                        viewModel.IsLoading = false;
+                    });
                     return;
                 }
                 networkMachines = networkMachines.OrderBy(s => s.Name);
@@ -342,8 +346,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.FolderBrowser
         }
 
         /// <summary>
-        /// Same pattern as EnumerateFolders, for the shares of a server node. On failure nothing is
-        /// scheduled.
+        /// Same pattern as EnumerateFolders, for the shares of a server node. On failure only
+        /// IsLoading is cleared on the dispatcher.
         /// </summary>
         public Task EnumerateShares(IFolderTreeNodeViewModel viewModel)
         {
@@ -365,6 +369,13 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.UserControls.FolderBrowser
                     });
 
                     autoResetEvent.WaitOne();
+                }
+                else
+                {
+                    Scheduler.Schedule(this.schedulerProvider.BackgroundDispatcher, () =>
+                    {
+                        viewModel.IsLoading = false;
+                    });
                 }
             });
         }
