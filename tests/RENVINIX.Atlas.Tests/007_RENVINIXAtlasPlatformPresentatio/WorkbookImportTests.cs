@@ -55,4 +55,32 @@ public class WorkbookImportTests
         var property = display.Element("Properties")!.Elements("ModelProperty").Single(p => p.Element("PropertyName")!.Value == "SortColumn");
         Assert.Equal("Time", property.Element("CurrentValueByType")!.Value);
     }
+
+    [Fact]
+    public void ADisplayImportKeepsItsFilterLists()
+    {
+        var import = new WorkbookImportFactory(Fake<ILogger>.Create().Object, new TestSignalBus()).Create();
+
+        var display = XElement.Parse(import.ImportDisplayXml(
+            "<Display DisplayType='Event' Name='Events'><DisplayOption Name='EventFilters' Value='Multi'><Filter Name='Gearbox' /></DisplayOption></Display>"));
+
+        var property = display.Element("Properties")!.Elements("ModelProperty").Single(p => p.Element("PropertyName")!.Value == "EventFilters");
+        Assert.Contains("Gearbox", property.Element("CurrentValue")!.Value);
+    }
+
+    [Theory]
+    [InlineData("true", "3")]
+    [InlineData("false", "0")]
+    public void AParameterHighlightFlagGivesItsHighlightMode(string flag, string mode)
+    {
+        var import = new WorkbookImportFactory(Fake<ILogger>.Create().Object, new TestSignalBus()).Create();
+
+        var display = XElement.Parse(import.ImportDisplayXml(
+            "<Display DisplayType='Waveform' Name='Speed'>" +
+            $"<Parameter Name='vCar' Identifier='vCar:Chassis'><ParameterOption Name='HighlightMode' Value='{flag}' /></Parameter>" +
+            "</Display>"));
+
+        var property = display.Descendants("ModelProperty").Single(p => p.Element("PropertyName")!.Value == "HighlightMode");
+        Assert.Equal(mode, property.Element("CurrentValueByType")!.Value);
+    }
 }

@@ -409,14 +409,14 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
 
             // Typing uses the old text, not the converted value, so for example an xsd:int tag may
             // sit on a mapped value.
-            var currentValueByType = new XElement("CurrentValueByType", ConvertTypeSpecificValue(displayName, propertyName, currentValue.ToString(), Options[propertyName]));
+            var currentValueByType = new XElement("CurrentValueByType", ConvertTypeSpecificValue(displayName, propertyName, currentValue.ToString(), Options.GetValueOrDefault(propertyName)));
 			DisplayPropertiesHelper.SetNodeTypeAttribute(currentValueByType, propertyName, currentValue.ToString());
 
             modelPropertyElement.Add(currentValueByType);
 			modelPropertyElement.Add(new XElement("IsApplied", false));
 			modelPropertyElement.Add(new XElement("IsEdited", false));
 
-            var originalValueByType = new XElement("OriginalValueByType", ConvertTypeSpecificValue(displayName, propertyName, currentValue.ToString(), Options[propertyName]));
+            var originalValueByType = new XElement("OriginalValueByType", ConvertTypeSpecificValue(displayName, propertyName, currentValue.ToString(), Options.GetValueOrDefault(propertyName)));
 			DisplayPropertiesHelper.SetNodeTypeAttribute(originalValueByType, propertyName, currentValue.ToString());
 
             modelPropertyElement.Add(originalValueByType);

@@ -75,8 +75,8 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
             };
 
         /// <summary>
-        /// Every option name passed to AddParameterProperty or ProcessMultiProperty must have a key
-        /// here, because the indexer throws KeyNotFoundException for any other name.
+        /// Default values of the option names passed to AddParameterProperty or
+        /// ProcessMultiProperty; a name not listed here has a null default.
         /// </summary>
         internal static readonly IReadOnlyDictionary<string, object> Options = new Dictionary<string, object>
             {
@@ -236,7 +236,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
                 );
             // Conversion runs before any rename, so YScaleLocation is parsed with its own enum and
             // its own default.
-            var convertedValue = ConvertTypeSpecificValue(name, value, Options[name]);
+            var convertedValue = ConvertTypeSpecificValue(name, value, Options.GetValueOrDefault(name));
             // YScaleLocation is stored as YScaleMode. The converted int becomes the value text,
             // and the current typed value is forced to 0 when the scale is not visible. The
             // original typed value still keeps the converted mode.
@@ -264,7 +264,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
             // This converts again under the possibly renamed name. For YScaleMode the numeric text
             // is parsed, which Enum.Parse accepts, so the original value stays the real mode even
             // when the current value is 0.
-            var originalTypeSpecificValue = new XElement("OriginalValueByType", ConvertTypeSpecificValue(name, value, Options[name]));
+            var originalTypeSpecificValue = new XElement("OriginalValueByType", ConvertTypeSpecificValue(name, value, Options.GetValueOrDefault(name)));
             SetNodeTypeAttribute(originalTypeSpecificValue, name, value);
             modelPropertyElement.Add(originalTypeSpecificValue);
 
@@ -456,7 +456,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
                 //Value
                 new XElement("CurrentValue", value.ToString())
                 );
-            var typeSpecificValue = new XElement("CurrentValueByType", ConvertTypeSpecificValue(name, value.ToString(), Options[name]));
+            var typeSpecificValue = new XElement("CurrentValueByType", ConvertTypeSpecificValue(name, value.ToString(), Options.GetValueOrDefault(name)));
             SetNodeTypeAttribute(typeSpecificValue, name, value.ToString());
             modelPropertyElement.Add(typeSpecificValue);
 
@@ -467,7 +467,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
                              new XElement("IsEdited", false)
                              );
 
-            var originalTypeSpecificValue = new XElement("OriginalValueByType", ConvertTypeSpecificValue(name, value.ToString(), Options[name]));
+            var originalTypeSpecificValue = new XElement("OriginalValueByType", ConvertTypeSpecificValue(name, value.ToString(), Options.GetValueOrDefault(name)));
             SetNodeTypeAttribute(originalTypeSpecificValue, name, value.ToString());
             modelPropertyElement.Add(originalTypeSpecificValue);
 
