@@ -56,8 +56,8 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.RecordProviders
             {
                 InitialiseLogfile();
 
-                // On each configuration save the file is closed and reopened, which picks up a new
-                // folder, but the enable flags, overwrite flag and file name are not re-read here.
+                // On each configuration save the settings are re-read and the file is closed and
+                // reopened with them.
                 this.configurationService.ConfigurationSaved += HandleConfigurationSaved;
             }
         }
@@ -160,9 +160,11 @@ namespace RENVINIX.Atlas.Platform.Diagnostics.RecordProviders
         {
             logger.Trace(@"Application configuration updated, so re-initialising CSV metrics.");
 
+            RefreshSettings();
             CloseFile();
 
-            InitialiseLogfile();
+            if (IsEnabled)
+                InitialiseLogfile();
         }
 
         private void InitialiseDefaultSettings()
