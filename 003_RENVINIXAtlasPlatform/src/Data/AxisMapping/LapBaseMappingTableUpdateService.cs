@@ -127,7 +127,7 @@ namespace RENVINIX.Atlas.Platform.Data.AxisMapping
                 }
                 else if (immutableTable.FirstSampleValue > MaximumLapResetIncrement || immutableTable.FirstTimestamp <= immutableTable.LapStartTime || immutableTable.FirstValue < 0)
                 {
-                    // Issue #2838  - Position jump or a lap reset
+                    // Position jump or a lap reset
                     firstAbsolute = lastAbsolute;
                 }
                 else
