@@ -34,11 +34,9 @@ namespace RENVINIX.Atlas.Client.Presentation.Commands
             }
             set
             {
-                bool? flag = value;
-                bool? flag2 = isEnabled;
                 // Null and false count as different here, so a change from null to false still
                 // raises CanExecuteChanged.
-                if (!(flag.GetValueOrDefault() == flag2.GetValueOrDefault() & flag.HasValue == flag2.HasValue))
+                if (value != isEnabled)
                 {
                     isEnabled = value;
                     RaiseCanExecuteChanged();
@@ -67,13 +65,13 @@ namespace RENVINIX.Atlas.Client.Presentation.Commands
             {
                 if (weakHandlers != null)
                 {
-                    for (int num = weakHandlers.Count - 1; num >= 0; num--)
+                    for (int index = weakHandlers.Count - 1; index >= 0; index--)
                     {
                         // Dead references are removed along with every copy of the matching
                         // handler.
-                        if (!(weakHandlers[num].Target is EventHandler eventHandler) || eventHandler == value)
+                        if (!(weakHandlers[index].Target is EventHandler eventHandler) || eventHandler == value)
                         {
-                            weakHandlers.RemoveAt(num);
+                            weakHandlers.RemoveAt(index);
                         }
                     }
                 }
@@ -184,11 +182,11 @@ namespace RENVINIX.Atlas.Client.Presentation.Commands
         {
             if (weakHandlers != null)
             {
-                for (int num = weakHandlers.Count - 1; num >= 0; num--)
+                for (int index = weakHandlers.Count - 1; index >= 0; index--)
                 {
-                    if (!weakHandlers[num].IsAlive)
+                    if (!weakHandlers[index].IsAlive)
                     {
-                        weakHandlers.RemoveAt(num);
+                        weakHandlers.RemoveAt(index);
                     }
                 }
 

@@ -90,18 +90,18 @@ internal class NetCorePerformanceDataProvider : IMetricProvider
 		trackedMetricsNames.Add("loh-size");
 	}
 
-	private void HandleEvent(TraceEvent obj)
+	private void HandleEvent(TraceEvent traceEvent)
 	{
 		// Counter values arrive as the payload of events named "EventCounters"; all other runtime
 		// events are ignored.
-		if (!obj.EventName.Equals("EventCounters"))
+		if (!traceEvent.EventName.Equals("EventCounters"))
 		{
 			return;
 		}
-		IDictionary<string, object> obj2 = (IDictionary<string, object>)obj.PayloadValue(0);
-		IDictionary<string, object> payloadFields = (IDictionary<string, object>)obj2["Payload"];
-		string text = payloadFields["Name"]?.ToString() ?? "";
-		if (!trackedMetricsNames.Contains(text))
+		IDictionary<string, object> eventPayload = (IDictionary<string, object>)traceEvent.PayloadValue(0);
+		IDictionary<string, object> payloadFields = (IDictionary<string, object>)eventPayload["Payload"];
+		string counterName = payloadFields["Name"]?.ToString() ?? "";
+		if (!trackedMetricsNames.Contains(counterName))
 		{
 			return;
 		}
@@ -109,11 +109,11 @@ internal class NetCorePerformanceDataProvider : IMetricProvider
 		// interval in Increment; mean counters, such as heap sizes, report Mean.
 		if (payloadFields["CounterType"].Equals("Sum"))
 		{
-			metricValues.AddOrUpdate(metricMapper[text], (double)payloadFields["Increment"], (IMetricCounterDefinition k, double? v) => (double)payloadFields["Increment"]);
+			metricValues.AddOrUpdate(metricMapper[counterName], (double)payloadFields["Increment"], (IMetricCounterDefinition k, double? v) => (double)payloadFields["Increment"]);
 		}
 		else
 		{
-			metricValues.AddOrUpdate(metricMapper[text], (double)payloadFields["Mean"], (IMetricCounterDefinition k, double? v) => (double)payloadFields["Mean"]);
+			metricValues.AddOrUpdate(metricMapper[counterName], (double)payloadFields["Mean"], (IMetricCounterDefinition k, double? v) => (double)payloadFields["Mean"]);
 		}
 	}
 
