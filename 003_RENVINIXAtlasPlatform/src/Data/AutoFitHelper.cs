@@ -15,8 +15,9 @@ namespace RENVINIX.Atlas.Platform.Data
 		}
 
 		/// <summary>
-		/// Faster compare laps give a positive percentage of the master, slower ones a negative
-		/// percentage of the compare, e.g. 100 vs 110 gives about -9.09.
+		/// The size of the difference: a percentage of the master for faster compare laps, of the
+		/// compare for slower ones, e.g. 100 vs 110 gives about 9.09. The pipeline auto-fits only a
+		/// positive difference within its limit.
 		/// </summary>
 		public double CalculatePercentageDifference(double masterDuration, double compareDuration)
 		{
