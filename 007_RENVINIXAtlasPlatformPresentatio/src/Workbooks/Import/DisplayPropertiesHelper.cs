@@ -498,8 +498,7 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
 			var value = a9Option.Attribute("Value").Value;
             // The value is converted before typing, so the xsd type reflects the new value, for
             // example Scatterplot true becomes "3" typed xsd:int.
-            Options.TryGetValue(propertyName, out object defaultValue);
-            value = ConvertTypeSpecificValue(displayType, propertyName, value, defaultValue).ToString();
+            value = ConvertTypeSpecificValue(displayType, propertyName, value, Options.GetValueOrDefault(propertyName)).ToString();
 
             var modelPropertyElement = new XElement("ModelProperty");
 			modelPropertyElement.Add(new XElement("CurrentValue", value));
