@@ -88,6 +88,7 @@ namespace RENVINIX.Atlas.Platform.Configuration
             if (multiInstanceSetting == null) return false;
             if (multiInstanceSetting.InstanceSettings.Any(x => x.Name == instanceName)) return true;
 
+            // CreateInstance already adds the instance, so it is not added again here.
             CreateInstance(multiInstanceSetting, instanceName);
             var newInstance =
                 multiInstanceSetting.InstanceSettings.FirstOrDefault(x => x.Name == instanceName);
@@ -97,7 +98,6 @@ namespace RENVINIX.Atlas.Platform.Configuration
                 IsDirty = true;
                 return true;
             }
-            // CreateInstance already adds the instance, so it is not added again here.
             logger.Error("Failed to register default instance value {0}:{1}:{2}:{3}", categoryName, subCategoryName,
                 settingName, instanceName);
 
