@@ -36,7 +36,7 @@ namespace RENVINIX.Atlas.Platform.FileSystem
 
         /// <summary>
         /// Reverse of TypeMapper, from current type to stored name. Several keys share one type
-        /// (StatisticOption), so only one of their names is kept.
+        /// (TraceLineStyle), so only one of their names is kept.
         /// </summary>
         private static readonly Dictionary<Type, string> NameMapper;
 
@@ -53,8 +53,8 @@ namespace RENVINIX.Atlas.Platform.FileSystem
 
             TypeMapper = new Dictionary<string, Type>
             {
-                { "RENVINIX.Atlas.Api.TraceLineStyle", typeof(RENVINIX.Atlas.Api.Data.StatisticOption) },
-                { "RENVINIX.Atlas.Plugins.Controls.CommonDisplayProperties.DisplayPropertyOptions+TraceLineStyle", typeof(RENVINIX.Atlas.Api.Data.StatisticOption) },
+                { "RENVINIX.Atlas.Api.TraceLineStyle", typeof(RENVINIX.Atlas.Api.Presentation.TraceLineStyle) },
+                { "RENVINIX.Atlas.Plugins.Controls.CommonDisplayProperties.DisplayPropertyOptions+TraceLineStyle", typeof(RENVINIX.Atlas.Api.Presentation.TraceLineStyle) },
                 { "RENVINIX.Atlas.Plugins.SummaryDisplay.Models.ParameterStatisticsOptions+DisplayOptions", typeof(RENVINIX.Atlas.Api.Data.StatisticOption) },
                 { "RENVINIX.Atlas.Plugins.Controls.CommonDisplayProperties.DisplayPropertyOptions+ParameterZOrder", Type.GetType("RENVINIX.Atlas.Plugins.Controls.CommonDisplayProperties.PluginDisplayPropertyOptions+ParameterZOrder, RENVINIX.Atlas.Plugins.Controls") },
                 { "RENVINIX.Atlas.Plugins.Controls.CommonDisplayProperties.DisplayPropertyOptions+GridDisplayMode", Type.GetType("RENVINIX.Atlas.Plugins.Controls.CommonDisplayProperties.PluginDisplayPropertyOptions+GridDisplayMode, RENVINIX.Atlas.Plugins.Controls") },

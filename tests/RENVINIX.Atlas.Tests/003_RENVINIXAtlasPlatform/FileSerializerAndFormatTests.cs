@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
+using RENVINIX.Atlas.Api.Data;
 using RENVINIX.Atlas.Api.Exceptions;
+using RENVINIX.Atlas.Api.Presentation;
+using RENVINIX.Atlas.Platform.FileSystem;
 using RENVINIX.Atlas.Platform.Interfaces;
 
 namespace RENVINIX.Atlas.Tests.Platform
@@ -34,6 +38,20 @@ namespace RENVINIX.Atlas.Tests.Platform
                 Assert.Throws<AtlasWorkbookDeserialisationException>(() => serializer.Deserialize<object>(Path.Combine(platform.Root, "none.atlasbook")));
                 Assert.Throws<AtlasWorkbookSerialisationException>(() => serializer.Serialize(Path.Combine(platform.Root, "a.unknown"), 1));
             }
+        }
+
+        [Theory]
+        [InlineData("RENVINIX.Atlas.Api.TraceLineStyle, RENVINIX.Atlas.Api", TraceLineStyle.Box)]
+        [InlineData("RENVINIX.Atlas.Plugins.Controls.CommonDisplayProperties.DisplayPropertyOptions+TraceLineStyle, RENVINIX.Atlas.Plugins.Controls", TraceLineStyle.Box)]
+        [InlineData("RENVINIX.Atlas.Plugins.SummaryDisplay.Models.ParameterStatisticsOptions+DisplayOptions, RENVINIX.Atlas.Plugins.SummaryDisplay", StatisticOption.Mean)]
+        public void StoredTraceLineStylesAndStatisticOptionsReadAndWriteAsTheirOwnTypes(string storedTypeName, object expected)
+        {
+            var json = "{\"$type\":\"" + storedTypeName + "\",\"$value\":" + (int)expected + "}";
+            Assert.Equal(expected, new JsonFormatAdapter().DeserializeObject<object>(new MemoryStream(Encoding.UTF8.GetBytes(json))));
+
+            var binder = new TypeNameChangeSerializationBinder();
+            binder.BindToName(expected.GetType(), out var assemblyName, out var typeName);
+            Assert.Equal(expected.GetType(), binder.BindToType(assemblyName, typeName));
         }
 
         [Theory]
