@@ -29,6 +29,20 @@ namespace RENVINIX.Atlas.Platform.FileSystem
         private const string FrameworkMscorlibAssemblyName = "mscorlib";
 
         /// <summary>
+        /// Assemblies of the program's own types, which settings and workbooks may name.
+        /// </summary>
+        private static readonly string[] ProgramAssemblyPrefixes = { "RENVINIX.Atlas.", "SELNEVO.Core" };
+
+        /// <summary>
+        /// Framework types that settings and workbooks hold besides primitives, enums and the
+        /// System.Collections.Generic collections.
+        /// </summary>
+        private static readonly HashSet<Type> FrameworkTypes = new HashSet<Type>
+        {
+            typeof(object), typeof(string), typeof(decimal), typeof(DateTime), typeof(DateTimeOffset), typeof(TimeSpan), typeof(Guid), typeof(Nullable<>)
+        };
+
+        /// <summary>
         /// Keys are full type names as they look after prefix rewriting. Values from Type.GetType
         /// are null if the type can't be loaded.
         /// </summary>
@@ -125,12 +139,35 @@ namespace RENVINIX.Atlas.Platform.FileSystem
             if (!TypeMapper.TryGetValue(newTypeName, out Type targetType))
             {
                 targetType = Type.GetType(newTypeName + ", " + newAssemblyName);
+
+                // Any other type is refused like one that can't be loaded.
+                if (targetType != null && !IsAllowedType(targetType))
+                {
+                    targetType = null;
+                }
             }
 
             // Stored under the original name so the next call with the same input hits the cache.
             assemblyTypeMap.Add(typeName, targetType);
 
             return targetType;
+        }
+
+        /// <summary>
+        /// True for the program's own types and the framework types its files hold, where every
+        /// array element and generic argument must be allowed too.
+        /// </summary>
+        internal static bool IsAllowedType(Type type)
+        {
+            if (type.IsArray)
+                return IsAllowedType(type.GetElementType());
+            if (type.IsGenericType && !type.IsGenericTypeDefinition)
+                return IsAllowedType(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsAllowedType);
+
+            string assemblyName = type.Assembly.GetName().Name;
+            return ProgramAssemblyPrefixes.Any(prefix => assemblyName.StartsWith(prefix, StringComparison.Ordinal))
+                || type.IsPrimitive || type.IsEnum || FrameworkTypes.Contains(type)
+                || type.Namespace == "System.Collections.Generic";
         }
 
         private static void GenerateNameMapper()

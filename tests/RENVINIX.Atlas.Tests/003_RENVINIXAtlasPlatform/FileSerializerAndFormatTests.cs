@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using RENVINIX.Atlas.Api.Core;
 using RENVINIX.Atlas.Api.Data;
 using RENVINIX.Atlas.Api.Exceptions;
+using RENVINIX.Atlas.Api.Model;
 using RENVINIX.Atlas.Api.Presentation;
 using RENVINIX.Atlas.Platform.FileSystem;
 using RENVINIX.Atlas.Platform.Interfaces;
@@ -26,6 +28,32 @@ namespace RENVINIX.Atlas.Tests.Platform
                 var bytes = File.ReadAllBytes(file);
                 Assert.Equal(new byte[] { 0x1F, 0x8B }, new[] { bytes[0], bytes[1] });
                 Assert.Equal(workbook["vCar"], serializer.Deserialize<Dictionary<string, List<double>>>(file)["vCar"]);
+            }
+        }
+
+        [Fact]
+        public void AFileNamingATypeTheProgramsFilesNeverHoldIsRefusedWhileAWorkbookStillLoads()
+        {
+            using (var platform = new PlatformContainer())
+            {
+                var serializer = platform.Resolve<IFileSerializer>();
+                serializer.RegisterDefaultFormatAdapter(() => platform.Resolve<IJsonFormatAdapter>());
+                var file = Path.Combine(platform.Root, "Race.atlasbook");
+                var workbook = new Workbook { Title = "Race" };
+                workbook.SetValue("Laps", new List<double> { 81.2, 80.9 });
+                workbook.SetValue("Sectors", new Dictionary<string, int> { ["S1"] = 1 });
+                workbook.SetValue("Colours", new[] { AtlasColor.Default });
+                workbook.SetValue("Layout", new byte[] { 1, 2 });
+
+                serializer.Serialize(file, workbook);
+                var loaded = serializer.Deserialize<Workbook>(file);
+                Assert.Equal(workbook.GetValue<List<double>>("Laps"), loaded.GetValue<List<double>>("Laps"));
+                Assert.Equal(1, loaded.GetValue<Dictionary<string, int>>("Sectors")["S1"]);
+                Assert.Equal(new[] { AtlasColor.Default }, loaded.GetValue<AtlasColor[]>("Colours"));
+                Assert.Equal(new byte[] { 1, 2 }, loaded.GetValue<byte[]>("Layout"));
+
+                File.WriteAllText(file, "{\"Title\":\"Race\",\"Properties\":[{\"PropertyName\":\"Note\",\"CurrentValueByType\":{\"$type\":\"System.Text.StringBuilder, mscorlib\"}}]}");
+                Assert.Throws<AtlasWorkbookDeserialisationException>(() => serializer.Deserialize<Workbook>(file));
             }
         }
 
