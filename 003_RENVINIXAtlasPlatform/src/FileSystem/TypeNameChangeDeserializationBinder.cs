@@ -53,7 +53,14 @@ namespace RENVINIX.Atlas.Platform.FileSystem
                     assemblyName = "RENVINIX.Atlas.Api.Presentation";
                     break;
             }
-            return System.Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
+            var type = System.Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
+            // Only the program's own types and the framework types its files hold are bound. A
+            // name that isn't bound is refused too, since on null the formatter looks it up itself.
+            if (type == null || !TypeNameChangeSerializationBinder.IsAllowedType(type))
+            {
+                throw new SerializationException(string.Format("Type {0}, {1} is not allowed in a workbook.", typeName, assemblyName));
+            }
+            return type;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Text;
 using RENVINIX.Atlas.Api.Core;
 using RENVINIX.Atlas.Api.Data;
@@ -55,6 +56,15 @@ namespace RENVINIX.Atlas.Tests.Platform
                 File.WriteAllText(file, "{\"Title\":\"Race\",\"Properties\":[{\"PropertyName\":\"Note\",\"CurrentValueByType\":{\"$type\":\"System.Text.StringBuilder, mscorlib\"}}]}");
                 Assert.Throws<AtlasWorkbookDeserialisationException>(() => serializer.Deserialize<Workbook>(file));
             }
+        }
+
+        [Fact]
+        public void TheBinaryWorkbookBinderRefusesTypesTheProgramsFilesNeverHold()
+        {
+            var binder = new TypeNameChangeDeserializationBinder();
+            Assert.Equal(typeof(Workbook), binder.BindToType("RENVINIX.Atlas.ThirdParty.Api", "RENVINIX.Atlas.ThirdParty.Api.Model.Workbook"));
+            Assert.Equal(typeof(List<double>), binder.BindToType("mscorlib", "System.Collections.Generic.List`1[[System.Double, mscorlib]]"));
+            Assert.Throws<SerializationException>(() => binder.BindToType("mscorlib", "System.Text.StringBuilder"));
         }
 
         [Fact]
