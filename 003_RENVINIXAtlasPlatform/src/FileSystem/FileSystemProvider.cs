@@ -220,6 +220,11 @@ namespace RENVINIX.Atlas.Platform.FileSystem
             {
                 Directory.Delete(folders[i], true);
             }
+
+            if (FolderExists(path))
+            {
+                Directory.Delete(path, true);
+            }
         }
 
         public IEnumerable<FileInfo> EnumerateFilesByExtension(string path, SearchOption searchOption, params string[] extensions)
