@@ -422,7 +422,7 @@ namespace RENVINIX.Atlas.Platform.FileSystem
                     else
                     {
                         var extensions = fileType.Split('|');
-                        authorizedFiles = dir.EnumerateFiles()
+                        authorizedFiles = dir.EnumerateFiles("*", searchOption)
                                              .Where(f => extensions.Contains(f.Extension.ToLower()))
                                              .ToArray();
                     }

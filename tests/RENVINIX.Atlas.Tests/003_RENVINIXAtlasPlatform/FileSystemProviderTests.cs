@@ -23,5 +23,20 @@ namespace RENVINIX.Atlas.Tests.Platform
                 Assert.False(Directory.Exists(onlySubfolders));
             }
         }
+
+        [Fact]
+        public void FilesOfATypeAreListedFromAllFolders()
+        {
+            using (var platform = new PlatformContainer())
+            {
+                Directory.CreateDirectory(Path.Combine(platform.Root, "sub"));
+                File.WriteAllText(Path.Combine(platform.Root, "a.xml"), "a");
+                File.WriteAllText(Path.Combine(platform.Root, "sub", "b.xml"), "b");
+
+                var found = platform.Resolve<IFileSystemProvider>().GetFiles(platform.Root, ".xml", searchOption: SearchOption.AllDirectories);
+
+                Assert.Equal(new[] { "a", "b" }, found.Select(x => x.Name).OrderBy(x => x));
+            }
+        }
     }
 }
