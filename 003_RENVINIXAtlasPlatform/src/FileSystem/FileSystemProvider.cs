@@ -137,7 +137,10 @@ namespace RENVINIX.Atlas.Platform.FileSystem
                 foreach (var subdir in dirs)
                 {
                     var tempPath = Path.Combine(destinationFolder, subdir.Name);
-                    CopyFolder(subdir.FullName, tempPath, duplicateFileAction);
+                    if (!CopyFolder(subdir.FullName, tempPath, duplicateFileAction))
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception ex)

@@ -38,5 +38,21 @@ namespace RENVINIX.Atlas.Tests.Platform
                 Assert.Equal(new[] { "a", "b" }, found.Select(x => x.Name).OrderBy(x => x));
             }
         }
+
+        [Fact]
+        public void FailedSubfolderCopyFailsTheWholeCopy()
+        {
+            using (var platform = new PlatformContainer())
+            {
+                var source = Path.Combine(platform.Root, "source");
+                var target = Path.Combine(platform.Root, "target");
+                Directory.CreateDirectory(Path.Combine(source, "sub"));
+                Directory.CreateDirectory(target);
+                // A file where the subfolder has to go.
+                File.WriteAllText(Path.Combine(target, "sub"), "in the way");
+
+                Assert.False(platform.Resolve<IFileSystemProvider>().CopyFolder(source, target, DuplicateFileAction.Overwrite));
+            }
+        }
     }
 }
