@@ -36,6 +36,11 @@ namespace RENVINIX.Atlas.Platform.FileSystem
 
             try
             {
+                if (!fileService.Exists(filePath))
+                {
+                    return false;
+                }
+
                 var stream = fileService.OpenWrite(filePath);
                 stream.Close();
                 return true;

@@ -54,5 +54,17 @@ namespace RENVINIX.Atlas.Tests.Platform
                 Assert.False(platform.Resolve<IFileSystemProvider>().CopyFolder(source, target, DuplicateFileAction.Overwrite));
             }
         }
+
+        [Fact]
+        public void MissingFileIsNotAccessibleAndIsNotCreated()
+        {
+            using (var platform = new PlatformContainer())
+            {
+                var missing = Path.Combine(platform.Root, "gone.ssn");
+
+                Assert.False(platform.Resolve<IFileSystemProvider>().CanAccessFile(missing));
+                Assert.False(File.Exists(missing));
+            }
+        }
     }
 }
