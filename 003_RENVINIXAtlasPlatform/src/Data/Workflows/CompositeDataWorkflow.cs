@@ -184,12 +184,11 @@ namespace RENVINIX.Atlas.Platform.Data.Workflows
 
             IDictionary<CompositeSessionKey, IDataResult> result = new Dictionary<CompositeSessionKey, IDataResult>();
 
-            // One ParameterValues instance is shared across controllers and reassigned on every
-            // pass.
-            var baseValues = new ParameterValues(x => { });
-
             foreach (var controller in request.ParameterSet.AvailableParameterControllers)
             {
+                // Each controller gets its own ParameterValues, so no result shares another's data.
+                var baseValues = new ParameterValues(x => { });
+
                 GetSessionStartEndTime(controller.CompositeSessionKey, sessionService, out var sessionStartTime, out var sessionEndTime);
 
                 // Example: a range of 0 to 1000 at interval 100 gives 10, then 11 points. Fewer

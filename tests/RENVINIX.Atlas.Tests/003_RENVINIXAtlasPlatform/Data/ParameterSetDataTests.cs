@@ -13,7 +13,11 @@ using RENVINIX.Atlas.Api.Data.Request;
 using RENVINIX.Atlas.Api.Data.Sessions;
 using RENVINIX.Atlas.Api.Model;
 using RENVINIX.Atlas.Platform.Data.Client;
+using RENVINIX.Atlas.Platform.Data.Request;
+using RENVINIX.Atlas.Platform.Data.Workflows;
 using RENVINIX.Atlas.Platform.Interfaces.Data.Request;
+using RENVINIX.Atlas.Tests.Api;
+using SELNEVO.Core;
 
 /// <summary>Parameter data through the parameter set provider, as a display asks for it.</summary>
 public class ParameterSetDataTests
@@ -135,6 +139,26 @@ public class ParameterSetDataTests
         Assert.Null(pdas.GetCompositePda(composite.Key, "nGear:Chassis"));
         Assert.True(pdas.IsInError(composite.Key, "nGear:Chassis"));
         Assert.False(pdas.IsInError(composite.Key, "vCar:Chassis"));
+    }
+
+    [Fact]
+    public void SessionDetailsDataForTwoSessionsKeepsEachSessionsOwnStatuses()
+    {
+        // The first session covers the whole range 0 to 1000; the second starts at 500.
+        var times = new Dictionary<CompositeSessionKey, long> { { CompositeSessionKey.NewKey(), 0 }, { CompositeSessionKey.NewKey(), 500 } };
+        var sessions = Fake<ISessionService>.Create().Answer("GetCompositeSessionContainerController", args =>
+        {
+            var session = Fake<ICompositeSessionController>.Create().Answer("StartTime", times[(CompositeSessionKey)args[0]]).Answer("EndTime", 1000L);
+            return Fake<ICompositeSessionContainerController>.Create().Answer("CompositeSessions", new[] { session.Object }).Object;
+        });
+        var controllers = times.Keys.Select(key => Fake<IParameterController>.Create().Answer("CompositeSessionKey", key).Object).ToList();
+        var set = Fake<IParameterSetController>.Create().Answer("ApplicationName", "Session Details").Answer("IsAvailable", true).Answer("AvailableParameterControllers", controllers);
+        var request = new CompositeDataRequest(Guid.NewGuid(), default, false, null, null) { ParameterSet = set.Object, DataRange = new DataRange(0, 1000), DesiredInterval = 100 };
+
+        var results = new CompositeDataWorkflow(null, null).RetrieveData(request, sessions.Object).Results;
+
+        var statuses = times.Keys.Select(key => results[key].Result.DataStatus[1]).ToArray();
+        Assert.Equal(new[] { DataStatusType.CanNotFillRequest, DataStatusType.BeforeSessionStart }, statuses);
     }
 
     /// <summary>A provider set up as a display sets up its own, on the loaded session's set, holding vCar.</summary>
