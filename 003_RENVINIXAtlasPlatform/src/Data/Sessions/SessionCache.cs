@@ -46,9 +46,9 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
         /// </summary>
         public void AddRefCount(TKey key)
         {
-            if (cacheItemsByKeyCount.TryGetValue(key, out var refCount))
+            lock (refCountLock)
             {
-                lock (refCountLock)
+                if (cacheItemsByKeyCount.TryGetValue(key, out var refCount))
                 {
                     refCount.Increment();
                 }
