@@ -72,9 +72,9 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
         /// </summary>
         public bool TryAdd(TEntity session)
         {
-            if (cacheItemsByKeyCount.TryGetValue(session.Key, out var refCount))
+            lock (refCountLock)
             {
-                lock (refCountLock)
+                if (cacheItemsByKeyCount.TryGetValue(session.Key, out var refCount))
                 {
                     refCount.Increment();
                     return true;
