@@ -1042,30 +1042,38 @@ namespace RENVINIX.Atlas.Platform.Data
       /// </summary>
       private Boolean MappingTablesAreUpToDate(IMappingTable[] mappingTablesSlice, ICompositeSessionController session)
       {
-         var getXAxisMappingOutputOverRange = this.GetFuncToGetXAxisMappingOutputOverRangeFor(session.Key);
-         var mappingTablesHaveBeenUpdated = false;
-         var mappingTablesLength = mappingTablesSlice.Length;
-         for (var i = 0; i < mappingTablesLength; i++)
+         try
          {
-            var mappingTable = mappingTablesSlice[i];
-            var mappingTableIsUpToDate = this.MappingTableIsUpToDate(mappingTable, getXAxisMappingOutputOverRange, out var isUpdated);
-            if (!mappingTableIsUpToDate)
+            this.mappingTablesLock.EnterWriteLock();
+            var getXAxisMappingOutputOverRange = this.GetFuncToGetXAxisMappingOutputOverRangeFor(session.Key);
+            var mappingTablesHaveBeenUpdated = false;
+            var mappingTablesLength = mappingTablesSlice.Length;
+            for (var i = 0; i < mappingTablesLength; i++)
             {
-               return false;
+               var mappingTable = mappingTablesSlice[i];
+               var mappingTableIsUpToDate = this.MappingTableIsUpToDate(mappingTable, getXAxisMappingOutputOverRange, out var isUpdated);
+               if (!mappingTableIsUpToDate)
+               {
+                  return false;
+               }
+
+               if (isUpdated)
+               {
+                  mappingTablesHaveBeenUpdated = true;
+               }
             }
 
-            if (isUpdated)
+            if (mappingTablesHaveBeenUpdated)
             {
-               mappingTablesHaveBeenUpdated = true;
+               this.UpdateAbsoluteValues(session);
             }
-         }
 
-         if (mappingTablesHaveBeenUpdated)
+            return true;
+         }
+         finally
          {
-            this.UpdateAbsoluteValues(session);
+            this.mappingTablesLock.ExitWriteLock();
          }
-
-         return true;
       }
 
       private void OnTimerElapsed(object sender, TimerEventArgs e)
