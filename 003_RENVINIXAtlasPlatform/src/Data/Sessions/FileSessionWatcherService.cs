@@ -420,7 +420,16 @@ namespace RENVINIX.Atlas.Platform.Data.Sessions
                          break;
                      }
 
-                     await Task.WhenAll(validationTasks);
+                     // A folder whose refresh fails is logged, and the loop goes on refreshing
+                     // every checked folder at the next interval.
+                     try
+                     {
+                         await Task.WhenAll(validationTasks);
+                     }
+                     catch (Exception ex)
+                     {
+                         logger.Error("Error refreshing the connection state of the watched folders", ex);
+                     }
                  }
              }, cancellationTokenSource.Token);
         }
