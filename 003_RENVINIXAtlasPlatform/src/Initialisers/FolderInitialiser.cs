@@ -74,12 +74,13 @@ namespace RENVINIX.Atlas.Platform.Initialisers
         {
             logger.Trace("Ensuring Logs folder exists");
 
-            // The boolean result is not checked; whatever value comes back in the out parameter is
-            // what gets created.
+            // The boolean result is not checked; a missing setting comes back empty, like an empty
+            // one, and names no folder to create.
             configurationService.TryGetStringValue(PlatformResources.ConfigurationDiagnostics, PlatformResources.ConfigurationLogging,
                 PlatformResources.ConfigurationLogFolderPath, out string logFolderPath);
 
-            EnsureFolderExists(logFolderPath);
+            if (!string.IsNullOrEmpty(logFolderPath))
+                EnsureFolderExists(logFolderPath);
         }
 
         private void EnsureDorroTorAppliedTechnologiesRootFolderExists()

@@ -2,6 +2,7 @@ namespace RENVINIX.Atlas.Tests.Platform;
 
 using Autofac;
 using RENVINIX.Atlas.Api;
+using RENVINIX.Atlas.Api.Configuration;
 using RENVINIX.Atlas.Api.Exceptions;
 using RENVINIX.Atlas.Api.Initialisation;
 using RENVINIX.Atlas.Api.Core.Diagnostics;
@@ -47,6 +48,19 @@ public class SystemInitialiserTests
         Assert.Equal("broken", fatal.InitialisationResult.ErrorMessage);
         Assert.Equal(InitialisationStatus.Error, sessionData.Result.Status);
         Assert.False(sessionData.Result.IsFatalError);
+    }
+
+    /// <summary>
+    /// A missing log folder setting comes back empty, which names no folder to create.
+    /// </summary>
+    [Fact]
+    public void FolderInitialiserWithoutALogFolderSettingCreatesTheOtherFolders()
+    {
+        using var user = new PlatformContainer();
+        var folders = new FolderInitialiser(user.Resolve<IFileSystemProvider>(), user.Resolve<IConfigurationService>(), user.Environment, user.Resolve<ILogger>());
+
+        Assert.Equal(InitialisationStatus.Success, folders.Initialise().Status);
+        Assert.True(Directory.Exists(user.Environment.WorkbooksFolderPath));
     }
 
     private sealed class Step : IInitialise
