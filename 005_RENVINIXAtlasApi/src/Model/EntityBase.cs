@@ -251,19 +251,19 @@ namespace RENVINIX.Atlas.Api.Model
         /// <returns><c>true</c> if properties that were removed; otherwise <c>false</c> </returns>
         public bool RemoveAllProperties(Predicate<ModelProperty> predicate)
         {
-            // Filters a snapshot and then swaps in a new list. When nothing matches, the list is
-            // left as it was and false is returned.
-            var currentProperties = Properties;
-            var originalCount = currentProperties.Length;
-            var updatedProperties = new List<ModelProperty>(originalCount);
-            updatedProperties.AddRange(currentProperties.Where(p => !predicate.Invoke(p)));
-            if (updatedProperties.Count == originalCount)
-            {
-                return false;
-            }
-
+            // Filters a snapshot and then swaps in a new list, both under the lock. When nothing
+            // matches, the list is left as it was and false is returned.
             lock (propertiesLock)
             {
+                var currentProperties = Properties;
+                var originalCount = currentProperties.Length;
+                var updatedProperties = new List<ModelProperty>(originalCount);
+                updatedProperties.AddRange(currentProperties.Where(p => !predicate.Invoke(p)));
+                if (updatedProperties.Count == originalCount)
+                {
+                    return false;
+                }
+
                 properties = updatedProperties;
                 immutableProperties = null;
             }
