@@ -104,10 +104,9 @@ namespace RENVINIX.Atlas.Api.Core
         {
             unchecked
             {
-                // Hashes the mutable Identity and ParentIdentity strings. Changing either while
-                // the instance is a dictionary key or set member changes its hash. A null string
-                // contributes 0.
-                return ((this.Identity != null ? this.Identity.GetHashCode() : 0) * 397) ^ (this.ParentIdentity != null ? this.ParentIdentity.GetHashCode() : 0);
+                // Hashes the GUID that Equals compares, so changing Identity or ParentIdentity
+                // while the instance is a dictionary key or set member keeps its hash.
+                return this.Guid.GetHashCode();
             }
         }
 
