@@ -83,4 +83,24 @@ public class WorkbookImportTests
         var property = display.Descendants("ModelProperty").Single(p => p.Element("PropertyName")!.Value == "HighlightMode");
         Assert.Equal(mode, property.Element("CurrentValueByType")!.Value);
     }
+
+    [Theory]
+    [InlineData("left", "0")]
+    [InlineData("top", "1")]
+    [InlineData("right", "2")]
+    [InlineData("bottom", "3")]
+    public void AParameterLegendPositionGetsTheDisplaysNumberForThatSide(string side, string number)
+    {
+        var import = new WorkbookImportFactory(Fake<ILogger>.Create().Object, new TestSignalBus()).Create();
+
+        var display = XElement.Parse(import.ImportDisplayXml(
+            "<Display DisplayType='Waveform' Name='Speed'>" +
+            $"<DisplayOption Name='LegendPosition' Value='{side}' />" +
+            $"<Parameter Name='vCar' Identifier='vCar:Chassis'><ParameterOption Name='LegendPosition' Value='{side}' /></Parameter>" +
+            "</Display>"));
+
+        var positions = display.Descendants("ModelProperty").Where(p => p.Element("PropertyName")!.Value == "LegendPosition").ToList();
+        Assert.Equal(2, positions.Count);
+        Assert.All(positions, p => Assert.Equal(number, p.Element("CurrentValueByType")!.Value));
+    }
 }

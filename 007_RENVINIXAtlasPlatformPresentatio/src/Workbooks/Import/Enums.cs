@@ -36,15 +36,15 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Workbooks.Import
     }
 
     /// <summary>
-    /// Left shares Top's value 0 and Bottom shares Right's value 2, so only two positions can be
-    /// told apart, and ToString returns a single name for each.
+    /// The values match the display's LegendPosition numbers in DisplayPropertiesHelper, so don't
+    /// renumber them.
     /// </summary>
     internal enum LegendPosition
     {
-        Top = 0,
-        Left = Top,
+        Top = 1,
+        Left = 0,
         Right = 2,
-        Bottom = Right
+        Bottom = 3
     }
 
     internal enum XAxisMode
