@@ -21,11 +21,53 @@ namespace RENVINIX.Atlas.Platform.Presentation.Wpf.Interaction
 
             set
             {
+                // The handler is added for this routed event itself, as its name alone can match
+                // a plain event or another owner's routed event. Setting null clears it.
+                this.RemoveRoutedEventHandler();
                 this.routedEvent = value;
-                // The base trigger subscribes by event name, so only the Name is passed on.
-                // Setting null clears it.
-                this.EventName = value != null ? value.Name : null;
+                this.AddRoutedEventHandler();
             }
+        }
+
+        /// <summary>
+        /// No name is given to the base trigger, so it subscribes nothing itself.
+        /// </summary>
+        protected override string GetEventName()
+        {
+            return null;
+        }
+
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+            this.AddRoutedEventHandler();
+        }
+
+        protected override void OnDetaching()
+        {
+            this.RemoveRoutedEventHandler();
+            base.OnDetaching();
+        }
+
+        private void AddRoutedEventHandler()
+        {
+            if (this.routedEvent != null)
+            {
+                (this.AssociatedObject as IInputElement)?.AddHandler(this.routedEvent, new RoutedEventHandler(this.OnRoutedEvent));
+            }
+        }
+
+        private void RemoveRoutedEventHandler()
+        {
+            if (this.routedEvent != null)
+            {
+                (this.AssociatedObject as IInputElement)?.RemoveHandler(this.routedEvent, new RoutedEventHandler(this.OnRoutedEvent));
+            }
+        }
+
+        private void OnRoutedEvent(object sender, RoutedEventArgs eventArgs)
+        {
+            this.OnEvent(eventArgs);
         }
     }
 }
