@@ -152,7 +152,7 @@ namespace RENVINIX.Atlas.Platform.Data.Adapters
             }
         }
 
-        public SessionCompareMode SessionCompareMode => ConvertFromSqlRaceSessionCompareMode(compositeSession.CompareSessionMode.CompareMode);
+        public SessionCompareMode SessionCompareMode => ConvertFromSqlRaceSessionCompareMode(compositeSession.CompareSessionMode?.CompareMode ?? MESL.SqlRace.Domain.SessionCompareMode.None);
 
         public DateTime SessionEpochDate => compositeSession.SessionEpochDate;
 
