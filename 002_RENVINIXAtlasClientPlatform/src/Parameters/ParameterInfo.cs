@@ -60,7 +60,7 @@ namespace RENVINIX.Atlas.Client.Platform.Parameters
 
         public string Name => this.parameter.Name;
 
-        public ParameterStateFlags ParameterStateFlags => this.parameter.ParameterStateFlags;
+        public ParameterStateFlags ParameterStateFlags => this.parameter.ParameterStateFlags.ToClientApi();
 
         public string Units => this.parameter.Units;
     }
